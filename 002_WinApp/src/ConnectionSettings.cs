@@ -1,0 +1,91 @@
+using Zalnonor.SpatialManager.Common;
+
+internal sealed class ConnectionSettings
+{
+    private bool isReadOnly;
+    private ParameterSet options;
+    private string title;
+    private ConnectionReferenceTypes referenceType;
+    private string path;
+    private string description;
+    private ConnectionMode mode;
+
+    internal ConnectionSettings()
+    {
+        if (!LicenseGuard.pu())
+        {
+            throw LicenseGuard.pk();
+        }
+        this.mode = default(ConnectionMode);
+    }
+
+    internal bool GetIsReadOnly()
+    {
+        return this.isReadOnly;
+    }
+
+    internal void SetIsReadOnly(bool value)
+    {
+        this.isReadOnly = value;
+    }
+
+    internal ParameterSet GetOptions()
+    {
+        return this.options;
+    }
+
+    internal void SetOptions(ParameterSet value)
+    {
+        this.options = value;
+    }
+
+    internal string GetTitle()
+    {
+        return this.title;
+    }
+
+    internal void SetTitle(string value)
+    {
+        this.title = value;
+    }
+
+    internal ConnectionReferenceTypes GetReferenceType()
+    {
+        return this.referenceType;
+    }
+
+    internal void SetReferenceType(ConnectionReferenceTypes value)
+    {
+        this.referenceType = value;
+    }
+
+    internal string GetPath()
+    {
+        return this.path;
+    }
+
+    internal void SetPath(string value)
+    {
+        this.path = value;
+    }
+
+    internal string GetDescription()
+    {
+        return this.description;
+    }
+
+    internal void SetDescription(string value)
+    {
+        this.description = value;
+    }
+
+    internal ConnectionMode GetMode()
+    {
+        return this.mode;
+    }
+
+    internal void SetMode(ConnectionMode value)
+    {
+        this.mode = value;
+    }
+}

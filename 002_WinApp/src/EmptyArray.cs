@@ -1,0 +1,3 @@
+internal static class EmptyArray<T> {
+	public static readonly T[] Value = new T[0];
+}

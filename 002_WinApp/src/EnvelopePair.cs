@@ -1,0 +1,25 @@
+sealed class EnvelopePair
+{
+    private LayerSourceInfo first;
+    private LayerSourceInfo second;
+
+    internal EnvelopePair(LayerSourceInfo firstSource, LayerSourceInfo secondSource)
+    {
+        if (!LicenseGuard.pu())
+        {
+            throw LicenseGuard.pk();
+        }
+        this.first = (firstSource.Clone() as LayerSourceInfo);
+        this.second = (secondSource.Clone() as LayerSourceInfo);
+    }
+
+    internal LayerSourceInfo GetFirst()
+    {
+        return this.first;
+    }
+
+    internal LayerSourceInfo GetSecond()
+    {
+        return this.second;
+    }
+}

@@ -1,0 +1,561 @@
+using System;
+using System.Windows.Forms;
+using Zalnonor.Common.Procedures;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Map.Selection;
+using Zalnonor.DotNetMap.UI.DataSources;
+using Zalnonor.SpatialManager.Common.Information;
+
+public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
+{
+    #region Workspace
+
+    /// <summary>
+    /// Moves the event subscriptions from the old workspace to the new one
+    /// </summary>
+    /// <param name="oldWorkspace">Workspace being left</param>
+    /// <param name="newWorkspace">Workspace being activated</param>
+    private void ChangeWorkspace(MapWorkspaceControl oldWorkspace, MapWorkspaceControl newWorkspace)
+    {
+        // Fires before any handler is moved, so subscribers still see the old workspace wired to
+        // this panel when they get the old/new pair. Either item in the pair may be null.
+        if (dataChanged != null)
+            dataChanged(this, new ItemPairEventArgs(oldWorkspace, newWorkspace));
+
+        // A null old workspace means there is nothing to detach, for example on the first
+        // activation.
+        if (oldWorkspace != null)
+        {
+            // Each removal builds a new delegate instance. Delegate equality compares target and
+            // method, not instance, so a fresh delegate matches the one added earlier. The
+            // delegate type passed selects which Remove overload runs, so each entry must keep the
+            // same generic argument type as its counterpart in the attach block below.
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
+            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
+            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler(OnDismissed));
+            oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
+            oldWorkspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
+            oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
+            oldWorkspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
+            // This block removes several handlers through the same Remove method with different
+            // EventArgs types. Each one detaches only the handler of its own delegate type.
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            oldWorkspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
+            oldWorkspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
+            oldWorkspace.RemoveLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
+            oldWorkspace.RemoveLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
+            oldWorkspace.RemoveActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            oldWorkspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
+            oldWorkspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
+            oldWorkspace.RemoveLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            oldWorkspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
+            oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
+            oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            oldWorkspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
+            oldWorkspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
+            oldWorkspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
+            oldWorkspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
+            oldWorkspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
+            oldWorkspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
+            oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
+            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            oldWorkspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
+        }
+
+        // A null new workspace leaves the panel detached from everything, and its own subscribers
+        // then receive no further forwarded events.
+        if (newWorkspace != null)
+        {
+            // The attach list mirrors the detach list above, entry for entry, in delegate type and
+            // method. Adding an entry here without its removal counterpart keeps the panel
+            // subscribed to a workspace after it is left. The panel then also forwards that
+            // workspace's events.
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
+            newWorkspace.AddConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
+            newWorkspace.AddConnectionRemovedHandler(new EventHandler(OnDismissed));
+            newWorkspace.AddProcedureProgressedHandler(new EventHandler(OnItemChanged));
+            newWorkspace.AddUpdateEndedHandler(new EventHandler(OnUpdateEnded));
+            newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseContentChanged));
+            newWorkspace.AddViewChangedHandler(new EventHandler(OnMapViewChanged));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            newWorkspace.AddExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
+            newWorkspace.AddModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
+            newWorkspace.AddLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
+            newWorkspace.AddLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
+            newWorkspace.AddActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            newWorkspace.AddLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
+            newWorkspace.AddRefreshToggledHandler(new EventHandler(OnGridReset));
+            newWorkspace.AddLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            newWorkspace.AddLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
+            newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
+            newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            // This subscription has no matching removal in the detach block above.
+            newWorkspace.AddTaskEndedHandler(new EventHandler(HandleTaskEnded));
+            newWorkspace.AddMapChangedHandler(new EventHandler(HandleMapChanged));
+            newWorkspace.AddSelectionEndedHandler(new EventHandler(OnSelectionEnded));
+            newWorkspace.AddEditStartedHandler(new EventHandler(OnEditStarted));
+            newWorkspace.AddUnloadedHandler(new EventHandler(OnUnloaded));
+            newWorkspace.AddLoadedHandler(new EventHandler(OnLoaded));
+            newWorkspace.AddValidationStartedHandler(new EventHandler(RefreshLayerState));
+            newWorkspace.AddProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
+            newWorkspace.AddConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            newWorkspace.AddConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            newWorkspace.AddValidationCompletedHandler(new EventHandler(OnViewRefreshed));
+        }
+    }
+
+    /// <summary>
+    /// Handler for workspace layer removed event
+    /// </summary>
+    /// <param name="sender">Sender</param>
+    /// <param name="e">Event arguments</param>
+    private void OnWorkspaceLayerRemoved(object sender, EventArgs e)
+    {
+        // A layer removed from the workspace is not forwarded as an event. It triggers
+        // RaiseShowMyInfo instead.
+        RaiseShowMyInfo();
+    }
+
+    #endregion
+
+    #region Event subscription
+
+    /// <summary>
+    /// Subscribes a feature added handler
+    /// </summary>
+    public void AddTaskFaulted(EventHandler handler)
+    {
+        // A handler added twice is invoked twice. Each removal then takes off only its last
+        // occurrence.
+        featureAddedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a feature added handler
+    /// </summary>
+    public void RemoveTaskFaulted(EventHandler handler)
+    {
+        // Removing a handler that was never added leaves the list unchanged. Removing the last one
+        // sets the field back to null, which is why every raise checks for null first.
+        featureAddedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Fires the feature added event
+    /// </summary>
+    private void RaiseFeatureAdded(FeatureGridPanel sender, EventArgs e)
+    {
+        // The sender is passed through as given rather than forced to this panel.
+        if (featureAddedHandler != null)
+            featureAddedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a feature removed handler
+    /// </summary>
+    public void AddFeatureRemoved(EventHandler handler)
+    {
+        featureRemovedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a feature removed handler
+    /// </summary>
+    public void RemoveFeatureRemoved(EventHandler handler)
+    {
+        featureRemovedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace update ended event
+    /// </summary>
+    private void OnUpdateEnded(object sender, EventArgs e)
+    {
+        // The workspace's update-ended event is forwarded to the feature removed subscribers. The
+        // workspace's sender is passed on, not this panel.
+        if (featureRemovedHandler != null)
+            featureRemovedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a feature refresh handler
+    /// </summary>
+    public void AddFeatureRefresh(EventHandler handler)
+    {
+        featureRefreshHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a feature refresh handler
+    /// </summary>
+    public void RemoveFeatureRefresh(EventHandler handler)
+    {
+        featureRefreshHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace view changed event
+    /// </summary>
+    private void OnMapViewChanged(object sender, EventArgs e)
+    {
+        // The workspace's view changed event reaches the feature refresh subscribers. Renaming
+        // either side means updating this pairing.
+        if (featureRefreshHandler != null)
+            featureRefreshHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a feature progress handler
+    /// </summary>
+    public void AddCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    {
+        // These subscribers receive the workspace's FeatureProgressEventArgs unchanged, through
+        // the handler attached with that argument type in ChangeWorkspace.
+        mapTabEventHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a feature progress handler
+    /// </summary>
+    public void RemoveCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    {
+        mapTabEventHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace feature progress event
+    /// </summary>
+    private void OnFeatureProgress(object sender, FeatureProgressEventArgs e)
+    {
+        // The sender stays the workspace rather than this panel, so subscribers can tell which
+        // workspace reported progress.
+        if (mapTabEventHandler != null)
+            mapTabEventHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a feature exported handler
+    /// </summary>
+    public void AddExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    {
+        // These subscribers receive FeatureProcessedEventArgs from the workspace, despite the
+        // extent-oriented method name.
+        featureExportedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a feature exported handler
+    /// </summary>
+    public void RemoveExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    {
+        featureExportedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace feature processed event
+    /// </summary>
+    private void OnFeatureExported(object sender, FeatureProcessedEventArgs e)
+    {
+        // The workspace's feature processed event is forwarded to the featureExportedHandler
+        // subscribers.
+        if (featureExportedHandler != null)
+            featureExportedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes an extent changed handler
+    /// </summary>
+    public void AddExtentChangedHandler(EventHandler handler)
+    {
+        // This method is separate from AddExtentChanged above, which takes
+        // FeatureProcessedEventArgs. This one takes a plain EventHandler for the workspace extent
+        // changed event.
+        extentChangedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes an extent changed handler
+    /// </summary>
+    public void RemoveExtentChangedHandler(EventHandler handler)
+    {
+        extentChangedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace extent changed event
+    /// </summary>
+    private void OnWorkspaceExtentChanged(object sender, EventArgs e)
+    {
+        if (extentChangedHandler != null)
+            extentChangedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a scale changed handler
+    /// </summary>
+    public void AddScaleChanged(EventHandler handler)
+    {
+        // These subscribers are fed by the workspace's mode changed event, through
+        // OnWorkspaceModeChanged.
+        scaleChangedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a scale changed handler
+    /// </summary>
+    public void RemoveScaleChanged(EventHandler handler)
+    {
+        scaleChangedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace mode changed event
+    /// </summary>
+    private void OnWorkspaceModeChanged(object sender, EventArgs e)
+    {
+        // The workspace's mode changed event is forwarded to the scale changed subscribers.
+        if (scaleChangedHandler != null)
+            scaleChangedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a layer added handler
+    /// </summary>
+    public void AddLayerAdded(EventHandler handler)
+    {
+        // The layerAdded subscribers are fed by the workspace's layer geometry changed event, not
+        // by its layer added event.
+        layerAdded += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a layer added handler
+    /// </summary>
+    public void RemoveLayerAdded(EventHandler handler)
+    {
+        layerAdded -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace layer geometry changed event
+    /// </summary>
+    private void OnLayerGeometryChanged(object sender, EventArgs e)
+    {
+        // The workspace's layer geometry changed event is forwarded to the layerAdded subscribers.
+        if (layerAdded != null)
+            layerAdded(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a layer removed handler
+    /// </summary>
+    public void AddLayerRemoved(EventHandler handler)
+    {
+        // The layerRemoved subscribers are fed by the workspace's layer added event, through
+        // OnWorkspaceLayerAdded.
+        layerRemoved += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a layer removed handler
+    /// </summary>
+    public void RemoveLayerRemoved(EventHandler handler)
+    {
+        layerRemoved -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace layer added event
+    /// </summary>
+    private void OnWorkspaceLayerAdded(object sender, EventArgs e)
+    {
+        // The workspace's layer added event is forwarded to the layerRemoved subscribers.
+        if (layerRemoved != null)
+            layerRemoved(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a source reset handler
+    /// </summary>
+    public void AddSourceReset(EventHandler handler)
+    {
+        // Subscribers here are notified when the workspace's active table changes.
+        sourceReset += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a source reset handler
+    /// </summary>
+    public void RemoveSourceReset(EventHandler handler)
+    {
+        sourceReset -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace active table changed event
+    /// </summary>
+    private void OnActiveTableChanged(object sender, EventArgs e)
+    {
+        if (sourceReset != null)
+            sourceReset(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes an item sorted handler
+    /// </summary>
+    public void AddItemSorted(EventHandler handler)
+    {
+        // The subscriber type is a plain EventHandler. The forwarded SortEventArgs arrive typed as
+        // EventArgs, so subscribers must cast to read them.
+        itemSorted += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes an item sorted handler
+    /// </summary>
+    public void RemoveItemSorted(EventHandler handler)
+    {
+        itemSorted -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace sort event
+    /// </summary>
+    private void OnItemSorted(object sender, SortEventArgs e)
+    {
+        // A SortEventArgs is passed where EventArgs is expected. This compiles only if
+        // SortEventArgs derives from EventArgs.
+        if (itemSorted != null)
+            itemSorted(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes an item selected handler
+    /// </summary>
+    public void AddItemSelected(EventHandler handler)
+    {
+        // The item selected subscribers are fed by the sort completed event, with SortEventArgs as
+        // the arguments.
+        itemSelected += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes an item selected handler
+    /// </summary>
+    public void RemoveItemSelected(EventHandler handler)
+    {
+        itemSelected -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace sort completed event
+    /// </summary>
+    private void OnSortCompleted(object sender, SortEventArgs e)
+    {
+        // The workspace's sort completed event is forwarded to the item selected subscribers.
+        if (itemSelected != null)
+            itemSelected(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a selection ended handler
+    /// </summary>
+    public void AddSelectionEnded(EventHandler handler)
+    {
+        selectionEndedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a selection ended handler
+    /// </summary>
+    public void RemoveSelectionEnded(EventHandler handler)
+    {
+        selectionEndedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace selection ended event
+    /// </summary>
+    private void OnSelectionEnded(object sender, EventArgs e)
+    {
+        if (selectionEndedHandler != null)
+            selectionEndedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes an edit started handler
+    /// </summary>
+    public void AddEditStarted(EventHandler handler)
+    {
+        editStartedHandler += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes an edit started handler
+    /// </summary>
+    public void RemoveEditStarted(EventHandler handler)
+    {
+        editStartedHandler -= handler;
+    }
+
+    /// <summary>
+    /// Handler for workspace edit started event
+    /// </summary>
+    private void OnEditStarted(object sender, EventArgs e)
+    {
+        if (editStartedHandler != null)
+            editStartedHandler(sender, e);
+    }
+
+    /// <summary>
+    /// Subscribes a data source validating handler
+    /// </summary>
+    public void AddDataSourceValidating(EventHandler handler)
+    {
+        // Nothing shown in this file calls RaiseDataSourceValidating. The workspace's validating
+        // event is routed to OnDataSourceValidating in ChangeWorkspace instead.
+        dataSourceValidating += handler;
+    }
+
+    /// <summary>
+    /// Unsubscribes a data source validating handler
+    /// </summary>
+    public void RemoveDataSourceValidating(EventHandler handler)
+    {
+        dataSourceValidating -= handler;
+    }
+
+    /// <summary>
+    /// Fires the data source validating event
+    /// </summary>
+    private void RaiseDataSourceValidating(object sender, EventArgs e)
+    {
+        // The sender is passed through unchanged, as with the other forwarding methods.
+        if (dataSourceValidating != null)
+            dataSourceValidating(sender, e);
+    }
+
+    #endregion
+}

@@ -1,0 +1,539 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Threading;
+using System.Windows.Forms;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Geometries;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.Map.Selection;
+using Zalnonor.DotNetMap.UI.DataSources;
+using Zalnonor.SpatialManager.Common.Information;
+using Zalnonor.SpatialManager.Common.UI.Controls;
+
+public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
+{
+    #region Events
+    /// <summary>
+    /// Lock-free subscribe: combine the new handler with a snapshot of the field and publish it
+    /// only if the field still holds that snapshot. If another thread changed it in between,
+    /// CompareExchange returns the newer value and the loop retries with it, so no concurrent add
+    /// or remove is lost.
+    /// </summary>
+    public void AddCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    {
+        EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
+        EventHandler<StepStartedEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<StepStartedEventArgs> nv = (EventHandler<StepStartedEventArgs>)Delegate.Combine(ov, e);
+            // CompareExchange returns the value the field held before the call. It equals ov only
+            // when the swap succeeded, which ends the loop.
+            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, nv, ov);
+        } while (handler != ov);
+    }
+    /// <summary>
+    /// Delegate.Remove drops the last occurrence of the handler and leaves the list unchanged if it
+    /// was never added. Removing the only handler sets the field to null, which the raise methods
+    /// test for.
+    /// </summary>
+    public void RemoveCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    {
+        EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
+        EventHandler<StepStartedEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<StepStartedEventArgs> nv = (EventHandler<StepStartedEventArgs>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnStepStarted(object e, StepStartedEventArgs args)
+    {
+        // The field is read twice, once for the null test and once for the call. A removal on
+        // another thread in between could leave it null at the call.
+        if (stepStarted != null)
+        {
+            stepStarted(e, args);
+        }
+    }
+
+    public void AddCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    {
+        EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
+        EventHandler<LayerEventArgs2> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    {
+        EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
+        EventHandler<LayerEventArgs2> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnRowAdded(object e, LayerEventArgs2 args)
+    {
+        if (rowAdded != null)
+        {
+            rowAdded(e, args);
+        }
+    }
+
+    public void AddCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    {
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    {
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnDataSourceValidating(object e, DataSourceValidatingEventArgs args)
+    {
+        if (dataSourceValidating2 != null)
+        {
+            // Unlike the relays above, this raises with the panel as sender instead of passing the
+            // original sender on.
+            dataSourceValidating2(this, args);
+        }
+    }
+
+    public void AddViewRefreshed(EventHandler e)
+    {
+        EventHandler handler = validationHandler; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref validationHandler, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveViewRefreshed(EventHandler e)
+    {
+        EventHandler handler = validationHandler; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref validationHandler, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnViewRefreshed(object e, EventArgs args)
+    {
+        if (validationHandler != null)
+        {
+            validationHandler(this, args);
+        }
+    }
+
+    public void AddDismissed(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveDismissed(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
+        } while (handler != ov);
+    }
+    /// <summary>
+    /// The order matters here. Loading ends and auto refresh is switched back on before the title
+    /// is updated and subscribers are told. A handler therefore sees a workspace that is already
+    /// refreshing.
+    /// </summary>
+    private void CompleteTask(MapWorkspaceControl e)
+    {
+        e.EndLoading();
+        e.SetAutoRefresh(true);
+        UpdateDockTitle(e);
+        if (layerSelectedHandler != null)
+        {
+            layerSelectedHandler(this, new ContextCancelEventArgs(e));
+        }
+    }
+
+    public void AddItemChanged(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveItemChanged(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnTaskStarted(MapWorkspaceControl e)
+    {
+        if (layerDeselectedHandler != null)
+        {
+            layerDeselectedHandler(this, new ContextCancelEventArgs(e));
+        }
+    }
+
+    public void AddTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    {
+        EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> ov;
+        do
+        {
+            ov = handler;
+            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
+        } while (handler != ov);
+    }
+    /// <summary>
+    /// The caller builds the args, so this relays them unchanged with the panel as sender.
+    /// </summary>
+    private void OnTaskFaulted(ContextCancelEventArgs e)
+    {
+        if (layerVisibilityHandler != null)
+        {
+            layerVisibilityHandler(this, e);
+        }
+    }
+
+    public void AddGridReset(EventHandler e)
+    {
+        EventHandler handler = gridReset; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveGridReset(EventHandler e)
+    {
+        EventHandler handler = gridReset; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnGridReset(object e, EventArgs args)
+    {
+        if (gridReset != null)
+        {
+            // The incoming args are dropped and subscribers always receive EventArgs.Empty.
+            gridReset(this, EventArgs.Empty);
+        }
+    }
+
+    public void AddGridRefreshed(EventHandler e)
+    {
+        EventHandler handler = gridRefreshed; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveGridRefreshed(EventHandler e)
+    {
+        EventHandler handler = gridRefreshed; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnGridRefreshed(object e, EventArgs args)
+    {
+        if (gridRefreshed != null)
+        {
+            gridRefreshed(this, EventArgs.Empty);
+        }
+    }
+
+    public void AddSelectionSynced(EventHandler e)
+    {
+        EventHandler handler = layerLabelHandler; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerLabelHandler, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveSelectionSynced(EventHandler e)
+    {
+        EventHandler handler = layerLabelHandler; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerLabelHandler, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnSelectionSynced(object e, EventArgs args)
+    {
+        if (layerLabelHandler != null)
+        {
+            layerLabelHandler(e, args);
+        }
+    }
+
+    public void AddDragCompleted(EventHandler e)
+    {
+        EventHandler handler = dragCompleted; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, nv, ov);
+        } while (handler != ov);
+    }
+    public void RemoveDragCompleted(EventHandler e)
+    {
+        EventHandler handler = dragCompleted; // atomic operation
+        EventHandler ov;
+        do
+        {
+            ov = handler;
+            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, nv, ov);
+        } while (handler != ov);
+    }
+    private void OnDragCompleted(object e, EventArgs args)
+    {
+        if (dragCompleted != null)
+        {
+            dragCompleted(e, args);
+        }
+    }
+
+    /// <summary>
+    /// Every drag over the panel is offered as a copy. No check is made that the payload is a file
+    /// list.
+    /// </summary>
+    private void AllowCopyDrag(object e, DragEventArgs args)
+    {
+        args.Effect = DragDropEffects.Copy;
+    }
+    private void HandleFilesDropped(object e, DragEventArgs args)
+    {
+        // GetData returns null when the drop holds no FileDrop data, so the array passed on can be
+        // null.
+        string[] data = (string[])args.Data.GetData(DataFormats.FileDrop);
+        OnLayerChanged(this, new FileDropEventArgs(data));
+    }
+    #endregion
+    #region Functions
+    private void OnSelectionChanged(object e, SelectionChangedEventArgs args)
+    {
+        // The behaviour is applied only when the selection change did not come from the control.
+        // This stops the panel reacting again to a selection it made itself.
+        if (!args.ControlSelection)
+        {
+            ApplySelectionBehaviour();
+        }
+        OnContentChanged(this, args);
+    }
+    private void HandleTaskEnded(object e, EventArgs args)
+    {
+        // The "as" cast yields null when the sender is not a MapWorkspaceControl, and that null is
+        // passed to UpdateDockTitle.
+        MapWorkspaceControl workspace = (e as MapWorkspaceControl);
+        UpdateDockTitle(workspace);
+        OnTaskEnded(this, EventArgs.Empty);
+    }
+    private void HandleRowAdded(object e, LayerEventArgs2 args)
+    {
+        // Dictionary.Add throws on a duplicate Id. A symbol reported twice therefore fails here,
+        // before it reaches the other tabs or subscribers.
+        layerEntriesById.Add(args.GetSymbol().Id, args.GetSymbol());
+        foreach (MapWorkspaceControl current in MapTabs)
+        {
+            // The tab that raised the event already holds the symbol, so only the other tabs are
+            // given it.
+            if (current != e)
+            {
+                current.AddSymbolIfMissing(args.GetSymbol());
+            }
+        }
+        OnRowAdded(e, args);
+    }
+    private void UpdateStatusBar(object e, DataGridWithNavigation.GridStatusBarStateRefreshingEventArgs args)
+    {
+        // Selected features are counted across all layers of the current tab, minus those in this
+        // grid's table. For example, 12 selected in total with 5 in this table reports 7 in other
+        // tables.
+        ReadOnlyCollection<Feature> readOnlyCollection = SelectedMapTab.GetSelectionForLayer(LayerGrid.TableId);
+        int num = SelectedMapTab.GetSelectedFeatures().Count - readOnlyCollection.Count;
+        // One is subtracted from the layer count on the assumption that this grid's own layer is
+        // among the selected layers. For example, 3 selected layers reports 2 other tables.
+        int num2 = SelectedMapTab.GetSelectedLayersByPriority().Count - 1;
+        args.OtherTablesCount = num2;
+        args.OtherTablesSelectionCount = num;
+    }
+    private void HandleViewChange(object e, DataGridWithNavigation.ViewChangeArgs args)
+    {
+        // The box stays null when nothing has geometry, and then the map view is left unchanged.
+        BoundingBox boundingBox = null;
+        switch (args.ViewChangeScope)
+        {
+        case DataGridWithNavigation.ViewChangeArgs.ViewChangeScopeEnum.GridFeatures:
+            foreach (Feature current in this.dataGrid.DataGrid.SelectedFeatures)
+            {
+                if (current.Geometry != null)
+                {
+                    // The box is cloned so that the later Join or render adjustment cannot change
+                    // the feature's own geometry bounds.
+                    BoundingBox boundingBox2 = current.Geometry.BoundingBox.Clone();
+                    if (current.ExtendedProperties.ContainsProperty(StringTable.GetString(-2106663773)))
+                    {
+                        // With no stored value the id stays Guid.Empty, and only a render layer
+                        // whose Id is Guid.Empty would match.
+                        Guid empty = Guid.Empty;
+                        if (current.ExtendedProperties[StringTable.GetString(-2106663773)].Value != null)
+                        {
+                            empty = new Guid((string)current.ExtendedProperties[StringTable.GetString(-2106663773)].Value);
+                        }
+                        for (int i = 0; i < this.SelectedMapTab.GetRenderLayerCount(); i++)
+                        {
+                            RenderLayer renderLayer = this.SelectedMapTab.GetRenderLayer(i);
+                            if (renderLayer != null && ((Layer)renderLayer).Id == empty)
+                            {
+                                // The first render layer with a matching Id adjusts the box. The
+                                // loop stops there, so later layers with the same Id are ignored.
+                                boundingBox2 = renderLayer.GetRenderBoundingBox(boundingBox2);
+                                break;
+                            }
+                        }
+                    }
+                    // The first feature's box seeds the union, and each later box is joined onto
+                    // it.
+                    if (boundingBox == null)
+                    {
+                        boundingBox = boundingBox2;
+                    }
+                    else
+                    {
+                        boundingBox = boundingBox.Join(boundingBox2);
+                    }
+                }
+            }
+            break;
+        case DataGridWithNavigation.ViewChangeArgs.ViewChangeScopeEnum.GridItemIndex:
+            // The row is looked up by index straight from the table. The index must be in range.
+            Feature feature = dataGrid.DataGrid.Table[args.Index];
+            if (feature.Geometry != null)
+            {
+                // A feature without geometry leaves the box null, but the layer lookup below still
+                // passes that null to GetRenderBoundingBox.
+                boundingBox = feature.Geometry.BoundingBox.Clone();
+            }
+            if (feature.ExtendedProperties.ContainsProperty(StringTable.GetString(-2106663773)))
+            {
+                Guid empty2 = Guid.Empty;
+                if (feature.ExtendedProperties[StringTable.GetString(-2106663773)].Value != null)
+                {
+                    empty2 = new Guid((string)feature.ExtendedProperties[StringTable.GetString(-2106663773)].Value);
+                }
+                for (int j = 0; j < this.SelectedMapTab.GetRenderLayerCount(); j++)
+                {
+                    RenderLayer renderLayer2 = this.SelectedMapTab.GetRenderLayer(j);
+                    if (renderLayer2 != null && ((Layer)renderLayer2).Id == empty2)
+                    {
+                        // Unlike the multi-feature case there is no break here. Every render layer
+                        // with a matching Id reapplies its adjustment to the box in turn.
+                        boundingBox = renderLayer2.GetRenderBoundingBox(boundingBox);
+                    }
+                }
+            }
+            break;
+        }
+        if (boundingBox != null)
+        {
+            switch (args.ViewChangeType)
+            {
+            // SetView zooms so the box fills the view, while ZoomView only centres on it. Any
+            // other type does nothing.
+            case DataGridWithNavigation.ViewChangeArgs.ViewChangeTypeEnum.SetView:
+                this.SelectedMapTab.ZoomToBoxSafe(boundingBox, true);
+                return;
+            case DataGridWithNavigation.ViewChangeArgs.ViewChangeTypeEnum.ZoomView:
+                this.SelectedMapTab.CenterView(boundingBox);
+                return;
+            default:
+                return;
+            }
+        }
+    }
+    private void HandleFieldsCalculatorRequested(object e, DataGridWithNavigation.FieldsCalcultatorRequestedEventArgs args)
+    {
+        RunFieldCalculator(args.FieldName);
+    }
+    #endregion
+}

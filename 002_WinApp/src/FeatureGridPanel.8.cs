@@ -1,0 +1,609 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevComponents.DotNetBar;
+using Zalnonor.SpatialManager.Common.Information;
+
+public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
+{
+  /// <summary>
+  /// Builds the docking layout, both context menus and drag-drop; the layout is suspended until
+  /// every control is configured.
+  /// </summary>
+  private void InitializeComponent()
+  {
+	components = new System.ComponentModel.Container();
+	System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FeatureGridPanel));
+	barManager = new DevComponents.DotNetBar.DotNetBarManager(components);
+	dockSiteNorth = new DevComponents.DotNetBar.DockSite();
+	dataGridBar = new DevComponents.DotNetBar.Bar();
+	leftDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
+	dataGridDock = new DevComponents.DotNetBar.DockContainerItem();
+	dockSiteCenter = new DevComponents.DotNetBar.DockSite();
+	dockBar = new DevComponents.DotNetBar.Bar();
+	gridContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	gridImportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridCopyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridPasteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridPrintMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridContextSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+	gridFilterMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridSortMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	closeOthersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	gridContextSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+	gridSettingsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	copyPathMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	rightDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
+	rightDockItem = new DevComponents.DotNetBar.DockContainerItem();
+	dockSiteSouth = new DevComponents.DotNetBar.DockSite();
+	dockSiteWest = new DevComponents.DotNetBar.DockSite();
+	dockSiteRight = new DevComponents.DotNetBar.DockSite();
+	dockSiteTop = new DevComponents.DotNetBar.DockSite();
+	dockSiteBottom = new DevComponents.DotNetBar.DockSite();
+	dockSiteLeft = new DevComponents.DotNetBar.DockSite();
+	dockSiteEast = new DevComponents.DotNetBar.DockSite();
+	exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	zoomMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	unlockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	refreshMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	lockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	tabContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	clearSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	tabContextSeparator4 = new System.Windows.Forms.ToolStripSeparator();
+	LayerToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
+	zoomToSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	CopySelectionMenu = new System.Windows.Forms.ToolStripMenuItem();
+	TableListMenu = new System.Windows.Forms.ToolStripMenuItem();
+	mapSettingsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	SelectionToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
+	tabContextSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+	SelectionMenu = new System.Windows.Forms.ToolStripMenuItem();
+	SetCurrentLayerMenu = new System.Windows.Forms.ToolStripMenuItem();
+	IsolateLayerMenu = new System.Windows.Forms.ToolStripMenuItem();
+	TurnOffLayerMenu = new System.Windows.Forms.ToolStripMenuItem();
+	SelectionLayersMenu = new System.Windows.Forms.ToolStripMenuItem();
+	selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	MenuSeparator = new System.Windows.Forms.ToolStripSeparator();
+	detachTabMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	loadViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	resetViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	tabContextSeparator3 = new System.Windows.Forms.ToolStripSeparator();
+	duplicateTabMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	moveLeftMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	moveRightMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	LayerListMenu = new System.Windows.Forms.ToolStripMenuItem();
+	hideLabelsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	PasteSelectionMenu = new System.Windows.Forms.ToolStripMenuItem();
+	exportMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	dataGrid = new Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation();
+	dockSiteNorth.SuspendLayout();
+	((System.ComponentModel.ISupportInitialize)dataGridBar).BeginInit();
+	dataGridBar.SuspendLayout();
+	leftDockPanel.SuspendLayout();
+	dockSiteCenter.SuspendLayout();
+	((System.ComponentModel.ISupportInitialize)dockBar).BeginInit();
+	dockBar.SuspendLayout();
+	gridContextMenu.SuspendLayout();
+	tabContextMenu.SuspendLayout();
+	this.SuspendLayout();
+	// 
+	// barManager
+	// 
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.F1);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlC);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlA);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlV);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlX);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlZ);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlY);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Del);
+	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Ins);
+	barManager.BottomDockSite = dockSiteNorth;
+	barManager.EnableFullSizeDock = false;
+	barManager.FillDockSite = dockSiteCenter;
+	barManager.LeftDockSite = dockSiteSouth;
+	barManager.LicenseKey = StringTable.ctw(-2106695936);
+	barManager.ParentForm = null;
+	barManager.ParentUserControl = this;
+	barManager.RightDockSite = dockSiteWest;
+	barManager.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
+	barManager.ToolbarBottomDockSite = dockSiteRight;
+	barManager.ToolbarLeftDockSite = dockSiteTop;
+	barManager.ToolbarRightDockSite = dockSiteBottom;
+	barManager.ToolbarTopDockSite = dockSiteLeft;
+	barManager.TopDockSite = dockSiteEast;
+	// 
+	// dockSiteNorth
+	// 
+	dockSiteNorth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	dockSiteNorth.Controls.Add(dataGridBar);
+	resources.ApplyResources(dockSiteNorth, StringTable.ctw(-2106717824));
+	dockSiteNorth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dataGridBar, 798, 186) }, DevComponents.DotNetBar.eOrientation.Vertical);
+	dockSiteNorth.Name = StringTable.ctw(-2106717824);
+	dockSiteNorth.TabStop = false;
+	// 
+	// dataGridBar
+	// 
+	resources.ApplyResources(dataGridBar, StringTable.ctw(-2106663728));
+	dataGridBar.AccessibleRole = System.Windows.Forms.AccessibleRole.ToolBar;
+	dataGridBar.AutoSyncBarCaption = true;
+	dataGridBar.BarType = DevComponents.DotNetBar.eBarType.DockWindow;
+	dataGridBar.CanCustomize = false;
+	dataGridBar.CanHide = true;
+	dataGridBar.CloseSingleTab = true;
+	dataGridBar.Controls.Add(leftDockPanel);
+	dataGridBar.GrabHandleStyle = DevComponents.DotNetBar.eGrabHandleStyle.Caption;
+	dataGridBar.Items.AddRange(new DevComponents.DotNetBar.BaseItem[] { dataGridDock });
+	dataGridBar.LayoutType = DevComponents.DotNetBar.eLayoutType.DockContainer;
+	dataGridBar.Name = StringTable.ctw(-2106663728);
+	dataGridBar.PaddingBottom = 0;
+	dataGridBar.PaddingLeft = 0;
+	dataGridBar.PaddingRight = 0;
+	dataGridBar.PaddingTop = 0;
+	dataGridBar.Stretch = true;
+	dataGridBar.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
+	dataGridBar.TabStop = false;
+	dataGridBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.ResetClosingFlag);
+	dataGridBar.Click += new System.EventHandler(this.RefreshLayers2);
+	dataGridBar.MouseDown += new System.Windows.Forms.MouseEventHandler(this.FocusGrid);
+	// 
+	// leftDockPanel
+	// 
+	leftDockPanel.ColorSchemeStyle = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
+	leftDockPanel.Controls.Add(dataGrid);
+	resources.ApplyResources(leftDockPanel, StringTable.ctw(-2106663742));
+	leftDockPanel.Name = StringTable.ctw(-2106663742);
+	leftDockPanel.Style.Alignment = System.Drawing.StringAlignment.Center;
+	leftDockPanel.Style.BackColor1.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.BarBackground;
+	leftDockPanel.Style.BorderColor.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.BarDockedBorder;
+	leftDockPanel.Style.ForeColor.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.ItemText;
+	leftDockPanel.Style.GradientAngle = 90;
+	// 
+	// dataGridDock
+	// 
+	dataGridDock.Control = leftDockPanel;
+	dataGridDock.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.DataGrid;
+	dataGridDock.Name = StringTable.ctw(-2106718049);
+	resources.ApplyResources(dataGridDock, StringTable.ctw(-2106718049));
+	// 
+	// dockSiteCenter
+	// 
+	dockSiteCenter.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	dockSiteCenter.Controls.Add(dockBar);
+	resources.ApplyResources(dockSiteCenter, StringTable.ctw(-2106717776));
+	dockSiteCenter.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dockBar, 798, 437) }, DevComponents.DotNetBar.eOrientation.Horizontal);
+	dockSiteCenter.Name = StringTable.ctw(-2106717776);
+	dockSiteCenter.TabStop = false;
+	// 
+	// dockBar
+	// 
+	resources.ApplyResources(dockBar, StringTable.ctw(-2106663706));
+	dockBar.AccessibleRole = System.Windows.Forms.AccessibleRole.ToolBar;
+	dockBar.AlwaysDisplayDockTab = true;
+	dockBar.CanCustomize = false;
+	dockBar.CanDockBottom = false;
+	dockBar.CanDockDocument = true;
+	dockBar.CanDockLeft = false;
+	dockBar.CanDockRight = false;
+	dockBar.CanDockTop = false;
+	dockBar.CanHide = true;
+	dockBar.CanUndock = false;
+	dockBar.CloseSingleTab = true;
+	dockBar.ContextMenuStrip = gridContextMenu;
+	dockBar.Controls.Add(rightDockPanel);
+	dockBar.DockTabAlignment = DevComponents.DotNetBar.eTabStripAlignment.Top;
+	dockBar.DockTabCloseButtonVisible = true;
+	dockBar.Items.AddRange(new DevComponents.DotNetBar.BaseItem[] { rightDockItem });
+	dockBar.LayoutType = DevComponents.DotNetBar.eLayoutType.DockContainer;
+	dockBar.Name = StringTable.ctw(-2106663706);
+	dockBar.PaddingBottom = 0;
+	dockBar.PaddingLeft = 0;
+	dockBar.PaddingRight = 0;
+	dockBar.PaddingTop = 0;
+	dockBar.SaveLayoutChanges = false;
+	dockBar.SelectedDockTab = 0;
+	dockBar.Stretch = true;
+	dockBar.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
+	dockBar.TabNavigation = true;
+	dockBar.TabStop = false;
+	dockBar.DockTabChange += new DevComponents.DotNetBar.DotNetBarManager.DockTabChangeEventHandler(this.HandleDockTabChanged);
+	dockBar.DockTabClosing += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.CancelTabCloseIfVisible);
+	dockBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.HandleTabClosing);
+	dockBar.Enter += new System.EventHandler(this.HandleActivated);
+	// 
+	// gridContextMenu
+	// 
+	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { gridImportMenuItem, gridCopyMenuItem, gridPasteMenuItem, gridPrintMenuItem, gridContextSeparator1, gridFilterMenuItem, gridSortMenuItem, closeOthersMenuItem, gridContextSeparator2, gridSettingsMenuItem, copyPathMenuItem });
+	gridContextMenu.Name = StringTable.ctw(-2106663148);
+	resources.ApplyResources(gridContextMenu, StringTable.ctw(-2106663148));
+	gridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
+	// 
+	// gridImportMenuItem
+	// 
+	gridImportMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
+	gridImportMenuItem.Name = StringTable.ctw(-2106663168);
+	resources.ApplyResources(gridImportMenuItem, StringTable.ctw(-2106663168));
+	gridImportMenuItem.Click += new System.EventHandler(this.ShowTagDetails);
+	// 
+	// gridCopyMenuItem
+	// 
+	gridCopyMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
+	gridCopyMenuItem.Name = StringTable.ctw(-2106663128);
+	resources.ApplyResources(gridCopyMenuItem, StringTable.ctw(-2106663128));
+	gridCopyMenuItem.Click += new System.EventHandler(this.RequestTabClose);
+	// 
+	// gridPasteMenuItem
+	// 
+	gridPasteMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
+	gridPasteMenuItem.Name = StringTable.ctw(-2106663088);
+	resources.ApplyResources(gridPasteMenuItem, StringTable.ctw(-2106663088));
+	gridPasteMenuItem.Click += new System.EventHandler(this.ShowTabDetails);
+	// 
+	// gridPrintMenuItem
+	// 
+	gridPrintMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
+	gridPrintMenuItem.Name = StringTable.ctw(-2106663046);
+	resources.ApplyResources(gridPrintMenuItem, StringTable.ctw(-2106663046));
+	gridPrintMenuItem.Click += new System.EventHandler(this.RaiseRefresh);
+	// 
+	// gridContextSeparator1
+	// 
+	gridContextSeparator1.Name = StringTable.ctw(-2106663009);
+	resources.ApplyResources(gridContextSeparator1, StringTable.ctw(-2106663009));
+	// 
+	// gridFilterMenuItem
+	// 
+	gridFilterMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Close;
+	gridFilterMenuItem.Name = StringTable.ctw(-2106663039);
+	resources.ApplyResources(gridFilterMenuItem, StringTable.ctw(-2106663039));
+	gridFilterMenuItem.Click += new System.EventHandler(this.CloseTabOnClick);
+	// 
+	// gridSortMenuItem
+	// 
+	gridSortMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAll;
+	gridSortMenuItem.Name = StringTable.ctw(-2106663000);
+	resources.ApplyResources(gridSortMenuItem, StringTable.ctw(-2106663000));
+	gridSortMenuItem.Click += new System.EventHandler(this.CloseAllTabs);
+	// 
+	// closeOthersMenuItem
+	// 
+	closeOthersMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAllButThis;
+	closeOthersMenuItem.Name = StringTable.ctw(-2106662964);
+	resources.ApplyResources(closeOthersMenuItem, StringTable.ctw(-2106662964));
+	closeOthersMenuItem.Click += new System.EventHandler(this.CloseOtherTabs);
+	// 
+	// gridContextSeparator2
+	// 
+	gridContextSeparator2.Name = StringTable.ctw(-2106662935);
+	resources.ApplyResources(gridContextSeparator2, StringTable.ctw(-2106662935));
+	// 
+	// gridSettingsMenuItem
+	// 
+	gridSettingsMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CopyPath;
+	gridSettingsMenuItem.Name = StringTable.ctw(-2106663405);
+	resources.ApplyResources(gridSettingsMenuItem, StringTable.ctw(-2106663405));
+	gridSettingsMenuItem.Click += new System.EventHandler(this.CopyPathToClipboard);
+	// 
+	// copyPathMenuItem
+	// 
+	copyPathMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.folder;
+	copyPathMenuItem.Name = StringTable.ctw(-2106663377);
+	resources.ApplyResources(copyPathMenuItem, StringTable.ctw(-2106663377));
+	copyPathMenuItem.Click += new System.EventHandler(this.OpenContainingFolder);
+	// 
+	// rightDockPanel
+	// 
+	rightDockPanel.ColorSchemeStyle = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
+	resources.ApplyResources(rightDockPanel, StringTable.ctw(-2106718133));
+	rightDockPanel.Name = StringTable.ctw(-2106718133);
+	rightDockPanel.Style.Alignment = System.Drawing.StringAlignment.Center;
+	rightDockPanel.Style.BackColor1.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.BarBackground;
+	rightDockPanel.Style.BorderColor.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.BarDockedBorder;
+	rightDockPanel.Style.ForeColor.ColorSchemePart = DevComponents.DotNetBar.eColorSchemePart.ItemText;
+	rightDockPanel.Style.GradientAngle = 90;
+	// 
+	// rightDockItem
+	// 
+	rightDockItem.Control = rightDockPanel;
+	rightDockItem.Name = StringTable.ctw(-2106663349);
+	rightDockItem.Visible = false;
+	// 
+	// dockSiteSouth
+	// 
+	dockSiteSouth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteSouth, StringTable.ctw(-2106718189));
+	dockSiteSouth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	dockSiteSouth.Name = StringTable.ctw(-2106718189);
+	dockSiteSouth.TabStop = false;
+	// 
+	// dockSiteWest
+	// 
+	dockSiteWest.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteWest, StringTable.ctw(-2106717415));
+	dockSiteWest.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	dockSiteWest.Name = StringTable.ctw(-2106717415);
+	dockSiteWest.TabStop = false;
+	// 
+	// dockSiteRight
+	// 
+	dockSiteRight.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteRight, StringTable.ctw(-2106717431));
+	dockSiteRight.Name = StringTable.ctw(-2106717431);
+	dockSiteRight.TabStop = false;
+	// 
+	// dockSiteTop
+	// 
+	dockSiteTop.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteTop, StringTable.ctw(-2106717383));
+	dockSiteTop.Name = StringTable.ctw(-2106717383);
+	dockSiteTop.TabStop = false;
+	// 
+	// dockSiteBottom
+	// 
+	dockSiteBottom.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteBottom, StringTable.ctw(-2106717399));
+	dockSiteBottom.Name = StringTable.ctw(-2106717399);
+	dockSiteBottom.TabStop = false;
+	// 
+	// dockSiteLeft
+	// 
+	dockSiteLeft.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteLeft, StringTable.ctw(-2106717351));
+	dockSiteLeft.Name = StringTable.ctw(-2106717351);
+	dockSiteLeft.TabStop = false;
+	// 
+	// dockSiteEast
+	// 
+	dockSiteEast.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(dockSiteEast, StringTable.ctw(-2106717367));
+	dockSiteEast.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	dockSiteEast.Name = StringTable.ctw(-2106717367);
+	dockSiteEast.TabStop = false;
+	// 
+	// exportMenuItem
+	// 
+	exportMenuItem.Name = StringTable.ctw(-2106663317);
+	resources.ApplyResources(exportMenuItem, StringTable.ctw(-2106663317));
+	// 
+	// zoomMenuItem
+	// 
+	zoomMenuItem.Name = StringTable.ctw(-2106663288);
+	resources.ApplyResources(zoomMenuItem, StringTable.ctw(-2106663288));
+	// 
+	// unlockLayersMenuItem
+	// 
+	unlockLayersMenuItem.Name = StringTable.ctw(-2106663256);
+	resources.ApplyResources(unlockLayersMenuItem, StringTable.ctw(-2106663256));
+	// 
+	// refreshMapMenuItem
+	// 
+	refreshMapMenuItem.Name = StringTable.ctw(-2106663227);
+	resources.ApplyResources(refreshMapMenuItem, StringTable.ctw(-2106663227));
+	// 
+	// lockLayersMenuItem
+	// 
+	lockLayersMenuItem.Name = StringTable.ctw(-2106663194);
+	resources.ApplyResources(lockLayersMenuItem, StringTable.ctw(-2106663194));
+	// 
+	// tabContextMenu
+	// 
+	tabContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { clearSelectionMenuItem, tabContextSeparator4, LayerToolsMenu, zoomToSelectionMenuItem, CopySelectionMenu, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, detachTabMenuItem, saveViewMenuItem, loadViewMenuItem, resetViewMenuItem, tabContextSeparator3, duplicateTabMenuItem, moveLeftMenuItem, moveRightMenuItem, LayerListMenu, PasteSelectionMenu });
+	tabContextMenu.Name = StringTable.ctw(-2106664704);
+	resources.ApplyResources(tabContextMenu, StringTable.ctw(-2106664656));
+	tabContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
+	// 
+	// clearSelectionMenuItem
+	// 
+	clearSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
+	clearSelectionMenuItem.Name = StringTable.ctw(-2106664613);
+	resources.ApplyResources(clearSelectionMenuItem, StringTable.ctw(-2106664613));
+	clearSelectionMenuItem.Click += new System.EventHandler(this.RequestTablePreview);
+	// 
+	// tabContextSeparator4
+	// 
+	tabContextSeparator4.Name = StringTable.ctw(-2106664581);
+	resources.ApplyResources(tabContextSeparator4, StringTable.ctw(-2106664581));
+	// 
+	// LayerToolsMenu
+	// 
+	LayerToolsMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.EraseSmall;
+	LayerToolsMenu.Name = StringTable.ctw(-2106664547);
+	resources.ApplyResources(LayerToolsMenu, StringTable.ctw(-2106664547));
+	LayerToolsMenu.Click += new System.EventHandler(this.RefreshMenuStatus);
+	// 
+	// zoomToSelectionMenuItem
+	// 
+	zoomToSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.InvertSmall;
+	zoomToSelectionMenuItem.Name = StringTable.ctw(-2106664517);
+	resources.ApplyResources(zoomToSelectionMenuItem, StringTable.ctw(-2106664517));
+	zoomToSelectionMenuItem.Click += new System.EventHandler(this.ResetTableView);
+	// 
+	// CopySelectionMenu
+	// 
+	CopySelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.MakeLayerSmall;
+	CopySelectionMenu.Name = StringTable.ctw(-2106664488);
+	resources.ApplyResources(CopySelectionMenu, StringTable.ctw(-2106664488));
+	CopySelectionMenu.Click += new System.EventHandler(this.UpdateIsolateState);
+	// 
+	// TableListMenu
+	// 
+	TableListMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { mapSettingsMenuItem });
+	TableListMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CopyToLayer;
+	TableListMenu.Name = StringTable.ctw(-2106664454);
+	resources.ApplyResources(TableListMenu, StringTable.ctw(-2106664454));
+	TableListMenu.DropDownOpening += new System.EventHandler(this.RebuildTableMenu);
+	// 
+	// mapSettingsMenuItem
+	// 
+	mapSettingsMenuItem.Name = StringTable.ctw(-2106664938);
+	resources.ApplyResources(mapSettingsMenuItem, StringTable.ctw(-2106664938));
+	// 
+	// SelectionToolsMenu
+	// 
+	SelectionToolsMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SpatialQuerySmall;
+	SelectionToolsMenu.Name = StringTable.ctw(-2106664908);
+	resources.ApplyResources(SelectionToolsMenu, StringTable.ctw(-2106664908));
+	SelectionToolsMenu.Click += new System.EventHandler(this.OnRequestLayerRefresh);
+	// 
+	// tabContextSeparator1
+	// 
+	tabContextSeparator1.Name = StringTable.ctw(-2106664885);
+	resources.ApplyResources(tabContextSeparator1, StringTable.ctw(-2106664885));
+	// 
+	// SelectionMenu
+	// 
+	SelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Deselect16;
+	SelectionMenu.Name = StringTable.ctw(-2106664851);
+	resources.ApplyResources(SelectionMenu, StringTable.ctw(-2106664851));
+	SelectionMenu.Click += new System.EventHandler(this.RefreshLayers);
+	// 
+	// SetCurrentLayerMenu
+	// 
+	SetCurrentLayerMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectedLayers;
+	SetCurrentLayerMenu.Name = StringTable.ctw(-2106664820);
+	resources.ApplyResources(SetCurrentLayerMenu, StringTable.ctw(-2106664820));
+	SetCurrentLayerMenu.Click += new System.EventHandler(this.SetCurrentLayer);
+	// 
+	// IsolateLayerMenu
+	// 
+	IsolateLayerMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Isolate;
+	IsolateLayerMenu.Name = StringTable.ctw(-2106664794);
+	resources.ApplyResources(IsolateLayerMenu, StringTable.ctw(-2106664794));
+	IsolateLayerMenu.Click += new System.EventHandler(this.HandleLayerMenuOpened);
+	// 
+	// TurnOffLayerMenu
+	// 
+	TurnOffLayerMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.hide;
+	TurnOffLayerMenu.Name = StringTable.ctw(-2106664707);
+	resources.ApplyResources(TurnOffLayerMenu, StringTable.ctw(-2106664707));
+	TurnOffLayerMenu.Click += new System.EventHandler(this.TurnOffLayer);
+	// 
+	// SelectionLayersMenu
+	// 
+	SelectionLayersMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { selectAllMenuItem });
+	SelectionLayersMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectedLayers;
+	SelectionLayersMenu.Name = StringTable.ctw(-2106664168);
+	resources.ApplyResources(SelectionLayersMenu, StringTable.ctw(-2106664168));
+	// 
+	// selectAllMenuItem
+	// 
+	selectAllMenuItem.Name = StringTable.ctw(-2106664149);
+	resources.ApplyResources(selectAllMenuItem, StringTable.ctw(-2106664149));
+	// 
+	// MenuSeparator
+	// 
+	MenuSeparator.Name = StringTable.ctw(-2106664114);
+	resources.ApplyResources(MenuSeparator, StringTable.ctw(-2106664114));
+	// 
+	// detachTabMenuItem
+	// 
+	detachTabMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectSmall;
+	detachTabMenuItem.Name = StringTable.ctw(-2106664086);
+	resources.ApplyResources(detachTabMenuItem, StringTable.ctw(-2106664086));
+	detachTabMenuItem.Click += new System.EventHandler(this.SetPointerMode);
+	// 
+	// saveViewMenuItem
+	// 
+	saveViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectRadius;
+	saveViewMenuItem.Name = StringTable.ctw(-2106664053);
+	resources.ApplyResources(saveViewMenuItem, StringTable.ctw(-2106664053));
+	saveViewMenuItem.Click += new System.EventHandler(this.SetZoomOutMode);
+	// 
+	// loadViewMenuItem
+	// 
+	loadViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectArea;
+	loadViewMenuItem.Name = StringTable.ctw(-2106664024);
+	resources.ApplyResources(loadViewMenuItem, StringTable.ctw(-2106664024));
+	loadViewMenuItem.Click += new System.EventHandler(this.SetNavigateMode);
+	// 
+	// resetViewMenuItem
+	// 
+	resetViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Query;
+	resetViewMenuItem.Name = StringTable.ctw(-2106663985);
+	resources.ApplyResources(resetViewMenuItem, StringTable.ctw(-2106663985));
+	resetViewMenuItem.Click += new System.EventHandler(this.OnRequestMapRefresh);
+	// 
+	// tabContextSeparator3
+	// 
+	tabContextSeparator3.Name = StringTable.ctw(-2106663955);
+	resources.ApplyResources(tabContextSeparator3, StringTable.ctw(-2106663955));
+	// 
+	// duplicateTabMenuItem
+	// 
+	duplicateTabMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomWindowSmall;
+	duplicateTabMenuItem.Name = StringTable.ctw(-2106664428);
+	resources.ApplyResources(duplicateTabMenuItem, StringTable.ctw(-2106664428));
+	duplicateTabMenuItem.Click += new System.EventHandler(this.SetIdentifyMode);
+	// 
+	// moveLeftMenuItem
+	// 
+	moveLeftMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomPanSmall;
+	moveLeftMenuItem.Name = StringTable.ctw(-2106664395);
+	resources.ApplyResources(moveLeftMenuItem, StringTable.ctw(-2106664395));
+	moveLeftMenuItem.Click += new System.EventHandler(this.SetZoomInMode);
+	// 
+	// moveRightMenuItem
+	// 
+	moveRightMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomExtensionSmall;
+	moveRightMenuItem.Name = StringTable.ctw(-2106664359);
+	resources.ApplyResources(moveRightMenuItem, StringTable.ctw(-2106664359));
+	moveRightMenuItem.Click += new System.EventHandler(this.ShowTableInfo);
+	// 
+	// LayerListMenu
+	// 
+	LayerListMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { hideLabelsMenuItem });
+	LayerListMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomLayerSmall;
+	LayerListMenu.Name = StringTable.ctw(-2106664325);
+	resources.ApplyResources(LayerListMenu, StringTable.ctw(-2106664325));
+	// 
+	// hideLabelsMenuItem
+	// 
+	hideLabelsMenuItem.Name = StringTable.ctw(-2106664299);
+	resources.ApplyResources(hideLabelsMenuItem, StringTable.ctw(-2106664299));
+	// 
+	// PasteSelectionMenu
+	// 
+	PasteSelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomSelectionSmall;
+	PasteSelectionMenu.Name = StringTable.ctw(-2106664270);
+	resources.ApplyResources(PasteSelectionMenu, StringTable.ctw(-2106664270));
+	PasteSelectionMenu.Click += new System.EventHandler(this.ResetMapExtent);
+	// 
+	// exportMapMenuItem
+	// 
+	exportMapMenuItem.Name = StringTable.ctw(-2106664248);
+	resources.ApplyResources(exportMapMenuItem, StringTable.ctw(-2106664248));
+	// 
+	// dataGrid
+	// 
+	resources.ApplyResources(dataGrid, StringTable.ctw(-2106664205));
+	dataGrid.Name = StringTable.ctw(-2106664205);
+	// 
+	// FeatureGridPanel
+	// 
+	this.AllowDrop = true;
+	resources.ApplyResources(this, StringTable.ctw(-2106698904));
+	this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+	this.Controls.Add(dockSiteCenter);
+	this.Controls.Add(dockSiteWest);
+	this.Controls.Add(dockSiteSouth);
+	this.Controls.Add(dockSiteEast);
+	this.Controls.Add(dockSiteNorth);
+	this.Controls.Add(dockSiteTop);
+	this.Controls.Add(dockSiteBottom);
+	this.Controls.Add(dockSiteLeft);
+	this.Controls.Add(dockSiteRight);
+	this.Name = StringTable.ctw(-2106661611);
+	this.DragDrop += new System.Windows.Forms.DragEventHandler(this.HandleFilesDropped);
+	this.DragEnter += new System.Windows.Forms.DragEventHandler(this.AllowCopyDrag);
+	dockSiteNorth.ResumeLayout(false);
+	((System.ComponentModel.ISupportInitialize)dataGridBar).EndInit();
+	dataGridBar.ResumeLayout(false);
+	leftDockPanel.ResumeLayout(false);
+	dockSiteCenter.ResumeLayout(false);
+	((System.ComponentModel.ISupportInitialize)dockBar).EndInit();
+	dockBar.ResumeLayout(false);
+	gridContextMenu.ResumeLayout(false);
+	tabContextMenu.ResumeLayout(false);
+	this.ResumeLayout(false);
+  }
+}

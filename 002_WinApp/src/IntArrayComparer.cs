@@ -1,0 +1,22 @@
+static class IntArrayComparer
+{
+    /// <summary>
+    /// Two nulls or the same instance count as equal; one null never equals an array, even an empty
+    /// one.
+    /// </summary>
+    public static bool AreEqual(int[] first, int[] second)
+    {
+        if (first == second)
+            return true;
+        if (first == null || second == null)
+            return false;
+        if (first.Length != second.Length)
+            return false;
+        for (int i = 0; i < first.Length; i++)
+        {
+            if (first[i] != second[i])
+                return false;
+        }
+        return true;
+    }
+}

@@ -1,0 +1,762 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Windows.Forms;
+using Zalnonor;
+using Zalnonor.Common;
+using Zalnonor.Common.UI.Forms;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers.Kml;
+using Zalnonor.SpatialManager.Common.UI.Dialogs;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.WinApp.Properties;
+
+internal sealed class LayerSelectionForm : OcForm
+{
+    // Fields
+    bool cancelled;
+    LayerCancelEventArgs currentArgs;
+    bool processing;
+    EventHandler<LayerCancelEventArgs> itemChecking;
+    EventHandler<LayerCancelEventArgs> itemChecked;
+    IContainer components;
+    ListView listView;
+    ColumnHeader columnName;
+    ColumnHeader columnNumber;
+    Button buttonYes;
+    Button buttonNo;
+    Button buttonCancel;
+    Color disabledColor = Color.LightGray;
+    Dictionary<Guid, string> groupNames = new Dictionary<Guid, string>();
+    Dictionary<Guid, List<ConnectedLayer>> groupLayers = new Dictionary<Guid, List<ConnectedLayer>>();
+
+    // Methods
+    internal LayerSelectionForm(bool allowCancel)
+    {
+        this.InitializeComponent();
+
+        if (!LicenseGuard.pu())
+            throw LicenseGuard.pk();
+
+        // Without cancel, Yes and No shift right into the slots of No and Cancel, so no gap is
+        // left where Cancel was.
+        if (allowCancel == false)
+        {
+            // Move the buttons into the place of the hidden Cancel button
+            this.buttonYes.Location = this.buttonNo.Location;
+            this.buttonNo.Location = this.buttonCancel.Location;
+
+            this.buttonCancel.Visible = false;
+        }
+    }
+
+    /// <summary>
+    /// Each group Guid may be added only once, because the dictionary Add throws on a duplicate
+    /// key.
+    /// </summary>
+    internal void AddGroup(Guid e, string s)
+    {
+        this.groupNames.Add(e, s);
+        this.groupLayers.Add(e, new List<ConnectedLayer>());
+    }
+
+    /// <summary>
+    /// The group must already have been added through AddGroup, otherwise this throws.
+    /// </summary>
+    internal void AddItem(Guid e, ConnectedLayer s)
+    {
+        if (!this.groupNames.ContainsKey(e))
+            throw new Zalnonor.Common.AppException(StringTable.ctw(-2106691874), new Zalnonor.Common.KeyNotFoundException().Message);
+
+        this.groupLayers[e].Add(s);
+    }
+
+    /// <summary>
+    /// Raises ItemChecking with the arguments of the item currently being processed, so handlers
+    /// can observe the cancel request. The flag itself is only read between items.
+    /// </summary>
+    private void RequestCancel()
+    {
+        this.cancelled = true;
+        this.OnItemChecking(this, this.currentArgs);
+    }
+
+    internal void AddItemCheckingHandler(EventHandler<LayerCancelEventArgs> handler)
+    {
+        EventHandler<LayerCancelEventArgs> actual = this.itemChecking;
+        EventHandler<LayerCancelEventArgs> left;
+
+        // Lock-free add: if another thread replaced the delegate between the read and the
+        // exchange, CompareExchange returns the newer value and the combine is retried on it.
+        do
+        {
+            left = actual;
+            var right = (EventHandler<LayerCancelEventArgs>)Delegate.Combine(left, handler);
+            actual = Interlocked.CompareExchange(ref this.itemChecking, right, left);
+        }
+        while (actual != left);
+    }
+
+    internal void RemoveItemCheckingHandler(EventHandler<LayerCancelEventArgs> handler)
+    {
+        EventHandler<LayerCancelEventArgs> actual = this.itemChecking;
+        EventHandler<LayerCancelEventArgs> left;
+        
+        // Same retry loop as the add, using Delegate.Remove.
+        do
+        {
+            left = actual;
+            var right = (EventHandler<LayerCancelEventArgs>)Delegate.Remove(left, handler);
+            actual = Interlocked.CompareExchange(ref this.itemChecking, right, left);
+        } 
+        while (actual != left);
+    }
+
+    void OnItemChecking(object sender, LayerCancelEventArgs e)
+    {
+        if (this.itemChecking != null)
+            this.itemChecking(sender, e);
+    }
+
+    internal void AddItemCheckedHandler(EventHandler<LayerCancelEventArgs> handler)
+    {
+        EventHandler<LayerCancelEventArgs> actual = this.itemChecked;
+        EventHandler<LayerCancelEventArgs> left;
+
+        do
+        {
+            left = actual;
+            var right = (EventHandler<LayerCancelEventArgs>)Delegate.Combine(left, handler);
+            actual = Interlocked.CompareExchange(ref this.itemChecked, right, left);
+        }
+        while (actual != left);
+    }
+
+    internal void RemoveItemCheckedHandler(EventHandler<LayerCancelEventArgs> handler)
+    {
+        EventHandler<LayerCancelEventArgs> actual = this.itemChecked;
+        EventHandler<LayerCancelEventArgs> left;
+
+        do
+        {
+            left = actual;
+            var right = (EventHandler<LayerCancelEventArgs>)Delegate.Remove(left, handler);
+            actual = Interlocked.CompareExchange(ref this.itemChecked, right, left);
+        }
+        while (actual != left);
+    }
+
+    void OnItemChecked(object sender, LayerCancelEventArgs e)
+    {
+        if (this.itemChecked != null)
+            this.itemChecked(sender, e);
+    }
+
+    private void ButtonYes_Click(object sender, EventArgs e)
+    {
+        this.buttonYes.Enabled = false;
+        this.buttonNo.Enabled = false;
+        this.listView.Enabled = false;
+
+        this.cancelled = false;
+        this.processing = true;
+
+        // Each checked item is handed to the ItemChecked handlers in list order. An item is
+        // unchecked once its handler lets it through, so after a cancel a second click on Yes
+        // resumes with only the items still checked.
+        foreach (ListViewItem item in this.listView.Items)
+        {
+            if (this.cancelled)
+                break;
+
+            if (!item.Checked)
+                continue;
+
+            this.currentArgs = new LayerCancelEventArgs((Guid)item.Group.Tag, (ConnectedLayer)item.Tag);
+            this.OnItemChecked(this, this.currentArgs);
+
+            // A handler setting Cancel stops the loop, and the dialog stays open with its controls
+            // enabled again.
+            if (this.currentArgs.Cancel)
+                this.cancelled = true;
+            else
+                item.Checked = false;
+        }
+        
+        this.processing = false;
+
+        if (!this.cancelled)
+        {
+            this.DialogResult = DialogResult.OK;
+            this.Close();
+
+            return;
+        }
+
+        this.buttonYes.Enabled = true;
+        this.buttonNo.Enabled = true;
+        this.listView.Enabled = true;
+    }
+
+    private void ButtonCancel_Click(object sender, EventArgs e)
+    {
+        // While items are being processed, Cancel only requests a stop and does not close the
+        // form.
+        if (this.processing)
+        {
+            this.RequestCancel();
+            return;
+        }
+
+        this.DialogResult = DialogResult.Cancel;
+        this.Close();
+    }
+
+    private void ListView_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
+    {
+        // Greyed items cannot stay selected, because selecting one immediately deselects it again.
+        if (e.Item.ForeColor == this.disabledColor && e.IsSelected)
+            e.Item.Selected = false;
+    }
+
+    private void Form_KeyUp(object sender, KeyEventArgs e)
+    {
+        if (e.KeyCode == Keys.Escape)
+        {
+            // With no visible Cancel button, Escape closes the dialog with OK rather than
+            // requesting a cancel.
+            if (this.buttonCancel.Visible == false)
+            {
+                this.DialogResult = DialogResult.OK;
+                this.Close();
+            }
+            else
+            {
+                this.RequestCancel();
+            }
+        }
+    }
+
+    private void Form_Shown(object sender, EventArgs e)
+    {
+        this.listView.Tag = false;
+        this.cancelled = false;
+        ListViewItem item;
+        
+        List<string> messages = new List<string>();
+        
+        int num = 0;
+
+        // Groups and items are created when the form is shown, so AddGroup and AddItem must be
+        // called before showing it.
+        foreach (var pair in this.groupLayers)
+        {
+            var gp = this.listView.Groups.Add(pair.Key.ToString(), this.groupNames[pair.Key]);
+            gp.Tag = pair.Key;
+
+            foreach (var feature in pair.Value)
+            {
+                // At the c_Pack1 license level, a layer with more than 4 changes is left out of
+                // the list and only named in the message shown below.
+                if (LicenseGuard.pl() == LicenseGuard.LicenseLevel.c_Pack1 && ((FeatureTable)feature.GetLayer().FeatureTable).ChangesCount > 4)
+                {
+                    messages.Add(feature.GetLayerName());
+                    continue;
+                }
+
+                item = this.listView.Items.Add(feature.GetLayerName());
+                item.Group = gp;
+                item.Tag = feature;
+
+                // Only layers with a connection start checked and are counted. Layers without one
+                // are shown grey and unchecked.
+                if (feature.HasConnection())
+                {
+                    item.Checked = true;
+                    num++;
+                }
+                else
+                {
+                    item.Checked = false;
+                    item.ForeColor = this.disabledColor;
+                    item.ToolTipText = Resources.strTheLayerHasNoKnownOrigin;
+                }
+            }
+        }
+
+        // count > 0 for demo version
+        if (messages.Count > 0)
+        {
+            var message = string.Empty;
+            var layers = string.Empty;
+            foreach (var item1 in messages)
+            {
+                // Joins the refused layer names one per line, with no trailing newline.
+                if (!string.IsNullOrEmpty(layers))
+                    layers += "\n";
+                layers += item1;
+            }
+            message = string.Format(
+                CultureInfo.CurrentUICulture, 
+                Resources.strTrialVersionSaveTable,
+                4,
+                layers);
+
+            using (var dialog = new TrialVersionDialog((int)LicenseGuard.py(), default(SpmProductEnum), LicenseGuard.pm(), Resources.strTrialVersionTitle, message, false))
+            {
+                dialog.SetLicenseClicked += LayerSelectionForm.OnSetLicenseClicked;
+                dialog.ShowDialog(this);
+                dialog.SetLicenseClicked -= LayerSelectionForm.OnSetLicenseClicked;
+            }
+        }
+
+        // For demo version - if there are not allowed layers for editing
+        if (num == 0)
+        {
+            this.DialogResult = DialogResult.No;
+            this.Close();
+        }
+    }
+
+    static void OnSetLicenseClicked(object sender, EventArgs e)
+    {
+        var dialog = sender as Form;
+        
+        LicenseGuard.qk(dialog);
+    }
+
+    // Protected methods
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing && (this.components != null))
+        {
+            this.components.Dispose();
+        }
+
+        base.Dispose(disposing);
+    }
+
+    // Assigns the Views
+    private void InitializeComponent()
+    {
+        ComponentResourceManager resources = new ComponentResourceManager(typeof(LayerSelectionForm));
+        this.listView = new System.Windows.Forms.ListView();
+        this.columnName = new System.Windows.Forms.ColumnHeader();
+        this.columnNumber = new System.Windows.Forms.ColumnHeader();
+        this.buttonYes = new System.Windows.Forms.Button();
+        this.buttonNo = new System.Windows.Forms.Button();
+        this.buttonCancel = new System.Windows.Forms.Button();
+        this.SuspendLayout();
+        // 
+        // listView
+        // 
+        resources.ApplyResources(this.listView, "listView");
+        this.listView.CheckBoxes = true;
+        this.listView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+        this.columnName,
+        this.columnNumber});
+        this.listView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
+        this.listView.Name = "listView";
+        this.listView.UseCompatibleStateImageBehavior = false;
+        this.listView.View = System.Windows.Forms.View.Details;
+        this.listView.ItemSelectionChanged += new System.Windows.Forms.ListViewItemSelectionChangedEventHandler(this.ListView_ItemSelectionChanged);
+        // 
+        // columnName
+        // 
+        resources.ApplyResources(this.columnName, "columnName");
+        // 
+        // columnNumber
+        // 
+        resources.ApplyResources(this.columnNumber, "columnNumber");
+        // 
+        // buttonYes
+        // 
+        resources.ApplyResources(this.buttonYes, "buttonYes");
+        this.buttonYes.Name = "buttonYes";
+        this.buttonYes.UseVisualStyleBackColor = true;
+        this.buttonYes.Click += new System.EventHandler(this.ButtonYes_Click);
+        // 
+        // buttonNo
+        // 
+        resources.ApplyResources(this.buttonNo, "buttonNo");
+        this.buttonNo.DialogResult = System.Windows.Forms.DialogResult.No;
+        this.buttonNo.Name = "buttonNo";
+        this.buttonNo.UseVisualStyleBackColor = true;
+        // 
+        // buttonCancel
+        // 
+        resources.ApplyResources(this.buttonCancel, "buttonCancel");
+        this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        this.buttonCancel.Name = "buttonCancel";
+        this.buttonCancel.UseVisualStyleBackColor = true;
+        this.buttonCancel.Click += new System.EventHandler(this.ButtonCancel_Click);
+        // 
+        // LayerSelectionForm
+        // 
+        this.AcceptButton = this.buttonYes;
+        resources.ApplyResources(this, "$this");
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.CancelButton = this.buttonCancel;
+        this.Controls.Add(this.buttonCancel);
+        this.Controls.Add(this.buttonNo);
+        this.Controls.Add(this.buttonYes);
+        this.Controls.Add(this.listView);
+        this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+        this.KeyPreview = true;
+        this.MaximizeBox = false;
+        this.MinimizeBox = false;
+        this.Name = "LayerSelectionForm";
+        this.ShowIcon = false;
+        this.ShowInTaskbar = false;
+        this.Shown += new System.EventHandler(this.Form_Shown);
+        this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Form_KeyUp);
+        this.ResumeLayout(false);
+
+    }
+
+}
+
+internal struct Handle
+{
+    public readonly int Value;
+
+    public Handle(int e)
+    {
+        this.Value = e;
+    }
+}
+
+internal struct Number
+{
+    int number;
+    readonly byte flags;
+
+    public Number(int size, byte extraPaddingSize) : this()
+    {
+        this.SetNumber(size);
+        this.flags = extraPaddingSize;
+    }
+
+    public int GetNumber()
+    {
+        return this.number;
+    }
+
+    public void SetNumber(int size)
+    {
+        this.number = size;
+    }
+
+    public byte GetFlags()
+    {
+        return this.flags;
+    }
+
+    public override bool Equals(object obj)
+    {
+        if (obj is Number)
+        {
+            var e = (Number)obj;
+            return this.EqualsNumber(e);
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Equality compares only the number. Two values that differ only in their flags are equal and
+    /// have the same hash code.
+    /// </summary>
+    public bool EqualsNumber(Number other)
+    {
+        return other.GetNumber() == this.GetNumber();
+    }
+
+    public static bool operator ==(Number left, Number right)
+    {
+        var e = right;
+        return left.EqualsNumber(e);
+    }
+
+    public static bool operator !=(Number left, Number right)
+    {
+        return !(left == right);
+    }
+
+    public override int GetHashCode()
+    {
+        return this.GetNumber().GetHashCode();
+    }
+
+    public override string ToString()
+    {
+        return this.GetNumber().ToString();
+    }
+}
+
+public sealed class ItemPairEventArgs : EventArgs
+{
+    MapWorkspaceControl target;
+    MapWorkspaceControl source;
+
+    internal ItemPairEventArgs(MapWorkspaceControl source, MapWorkspaceControl target)
+    {
+        this.source = source;
+        this.target = target;
+    }
+
+    internal MapWorkspaceControl Target()
+    {
+        return this.target;
+    }
+
+    internal MapWorkspaceControl Source()
+    {
+        return this.source;
+    }
+}
+
+internal abstract partial class SeekableStream : IDisposable
+{
+    public abstract bool CanRead();
+
+    public abstract bool CanWrite();
+
+    public abstract bool CanSeek();
+    public abstract long Length();
+
+    public abstract long Position();
+
+    public abstract void SetPosition(long value);
+
+    public abstract void Flush2();
+
+    public abstract long Seek2(long offset, int origin);
+
+    public abstract void SetLength(long len);
+
+    public abstract int Read2(byte[] buf, int offset, int count);
+
+    public abstract void Write2(byte[] buf, int offset, int count);
+
+    public void Dispose()
+    {
+        this.__nac9e0aa8459386bbd1522c1f();
+    }
+}
+
+internal sealed partial class BlockCipher : ITransformer, IDisposable
+{
+    // Fields
+    protected CngInterop.SafeProviderHandle KeyHandle;
+    protected CngInterop.SafeKeyHandle ContextHandle;
+    protected int blockSize;
+    int inputSize;
+    int outputSize;
+    byte[] inputBuffer;
+    byte[] outputBuffer;
+    bool buffersAllocated;
+
+    // Methods
+    protected BlockCipher(bool padding, BitSource key)
+    {
+        if (key == null)
+        {
+            throw new ArgumentNullException(nameof(key));
+        }
+
+        var len = key.adp().dnd();
+        this.blockSize = ComputeBlockSize(len);
+
+        this.SetInputSize(ComputeInputSize(len, padding));
+        this.SetOutputSize(ComputeOutputSize(len, padding));
+
+        CngInterop.ThrowIfFailed(CngInterop.OpenStorageProvider(out this.KeyHandle, "RSA", 0));
+
+        var blob = this.GetKeyBlob(key, out var type);
+        CngInterop.ThrowIfFailed(CngInterop.ImportKey(this.KeyHandle, IntPtr.Zero, type, IntPtr.Zero, out this.ContextHandle, blob, blob.Length, 0x40));
+    }
+
+    /// <summary>
+    /// This is a one-way latch. After any failure, every later Create returns null without trying
+    /// again, for the rest of the process.
+    /// </summary>
+    static bool isSupported = true;
+    public static BlockCipher Create(bool padding, BitSource key)
+    {
+        // If the correct key is not available, then just skip testing
+        if (!isSupported)
+            return null;
+
+        // Check capi
+        if (!PlatformInfo.IsSessionSupported())
+        {
+            isSupported = false;
+            return null;
+        }
+
+        BlockCipher ret = null;
+        try
+        {
+            var temp = new BlockCipher(padding, key);
+            ret = temp;
+        }
+        catch
+        {
+            if (ret != null)
+                ret.Dispose();
+            isSupported = false;
+            return null;
+        }
+        return ret;
+    }
+
+    public int Transform(byte[] source, int sourceOffset, int sourceCount, byte[] destination, int destinationOffset, RandomNumberGenerator rng)
+    {
+        this.EnsureBuffers();
+
+        byte[] sourceBuffer = this.inputBuffer;
+        // Left-pads the input with zeros up to one full block. For a 2048-bit key the block is 256
+        // bytes, so a 200-byte input gets 56 zero bytes, then the data from index 56. The buffer
+        // is reused, so the clear is needed to wipe bytes left by a longer earlier input.
+        int length = sourceBuffer.Length - sourceCount;
+        if (length > 0)
+        {
+            Array.Clear(sourceBuffer, 0, length);
+        }
+        Buffer.BlockCopy(source, sourceOffset, sourceBuffer, length, sourceCount);
+
+        int n = 0;
+        CngInterop.ThrowIfFailed(CngInterop.Encrypt(this.ContextHandle, sourceBuffer, sourceBuffer.Length, IntPtr.Zero, this.outputBuffer, this.blockSize, out n, 0x1));
+
+        // Keeps only the last Capacity() bytes of the n written. With n = 256 and Capacity() =
+        // 255, the copy starts at offset 1.
+        int outLen = this.Capacity();
+        int offset = n - outLen;
+        Buffer.BlockCopy(this.outputBuffer, offset, destination, destinationOffset, outLen);
+
+        return outLen;
+    }
+
+    protected byte[] GetKeyBlob(BitSource key, out string capiType)
+    {
+        capiType = "PRIVATEKEYBLOB";
+
+        return BuildHeader(key);
+    }
+
+    /// <summary>
+    /// The blob is the fixed header followed by the two key parts, written in the same order whose
+    /// lengths fill the header. Its total size must equal headerSize plus both lengths, or the
+    /// copies below overrun or leave a gap.
+    /// </summary>
+    protected static byte[] BuildHeader(BitSource key)
+    {
+        int headerSize = Marshal.SizeOf(typeof(CngInterop.CngKeyHeader));
+        byte[] blob = new byte[headerSize + key.adq().dng() + key.adp().dng()];
+
+        var header = default(CngInterop.CngKeyHeader);
+        header.Version = 0x31415352;
+        header.btn = key.adp().dnd();
+        header.Length = key.adq().dng();
+        header.Flags = key.adp().dng();
+        bwn(header, blob, 0);
+
+        int offset = headerSize;
+        // Each write returns the number of bytes it wrote, so the offset moves past it and the
+        // next part lands directly after.
+        offset += key.adq().dnc(blob, offset);
+        offset += key.adp().dnc(blob, offset);
+
+        return blob;
+    }
+
+    // Properties
+    public int Transform()
+    {
+        return this.inputSize;
+    }
+
+    void SetInputSize(int value)
+    {
+        this.inputSize = value;
+    }
+
+    public int Capacity()
+    {
+        return this.outputSize;
+    }
+
+    void SetOutputSize(int value)
+    {
+        this.outputSize = value;
+    }
+
+    /// <summary>
+    /// Sizes are in bytes, derived from the key length in bits. For 2048 bits with padding, the
+    /// input is (2048 - 1) / 8 = 255 and the output is (2048 + 7) / 8 = 256. Without padding the
+    /// two values swap.
+    /// </summary>
+    static int ComputeInputSize(int inputLen, bool padding)
+    {
+        if (padding)
+        {
+            return ((inputLen - 1) / 8);
+        }
+        return ((inputLen + 7) / 8);
+    }
+
+    static int ComputeOutputSize(int inputLen, bool padding)
+    {
+        if (padding)
+        {
+            return ((inputLen + 7) / 8);
+        }
+        return ((inputLen - 1) / 8);
+    }
+
+    /// <summary>
+    /// Rounds bits up to whole bytes: 2048 gives 256 and 2049 gives 257.
+    /// </summary>
+    static int ComputeBlockSize(int cspLen)
+    {
+        return ((cspLen + 7) / 8);
+    }
+
+    /// <summary>
+    /// Buffers are allocated once, on the first Transform, and then shared by every later call on
+    /// this instance.
+    /// </summary>
+    void EnsureBuffers()
+    {
+        if (!this.buffersAllocated)
+        {
+            this.inputBuffer = new byte[this.blockSize];
+            this.outputBuffer = new byte[this.blockSize];
+            this.buffersAllocated = true;
+        }
+    }
+
+    /// <summary>
+    /// Handles are nulled after disposal, so a second Dispose call does nothing.
+    /// </summary>
+    public void Dispose()
+    {
+        if (this.KeyHandle != null)
+        {
+            this.KeyHandle.Dispose();
+            this.KeyHandle = null;
+        }
+
+        if (this.ContextHandle != null)
+        {
+            this.ContextHandle.Dispose();
+            this.ContextHandle = null;
+        }
+    }
+}

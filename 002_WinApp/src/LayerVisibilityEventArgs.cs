@@ -1,0 +1,19 @@
+using Zalnonor.DotNetMap.Map.Layers;
+
+/// <summary>
+/// Carries the visibility state alongside the base layer event data.
+/// </summary>
+sealed class LayerVisibilityEventArgs : LayerEventArgs
+{
+    private bool visible;
+
+    internal bool IsVisible()
+    {
+        return visible;
+    }
+
+    internal void IsVisible(bool value)
+    {
+        visible = value;
+    }
+}
