@@ -103,14 +103,14 @@ internal sealed partial class CascadeCipher :
         // The key must be exactly KeySize bits long; for a 512-bit cascade that means 64 bytes.
         if (rgbKey.Length * 8 != this.KeySize)
         {
-            throw new ArgumentException(StringTable.GetString(-2106703168), StringTable.GetString(-2106703128));
+            throw new ArgumentException(StringTable.ctw(-2106703168), StringTable.ctw(-2106703128));
         }
 
         // The IV length is checked against the smallest block size, the first algorithm's, not the
         // cascade's block size.
         if (rgbIV.Length * 8 != this.GetFirstBlockSize())
         {
-            throw new ArgumentException(StringTable.GetString(-2106700515), StringTable.GetString(-2106700534));
+            throw new ArgumentException(StringTable.ctw(-2106700515), StringTable.ctw(-2106700534));
         }
 
         return new CascadeTransform(_algorithms, rgbKey, rgbIV, encrypting);

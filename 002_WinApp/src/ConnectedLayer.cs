@@ -274,13 +274,13 @@ internal sealed class ConnectedLayer : IDisposable
         FeatureProperty featureProperty5 = new FeatureProperty(new Field(thicknessField, DoubleDataType, 0, 1.0, false, false));
         // Each channel is formatted with the same format string and concatenated, red then green
         // then blue, into one colour text.
-        string str = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.GetString(-2106714580));
-        string str2 = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.GetString(-2106714580));
-        string str3 = str + str2 + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.GetString(-2106714580));
+        string str = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
+        string str2 = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
+        string str3 = str + str2 + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
         featureProperty2.Value = str3;
-        string str4 = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.GetString(-2106714580));
-        string str5 = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.GetString(-2106714580));
-        string str6 = str4 + str5 + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.GetString(-2106714580));
+        string str4 = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
+        string str5 = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
+        string str6 = str4 + str5 + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
         featureProperty3.Value = str6;
         featureProperty4.Value = this.GetStyleCopy().Fill.Opacity;
         // When the edge is hidden the thickness column holds -1, so consumers can tell "no

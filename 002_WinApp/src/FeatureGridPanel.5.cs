@@ -451,14 +451,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     // The box is cloned so that the later Join or render adjustment cannot change
                     // the feature's own geometry bounds.
                     BoundingBox boundingBox2 = current.Geometry.BoundingBox.Clone();
-                    if (current.ExtendedProperties.ContainsProperty(StringTable.GetString(-2106663773)))
+                    if (current.ExtendedProperties.ContainsProperty(StringTable.ctw(-2106663773)))
                     {
                         // With no stored value the id stays Guid.Empty, and only a render layer
                         // whose Id is Guid.Empty would match.
                         Guid empty = Guid.Empty;
-                        if (current.ExtendedProperties[StringTable.GetString(-2106663773)].Value != null)
+                        if (current.ExtendedProperties[StringTable.ctw(-2106663773)].Value != null)
                         {
-                            empty = new Guid((string)current.ExtendedProperties[StringTable.GetString(-2106663773)].Value);
+                            empty = new Guid((string)current.ExtendedProperties[StringTable.ctw(-2106663773)].Value);
                         }
                         for (int i = 0; i < this.SelectedMapTab.GetRenderLayerCount(); i++)
                         {
@@ -494,12 +494,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 // passes that null to GetRenderBoundingBox.
                 boundingBox = feature.Geometry.BoundingBox.Clone();
             }
-            if (feature.ExtendedProperties.ContainsProperty(StringTable.GetString(-2106663773)))
+            if (feature.ExtendedProperties.ContainsProperty(StringTable.ctw(-2106663773)))
             {
                 Guid empty2 = Guid.Empty;
-                if (feature.ExtendedProperties[StringTable.GetString(-2106663773)].Value != null)
+                if (feature.ExtendedProperties[StringTable.ctw(-2106663773)].Value != null)
                 {
-                    empty2 = new Guid((string)feature.ExtendedProperties[StringTable.GetString(-2106663773)].Value);
+                    empty2 = new Guid((string)feature.ExtendedProperties[StringTable.ctw(-2106663773)].Value);
                 }
                 for (int j = 0; j < this.SelectedMapTab.GetRenderLayerCount(); j++)
                 {

@@ -63,7 +63,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // has to handle it.
         if (this.SelectedMapTab.GetSelectedFeatures().Count == 0)
         {
-            throw new AppException(StringTable.GetString(-2106666094), Resources.strThereIsnTAnyFeaturesSelectioned);
+            throw new AppException(StringTable.ctw(-2106666094), Resources.strThereIsnTAnyFeaturesSelectioned);
         }
         using (SetString outputLayerNameForm = new SetString(Resources.strLayerName, this.SelectedMapTab.MakeUniqueName(Resources.strNewLayer), this.SelectedMapTab.GetLayerNames(), Resources.strLayerNameAlreadyExists, false))
         {

@@ -28,13 +28,13 @@ internal sealed class LicenseConfiguration : Configuration
             if (string.IsNullOrEmpty(base.ActivationKeyFormatted)) {
                 return true;
             }
-            if (base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.Get(-2106698083).ToUpperInvariant())) {
+            if (base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.ctw(-2106698083).ToUpperInvariant())) {
                 return true;
             }
-            if (base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.Get(-2106698065).ToUpperInvariant())) {
+            if (base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.ctw(-2106698065).ToUpperInvariant())) {
                 return true;
             }
-            return base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.Get(-2106697991).ToUpperInvariant());
+            return base.ActivationKeyFormatted.ToUpperInvariant().Equals(StringTable.ctw(-2106697991).ToUpperInvariant());
         }
     }
 

@@ -40,9 +40,9 @@ internal sealed class ObjectValue : DataValue {
 	/// names, so those are replaced rather than copied field by field.
 	/// </summary>
 	private static bool IsSimpleClass(Type type) {
-		if (type.IsGenericType && type.Namespace == StringTable.Get(-2106700671)) {
+		if (type.IsGenericType && type.Namespace == StringTable.ctw(-2106700671)) {
 			string name = type.Name;
-			if (name == StringTable.Get(-2106700620) || name == StringTable.Get(-2106700629)) {
+			if (name == StringTable.ctw(-2106700620) || name == StringTable.ctw(-2106700629)) {
 				return false;
 			}
 		}

@@ -87,7 +87,7 @@ internal static class TypeHelper
 
         while (true) {
             PageCoordinate modifier;
-            if (fullName.EndsWith(StringTable.GetString(-2106700787), StringComparison.Ordinal)) {
+            if (fullName.EndsWith(StringTable.ctw(-2106700787), StringComparison.Ordinal)) {
                 modifier = default(PageCoordinate);
                 modifier.Row = 1;
                 typeStack.Push(modifier);
@@ -95,7 +95,7 @@ internal static class TypeHelper
                 continue;
             }
 
-            if (fullName.EndsWith(StringTable.GetString(-2106700795), StringComparison.Ordinal)) {
+            if (fullName.EndsWith(StringTable.ctw(-2106700795), StringComparison.Ordinal)) {
                 modifier = default(PageCoordinate);
                 modifier.Row = 0;
                 typeStack.Push(modifier);
@@ -103,7 +103,7 @@ internal static class TypeHelper
                 continue;
             }
 
-            if (fullName.EndsWith(StringTable.GetString(-2106700739), StringComparison.Ordinal)) {
+            if (fullName.EndsWith(StringTable.ctw(-2106700739), StringComparison.Ordinal)) {
                 modifier = default(PageCoordinate);
                 modifier.Row = 2;
                 modifier.Column = 1;
@@ -112,7 +112,7 @@ internal static class TypeHelper
                 continue;
             }
 
-            if (fullName.EndsWith(StringTable.GetString(-2106700748), StringComparison.Ordinal)) {
+            if (fullName.EndsWith(StringTable.ctw(-2106700748), StringComparison.Ordinal)) {
                 // If this is an array of classes, we expect the form "foo.bar[,,]", so we
                 // look for the "[" and we count the number of commas in between the
                 // braces to get the rank..
