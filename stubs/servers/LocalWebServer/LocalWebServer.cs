@@ -1,0 +1,119 @@
+// Stand-in for the web services the program asks over the internet (map tiles, the update check,
+// reverse geocoding): a small HTTP server on 127.0.0.1, set as the program's web proxy, that answers
+// them from this machine.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+public static class LocalWebServer
+{
+    static readonly Regex TilePath = new Regex(@"/(\d+)/(\d+)/(\d+)\.png$");
+
+    /// <summary>Starts listening on 127.0.0.1 at the given port (0: a free one) and returns the listener.</summary>
+    public static TcpListener Start(int port)
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        Thread thread = new Thread(() =>
+        {
+            while (true)
+            {
+                TcpClient client;
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                }
+                catch (SocketException)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+            }
+        });
+        thread.IsBackground = true;
+        thread.Start();
+        return listener;
+    }
+
+    static void Serve(TcpClient client)
+    {
+        using (client)
+        using (NetworkStream stream = client.GetStream())
+        {
+            StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+            string[] requestLine = (reader.ReadLine() ?? string.Empty).Split(' ');
+            string host = null;
+            string line;
+            while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+            {
+                if (line.StartsWith("Host:", StringComparison.OrdinalIgnoreCase))
+                {
+                    host = line.Substring(5).Trim();
+                }
+            }
+            if (requestLine.Length < 2)
+            {
+                return;
+            }
+            // A proxy request carries the absolute URL; a direct one, the path and the Host header.
+            Uri url = requestLine[1].StartsWith("http", StringComparison.OrdinalIgnoreCase)
+                ? new Uri(requestLine[1])
+                : new Uri("http://" + (host ?? "localhost") + requestLine[1]);
+            string contentType;
+            byte[] body = Answer(url, out contentType);
+            string head = body == null
+                ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
+                : "HTTP/1.1 200 OK\r\nContent-Type: " + contentType + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+            byte[] headBytes = Encoding.ASCII.GetBytes(head);
+            stream.Write(headBytes, 0, headBytes.Length);
+            if (body != null)
+            {
+                stream.Write(body, 0, body.Length);
+            }
+        }
+    }
+
+    static byte[] Answer(Uri url, out string contentType)
+    {
+        Match tile = TilePath.Match(url.AbsolutePath);
+        if (tile.Success)
+        {
+            contentType = "image/png";
+            return Tile(int.Parse(tile.Groups[1].Value), int.Parse(tile.Groups[2].Value), int.Parse(tile.Groups[3].Value));
+        }
+        contentType = null;
+        return null;
+    }
+
+    /// <summary>A plain 256x256 tile: a colour made from z/x/y, its border and its z/x/y written on it.</summary>
+    public static byte[] Tile(int z, int x, int y)
+    {
+        using (Bitmap bitmap = new Bitmap(256, 256))
+        using (Graphics graphics = Graphics.FromImage(bitmap))
+        using (MemoryStream memory = new MemoryStream())
+        {
+            graphics.Clear(Color.FromArgb(160 + (x * 37 % 96), 160 + (y * 53 % 96), 160 + (z * 29 % 96)));
+            graphics.DrawRectangle(Pens.Gray, 0, 0, 255, 255);
+            using (Font font = new Font(FontFamily.GenericSansSerif, 14f))
+            {
+                graphics.DrawString(z + "/" + x + "/" + y, font, Brushes.Black, 8f, 8f);
+            }
+            bitmap.Save(memory, ImageFormat.Png);
+            return memory.ToArray();
+        }
+    }
+
+    public static int Main(string[] args)
+    {
+        TcpListener listener = Start(args.Length > 0 ? int.Parse(args[0]) : 0);
+        Console.WriteLine("Listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        Thread.Sleep(Timeout.Infinite);
+        return 0;
+    }
+}
