@@ -1,0 +1,16 @@
+// Stand-in for the vendor's common library (Zalnonor.Common): base form of the program's windows.
+using System.Windows.Forms;
+
+namespace Zalnonor.Common.UI.Forms
+{
+    /// <summary>
+    /// The base of the program's forms: a plain form that scales by font.
+    /// </summary>
+    public class OcForm : Form
+    {
+        public OcForm()
+        {
+            this.AutoScaleMode = AutoScaleMode.Font;
+        }
+    }
+}
