@@ -482,7 +482,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             fileDialog.Tag = workspace;
             fileDialog.Initialize();
 
-            if (fileDialog.ShowModal() == DialogResult.OK)
+            if (fileDialog.ShowDialog() == DialogResult.OK)
             {
                 // MapTitle is updated only for workspaces with no file yet, so it keeps the folder
                 // of the last new map opened.

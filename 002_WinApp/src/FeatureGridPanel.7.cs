@@ -358,9 +358,9 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void HandleExportRequest(object sender, Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation.ExportDataFileRequestedEventArgs e)
     {
-        FileExportDialog sfd = FileExportDialog.GetInstanceFromOwnerParent(this.ParentForm, true, true, e.Filter, e.InitialDirectory, e.SuggestedName, null);
+        FileExportDialog sfd = FileExportDialog.Create(this.ParentForm, true, true, e.Filter, e.InitialDirectory, e.SuggestedName, null);
         sfd.Tag = this.ParentForm;
-        sfd.InitialDirectory();
+        sfd.Initialize();
         // If the dialog is cancelled, the request is marked handled and no filename is set.
         if (sfd.ShowDialog() == DialogResult.OK)
             e.Filename = sfd.GetFileName();
