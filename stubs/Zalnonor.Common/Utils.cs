@@ -37,30 +37,23 @@ namespace Zalnonor.Common
 
         /// <summary>
         /// A writable folder of the current user for the given assembly, under the application data
-        /// folder (company, then product or assembly name). It is created when missing.
+        /// folder: its company (when it names one), then the assembly name. It is created when missing.
         /// </summary>
         public static string GetUserFolderForAssembly(Assembly assembly)
         {
-            string root = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
-            if (root.Length == 0)
-            {
-                root = Path.GetTempPath();
-            }
-            string company = SafeName(AssemblyAttributes.AssemblyCompany(assembly));
-            string product = SafeName(AssemblyAttributes.AssemblyProduct(assembly));
-            string name = assembly.GetName().Name;
-            string folder = Path.Combine(root, company.Length == 0 ? name : company, product.Length == 0 || product == company ? name : product);
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        private static string SafeName(string text)
-        {
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
+            string company = AssemblyAttributes.AssemblyCompany(assembly);
             foreach (char c in Path.GetInvalidFileNameChars())
             {
-                text = text.Replace(c, '_');
+                company = company.Replace(c, '_');
             }
-            return text.Trim();
+            if (company.Trim().Length != 0)
+            {
+                folder = Path.Combine(folder, company.Trim());
+            }
+            folder = Path.Combine(folder, assembly.GetName().Name);
+            Directory.CreateDirectory(folder);
+            return folder;
         }
 
         /// <summary>
