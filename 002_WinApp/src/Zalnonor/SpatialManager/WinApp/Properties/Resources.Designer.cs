@@ -2214,6 +2214,12 @@ namespace Zalnonor.SpatialManager.WinApp.Properties {
             }
         }
         
+        public static string strExceptionRepotIsNotAvailable {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106609091), resourceCulture);
+            }
+        }
+        
         public static string strFeature {
             get {
                 return ResourceManager.GetString(StringTable.ctw(-2106705546), resourceCulture);
@@ -2931,6 +2937,12 @@ namespace Zalnonor.SpatialManager.WinApp.Properties {
         public static string strPleaseContact {
             get {
                 return ResourceManager.GetString(StringTable.ctw(-2106667697), resourceCulture);
+            }
+        }
+        
+        public static string ErrAppControlNullArgument {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106600801), resourceCulture);
             }
         }
         
