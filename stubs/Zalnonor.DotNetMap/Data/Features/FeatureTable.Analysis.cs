@@ -179,7 +179,7 @@ namespace Zalnonor.DotNetMap.Data.Features
                     Nts.Coordinate end = joined[joined.Count - 1];
                     Nts.Geometry next = left.OrderBy(l => Math.Min(l.Coordinates[0].Distance(end), l.Coordinates[l.NumPoints - 1].Distance(end))).First();
                     left.Remove(next);
-                    IEnumerable<Nts.Coordinate> coordinates = next.Coordinates[0].Distance(end) <= next.Coordinates[next.NumPoints - 1].Distance(end) ? next.Coordinates : next.Coordinates.Reverse();
+                    IEnumerable<Nts.Coordinate> coordinates = next.Coordinates[0].Distance(end) <= next.Coordinates[next.NumPoints - 1].Distance(end) ? next.Coordinates : Enumerable.Reverse(next.Coordinates);
                     joined.AddRange(coordinates);
                 }
                 lines = new List<Nts.Geometry> { Gf.CreateLineString(joined.ToArray()) };
