@@ -12,9 +12,9 @@ internal sealed class ConnectionSettings
 
     internal ConnectionSettings()
     {
-        if (!LicenseGuard.pu())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.pk();
+            throw LicenseGuard.CreateLicenseException();
         }
         this.mode = default(ConnectionMode);
     }

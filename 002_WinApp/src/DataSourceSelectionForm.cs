@@ -29,8 +29,8 @@ internal sealed class DataSourceSelectionForm : OcForm {
 	internal DataSourceSelectionForm(Manager providerManager, UserDataSourceCollection userDataSources,
 		ShortcutCollection shortcuts, string instructions) {
 		this.InitializeComponent();
-		if (!LicenseGuard.pu()) {
-			throw LicenseGuard.pk();
+		if (!LicenseGuard.IsLicensed()) {
+			throw LicenseGuard.CreateLicenseException();
 		}
 		m_lblInstructions.Text = instructions;
 		m_btnOk.Enabled = false;

@@ -18,8 +18,8 @@ sealed class DockableForm : OcForm
     internal DockableForm()
     {
         InitializeComponent();
-        if (!LicenseGuard.EnsureDomains())
-            throw LicenseGuard.CreateException();
+        if (!LicenseGuard.IsLicensed())
+            throw LicenseGuard.CreateLicenseException();
     }
 
     internal bool IsDocked()

@@ -5,9 +5,9 @@ sealed class EnvelopePair
 
     internal EnvelopePair(LayerSourceInfo firstSource, LayerSourceInfo secondSource)
     {
-        if (!LicenseGuard.pu())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.pk();
+            throw LicenseGuard.CreateLicenseException();
         }
         this.first = (firstSource.Clone() as LayerSourceInfo);
         this.second = (secondSource.Clone() as LayerSourceInfo);

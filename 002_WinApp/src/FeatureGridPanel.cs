@@ -210,9 +210,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         // The license check runs after InitializeComponent, so a failing check throws with the
         // designer controls already built.
-        if (!LicenseGuard.pu())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.pk();
+            throw LicenseGuard.CreateLicenseException();
         }
 
         this.dataGridBar.HideFloatingInactive = false;
@@ -824,7 +824,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // parent gives null and the access throws.
         DockContainerItem _dockTab = (workspace.Parent as PanelDockContainer).DockContainerItem;
 
-        if (!Bootstrap.jf())
+        if (!Bootstrap.jd())
         {
             throw new Exception(Bootstrap.jd(Bootstrap.MessageKey.Item2));
         }

@@ -13,8 +13,8 @@ internal sealed class ItemEventArgs2 : System.EventArgs {
 	/// The license check runs before any field is set, so a failing check leaves no partial object.
 	/// </summary>
 	internal ItemEventArgs2(LayerSourceInfo item, string name, bool enabled) {
-		if (!LicenseGuard.IsValid()) {
-			throw LicenseGuard.CreateException();
+		if (!LicenseGuard.IsLicensed()) {
+			throw LicenseGuard.CreateLicenseException();
 		}
 		this.item = item;
 		this.name = name;

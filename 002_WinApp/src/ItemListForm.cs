@@ -17,8 +17,8 @@ sealed class ItemListForm : OcForm
     internal ItemListForm(ReadOnlyCollection<ConnectionSettings> items)
     {
         InitializeComponent();
-        if (!LicenseGuard.EnsureDomains())
-            throw LicenseGuard.CreateException();
+        if (!LicenseGuard.IsLicensed())
+            throw LicenseGuard.CreateLicenseException();
         bondsGrid.SetLayers(items);
     }
 

@@ -55,9 +55,9 @@ internal sealed class LayerFieldEditorForm : OcForm
     {
         InitializeComponent();
 
-        if (!LicenseGuard.IsValid())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.CreateInvalidLicenseException();
+            throw LicenseGuard.CreateLicenseException();
         }
 
         _layers = layers;

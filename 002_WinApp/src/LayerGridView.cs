@@ -12,9 +12,9 @@ sealed class LayerGridView : System.Windows.Forms.DataGridView
     internal LayerGridView()
     {
         InitializeComponent();
-        if (!LicenseGuard.pu())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.pk();
+            throw LicenseGuard.CreateLicenseException();
         }
     }
 

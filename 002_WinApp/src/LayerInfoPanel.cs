@@ -37,9 +37,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	public LayerInfoPanel()
 	{
 		this.InitializeComponent();
-		if (!LicenseGuard.CheckCoreUIInit())
+		if (!LicenseGuard.IsLicensed())
 		{
-			throw LicenseGuard.CreateUIInitException();
+			throw LicenseGuard.CreateLicenseException();
 		}
 		// Style 1 must be registered before nodes are added, because added nodes may be given that
 		// style.

@@ -40,8 +40,8 @@ internal sealed class LayerSelectionForm : OcForm
     {
         this.InitializeComponent();
 
-        if (!LicenseGuard.pu())
-            throw LicenseGuard.pk();
+        if (!LicenseGuard.IsLicensed())
+            throw LicenseGuard.CreateLicenseException();
 
         // Without cancel, Yes and No shift right into the slots of No and Cancel, so no gap is
         // left where Cancel was.
@@ -263,7 +263,7 @@ internal sealed class LayerSelectionForm : OcForm
             {
                 // At the c_Pack1 license level, a layer with more than 4 changes is left out of
                 // the list and only named in the message shown below.
-                if (LicenseGuard.pl() == LicenseGuard.LicenseLevel.c_Pack1 && ((FeatureTable)feature.GetLayer().FeatureTable).ChangesCount > 4)
+                if (LicenseGuard.Remaining == LicenseGuard.LicenseLevel.c_Pack1 && ((FeatureTable)feature.GetLayer().FeatureTable).ChangesCount > 4)
                 {
                     messages.Add(feature.GetLayerName());
                     continue;
@@ -307,7 +307,7 @@ internal sealed class LayerSelectionForm : OcForm
                 4,
                 layers);
 
-            using (var dialog = new TrialVersionDialog((int)LicenseGuard.py(), default(SpmProductEnum), LicenseGuard.pm(), Resources.strTrialVersionTitle, message, false))
+            using (var dialog = new TrialVersionDialog(LicenseGuard.RemainingUsageDays, default(SpmProductEnum), LicenseGuard.GetCurrentEdition(), Resources.strTrialVersionTitle, message, false))
             {
                 dialog.SetLicenseClicked += LayerSelectionForm.OnSetLicenseClicked;
                 dialog.ShowDialog(this);
@@ -327,7 +327,7 @@ internal sealed class LayerSelectionForm : OcForm
     {
         var dialog = sender as Form;
         
-        LicenseGuard.qk(dialog);
+        LicenseGuard.ActivateLicenseDialog(dialog);
     }
 
     // Protected methods

@@ -84,8 +84,8 @@ internal sealed class LayerSourceInfo : ICloneable
 		: this()
 	{
 		// The license is checked before any field is set.
-		if (!LicenseGuard.CheckLicense())
-			throw LicenseGuard.GetException();
+		if (!LicenseGuard.IsLicensed())
+			throw LicenseGuard.CreateLicenseException();
 
 		appControl = AppControl;
 		connectionReferenceType = ConnectionReferenceType;

@@ -29,8 +29,8 @@ internal sealed class LoadingCancelDialog : OcForm {
 		InitializeComponent();
 		// The check runs after InitializeComponent, so controls are built even when construction
 		// then throws.
-		if (!LicenseGuard.IsValid()) {
-			throw LicenseGuard.CreateException();
+		if (!LicenseGuard.IsLicensed()) {
+			throw LicenseGuard.CreateLicenseException();
 		}
 		layerNameLabel.Text = Zalnonor.SpatialManager.WinApp.Properties.Resources.strLayer + StringTable.ctw(-2106714737) + layerName;
 		messageLabel.Text = message;

@@ -140,14 +140,14 @@ internal static class Program
                 {
                     // Renewal is offered when the pz date is set (not default) and earlier than
                     // can().
-                    offerRenewal = LicenseGuard.pz() < LicenseDates.can() && !LicenseGuard.pz().Equals(default(DateTime));
+                    offerRenewal = LicenseGuard.SupportEndDate < LicenseDates.can() && !LicenseGuard.SupportEndDate.Equals(default(DateTime));
                 }
                 // int.MinValue in the remaining days is excluded from this branch, so only a real
                 // count of zero or fewer opens the expired-trial dialog.
-                if (LicenseGuard.pp() && licenseException.TrialVersionRemainingDays <= 0 && licenseException.TrialVersionRemainingDays != int.MinValue)
+                if (LicenseGuard.DemoMode && licenseException.TrialVersionRemainingDays <= 0 && licenseException.TrialVersionRemainingDays != int.MinValue)
                 {
                     offerRenewal = false;
-                    TrialVersionDialog expiredDialog = new TrialVersionDialog(licenseException.TrialVersionRemainingDays, SpmProductEnum.Desktop, LicenseGuard.pm(), Resources.strTrialVersionExpiredTitle, Resources.strTrialVersionExpiredMessage, offerRenewal);
+                    TrialVersionDialog expiredDialog = new TrialVersionDialog(licenseException.TrialVersionRemainingDays, SpmProductEnum.Desktop, LicenseGuard.GetCurrentEdition(), Resources.strTrialVersionExpiredTitle, Resources.strTrialVersionExpiredMessage, offerRenewal);
                     try
                     {
                         expiredDialog.SetLicenseClicked += new EventHandler(Program.OnSetLicenseClicked);
@@ -169,11 +169,11 @@ internal static class Program
                     string message = e.Message;
                     // An ended time limit overrides the original message and shows the end date in
                     // the short date format of the UI culture.
-                    if (LicenseGuard.pq() && LicenseGuard.pz() < DateTime.Now)
+                    if (LicenseGuard.Leasing && LicenseGuard.SupportEndDate < DateTime.Now)
                     {
                         message = string.Format(CultureInfo.CurrentUICulture, Resources.strTimeLimitedEnded, new object[]
                         {
-                            LicenseGuard.pz().ToString(CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern)
+                            LicenseGuard.SupportEndDate.ToString(CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern)
                         });
                         offerRenewal = false;
                     }
@@ -184,7 +184,7 @@ internal static class Program
                     }
                     // -1 remaining days selects the plain validation-failure form. The network
                     // flag is passed twice, for the two network-related dialog options.
-                    TrialVersionDialog trialVersionDialog = new TrialVersionDialog(-1, SpmProductEnum.Desktop, LicenseGuard.pm(), Resources.strLicenseValidationFailed, message, offerRenewal || LicenseGuard.pq(), networkError, networkError);
+                    TrialVersionDialog trialVersionDialog = new TrialVersionDialog(-1, SpmProductEnum.Desktop, LicenseGuard.GetCurrentEdition(), Resources.strLicenseValidationFailed, message, offerRenewal || LicenseGuard.Leasing, networkError, networkError);
                     try
                     {
                         trialVersionDialog.ActivationKey = licenseException.ActivationKey;
@@ -233,7 +233,7 @@ internal static class Program
     }
     private static void OnSetLicenseClicked(object sender, EventArgs e)
     {
-        LicenseGuard.qk(sender as Form);
+        LicenseGuard.ActivateLicenseDialog(sender as Form);
     }
     private static void OnLocalizeString(object sender, LocalizeEventArgs e)
     {

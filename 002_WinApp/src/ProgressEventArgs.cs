@@ -8,14 +8,14 @@ internal sealed class ProgressEventArgs : EventArgs
     private ConnectionSettings context;
 
     /// <summary>
-    /// Construction throws the exception from LicenseGuard.pk when LicenseGuard.pu is false.
+    /// Construction throws the exception from LicenseGuard.CreateLicenseException when LicenseGuard.IsLicensed is false.
     /// Context starts as a fresh ConnectionSettings.
     /// </summary>
     internal ProgressEventArgs(string payload)
     {
-        if (!LicenseGuard.pu())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.pk();
+            throw LicenseGuard.CreateLicenseException();
         }
         this.payload = payload;
         this.context = new ConnectionSettings();

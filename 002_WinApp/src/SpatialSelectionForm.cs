@@ -49,9 +49,9 @@ sealed class SpatialSelectionForm : OcForm
 
 		// The licence check runs after InitializeComponent, so the child controls already exist
 		// when the exception is thrown.
-		if (!LicenseGuard.pu())
+		if (!LicenseGuard.IsLicensed())
 		{
-			throw LicenseGuard.pk();
+			throw LicenseGuard.CreateLicenseException();
 		}
 
 		appHeader.AppName = Zalnonor.SpatialManager.Common.ApplicationNames.Fd;

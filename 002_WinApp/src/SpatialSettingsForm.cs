@@ -215,9 +215,9 @@ internal sealed class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcForm
 
         // The licence check runs after InitializeComponent, so a failed check throws out of the
         // constructor and the caller never receives a form instance.
-        if (!LicenseGuard.LicenseOK())
+        if (!LicenseGuard.IsLicensed())
         {
-            throw LicenseGuard.LicenseException();
+            throw LicenseGuard.CreateLicenseException();
         }
 
         // These replace the images loaded from resources in InitializeComponent, so all three
@@ -532,12 +532,12 @@ internal sealed class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcForm
         licenseOptions.AvailableEditions.Add(LicenseGuard.SpMapGis);
         licenseOptions.AvailableEditions.Add(LicenseGuard.SpMapLocate);
 
-        licenseOptions.Edition = LicenseGuard.Edition;
+        licenseOptions.Edition = LicenseGuard.GetCurrentEdition();
         licenseOptions.EditionName = LicenseGuard.EditionName;
         licenseOptions.Demo = LicenseGuard.DemoMode;
         licenseOptions.Floating = LicenseGuard.FloatingMode;
         licenseOptions.UnlimitedDemo = LicenseGuard.Remaining == LicenseGuard.LicenseLevel.Unlimited;
-        licenseOptions.StatusValid = LicenseGuard.LicenseOK();
+        licenseOptions.StatusValid = LicenseGuard.IsLicensed();
         licenseOptions.RemainingUsageDays = LicenseGuard.RemainingUsageDays;
         licenseOptions.Leasing = LicenseGuard.Leasing;
         licenseOptions.SupportEndDate = LicenseGuard.SupportEndDate;

@@ -48,19 +48,19 @@ internal sealed class SplashForm : OcForm
         this.ShowStatus(Resources.strLoadingUserSettings);
         this.labelCopyright.Text = Zalnonor.Common.AssemblyAttributes.AssemblyCopyright(System.Reflection.Assembly.GetExecutingAssembly());
         this.arguments = args;
-        LicenseGuard.qm();
+        LicenseGuard.LoadAppUpgrade();
         SplashForm.CheckLicenseActivation();
-        if (LicenseGuard.pu())
+        if (LicenseGuard.IsLicensed())
         {
-            LicenseGuard.ql();
+            LicenseGuard.LoadUpgradeByAppLicenseInfo();
             return;
         }
-        if (LicenseGuard.pf() && LicenseGuard.pe())
+        if (LicenseGuard.FloatingMode && LicenseGuard.pe())
         {
             Program.ShowLicenseError(new Zalnonor.Common.LicenseException(LicenseGuard.px()));
             return;
         }
-        Program.ShowLicenseError(new Zalnonor.Common.LicenseException(LicenseGuard.pv(), LicenseGuard.qb(), LicenseGuard.pj(), LicenseGuard.ph()));
+        Program.ShowLicenseError(LicenseGuard.CreateLicenseException());
     }
 
     internal bool IsCancelRequested()
@@ -87,22 +87,22 @@ internal sealed class SplashForm : OcForm
     }
 
     /// <summary>
-    /// Activation is tried only when LicenseGuard.pe is true and LicenseGuard.pu is false. The
+    /// Activation is tried only when LicenseGuard.pe is true and LicenseGuard.IsLicensed is false. The
     /// proxy's connection validation is reset afterwards, so later web requests check the
     /// connection again.
     /// </summary>
     private static void CheckLicenseActivation()
     {
-        if (LicenseGuard.pe() && !LicenseGuard.pu())
+        if (LicenseGuard.pe() && !LicenseGuard.IsLicensed())
         {
             LicenseGuard.pr();
             Zalnonor.Common.WebRequestProxy.ResetValidateConnection();
-            if (LicenseGuard.pu())
+            if (LicenseGuard.IsLicensed())
             {
-                LicenseGuard.ql();
+                LicenseGuard.LoadUpgradeByAppLicenseInfo();
                 return;
             }
-            LicenseGuard.qk();
+            LicenseGuard.ActivateLicenseDialog();
         }
     }
 

@@ -88,7 +88,7 @@ internal static partial class UpdateChecker
                 pending.Form.Invoke(UpdateChecker.CachedInvokers.cachedInvoker ?? (UpdateChecker.CachedInvokers.cachedInvoker = new System.Windows.Forms.MethodInvoker(UpdateChecker.CachedInvokers.Instance.bcx)));
             }
             // Trial licences are never offered an update.
-            if (LicenseGuard.pl() != LicenseGuard.LicenseLevel.Trial)
+            if (LicenseGuard.Remaining != LicenseGuard.LicenseLevel.Trial)
             {
                 // An update is offered when checks are on, or when the server version is newer
                 // than the last one checked; in both cases only if it is newer than the running

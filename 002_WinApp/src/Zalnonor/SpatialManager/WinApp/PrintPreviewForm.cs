@@ -38,8 +38,8 @@ namespace Zalnonor.SpatialManager.WinApp
         internal PrintPreviewForm()
         {
             InitializeComponent();
-            if (!LicenseGuard.pu())
-                throw LicenseGuard.pk();
+            if (!LicenseGuard.IsLicensed())
+                throw LicenseGuard.CreateLicenseException();
         }
 
         internal Document GetDocument()

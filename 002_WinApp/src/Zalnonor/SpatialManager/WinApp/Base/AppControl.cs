@@ -50,8 +50,8 @@ namespace Zalnonor.SpatialManager.WinApp.Base {
 			}
 			// Validation runs before any field is set, so a failed license check leaves no
 			// subscriptions or file paths behind.
-			if (!LicenseGuard.IsValid()) {
-				throw LicenseGuard.CreateNoAppException();
+			if (!LicenseGuard.IsLicensed()) {
+				throw LicenseGuard.CreateLicenseException();
 			}
 			this.userFolder = settings.UserFolder;
 

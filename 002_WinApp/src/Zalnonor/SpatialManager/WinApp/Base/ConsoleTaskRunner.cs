@@ -100,7 +100,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base
             // The upgrade is loaded before the licence check, and the edition is checked only
             // after the licence passes; a valid licence of another edition still throws.
             LicenseGuard.LoadAppUpgrade();
-            if (!LicenseGuard.CheckLicense())
+            if (!LicenseGuard.IsLicensed())
             {
                 throw LicenseGuard.CreateLicenseException();
             }
@@ -177,7 +177,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base
         {
             // The licence is checked again on every run, not only at load time, so a licence that
             // lapses after loading still stops execution.
-            if (!LicenseGuard.CheckLicense())
+            if (!LicenseGuard.IsLicensed())
             {
                 throw LicenseGuard.CreateLicenseException();
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
-using LogicNP.CryptoLicensing;
 using Zalnonor.Common;
 using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.SpatialManager.WinApp.Properties;
@@ -79,9 +78,9 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
 
             // The licence is checked after the controls exist but before any validation data is
             // shown. An invalid status aborts construction.
-            if (LicenseManager.GetLicense().Status != LicenseStatus.Valid)
+            if (!LicenseGuard.IsLicensed())
             {
-                throw new LicenseException(LicenseManager.GetLicense());
+                throw LicenseGuard.CreateLicenseException();
             }
 
             // Set text and image
