@@ -336,7 +336,7 @@ internal sealed class LayerFieldEditorForm : OcForm
             _featureTableToEdit.SetPropertyValue(
             _fieldSelectPopulate.SelectedField.Name, String.Empty, _popEditValue.Value);
 
-        if (validation.ValidationResult == ValidationResultEnum.Failed)
+        if (validation.ValidationResult == ValidationResultEnum.ValidationFailed)
         {
             Show();
 

@@ -228,13 +228,13 @@ sealed class SpatialSelectionForm : OcForm
 			// A null result from the host becomes an empty list, so the geometry loop below never
 			// meets null. With no subscribers loadedFeatures keeps its earlier value, which is
 			// null on the first run.
-			if (oArg.drc() == null)
+			if (oArg.Selected() == null)
 			{
 				loadedFeatures = new System.Collections.Generic.List<Feature>().AsReadOnly();
 			}
 			else
 			{
-				loadedFeatures = oArg.drc();
+				loadedFeatures = oArg.Selected();
 			}
 		}
 	}

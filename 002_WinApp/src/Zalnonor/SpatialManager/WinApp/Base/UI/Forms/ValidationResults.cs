@@ -144,7 +144,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
 
             // The Group count appears only in the success message.
             int groupOperations = this.validationList.GetValidationsByState(ValidationResultEnum.Group).Count;
-            int errorOperations = this.validationList.GetValidationsByState(ValidationResultEnum.Error).Count;
+            int errorOperations = this.validationList.GetValidationsByState(ValidationResultEnum.ValidationFailed).Count;
 
             // A single error is enough to show the error icon and message. The group count is then
             // not shown.
