@@ -1,0 +1,201 @@
+// Stand-in for the vendor's GIS library (Zalnonor.DotNetMap): the attribute grid of a layer's feature table.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows.Forms;
+using Zalnonor.DotNetMap.Data.Features;
+
+namespace Zalnonor.DotNetMap.UI.Forms
+{
+    public enum TableDesignMode
+    {
+        ReadOnly,
+        Edit
+    }
+
+    /// <summary>
+    /// A grid over a feature table: one row per feature, one column per field, read from and
+    /// written to the features (virtual mode).
+    /// </summary>
+    public class FeatureDataGrid : DataGridView
+    {
+        private FeatureTable table;
+
+        public FeatureDataGrid()
+        {
+            this.VirtualMode = true;
+            this.AllowUserToAddRows = false;
+            this.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            this.ReadOnly = true;
+            this.AllowUserToDeleteRows = false;
+        }
+
+        /// <summary>The question asked before selected rows are deleted.</summary>
+        public static string CustomTextForConfirmDeleteSelected { get; set; }
+
+        public FeatureTable Table
+        {
+            get { return this.table; }
+        }
+
+        public TableDesignMode DesignMode2 { get; private set; }
+
+        public ReadOnlyCollection<Feature> SelectedFeatures
+        {
+            get
+            {
+                List<Feature> list = new List<Feature>();
+                if (this.table != null)
+                {
+                    foreach (DataGridViewRow row in this.SelectedRows)
+                    {
+                        if (row.Index >= 0 && row.Index < this.table.Count)
+                        {
+                            list.Add(this.table[row.Index]);
+                        }
+                    }
+                    list.Sort((a, b) => this.table.IndexOf(a).CompareTo(this.table.IndexOf(b)));
+                }
+                return list.AsReadOnly();
+            }
+        }
+
+        protected void ShowTable(FeatureTable featureTable, TableDesignMode mode)
+        {
+            this.table = featureTable;
+            this.DesignMode2 = mode;
+            this.RefreshTableDesign();
+        }
+
+        /// <summary>Rebuilds the columns from the table's fields and the rows from its features.</summary>
+        public void RefreshTableDesign()
+        {
+            this.Rows.Clear();
+            this.Columns.Clear();
+            bool editable = this.table != null && this.DesignMode2 == TableDesignMode.Edit && this.table.Editable.Value;
+            this.ReadOnly = !editable;
+            this.AllowUserToDeleteRows = editable;
+            if (this.table == null)
+            {
+                return;
+            }
+            foreach (Field field in this.table.Fields)
+            {
+                DataGridViewTextBoxColumn column = new DataGridViewTextBoxColumn { Name = field.Name, HeaderText = field.Name, ReadOnly = field.ReadOnly };
+                this.Columns.Add(column);
+            }
+            this.RowCount = this.table.Count;
+        }
+
+        public override void Refresh()
+        {
+            if (this.table != null && this.Columns.Count > 0 && this.RowCount != this.table.Count)
+            {
+                this.RowCount = this.table.Count;
+            }
+            base.Refresh();
+        }
+
+        protected override void OnCellValueNeeded(DataGridViewCellValueEventArgs e)
+        {
+            base.OnCellValueNeeded(e);
+            if (this.table != null && e.RowIndex < this.table.Count)
+            {
+                Feature feature = this.table[e.RowIndex];
+                string name = this.Columns[e.ColumnIndex].Name;
+                e.Value = feature.Properties.ContainsProperty(name) ? feature.Properties[name].Value : null;
+            }
+        }
+
+        protected override void OnCellValuePushed(DataGridViewCellValueEventArgs e)
+        {
+            base.OnCellValuePushed(e);
+            if (this.table != null && e.RowIndex < this.table.Count)
+            {
+                // A value its field refuses is dropped; the cell shows the feature's value again.
+                Field field = this.table.Fields.GetFieldByName(this.Columns[e.ColumnIndex].Name);
+                Feature feature = this.table[e.RowIndex];
+                object value;
+                if (field != null && field.Validate(e.Value, out value) == null)
+                {
+                    if (!feature.Properties.ContainsProperty(field.Name))
+                    {
+                        feature.Properties.Add(new FeatureProperty(field));
+                    }
+                    feature.Properties[field.Name].Value = value;
+                    this.table.ChangesCount++;
+                }
+            }
+        }
+
+        protected override void OnUserDeletingRow(DataGridViewRowCancelEventArgs e)
+        {
+            base.OnUserDeletingRow(e);
+            if (!e.Cancel && !string.IsNullOrEmpty(CustomTextForConfirmDeleteSelected) && e.Row.Index == this.SelectedRows[0].Index)
+            {
+                e.Cancel = MessageBox.Show(this, CustomTextForConfirmDeleteSelected, string.Empty, MessageBoxButtons.YesNo) != DialogResult.Yes;
+            }
+        }
+
+        protected override void OnUserDeletedRow(DataGridViewRowEventArgs e)
+        {
+            base.OnUserDeletedRow(e);
+            if (this.table != null && e.Row.Index < this.table.Count)
+            {
+                this.table.Remove(this.table[e.Row.Index]);
+            }
+        }
+    }
+
+    /// <summary>The grid of the active layer's table, known by the layer's id and name.</summary>
+    public class LayerDataGrid : FeatureDataGrid
+    {
+        public Guid TableId { get; private set; }
+
+        public string TableName { get; set; }
+
+        /// <summary>Whether the grid scrolls to the first selected feature when the selection is set.</summary>
+        public bool AutoScrollLayerDataGrid { get; set; } = true;
+
+        /// <summary>Shows a table; the given features are selected.</summary>
+        public void SetActiveTable(Guid tableId, string tableName, FeatureTable table, IList<Feature> selectedFeatures, TableDesignMode mode)
+        {
+            this.TableId = tableId;
+            this.TableName = tableName;
+            this.ShowTable(table, mode);
+            this.SetSelectedFeatures(selectedFeatures);
+        }
+
+        public void SetSelectedFeatures(IList<Feature> features)
+        {
+            this.ClearSelection();
+            if (this.Table == null || features == null)
+            {
+                return;
+            }
+            int first = -1;
+            foreach (Feature feature in features)
+            {
+                int index = this.Table.IndexOf(feature);
+                if (index >= 0 && index < this.RowCount)
+                {
+                    this.Rows[index].Selected = true;
+                    first = first < 0 ? index : Math.Min(first, index);
+                }
+            }
+            if (this.AutoScrollLayerDataGrid && first >= 0)
+            {
+                this.FirstDisplayedScrollingRowIndex = first;
+            }
+        }
+
+        /// <summary>Empties the grid when it shows the table with this id.</summary>
+        public void RemoveTable(Guid tableId)
+        {
+            if (this.TableId == tableId)
+            {
+                this.SetActiveTable(Guid.Empty, string.Empty, null, null, TableDesignMode.ReadOnly);
+            }
+        }
+    }
+}
