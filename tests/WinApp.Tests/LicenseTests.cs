@@ -54,6 +54,13 @@ public class LicenseTests
     }
 
     [Fact]
+    public void AConstructorThatChecksThrowsTheRefusal()
+    {
+        LicenseException refusal = Assert.Throws<LicenseException>(() => new ConnectionSettings());
+        Assert.Equal(Resources.strLicenseValidationFailed, refusal.Message);
+    }
+
+    [Fact]
     public void TestEditionStandsBehindTheCheck()
     {
         LicenseGuard.TestEdition = EditionEnum.Pro;
@@ -63,6 +70,7 @@ public class LicenseTests
             Assert.True(Bootstrap.jd());
             Assert.Equal(EditionEnum.Pro, LicenseGuard.GetCurrentEdition());
             Assert.Equal(LicenseGuard.LicenseLevel.Unlimited, LicenseGuard.Remaining);
+            Assert.NotNull(new ConnectionSettings());
         }
         finally
         {
