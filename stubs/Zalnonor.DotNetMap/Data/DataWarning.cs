@@ -1,4 +1,4 @@
-// Stand-in for the vendor's GIS library (Zalnonor.DotNetMap): data warnings.
+// Stand-in for the vendor's GIS library (Zalnonor.DotNetMap): data warning (its event data is with the providers).
 using System;
 
 namespace Zalnonor.DotNetMap.Data
@@ -13,15 +13,5 @@ namespace Zalnonor.DotNetMap.Data
         public DataWarningException(string message, Exception innerException) : base(message, innerException)
         {
         }
-    }
-
-    public class WarningExceptionThrownEventArgs : EventArgs
-    {
-        public WarningExceptionThrownEventArgs(Exception exception)
-        {
-            this.Exception = exception;
-        }
-
-        public Exception Exception { get; }
     }
 }
