@@ -1,12 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
 using Zalnonor.DotNetMap.Data.ApiKey;
+using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Geolocation;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Geometries;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.Map.Selection;
+using Zalnonor.DotNetMap.UI;
+using Point = Zalnonor.DotNetMap.Geometries.Point;
 
 public class MapTests
 {
@@ -74,5 +85,201 @@ public class MapTests
         ApiKeyManager.SetProviderApiKey("TestKeyed", new ApiKeyProviderSerializable { Name = "TestKeyed", UserApiKey = " k1 " }.CleanUserApiKey);
         Assert.True(ApiKeyManager.IsProviderCapabilityEnabled("TestKeyed", ApiKeyCapabilityTypeEnum.ReverseGeocoding));
         Assert.Equal("k1", ApiKeyManager.GetProviderApiKey("TestKeyed"));
+    }
+
+    private static Feature Square(double x, double y, double size)
+    {
+        Feature feature = new Feature();
+        feature.Geometry = new Polygon(new LinearRing(new[] { new Point(x, y), new Point(x + size, y), new Point(x + size, y + size), new Point(x, y + size), new Point(x, y) }));
+        return feature;
+    }
+
+    private static void Mouse(MapControl map, string name, System.Drawing.Point at)
+    {
+        typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+    }
+
+    private static System.Drawing.Point Screen(MapControl map, double x, double y)
+    {
+        PointF p = map.ToScreen(x, y);
+        return new System.Drawing.Point((int)Math.Round(p.X), (int)Math.Round(p.Y));
+    }
+
+    [Fact]
+    public void MapControlZoomsToTheLayerAndAPointClickSelectsTheFeatureUnderIt()
+    {
+        SelectableFeatureTable table = new SelectableFeatureTable();
+        Feature west = Square(1000, 2000, 100);
+        Feature east = Square(1400, 2100, 100);
+        table.Add(west);
+        table.Add(east);
+        VectorLayer layer = new VectorLayer("squares", table) { Selectable = true };
+        using (Form form = new Form { ClientSize = new Size(400, 300) })
+        {
+            MapControl map = new MapControl { Dock = DockStyle.Fill };
+            form.Controls.Add(map);
+            form.Show();
+            Application.DoEvents();
+            map.Layers.Add(layer);
+            map.ZoomToLayer(layer);
+            BoundingBox extent = map.Extent;
+            Assert.True(extent.XMin <= 1000 && extent.XMax >= 1500 && extent.YMin <= 2000 && extent.YMax >= 2200);
+            Assert.Equal(500, extent.Width, 6);
+            SelectionChangedEventArgs raised = null;
+            map.SelectionChanged += (s, e) => raised = e;
+            System.Drawing.Point inEast = Screen(map, 1450, 2150);
+            Mouse(map, "OnMouseDown", inEast);
+            Mouse(map, "OnMouseUp", inEast);
+            Assert.Equal(new[] { east }, map.SelectedFeatures);
+            Assert.False(raised.ControlSelection);
+            Assert.Equal(layer.Id, UIEngine.GetFeatureLayerId(raised.ExplicitlySelectedFeatures[0]));
+            Application.DoEvents();
+        }
+    }
+
+    [Fact]
+    public void A_dragged_rectangle_selects_only_in_selectable_visible_layers()
+    {
+        SelectableFeatureTable table = new SelectableFeatureTable();
+        Feature a = Square(0, 0, 10);
+        Feature b = Square(50, 0, 10);
+        table.Add(a);
+        table.Add(b);
+        SelectableFeatureTable lockedTable = new SelectableFeatureTable();
+        lockedTable.Add(Square(5, 5, 10));
+        using (Form form = new Form { ClientSize = new Size(400, 300) })
+        {
+            MapControl map = new MapControl { Dock = DockStyle.Fill };
+            form.Controls.Add(map);
+            form.Show();
+            map.Layers.Add(new VectorLayer("open", table) { Selectable = true });
+            map.Layers.Add(new VectorLayer("locked", lockedTable) { Selectable = false });
+            map.ZoomAll();
+            Mouse(map, "OnMouseDown", Screen(map, -1, 30));
+            Mouse(map, "OnMouseUp", Screen(map, 20, -1));
+            Assert.Equal(new[] { a }, map.SelectedFeatures);
+            map.InvertSelection();
+            Assert.Equal(new[] { b }, map.SelectedFeatures);
+        }
+    }
+
+    [Fact]
+    public void A_cancelled_visibility_change_keeps_the_layer_visible()
+    {
+        VectorLayer layer = new VectorLayer("l", Guid.NewGuid());
+        int changed = 0;
+        layer.VisibilityChanging += (s, e) => ((System.ComponentModel.CancelEventArgs)e).Cancel = true;
+        layer.VisibilityChanged += (s, e) => changed++;
+        layer.Visible = false;
+        Assert.True(layer.Visible);
+        Assert.Equal(0, changed);
+    }
+
+    [Fact]
+    public void The_layer_tree_lists_the_top_layer_first_and_its_check_boxes_show_and_hide_layers()
+    {
+        VectorLayer bottom = new VectorLayer("bottom", Guid.NewGuid()) { Priority = 1 };
+        VectorLayer top = new VectorLayer("top", Guid.NewGuid()) { Priority = 2 };
+        using (Form form = new Form())
+        {
+            MapControl map = new MapControl();
+            Zalnonor.DotNetMap.UI.Forms.LayerControl tree = new Zalnonor.DotNetMap.UI.Forms.LayerControl { Dock = DockStyle.Fill };
+            form.Controls.Add(tree);
+            form.Show();
+            map.Layers.Add(top);
+            map.Layers.Add(bottom);
+            tree.CurrentMapControl = map;
+            Assert.Equal(new[] { "top", "bottom" }, new[] { tree.Nodes[0].Text, tree.Nodes[1].Text });
+            bottom.Priority = 3;
+            Assert.Equal("bottom", tree.Nodes[0].Text);
+            tree.Nodes[1].Checked = false;
+            Assert.False(top.Visible);
+            tree.SelectedLayer = top;
+            Assert.Same(top, tree.SelectedLayer);
+        }
+    }
+
+    private sealed class TestTiles : TilesConnection
+    {
+        public override ReadOnlyCollection<FeatureSchema> GetSchemas()
+        {
+            return new List<FeatureSchema> { new FeatureSchema("s") }.AsReadOnly();
+        }
+
+        public override ReadOnlyCollection<FeatureClass> GetFeatureClasses(string schemaName)
+        {
+            return new List<FeatureClass>().AsReadOnly();
+        }
+
+        public override ReadOnlyCollection<Field> GetFeatureClassFields(string schemaName, string featureClassName)
+        {
+            return new List<Field>
+            {
+                new Field("TileLevel", DataType.String, 25, null, true, true),
+                new Field("TileX", DataType.String, 25, null, true, true),
+                new Field("TileY", DataType.String, 25, null, true, true),
+                new Field("TileHeight", DataType.Double, -1, 2 * 20037508.342789244 / 2, false, false)
+            }.AsReadOnly();
+        }
+
+        public override void SetQuadValues(Feature feature, int level, int x, int y)
+        {
+            feature.Properties["TileLevel"].Value = level;
+            feature.Properties["TileX"].Value = x;
+            feature.Properties["TileY"].Value = y;
+        }
+    }
+
+    [Fact]
+    public void A_tiles_layer_is_drawn_from_the_images_fetched_for_its_tiles()
+    {
+        int port = FreePort();
+        List<string> asked = new List<string>();
+        using (HttpListener listener = new HttpListener())
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Thread server = new Thread(() =>
+            {
+                while (asked.Count < 4)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    lock (asked)
+                    {
+                        asked.Add(context.Request.Url.AbsolutePath);
+                    }
+                    using (Bitmap tile = new Bitmap(256, 256))
+                    using (Graphics g = Graphics.FromImage(tile))
+                    {
+                        g.Clear(context.Request.Url.AbsolutePath == "/1/1/1.png" ? Color.Red : Color.Blue);
+                        tile.Save(context.Response.OutputStream, System.Drawing.Imaging.ImageFormat.Png);
+                    }
+                    context.Response.Close();
+                }
+            }) { IsBackground = true };
+            server.Start();
+            TilesLayer layer = new TilesLayer("tiles", new TestTiles(), "s", "Level01", false, Guid.NewGuid(), string.Empty)
+            {
+                ImageryUriPattern = "http://127.0.0.1:" + port + "/{{TileLevel}}/{{TileX}}/{{TileY}}.png",
+                ImageryWorldHeightField = "TileHeight"
+            };
+            layer.LoadData(null);
+            using (Form form = new Form { ClientSize = new Size(200, 200) })
+            {
+                MapControl map = new MapControl { Dock = DockStyle.Fill };
+                form.Controls.Add(map);
+                form.Show();
+                map.Layers.Add(layer);
+                map.ZoomToExtent(layer.BBox);
+                using (Bitmap shot = new Bitmap(200, 200))
+                {
+                    map.DrawToBitmap(shot, new Rectangle(0, 0, 200, 200));
+                    Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(150, 150).ToArgb());
+                    Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(50, 50).ToArgb());
+                }
+            }
+            asked.Sort();
+            Assert.Equal(new[] { "/1/0/0.png", "/1/0/1.png", "/1/1/0.png", "/1/1/1.png" }, asked);
+        }
     }
 }
