@@ -222,6 +222,10 @@ namespace DevComponents.DotNetBar
             return view;
         }
 
+        protected override void OnSubItemsChanged()
+        {
+        }
+
         private void FillDropDown(ToolStripMenuItem view)
         {
             view.DropDownItems.Clear();

@@ -24,7 +24,6 @@ namespace DevComponents.DotNetBar
             this.CanOverflow = false;
             this.Dock = DockStyle.None;
             this.AutoSize = true;
-            this.BackColor = Color.Transparent;
             this.RenderMode = ToolStripRenderMode.System;
             this.LayoutStyle = orientation == eOrientation.Vertical ? ToolStripLayoutStyle.VerticalStackWithOverflow : (multiLine ? ToolStripLayoutStyle.Flow : ToolStripLayoutStyle.HorizontalStackWithOverflow);
         }
@@ -44,6 +43,10 @@ namespace DevComponents.DotNetBar
             this.SuspendLayout();
             Fill(this.Items, this.source);
             this.ResumeLayout(true);
+            if (this.Dock == DockStyle.None)
+            {
+                this.Size = this.GetPreferredSize(Size.Empty);
+            }
             for (Control p = this.Parent; p != null; p = p.Parent)
             {
                 p.PerformLayout();

@@ -113,6 +113,7 @@ namespace DevComponents.DotNetBar
             if (this.view == null)
             {
                 this.view = this.CreateView();
+                this.OnSubItemsChanged();
             }
             this.Sync();
             return this.view;
@@ -211,12 +212,15 @@ namespace DevComponents.DotNetBar
         {
             ToolStripItem item = (this.SubItems.Count > 0 || this.Parent is ButtonItem) ? (ToolStripItem)new ToolStripMenuItem() : new ToolStripButton();
             item.Click += (s, e) => this.OnViewClick();
-            this.OnSubItemsChanged();
             return item;
         }
 
         protected virtual void OnViewClick()
         {
+            if (!this.Enabled)
+            {
+                return;
+            }
             if (this.AutoCheckOnClick)
             {
                 this.Checked = !this.Checked;
@@ -334,7 +338,6 @@ namespace DevComponents.DotNetBar
         {
             ButtonBase box = this.CheckBoxStyle == eCheckBoxStyle.RadioButton ? (ButtonBase)new RadioButton { AutoCheck = false } : new CheckBox { AutoCheck = false };
             box.AutoSize = true;
-            box.BackColor = Color.Transparent;
             box.Click += (s, e) =>
             {
                 this.Checked = this.CheckBoxStyle == eCheckBoxStyle.RadioButton || !this.Checked;
@@ -560,7 +563,6 @@ namespace DevComponents.DotNetBar
             ItemStrip strip = new ItemStrip(this.SubItems, this.LayoutOrientation, this.MultiLine);
             strip.MinimumSize = this.MinimumSize;
             strip.Padding = new Padding(this.BackgroundStyle.MarginLeft, 0, this.BackgroundStyle.MarginRight, 0);
-            strip.Rebuild();
             return new ToolStripControlHost(strip) { AutoSize = true };
         }
 
