@@ -22,7 +22,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     private const ConnectionState ClosedState = (ConnectionState)0;
 
-    private const ConnectionMode DefaultConnectionMode = (ConnectionMode)0;
+    private const Zalnonor.DotNetMap.Data.Providers.ConnectionMode DefaultConnectionMode = (Zalnonor.DotNetMap.Data.Providers.ConnectionMode)0;
 
     private const DataType TextDataType = (DataType)10;
 

@@ -11,7 +11,6 @@ using Zalnonor;
 using Zalnonor.Common;
 using Zalnonor.Common.UI.Forms;
 using Zalnonor.DotNetMap.Data.Features;
-using Zalnonor.DotNetMap.Data.Providers.Kml;
 using Zalnonor.SpatialManager.Common.UI.Dialogs;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.WinApp.Properties;
