@@ -66,6 +66,92 @@ public class DotNetMapDataTests
         Assert.Equal(0, points.Buffer(10, null, false, Geometry.BufferEndCapStyle.Round, Geometry.BufferJoinStyle.Round, 1).Count);
     }
 
+    private static FeatureTable Squares(params double[] boxes)
+    {
+        FieldList fields = new FieldList();
+        fields.Add(new Field("Kind", DataType.String, 10, null, false, true));
+        fields.Add(new Field("Pop", DataType.Int32, -1, 0, false, true));
+        FeatureTable table = new FeatureTable();
+        table.AddFieldList(fields);
+        for (int i = 0; i < boxes.Length; i += 4)
+        {
+            Feature feature = new Feature(fields);
+            feature.Properties["Kind"].Value = i < 8 ? "x" : "y";
+            feature.Properties["Pop"].Value = i + 1;
+            feature.Geometry = new BoundingBox(boxes[i], boxes[i + 1], boxes[i + 2], boxes[i + 3]).ToPolygon();
+            table.Add(feature, FieldProccessingMode.LoadedByReference);
+        }
+        return table;
+    }
+
+    private static double TotalArea(FeatureTable table)
+    {
+        return table.Sum(f => f.Geometry.ToNts().Area);
+    }
+
+    [Fact]
+    public void GisToolsComputeTheirGeometries()
+    {
+        FeatureTable squares = Squares(0, 0, 2, 2, 1, 1, 3, 3);
+        Assert.Equal(7, TotalArea(squares.Union()), 6);
+        Assert.Equal(8, TotalArea(squares.ConvexHull()), 6);
+        Assert.Equal(2, squares.Envelope().Count);
+        Assert.Equal(10, squares.VertexExtraction().Count);
+        Assert.Equal(8, squares.Segmentation().Count);
+        Assert.Equal(3, squares.Polygonize().Count);
+        Assert.Equal(new[] { 1.0, 2.0 }, squares.Centroids().Select(f => ((Point)f.Geometry).X));
+
+        FeatureTable corners = PointTable(0, 0, 4, 0, 4, 4, 0, 4);
+        Assert.Equal(2, corners.Triangulate(false).Count);
+        Assert.Equal(16, TotalArea(corners.PointsToPolyline(null, true, true)), 6);
+        // Nearest-point order goes round the square instead of across it as the table order does.
+        FeatureTable crossed = PointTable(0, 0, 4, 4, 0, 4, 4, 0);
+        Assert.Equal(12, Assert.Single(crossed.PointsToPolyline(null, false, false)).Geometry.ToNts().Length, 6);
+        Assert.True(crossed.PointsToPolyline(null, true, false)[0].Geometry.ToNts().Length > 15);
+
+        FeatureTable lines = new FeatureTable();
+        foreach (double[] c in new[] { new double[] { 0, 0, 1, 0 }, new double[] { 1, 0, 2, 1 }, new double[] { 5, 5, 6, 5 } })
+        {
+            lines.Add(new Feature { Geometry = new LineString(new[] { new Point(c[0], c[1]), new Point(c[2], c[3]) }) });
+        }
+        Assert.Equal(2, lines.AggregateLine(false).Count);
+        Assert.Single(lines.AggregateLine(true));
+
+        FeatureTable zigzag = new FeatureTable();
+        zigzag.Add(new Feature { Geometry = new LineString(new[] { new Point(0, 0), new Point(1, 0.01), new Point(2, 0), new Point(3, 0.01), new Point(4, 0) }) });
+        Assert.Equal(2, ((LineString)zigzag.Simplify(0.1)[0].Geometry).Points.Count);
+    }
+
+    [Fact]
+    public void OverlayDissolveAndSeparateGroupTheFeatures()
+    {
+        FeatureTable a = Squares(0, 0, 2, 2);
+        FeatureTable b = Squares(1, 1, 3, 3);
+        b[0].Properties["Kind"].Value = "b";
+        FeatureTable intersection = a.Overlay(b, OverlayMode.Intersection);
+        Assert.Equal(1, TotalArea(intersection), 6);
+        Assert.Equal("x", intersection[0].Properties["Kind"].Value);
+        Assert.Equal(3, TotalArea(a.Overlay(b, OverlayMode.Difference)), 6);
+        Assert.Equal(6, TotalArea(a.Overlay(b, OverlayMode.SymmetricDifference)), 6);
+        Assert.Equal(3, a.Overlay(b, OverlayMode.Union).Count);
+
+        // Two touching "x" squares and one "y" far away.
+        FeatureTable kinds = Squares(0, 0, 1, 1, 1, 0, 2, 1, 10, 10, 11, 11);
+        FeatureTable dissolved = kinds.Dissolve("Kind", string.Empty, new List<string> { "Pop" }.AsReadOnly(), true);
+        Assert.Equal(2, dissolved.Count);
+        Assert.Equal(GeometryTypeEnum.Polygon, dissolved[0].Geometry.GeometryType);
+        Assert.Equal(6, dissolved[0].Properties["Pop"].Value);
+        Assert.Single(kinds.Dissolve(null, string.Empty, null, true));
+        Assert.Equal(2, kinds.Dissolve(null, string.Empty, null, false).Count);
+
+        kinds[2].Properties["Kind"].Value = string.Empty;
+        SortedDictionary<string, FeatureTable> byKind = kinds.SeparateByFieldValue("Kind", string.Empty, new List<string>().AsReadOnly(), "(empty)", "(undefined)");
+        Assert.Equal(new[] { "(empty)", "x" }, byKind.Keys);
+        Assert.Equal(2, byKind["x"].Count);
+        Assert.Single(kinds.SeparateByFieldValue("Kind", string.Empty, new List<string> { "x" }.AsReadOnly(), "(empty)", "(undefined)"));
+        Assert.Equal(3, kinds.SeparateByGeometryType(new List<string> { "Polygon" }.AsReadOnly())["Polygon"].Count);
+    }
+
     [Fact]
     public void VoronoiDiagramOfFourPointsGivesFourCellsAroundThem()
     {
