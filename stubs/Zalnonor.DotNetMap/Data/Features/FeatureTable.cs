@@ -159,7 +159,11 @@ namespace Zalnonor.DotNetMap.Data.Features
                     this.CompleteProperties(feature);
                     break;
             }
-            feature.Table = this;
+            // A feature only referenced (a selection, a split) keeps the table it belongs to.
+            if (mode != FieldProccessingMode.LoadedByReference || feature.Table == null)
+            {
+                feature.Table = this;
+            }
             this.features.Add(feature);
             this.ChangesCount++;
         }
@@ -488,6 +492,10 @@ namespace Zalnonor.DotNetMap.Data.Features
             selectable.AddFieldList(table.Fields);
             selectable.Srid = table.Srid;
             selectable.Load(table.AsFeatureCol(), FieldProccessingMode.LoadedByReference);
+            foreach (Feature feature in selectable)
+            {
+                feature.Table = selectable;
+            }
             selectable.ChangesCount = 0;
             return selectable;
         }
