@@ -140,14 +140,15 @@ public class SettingsTests : IDisposable
         task.Target.ConnectionString = target;
         TaskCollection tasks = new TaskCollection();
         tasks.Add(task);
-        tasks.SaveToFile(this.root, Constants.TasksXmlFile, true);
-        TaskCollection loaded = new TaskCollection();
-        loaded.LoadFromFile(this.root, Constants.TasksXmlFile, null, null);
+        tasks.SaveToFile(LoadSettings().UserFolder, Constants.TasksXmlFile, true);
 
-        TaskRunner runner = new TaskRunner(new Manager(), loaded.FilterByName("copy")[0]);
+        // The saved tasks run without a window in the professional edition.
+        LicenseGuard.TestEdition = EditionEnum.Pro;
+        ConsoleTaskRunner runner = new ConsoleTaskRunner();
+        runner.LoadApp();
         string processed = null;
-        runner.StepEnded += (sender, e) => processed = e.Message;
-        Assert.True(runner.ExternalExecute());
+        runner.TaskEndExecuting += (sender, e) => processed = e.Message;
+        Assert.Equal(1, runner.RunTasks("copy"));
         Assert.Equal("2", processed);
         Feature[] copied = EsriShapefile.ReadAllFeatures(target);
         Assert.Equal(3, copied.Length);
