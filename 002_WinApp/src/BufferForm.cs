@@ -89,7 +89,7 @@ public sealed class BufferForm : Form
         FeatureTable ft;
         // For the current-selection source, fields come from a table built from the selection, not
         // from a named layer.
-        if (this.sourceLayerCtrl1.SourceLayerOption == FieldSelector2.FeatureSource.ResultSetLayer)
+        if (this.sourceLayerCtrl1.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
         {
             ft = this.ownerMapForm.CreateSelectedTable();
             this.bufferOptionsCtrl1.Fields = ft.Fields;

@@ -38,7 +38,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
 
       // The picker calls back whenever the chosen source changes, so the custom options can
       // refresh their field list.
-      this.m_sourcePickerControl.SetSelectedSourceHandler(new System.EventHandler<System.EventArgs>(OnSetToolInputFeatureLayer));
+      this.m_sourcePickerControl.QueryChanged += new System.EventHandler<System.EventArgs>(OnSetToolInputFeatureLayer);
 
       // The preview is bound to the requested operation once, at construction. Later calls do not
       // change it.
@@ -106,7 +106,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <param name="selectedLayers">The selected layers.</param>
    public void SetLayers(System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Map.Layers.FeatureLayer> selectedLayers)
    {
-       this.m_sourcePickerControl.RefreshLayers(selectedLayers);
+       this.m_sourcePickerControl.SetSourceLayers(selectedLayers);
    }
 
    /// <summary>
@@ -115,7 +115,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <returns>Returns the FeatureSource.</returns>
    public FieldSelector2.FeatureSource GetSelectionMode()
    {
-       return m_sourcePickerControl.GetLayerSourceType();
+       return m_sourcePickerControl.SourceLayerOption;
    }
    /// <summary>
    /// Returns the Feature Source Name
@@ -123,7 +123,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <returns>Returns the Feature Source Name</returns>
    public string GetSelectedFieldName()
    {
-       return m_sourcePickerControl.GetSourceName();
+       return m_sourcePickerControl.SelectedLayerName;
    }
 
    /// <summary>
@@ -132,7 +132,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <param name="isDatasource">The isDatasource.</param>
    public void SetAutoSelect(bool isDatasource)
    {
-       this.m_sourcePickerControl.IsDataSource(isDatasource);
+       this.m_sourcePickerControl.EnableDistanceSelectionOption(isDatasource);
    }
 
    #endregion
@@ -154,14 +154,14 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
            Zalnonor.DotNetMap.Data.Features.FeatureTable ft;
            // For the active layer, the fields come from a table built from the workspace's current
            // selection.
-           if (this.m_sourcePickerControl.GetLayerSourceType() == FieldSelector2.FeatureSource.ActiveLayer)
+           if (this.m_sourcePickerControl.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
            {
                ft = m_workspace.CreateSelectedTable();
                this.m_featureToolOptionsControl.SetFields = ft.Fields;
            }
            else
            {
-               string sourceName = this.m_sourcePickerControl.GetSourceName();
+               string sourceName = this.m_sourcePickerControl.SelectedLayerName;
                // An empty source name leaves the previously set fields unchanged.
                if (!string.IsNullOrEmpty(sourceName))
                {
