@@ -32,6 +32,7 @@ namespace Zalnonor.DotNetMap.UI
         private Point? dragStart;
         private Point dragNow;
         private Point? clickAnchor;
+        private Size? renderSize;
 
         public MapControl()
         {
@@ -117,11 +118,17 @@ namespace Zalnonor.DotNetMap.UI
         {
             get
             {
-                double halfWidth = this.unitsPerPixel * Math.Max(1, this.ClientSize.Width) / 2;
-                double halfHeight = this.unitsPerPixel * Math.Max(1, this.ClientSize.Height) / 2;
+                double halfWidth = this.unitsPerPixel * Math.Max(1, this.ViewSize.Width) / 2;
+                double halfHeight = this.unitsPerPixel * Math.Max(1, this.ViewSize.Height) / 2;
                 return new BoundingBox(this.centerX - halfWidth, this.centerY - halfHeight, this.centerX + halfWidth, this.centerY + halfHeight);
             }
             set { this.ZoomToExtent(value); }
+        }
+
+        /// <summary>The size drawn to: the control's, or the one Render is given.</summary>
+        private Size ViewSize
+        {
+            get { return this.renderSize ?? this.ClientSize; }
         }
 
         public ReadOnlyCollection<Feature> SelectedFeatures
@@ -183,13 +190,13 @@ namespace Zalnonor.DotNetMap.UI
 
         public void ToMap(System.Drawing.Point screen, out double x, out double y)
         {
-            x = this.centerX + (screen.X - this.ClientSize.Width / 2.0) * this.unitsPerPixel;
-            y = this.centerY - (screen.Y - this.ClientSize.Height / 2.0) * this.unitsPerPixel;
+            x = this.centerX + (screen.X - this.ViewSize.Width / 2.0) * this.unitsPerPixel;
+            y = this.centerY - (screen.Y - this.ViewSize.Height / 2.0) * this.unitsPerPixel;
         }
 
         public PointF ToScreen(double x, double y)
         {
-            return new PointF((float)((x - this.centerX) / this.unitsPerPixel + this.ClientSize.Width / 2.0), (float)((this.centerY - y) / this.unitsPerPixel + this.ClientSize.Height / 2.0));
+            return new PointF((float)((x - this.centerX) / this.unitsPerPixel + this.ViewSize.Width / 2.0), (float)((this.centerY - y) / this.unitsPerPixel + this.ViewSize.Height / 2.0));
         }
 
         private void SetView(double x, double y, double resolution)
@@ -391,10 +398,43 @@ namespace Zalnonor.DotNetMap.UI
             this.ZoomAt(e.Location, e.Delta > 0 ? 1.25 : 0.8);
         }
 
+        /// <summary>Draws the map, as the control shows it, so that the extent fits the size (for printing).</summary>
+        public void Render(Graphics g, Size size, BoundingBox extent)
+        {
+            double x = this.centerX, y = this.centerY, resolution = this.unitsPerPixel;
+            this.renderSize = size;
+            this.centerX = (extent.XMin + extent.XMax) / 2;
+            this.centerY = (extent.YMin + extent.YMax) / 2;
+            this.unitsPerPixel = Math.Max(extent.Width / Math.Max(1, size.Width), extent.Height / Math.Max(1, size.Height));
+            try
+            {
+                this.DrawLayers(g);
+            }
+            finally
+            {
+                this.centerX = x;
+                this.centerY = y;
+                this.unitsPerPixel = resolution;
+                this.renderSize = null;
+            }
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Graphics g = e.Graphics;
+            this.DrawLayers(e.Graphics);
+            Point? corner = this.dragStart ?? this.clickAnchor;
+            if (corner.HasValue && this.mode != MapControlModes.Pan)
+            {
+                using (Pen band = new Pen(Color.Black) { DashStyle = DashStyle.Dash })
+                {
+                    e.Graphics.DrawRectangle(band, Math.Min(corner.Value.X, this.dragNow.X), Math.Min(corner.Value.Y, this.dragNow.Y), Math.Abs(this.dragNow.X - corner.Value.X), Math.Abs(this.dragNow.Y - corner.Value.Y));
+                }
+            }
+        }
+
+        private void DrawLayers(Graphics g)
+        {
             g.SmoothingMode = SmoothingMode.AntiAlias;
             BoundingBox extent = this.Extent;
             Nts.Geometry view = Geometry.Factory.ToGeometry(new Nts.Envelope(extent.XMin, extent.XMax, extent.YMin, extent.YMax));
@@ -444,14 +484,6 @@ namespace Zalnonor.DotNetMap.UI
                         Nts.Geometry geometry = feature.Geometry.ToNts();
                         this.Draw(g, layer == null ? geometry : layer.ToRender(geometry), highlightFill, highlight, highlight, 9);
                     }
-                }
-            }
-            System.Drawing.Point? corner = this.dragStart ?? this.clickAnchor;
-            if (corner.HasValue && this.mode != MapControlModes.Pan)
-            {
-                using (Pen band = new Pen(Color.Black) { DashStyle = DashStyle.Dash })
-                {
-                    g.DrawRectangle(band, Math.Min(corner.Value.X, this.dragNow.X), Math.Min(corner.Value.Y, this.dragNow.Y), Math.Abs(this.dragNow.X - corner.Value.X), Math.Abs(this.dragNow.Y - corner.Value.Y));
                 }
             }
         }
