@@ -306,7 +306,13 @@ namespace DevComponents.DotNetBar
                 {
                     this.extent = this.Width;
                 }
-                int want = shown.Count > 0 ? this.extent : 0;
+                int want = 0;
+                foreach (Control c in shown)
+                {
+                    // A bar with no size of its own (a toolbar) takes the size its items need.
+                    Size preferred = c.GetPreferredSize(Size.Empty);
+                    want = Math.Max(want, this.extent > 0 ? this.extent : this.Horizontal ? preferred.Height : preferred.Width);
+                }
                 if (this.Horizontal && this.Height != want)
                 {
                     this.Height = want;
@@ -353,6 +359,11 @@ namespace DevComponents.DotNetBar
         }
 
         public Image Image { get { return this.image; } set { this.image = value; this.Sync(); } }
+
+        public override bool Focus()
+        {
+            return this.control?.Focus() ?? false;
+        }
 
         protected override void Sync()
         {
@@ -603,6 +614,17 @@ namespace DevComponents.DotNetBar
         {
             base.OnTextChanged(e);
             this.RecalcLayout();
+        }
+
+        protected override void OnContextMenuStripChanged(EventArgs e)
+        {
+            base.OnContextMenuStripChanged(e);
+            this.tabStrip.ContextMenuStrip = this.ContextMenuStrip;
+        }
+
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            return this.strip != null ? this.strip.GetPreferredSize(proposedSize) : base.GetPreferredSize(proposedSize);
         }
 
         protected override void OnCreateControl()

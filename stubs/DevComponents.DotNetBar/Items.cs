@@ -103,7 +103,7 @@ namespace DevComponents.DotNetBar
             this.Click?.Invoke(this, EventArgs.Empty);
         }
 
-        public bool Focus()
+        public virtual bool Focus()
         {
             return this.view?.Owner?.Focus() ?? false;
         }
