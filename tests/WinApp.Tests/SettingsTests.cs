@@ -97,6 +97,11 @@ public class SettingsTests : IDisposable
         Task read = Assert.Single(loaded.Tasks);
         Assert.Equal("copy", read.Name);
         Assert.Equal(Path.Combine(this.root, "points.shp"), read.Source.GetConnectionString());
+
+        // Loaded without its shortcut, the task can't reach its source and doesn't run.
+        AppControl withoutShortcuts = CreateAppControl();
+        withoutShortcuts.LoadTasks();
+        Assert.False(new TaskRunner(withoutShortcuts.CnnManager, withoutShortcuts.Tasks[0]).ExternalExecute());
     }
 
     [Fact]
