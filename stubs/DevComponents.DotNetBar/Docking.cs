@@ -554,10 +554,6 @@ namespace DevComponents.DotNetBar
             {
                 this.Controls.Add(item.Control);
             }
-            if (this.selected == null && item.Visible)
-            {
-                this.selected = item;
-            }
             this.RecalcLayout();
         }
 
@@ -630,6 +626,14 @@ namespace DevComponents.DotNetBar
         protected override void OnCreateControl()
         {
             base.OnCreateControl();
+            // A bar first shown with no tab selected shows its first visible tab.
+            for (int i = 0; i < this.Items.Count && this.selected == null; i++)
+            {
+                if (this.Items[i] is DockContainerItem dock && dock.Visible)
+                {
+                    this.selected = dock;
+                }
+            }
             this.RecalcLayout();
         }
 
