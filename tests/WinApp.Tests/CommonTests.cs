@@ -6,9 +6,11 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalnonor.Common;
 using Zalnonor.Common.Objects;
+using Zalnonor.Common.UI.Dialogs;
 
 public class CommonTests
 {
@@ -130,5 +132,57 @@ public class CommonTests
             "added 0 a", "added 1 b", "replaced 0 a>c", "renamed 1 b>d", "edited c",
             "removed 1 b", "added 1 e", "removed 1 e", "removed 0 c",
         }, events);
+    }
+
+    [Fact]
+    public void MessageBoxAnswersYesForItsFirstButtonText()
+    {
+        List<string> texts = new List<string>();
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+        timer.Tick += delegate
+        {
+            foreach (Form form in new List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
+            {
+                Button first = null;
+                foreach (Control c in form.Controls[0].Controls)
+                {
+                    foreach (Control b in c.Controls)
+                    {
+                        texts.Add(b.Text);
+                        first = b.Text == "#stop" ? (Button)b : first;
+                    }
+                }
+                if (first != null)
+                {
+                    timer.Stop();
+                    first.PerformClick();
+                }
+            }
+        };
+        timer.Start();
+        OcDialogResult result = OcMessageBox.Show(null, "#message", "#title", OcMessageBoxButtons.YesNo, OcMessageBoxIcon.Question, "#stop", "#resume");
+        timer.Dispose();
+        Assert.Equal(OcDialogResult.Yes, result);
+        Assert.Contains("#resume", texts);
+    }
+
+    [Fact]
+    public void ExceptionReportHoldsTheChainAndIsWrittenToAFile()
+    {
+        Exception error;
+        try
+        {
+            throw new AppException("#source", new InvalidOperationException("#inner"));
+        }
+        catch (AppException e)
+        {
+            error = e;
+        }
+        string folder = Path.Combine(Utils.GetUserFolderForAssembly(Assembly.GetExecutingAssembly()), "ExceptionReports");
+        int before = Directory.Exists(folder) ? Directory.GetFiles(folder).Length : 0;
+        string report = Utils.CreateExceptionReport(Assembly.GetExecutingAssembly(), error);
+        Assert.Contains(typeof(InvalidOperationException).FullName + ": #inner", report);
+        Assert.Contains(nameof(ExceptionReportHoldsTheChainAndIsWrittenToAFile), report);
+        Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
     }
 }
