@@ -568,7 +568,11 @@ namespace DevComponents.DotNetBar
 
         protected override void OnSubItemsChanged()
         {
-            ((this.view as ToolStripControlHost)?.Control as ItemStrip)?.Rebuild();
+            if (this.view is ToolStripControlHost host)
+            {
+                ((ItemStrip)host.Control).Rebuild();
+                host.Size = host.Control.Size;
+            }
         }
     }
 
