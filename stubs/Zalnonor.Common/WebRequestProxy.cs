@@ -25,30 +25,35 @@ namespace Zalnonor.Common
 
         public static bool ProxyWindowsAuthentication { get; set; }
 
-        /// <summary>The address that <see cref="ValidateConnection"/> asks to know whether the web is reachable.</summary>
+        /// <summary>
+        /// An absolute http(s) address asked once before the first request, to know whether the web is
+        /// reachable; requests fail at once while it is not. Anything else disables the check.
+        /// </summary>
         public static string TestUrl { get; set; }
 
-        /// <summary>Forgets the result of the last connection check, so the next one asks again.</summary>
+        /// <summary>Forgets the result of the last connection check, so the next request asks again.</summary>
         public static void ResetValidateConnection()
         {
             connectionValid = null;
         }
 
-        /// <summary>
-        /// Whether <see cref="TestUrl"/> answers through the proxy; asked once until reset.
-        /// </summary>
-        public static bool ValidateConnection()
+        private static bool ValidateConnection()
         {
+            Uri testUri;
+            if (!Uri.TryCreate(TestUrl, UriKind.Absolute, out testUri) || (testUri.Scheme != Uri.UriSchemeHttp && testUri.Scheme != Uri.UriSchemeHttps))
+            {
+                return true;
+            }
             if (connectionValid == null)
             {
                 try
                 {
-                    using (WebResponse response = CreateRequest(new Uri(TestUrl)).GetResponse())
+                    using (Create(testUri).GetResponse())
                     {
                         connectionValid = true;
                     }
                 }
-                catch (Exception e) when (e is WebException || e is UriFormatException || e is ArgumentNullException || e is NotSupportedException)
+                catch (WebException)
                 {
                     connectionValid = false;
                 }
@@ -77,8 +82,20 @@ namespace Zalnonor.Common
             return proxy;
         }
 
-        /// <summary>An HTTP request for the address that goes through the proxy.</summary>
+        /// <summary>
+        /// An HTTP request for the address that goes through the proxy; a failed connection check
+        /// throws a <see cref="WebException"/> instead.
+        /// </summary>
         public static HttpWebRequest CreateRequest(Uri uri)
+        {
+            if (!ValidateConnection())
+            {
+                throw new WebException(TestUrl, WebExceptionStatus.ConnectFailure);
+            }
+            return Create(uri);
+        }
+
+        private static HttpWebRequest Create(Uri uri)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
             request.Proxy = GetProxy();

@@ -185,4 +185,46 @@ public class CommonTests
         Assert.Contains(nameof(ExceptionReportHoldsTheChainAndIsWrittenToAFile), report);
         Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
     }
+
+    [Fact]
+    public void RequestsFailAtOnceWhileTheTestUrlIsUnreachableUntilReset()
+    {
+        int port = FreePort();
+        using (HttpListener listener = new HttpListener())
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            int asked = 0;
+            Thread server = new Thread(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    asked++;
+                    context.Response.OutputStream.Write(new byte[] { 0x31 }, 0, 1);
+                    context.Response.Close();
+                }
+            });
+            server.Start();
+            try
+            {
+                WebRequestProxy.TestUrl = "http://127.0.0.1:" + FreePort() + "/test";
+                WebRequestProxy.ResetValidateConnection();
+                Uri data = new Uri("http://127.0.0.1:" + port + "/data");
+                Assert.Throws<WebException>(() => WebRequestProxy.DownloadString(data));
+                Assert.Throws<WebException>(() => WebRequestProxy.DownloadString(data));
+                Assert.Equal(0, asked);
+                WebRequestProxy.TestUrl = "http://127.0.0.1:" + port + "/test";
+                WebRequestProxy.ResetValidateConnection();
+                Assert.Equal("1", WebRequestProxy.DownloadString(data));
+                server.Join(5000);
+                Assert.Equal(2, asked);
+            }
+            finally
+            {
+                WebRequestProxy.TestUrl = null;
+                WebRequestProxy.ResetValidateConnection();
+            }
+        }
+    }
 }
