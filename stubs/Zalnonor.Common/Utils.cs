@@ -20,18 +20,54 @@ namespace Zalnonor.Common
 
         /// <summary>
         /// Number of running processes of this program, this one included (1 for a first instance).
+        /// Where a runtime host starts the program (Mono), a process counts when an argument of
+        /// its command line is the program's file; elsewhere, by process name.
         /// </summary>
         public static int GetInstanceIndex()
         {
+            Assembly entry = Assembly.GetEntryAssembly();
+            if (entry != null && Directory.Exists("/proc"))
+            {
+                string program = Path.GetFileName(entry.Location);
+                int running = 0;
+                foreach (string processFolder in Directory.GetDirectories("/proc"))
+                {
+                    int id;
+                    if (!int.TryParse(Path.GetFileName(processFolder), NumberStyles.None, CultureInfo.InvariantCulture, out id))
+                    {
+                        continue;
+                    }
+                    try
+                    {
+                        foreach (string argument in File.ReadAllText(Path.Combine(processFolder, "cmdline")).Split('\0'))
+                        {
+                            if (argument.Length != 0 && Path.GetFileName(argument) == program)
+                            {
+                                running++;
+                                break;
+                            }
+                        }
+                    }
+                    catch (IOException)
+                    {
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                }
+                return Math.Max(running, 1);
+            }
             using (Process current = Process.GetCurrentProcess())
             {
                 Process[] processes = Process.GetProcessesByName(current.ProcessName);
-                int count = processes.Length;
                 foreach (Process p in processes)
                 {
                     p.Dispose();
                 }
-                return Math.Max(count, 1);
+                return Math.Max(processes.Length, 1);
             }
         }
 
