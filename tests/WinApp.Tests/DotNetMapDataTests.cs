@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 using Zalnonor.DotNetMap.CS;
 using Zalnonor.DotNetMap.CS.CoordinateOperations;
@@ -10,6 +12,9 @@ using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Filters;
 using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
 using Zalnonor.DotNetMap.Geometries;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.WinApp.Base.UI.Forms;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
 
 public class DotNetMapDataTests
@@ -185,6 +190,89 @@ public class DotNetMapDataTests
         Assert.Equal(2, layer.Select(SpatialOperatorBuilder.GetSpatialFilter(SpatialOperation.Within, selection), false, false).Count);
         Assert.Equal(0, layer.Select(SpatialOperatorBuilder.GetSpatialFilter(SpatialOperation.Contains, selection), false, false).Count);
         Assert.Equal("p2", layer.Select(SpatialOperatorBuilder.GetSpatialFilter(SpatialOperation.Disjoint, selection), false, false)[0].Properties["Name"].Value);
+    }
+
+    private static T Member<T>(object form, string name)
+    {
+        return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+    }
+
+    [Fact]
+    public void SpatialSelectionFormSelectsTheLayerFeaturesThatIntersect()
+    {
+        VectorLayer layer = new VectorLayer("Towns", SelectableFeatureTable.GetAsSelectableFeatureTable(PointTable(1, 1, 5, 5, 20, 20)));
+        FeatureTable areas = Squares(0, 0, 2, 2, 4, 4, 6, 6);
+        LicenseGuard.TestEdition = EditionEnum.Pro;
+        try
+        {
+            using (SpatialSelectionForm form = new SpatialSelectionForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
+            {
+                form.AddFeaturesRequested((s, e) => e.SetSelected(areas.AsFeatureCol()));
+                SelectionCalculatedEventArgs selection = null;
+                form.AddSelectionCalculated((s, e) => selection = e);
+                form.Show();
+                Application.DoEvents();
+                Member<Button>(form, "btnOk").PerformClick();
+                Assert.Equal(new[] { "p0", "p1" }, selection.Features.Select(f => (string)f.Properties["Name"].Value));
+                Assert.Same(layer, selection.Layer);
+            }
+        }
+        finally
+        {
+            LicenseGuard.TestEdition = null;
+        }
+    }
+
+    [Fact]
+    public void FindReplaceFormReplacesAllAndReportsValuesOfTheWrongType()
+    {
+        FeatureTable table = PointTable(0, 0, 1, 1, 2, 2);
+        table[2].Properties["Name"].Value = "other";
+        VectorLayer layer = new VectorLayer("Towns", SelectableFeatureTable.GetAsSelectableFeatureTable(table));
+        List<FeatureTablePropertyValidationCol> reports = new List<FeatureTablePropertyValidationCol>();
+        Timer closer = new Timer { Interval = 50 };
+        closer.Tick += (s, e) =>
+        {
+            foreach (ValidationResults results in Application.OpenForms.OfType<ValidationResults>().ToList())
+            {
+                reports.Add(Member<FeatureTablePropertyValidationCol>(results, "validationList"));
+                results.Close();
+            }
+        };
+        LicenseGuard.TestEdition = EditionEnum.Pro;
+        try
+        {
+            FindReplaceForm form = new FindReplaceForm(layer, new List<FeatureLayer> { layer }.AsReadOnly());
+            form.AddFieldsRequestedHandler(new EventHandler<FieldsRequestEventArgs>((s, e) => e.SetFields(e.Layer.FeatureTable.Fields.Select(f => f.Name).ToList().AsReadOnly())));
+            form.Show();
+            Application.DoEvents();
+            closer.Start();
+            Member<TextBox>(form, "txtOldValue").Text = "p";
+            Member<TextBox>(form, "txtNewValue").Text = "q";
+            Member<Button>(form, "btnReplaceAll").PerformClick();
+            Assert.Equal(new[] { "q0", "q1", "other" }, table.Select(f => (string)f.Properties["Name"].Value));
+            Assert.False(reports[0].HasValidationErrors());
+
+            // A text in the number field: reported, nothing written, and the dialog comes back.
+            form = new FindReplaceForm(layer, new List<FeatureLayer> { layer }.AsReadOnly());
+            form.AddFieldsRequestedHandler(new EventHandler<FieldsRequestEventArgs>((s, e) => e.SetFields(e.Layer.FeatureTable.Fields.Select(f => f.Name).ToList().AsReadOnly())));
+            form.Show();
+            Application.DoEvents();
+            ComboBox fields = Member<ComboBox>(form, "fieldsCombobox");
+            fields.SelectedItem = table.Fields.GetFieldByName("Radius");
+            Member<TextBox>(form, "txtOldValue").Text = "5";
+            Member<TextBox>(form, "txtNewValue").Text = "x";
+            Member<Button>(form, "btnReplaceAll").PerformClick();
+            Assert.True(reports[1].HasValidationErrors());
+            Assert.Equal(5.0, table[0].Properties["Radius"].Value);
+            Assert.True(form.Visible);
+            form.Close();
+        }
+        finally
+        {
+            closer.Dispose();
+            LicenseGuard.TestEdition = null;
+        }
     }
 
     [Fact]
