@@ -368,6 +368,7 @@ namespace DevComponents.DotNetBar
     public class ComboBoxItem : BaseItem
     {
         private int selectedIndex = -1;
+        private bool filling;
 
         public ComboBoxItem()
         {
@@ -404,7 +405,13 @@ namespace DevComponents.DotNetBar
         protected override ToolStripItem CreateView()
         {
             ToolStripComboBox combo = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-            combo.SelectedIndexChanged += (s, e) => this.SelectedIndex = combo.SelectedIndex;
+            combo.SelectedIndexChanged += (s, e) =>
+            {
+                if (!this.filling)
+                {
+                    this.SelectedIndex = combo.SelectedIndex;
+                }
+            };
             this.view = combo;
             this.FillView();
             return combo;
@@ -414,11 +421,13 @@ namespace DevComponents.DotNetBar
         {
             if (this.view is ToolStripComboBox combo)
             {
+                this.filling = true;
                 combo.Items.Clear();
                 foreach (object item in this.Items)
                 {
                     combo.Items.Add(item);
                 }
+                this.filling = false;
                 this.Sync();
             }
         }
