@@ -15,6 +15,7 @@ using Zalnonor.DotNetMap.UI.DataSources;
 using Zalnonor.SpatialManager.DataSources;
 using Zalnonor.DotNetMap.Data;
 using Zalnonor.DotNetMap.Data.Providers;
+using ConnectionMode = Zalnonor.SpatialManager.Common.ConnectionMode;
 
 /// <summary>
 /// Describes where the data of a layer is stored.

@@ -12,6 +12,9 @@ using Zalnonor.Common;
 using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.Data.Providers.Utils;
+using Zalnonor.DotNetMap.Map.Layers;
+using ConnectionReferenceTypes = Zalnonor.SpatialManager.Common.ConnectionReferenceTypes;
+using Zalnonor.SpatialManager.Common.Utils;
 using Nts = NetTopologySuite.Geometries;
 using Feature = Zalnonor.DotNetMap.Data.Features.Feature;
 using OsmConnection = Zalnonor.DotNetMap.Data.Providers.OsmTiles.Connection;
@@ -30,7 +33,7 @@ public class ProvidersTests
     }
 
     [Fact]
-    public void AShapefileIsOpenedThroughTheManagerReadAndSavedBack()
+    public void AShapefileIsOpenedAsALayerThroughTheManagerAndSavedBack()
     {
         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
@@ -41,34 +44,40 @@ public class ProvidersTests
             new NetTopologySuite.Features.Feature(factory.CreatePoint(new Nts.Coordinate(1, 2)), new AttributesTable { { "NAME", "Avila" }, { "POP", 58000 } }),
             new NetTopologySuite.Features.Feature(factory.CreatePoint(new Nts.Coordinate(3, 4)), new AttributesTable { { "NAME", "Soria" }, { "POP", 39000 } })
         }, path);
-
-        Manager manager = new Manager();
-        Connection connection = manager.CreateConnection(new FileAdapter(path), ConnectionMode.ReadWrite);
-        Assert.Equal(path, ((FileConnection)connection).ConnectionFileName);
-        connection.Open();
-        Assert.Equal("towns", connection.Schemas[0].FeatureClasses[0].Name);
-        Assert.Equal(new[] { "NAME", "POP" }, connection.GetFeatureClassFields("towns", "towns").Select(f => f.Name));
-        FeatureTable table = Fill(connection);
-        Assert.Equal(2, table.Count);
-        Assert.Equal("Soria", table[1].Properties["NAME"].Value);
-        Assert.Equal(39000, Convert.ToInt32(table[1].Properties["POP"].Value));
-        Assert.Equal(3.0, ((Point)table[1].Geometry).ToNts().Coordinate.X);
-
-        table[1].Properties["NAME"].Value = "Segovia";
-        table[1].Geometry = new Point(5, 6);
-        connection.CreateFeatureTableAdapter("towns", "towns").Update(table);
-        connection.Close();
-
-        // Opened again from its connection string, as a saved layer is.
-        using (Connection again = manager.CreateConnection(connection.ConnectionString, ConnectionMode.ReadOnly))
+        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
+        try
         {
-            again.Open();
-            FeatureTable read = Fill(again);
-            Assert.Equal(new[] { "Avila", "Segovia" }, read.Select(f => (string)f.Properties["NAME"].Value));
-            Assert.Equal(6.0, read[1].Geometry.ToNts().Coordinate.Y);
-            Assert.Equal(58000, Convert.ToInt32(read[0].Properties["POP"].Value));
+            Manager manager = new Manager();
+            Connection connection = manager.CreateConnection(new FileAdapter(path), ConnectionMode.ReadWrite);
+            Assert.Equal(path, ((FileConnection)connection).ConnectionFileName);
+            ConnectedLayer layer = new ConnectedLayer(null, "towns", ConnectionReferenceTypes.FilePath, Guid.Empty, connection, "towns", "towns", Guid.Empty);
+            Assert.True(layer.LoadLayer(null, false, null, 0, 0));
+            FeatureTable table = layer.GetLayer().FeatureTable;
+            Assert.Equal(new[] { "NAME", "POP" }, table.Fields.Select(f => f.Name));
+            Assert.Equal(2, table.Count);
+            Assert.Equal("Soria", table[1].Properties["NAME"].Value);
+            Assert.Equal(39000, Convert.ToInt32(table[1].Properties["POP"].Value));
+            Assert.Equal(3.0, ((Point)table[1].Geometry).ToNts().Coordinate.X);
+            Assert.Equal(ConnectionState.Closed, connection.State);
+
+            table[1].Properties["NAME"].Value = "Segovia";
+            table[1].Geometry = new Point(5, 6);
+            Assert.False(layer.UpdateTable());
+
+            // Opened again from the layer's connection string, as a saved map does.
+            using (Connection again = manager.CreateConnection(((RenderLayer)layer.GetLayer()).ConnectionString, ConnectionMode.ReadOnly))
+            {
+                FeatureTable read = Fill(again);
+                Assert.Equal(new[] { "Avila", "Segovia" }, read.Select(f => (string)f.Properties["NAME"].Value));
+                Assert.Equal(6.0, read[1].Geometry.ToNts().Coordinate.Y);
+                Assert.Equal(58000, Convert.ToInt32(read[0].Properties["POP"].Value));
+            }
         }
-        Directory.Delete(folder, true);
+        finally
+        {
+            LicenseGuard.TestEdition = null;
+            Directory.Delete(folder, true);
+        }
     }
 
     [Fact]
