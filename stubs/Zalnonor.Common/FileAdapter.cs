@@ -19,15 +19,5 @@ namespace Zalnonor.Common
         {
             get { return Path.GetFileName(this.FullName); }
         }
-
-        public string Extension
-        {
-            get { return Path.GetExtension(this.FullName); }
-        }
-
-        public bool Exists
-        {
-            get { return File.Exists(this.FullName); }
-        }
     }
 }

@@ -4,13 +4,9 @@ using System.Windows.Forms;
 namespace Zalnonor.Common.UI.Forms
 {
     /// <summary>
-    /// The base of the program's forms: a plain form that scales by font.
+    /// The base of the program's forms; the forms use nothing beyond a plain form.
     /// </summary>
     public class OcForm : Form
     {
-        public OcForm()
-        {
-            this.AutoScaleMode = AutoScaleMode.Font;
-        }
     }
 }
