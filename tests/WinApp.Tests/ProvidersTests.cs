@@ -44,6 +44,8 @@ public class ProvidersTests
             new NetTopologySuite.Features.Feature(factory.CreatePoint(new Nts.Coordinate(1, 2)), new AttributesTable { { "NAME", "Avila" }, { "POP", 58000 } }),
             new NetTopologySuite.Features.Feature(factory.CreatePoint(new Nts.Coordinate(3, 4)), new AttributesTable { { "NAME", "Soria" }, { "POP", 39000 } })
         }, path);
+        // The last AUTHORITY of the .prj (the projected system's) gives the class's SRID.
+        File.WriteAllText(Path.ChangeExtension(path, ".prj"), "PROJCS[\"ETRS89 / UTM zone 30N\",GEOGCS[\"ETRS89\",AUTHORITY[\"EPSG\",\"4258\"]],AUTHORITY[\"EPSG\",\"25830\"]]");
         LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
         try
         {
@@ -59,6 +61,7 @@ public class ProvidersTests
             Assert.Equal(39000, Convert.ToInt32(table[1].Properties["POP"].Value));
             Assert.Equal(3.0, ((Point)table[1].Geometry).ToNts().Coordinate.X);
             Assert.Equal(ConnectionState.Closed, connection.State);
+            Assert.Equal(25830, table.SourceSrid.Value);
 
             table[1].Properties["NAME"].Value = "Segovia";
             table[1].Geometry = new Point(5, 6);
