@@ -4,6 +4,7 @@ using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Forms;
+using Zalnonor.SpatialManager.WinApp.Base.UI.Forms;
 using Zalnonor.SpatialManager.WinApp.Properties;
 using System;
 using System.Collections.Generic;
@@ -134,7 +135,7 @@ internal sealed class FindReplaceForm : OcForm
             _layerVisibilityRequested(sender, e);
             // _succeedOnce changes only when a handler is attached; with no subscriber it keeps
             // its previous value, which starts as false.
-            _succeedOnce = e.IsVisible;
+            _succeedOnce = e.IsVisible();
         }
     }
 

@@ -7,6 +7,10 @@ sealed class LayerVisibilityEventArgs : LayerEventArgs
 {
     private bool visible;
 
+    internal LayerVisibilityEventArgs(Layer layer) : base(layer)
+    {
+    }
+
     internal bool IsVisible()
     {
         return visible;

@@ -3396,6 +3396,12 @@ namespace Zalnonor.SpatialManager.WinApp.Properties {
             }
         }
         
+        public static string strThereHaveBeen {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106600010), resourceCulture);
+            }
+        }
+        
         public static string strThereAreNoSpatiallyRelatedItems {
             get {
                 return ResourceManager.GetString(StringTable.ctw(-2106665615), resourceCulture);

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
+using Zalnonor.DotNetMap.Geometries;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.UI.Forms;
+using Zalnonor.SpatialManager.Common.UI.Controls;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.Common.UI.Forms.Geocoding.Reverse;
+using Point = Zalnonor.DotNetMap.Geometries.Point;
+
+/// <summary>
+/// The tool forms, behind the licence check: each is filled on a shown form and what it hands its
+/// caller is read back.
+/// </summary>
+public class ToolFormsTests : IDisposable
+{
+    private readonly Timer answer = new Timer { Interval = 100 };
+
+    public ToolFormsTests()
+    {
+        LicenseGuard.TestEdition = EditionEnum.Pro;
+    }
+
+    public void Dispose()
+    {
+        this.answer.Dispose();
+        LicenseGuard.TestEdition = null;
+    }
+
+    /// <summary>While a form runs, each modal dialog of the given type name is handed to act.</summary>
+    private void Answer(string typeName, Action<Form> act)
+    {
+        this.answer.Tick += (s, e) =>
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == typeName && f.Visible).ToArray())
+            {
+                act(form);
+            }
+        };
+        this.answer.Start();
+    }
+
+    private static void Yes(Form box)
+    {
+        ((Button)box.AcceptButton).PerformClick();
+    }
+
+    private static T Find<T>(Control form, string name) where T : Control
+    {
+        return (T)form.Controls.Find(name, true).Single();
+    }
+
+    private static VectorLayer Layer(string name, params object[] nameAndGeometry)
+    {
+        FieldList fields = new FieldList();
+        fields.Add(new Field("Name", DataType.String, 20, null, false, true));
+        SelectableFeatureTable table = new SelectableFeatureTable();
+        table.AddFieldList(fields);
+        for (int i = 0; i < nameAndGeometry.Length; i += 2)
+        {
+            Feature feature = new Feature(fields);
+            feature.Properties["Name"].Value = nameAndGeometry[i];
+            feature.Geometry = (Geometry)nameAndGeometry[i + 1];
+            table.Add(feature);
+        }
+        return new VectorLayer(name, table) { Srid = 25830 };
+    }
+
+    private static Polygon Square(double x, double y, double size)
+    {
+        return new Polygon(new LinearRing(new[] { new Point(x, y), new Point(x + size, y), new Point(x + size, y + size), new Point(x, y + size), new Point(x, y) }));
+    }
+
+    [Fact]
+    public void SeparateLayerFormSplitsTheTableByTheCheckedValuesOfAField()
+    {
+        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b", new Point(1, 1), "a", new Point(2, 2));
+        using (SeparateLayerForm form = new SeparateLayerForm())
+        {
+            form.SetSourceTable(layer.FeatureTable);
+            form.Show();
+            Application.DoEvents();
+            Find<FieldSelector>(form, "_fieldCombobox").SelectedIndex = 1;
+            Assert.Equal(new[] { "a", "b" }, Find<CheckedListBox>(form, "_fieldValuesCheckedListBox").Items.Cast<string>());
+            Find<Button>(form, "_checkAllButton").PerformClick();
+            this.Answer("MessageForm", Yes);
+            Find<Button>(form, "_okButton").PerformClick();
+
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal("Name", form.GetSelectedFieldName());
+            Assert.Equal(SeparationMode.FieldValue, form.GetSelectedMode());
+            SortedDictionary<string, FeatureTable> tables = form.GetSeparatedTables();
+            Assert.Equal(new[] { "a", "b" }, tables.Keys);
+            Assert.Equal(2, tables["a"].Count);
+            Assert.Equal(1, tables["b"].Count);
+        }
+    }
+
+    [Fact]
+    public void SpatialSelectionFormSelectsTheFeaturesRelatedToTheGivenOnes()
+    {
+        VectorLayer layer = Layer("squares", "west", Square(0, 0, 10), "east", Square(100, 0, 10));
+        List<SelectionCalculatedEventArgs> results = new List<SelectionCalculatedEventArgs>();
+        using (SpatialSelectionForm form = new SpatialSelectionForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
+        {
+            form.AddFeaturesRequested((s, e) =>
+            {
+                Feature probe = new Feature();
+                probe.Geometry = Square(5, 5, 2);
+                e.SetSelected(new List<Feature> { probe }.AsReadOnly());
+            });
+            form.AddSelectionCalculated((s, e) => results.Add(e));
+            form.Show();
+            Application.DoEvents();
+            Find<SpatialQuerySelector>(form, "sparialQuerySelector").SelectedSpatialOperation = SpatialOperation.Intersects;
+            Find<CheckBox>(form, "chkAddToSelection").Checked = true;
+            Find<Button>(form, "btnOk").PerformClick();
+        }
+        SelectionCalculatedEventArgs result = Assert.Single(results);
+        Assert.Same(layer, result.Layer);
+        Assert.Equal(Zalnonor.Common.SelectModes.Add, result.SelectMode);
+        Assert.Equal("west", Assert.Single(result.Features).Properties["Name"].Value);
+    }
+
+    [Fact]
+    public void FindReplaceFormReplacesTheMatchItFoundAndMovesToTheNext()
+    {
+        VectorLayer layer = Layer("l", "ab", new Point(0, 0), "cd", new Point(1, 1), "ab", new Point(2, 2));
+        List<PropertyValueFoundEventArgs> found = new List<PropertyValueFoundEventArgs>();
+        using (FindReplaceForm form = new FindReplaceForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
+        {
+            form.AddFieldsRequestedHandler((object s, FieldsRequestEventArgs e) => e.SetFields(new List<string> { "Name" }.AsReadOnly()));
+            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs e) => e.IsVisible(true));
+            form.AddFieldsRequestedHandler((object s, PropertyValueFoundEventArgs e) => found.Add(e));
+            form.AddFieldsRequestedHandler((object s, KeyValueEventArgs e) => e.SetPair(new KeyValuePair<int, string>(found.Last().Index, found.Last().FieldName)));
+            form.Show();
+            Application.DoEvents();
+            Find<FieldSelector>(form, "fieldsCombobox").SelectedIndex = 0;
+            Find<TextBox>(form, "txtOldValue").Text = "ab";
+            Find<TextBox>(form, "txtNewValue").Text = "xy";
+            Find<Button>(form, "btnReplace").PerformClick();
+            Find<Button>(form, "btnReplaceNext").PerformClick();
+        }
+        Assert.Equal(new[] { 0, 2 }, found.Select(f => f.Index));
+        Assert.Equal(new object[] { "xy", "cd", "ab" }, layer.FeatureTable.Select(f => f.Properties["Name"].Value));
+    }
+
+    [Fact]
+    public void LayerFieldEditorFormWritesTheValueIntoTheFieldOfAllFeatures()
+    {
+        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b", new Point(1, 1));
+        List<FeatureTable> applied = new List<FeatureTable>();
+        using (LayerFieldEditorForm form = new LayerFieldEditorForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
+        {
+            form.AddApplied((object s, FeaturesLoadedEventArgs e) => e.SetSelected(new List<Feature>().AsReadOnly()));
+            form.AddApplied((object s, FeatureTableEventArgs e) => applied.Add(e.Table()));
+            form.Show();
+            Application.DoEvents();
+            Assert.True(Find<RadioButton>(form, "_radioAll").Checked);
+            Assert.Equal("Name", Find<FieldSelector>(form, "_fieldSelectPopulate").SelectedField.Name);
+            Find<ValueEditor>(form, "_popEditValue").Value = "zz";
+            Find<Button>(form, "_buttonPopuate").PerformClick();
+        }
+        Assert.Same(layer.FeatureTable, Assert.Single(applied));
+        Assert.Equal(new object[] { "zz", "zz" }, layer.FeatureTable.Select(f => f.Properties["Name"].Value));
+    }
+
+    [Fact]
+    public void GeocodeFormHandsBackTheLayerAndTheAddressPartsChosenInItsOptions()
+    {
+        VectorLayer first = Layer("first", "a", new Point(0, 0));
+        VectorLayer second = Layer("second", "b", new Point(1, 1));
+        using (GeocodeForm form = new GeocodeForm(second, new List<FeatureLayer> { first, second }.AsReadOnly()))
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.NotNull(form.GetSelectedProvider());
+            this.Answer("ProviderOptions", options =>
+            {
+                CheckedListBox types = options.Controls.OfType<CheckedListBox>().Single();
+                types.SetItemChecked(types.Items.IndexOf("road"), true);
+                types.SetItemChecked(types.Items.IndexOf("city"), true);
+                Yes(options);
+            });
+            Find<Button>(form, "_cmdOptions").PerformClick();
+            Assert.Same(second, form.FindLayerByName());
+            Assert.Equal(new[] { "road", "city" }, form.GetSelectedTypes());
+        }
+    }
+}
