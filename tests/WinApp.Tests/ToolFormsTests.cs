@@ -193,4 +193,26 @@ public class ToolFormsTests : IDisposable
             Assert.Equal(new[] { "road", "city" }, form.GetSelectedTypes());
         }
     }
+
+    [Fact]
+    public void InfluenceAreasFormHandsBackTheChosenSource()
+    {
+        VectorLayer first = Layer("first", "a", new Point(0, 0));
+        VectorLayer second = Layer("second", "b", new Point(1, 1));
+        using (InfluenceAreasForm form = new InfluenceAreasForm())
+        {
+            form.SetLayers(new List<FeatureLayer> { first, second }.AsReadOnly());
+            form.SetAutoRefresh(true);
+            form.Show();
+            Application.DoEvents();
+            Assert.Equal(FieldSelector2.FeatureSource.SelectedFeatures, form.GetLayerKind());
+            FieldSelector2 source = form.Controls.OfType<FieldSelector2>().Single();
+            source.Controls.OfType<RadioButton>().Single(r => r.Enabled && !r.Checked).Checked = true;
+            source.SelectedLayerName = "second";
+            form.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetLayerKind());
+            Assert.Equal("second", form.GetLayerName());
+        }
+    }
 }
