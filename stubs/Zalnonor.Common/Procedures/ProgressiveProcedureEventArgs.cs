@@ -5,7 +5,8 @@ namespace Zalnonor.Common.Procedures
 {
     /// <summary>
     /// State of a procedure that reports progress: a title, a message, whether a progress bar
-    /// applies, and its minimum, maximum and current value.
+    /// applies, and its minimum, maximum and current value. A listener sets <see cref="Canceled"/>
+    /// to ask the procedure to stop.
     /// </summary>
     public class ProgressiveProcedureInfo
     {
@@ -30,15 +31,17 @@ namespace Zalnonor.Common.Procedures
         public int Maximum { get; private set; }
 
         public int Value { get; private set; }
+
+        public bool Canceled { get; set; }
     }
 
     public class ProgressiveProcedureEventArgs : EventArgs
     {
-        public ProgressiveProcedureEventArgs(ProgressiveProcedureInfo info)
+        public ProgressiveProcedureEventArgs(ProgressiveProcedureInfo procedureProgress)
         {
-            this.Info = info;
+            this.ProcedureProgress = procedureProgress;
         }
 
-        public ProgressiveProcedureInfo Info { get; private set; }
+        public ProgressiveProcedureInfo ProcedureProgress { get; private set; }
     }
 }
