@@ -179,11 +179,15 @@ public class CommonTests
             error = e;
         }
         string folder = Path.Combine(Utils.GetUserFolderForAssembly(Assembly.GetExecutingAssembly()), "ExceptionReports");
-        int before = Directory.Exists(folder) ? Directory.GetFiles(folder).Length : 0;
+        List<string> before = new List<string>(Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0]);
         string report = Utils.CreateExceptionReport(Assembly.GetExecutingAssembly(), error);
         Assert.Contains(typeof(InvalidOperationException).FullName + ": #inner", report);
         Assert.Contains(nameof(ExceptionReportHoldsTheChainAndIsWrittenToAFile), report);
-        Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
+        List<string> written = new List<string>(Directory.GetFiles(folder));
+        written.RemoveAll(before.Contains);
+        Assert.Single(written);
+        Assert.Equal(report, File.ReadAllText(written[0]));
+        File.Delete(written[0]);
     }
 
     [Fact]
