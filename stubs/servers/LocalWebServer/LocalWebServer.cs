@@ -2,6 +2,10 @@
 // reverse geocoding): a small HTTP server on 127.0.0.1, set as the program's web proxy, that answers
 // them from this machine.
 using System;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -87,8 +91,61 @@ public static class LocalWebServer
             contentType = "image/png";
             return Tile(int.Parse(tile.Groups[1].Value), int.Parse(tile.Groups[2].Value), int.Parse(tile.Groups[3].Value));
         }
+        NameValueCollection query = ParseQuery(url.Query);
+        if (query["productVersion"] != null)
+        {
+            // The update check: the newest version (the one given at start, else the asked one) and
+            // the address of its notes.
+            contentType = "text/plain";
+            return Encoding.UTF8.GetBytes((LatestVersion ?? query["productVersion"]) + "\n" + url.GetLeftPart(UriPartial.Authority) + "/changelog\n");
+        }
+        if (query["lat"] != null && query["lon"] != null)
+        {
+            contentType = "text/xml";
+            return Encoding.UTF8.GetBytes(ReverseGeocode(double.Parse(query["lat"], CultureInfo.InvariantCulture), double.Parse(query["lon"], CultureInfo.InvariantCulture)));
+        }
         contentType = null;
         return null;
+    }
+
+    /// <summary>The version the update check answers; null answers the version that is asked.</summary>
+    public static string LatestVersion { get; set; }
+
+    static NameValueCollection ParseQuery(string query)
+    {
+        NameValueCollection values = new NameValueCollection();
+        foreach (string pair in query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            int equals = pair.IndexOf('=');
+            values[Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals))] = equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1));
+        }
+        return values;
+    }
+
+    /// <summary>The address of the nearest place of the shipped gazetteer (places.csv), as XML address parts.</summary>
+    public static string ReverseGeocode(double latitude, double longitude)
+    {
+        string[] nearest = null;
+        double best = double.MaxValue;
+        foreach (string line in File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "places.csv")).Skip(1))
+        {
+            string[] place = line.Split(',');
+            double distance = Distance(latitude, longitude, double.Parse(place[2], CultureInfo.InvariantCulture), double.Parse(place[3], CultureInfo.InvariantCulture));
+            if (distance < best)
+            {
+                best = distance;
+                nearest = place;
+            }
+        }
+        return new XElement("reversegeocode", new XElement("addressparts", new XElement("city", nearest[0]), new XElement("country", nearest[1]))).ToString();
+    }
+
+    /// <summary>Great-circle distance in kilometres.</summary>
+    static double Distance(double lat1, double lon1, double lat2, double lon2)
+    {
+        double toRadians = Math.PI / 180;
+        double a = Math.Pow(Math.Sin((lat2 - lat1) * toRadians / 2), 2) + Math.Cos(lat1 * toRadians) * Math.Cos(lat2 * toRadians) * Math.Pow(Math.Sin((lon2 - lon1) * toRadians / 2), 2);
+        return 6371 * 2 * Math.Asin(Math.Sqrt(a));
     }
 
     /// <summary>A plain 256x256 tile: a colour made from z/x/y, its border and its z/x/y written on it.</summary>
@@ -112,6 +169,7 @@ public static class LocalWebServer
     public static int Main(string[] args)
     {
         TcpListener listener = Start(args.Length > 0 ? int.Parse(args[0]) : 0);
+        LatestVersion = args.Length > 1 ? args[1] : null;
         Console.WriteLine("Listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
         Thread.Sleep(Timeout.Infinite);
         return 0;
