@@ -220,7 +220,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         // The grid is sized from the north dock site, leaving 4 pixels of width and 52 of height
         // free.
-        this.LayerGrid.Location = new Point(0, 0);
+        this.LayerGrid.Location = new System.Drawing.Point(0, 0);
         this.LayerGrid.Width = this.dockSiteNorth.Width - 4;
         this.LayerGrid.Height = this.dockSiteNorth.Height - 52;
 
