@@ -20,7 +20,7 @@ using Zalnonor.SpatialManager.Common.Information;
 using Zalnonor.SpatialManager.Common;
 using Zalnonor.Common.UI.Dialogs;
 using Zalnonor.SpatialManager.Common.UI.Forms;
-using Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation;
+using static Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation;
 
 public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 {

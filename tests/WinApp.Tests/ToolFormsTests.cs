@@ -215,4 +215,31 @@ public class ToolFormsTests : IDisposable
             Assert.Equal("second", form.GetLayerName());
         }
     }
+
+    [Fact]
+    public void AttributeGridExportsTheSelectedRowsToTheFileTheHostNames()
+    {
+        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b,c", new Point(1, 1), "d", new Point(2, 2));
+        string file = System.IO.Path.GetTempFileName();
+        List<string> seen = new List<string>();
+        using (Form form = new Form())
+        {
+            DataGridWithNavigation grid = new DataGridWithNavigation { Dock = DockStyle.Fill };
+            form.Controls.Add(grid);
+            form.Show();
+            grid.DataGrid.SetActiveTable(layer.Id, "l", layer.FeatureTable, new List<Feature> { layer.FeatureTable[1], layer.FeatureTable[2] }, TableDesignMode.ReadOnly);
+            Application.DoEvents();
+            grid.DirectoryPathRequested += (s, e) => e.DirectoryPath = "start";
+            grid.ExportDataFileRequested += (s, e) =>
+            {
+                seen.Add(e.InitialDirectory);
+                e.Filename = file;
+            };
+            grid.DirectoryPathUpdated += (s, e) => seen.Add(e.DirectoryPath);
+            grid.Export();
+        }
+        Assert.Equal(new[] { "start", System.IO.Path.GetDirectoryName(file) }, seen);
+        Assert.Equal(new[] { "Name", "\"b,c\"", "d" }, System.IO.File.ReadAllLines(file));
+        System.IO.File.Delete(file);
+    }
 }
