@@ -11,6 +11,7 @@ using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.Common.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Forms.Geocoding.Reverse;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
 
@@ -241,5 +242,30 @@ public class ToolFormsTests : IDisposable
         Assert.Equal(new[] { "start", System.IO.Path.GetDirectoryName(file) }, seen);
         Assert.Equal(new[] { "Name", "\"b,c\"", "d" }, System.IO.File.ReadAllLines(file));
         System.IO.File.Delete(file);
+    }
+
+    [Fact]
+    public void FieldCalculatorBuildsTheExpressionPreviewsItAndNamesANewTargetField()
+    {
+        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b", new Point(1, 1));
+        using (FieldCalculator calculator = new FieldCalculator { SourceTable = "l", TargetTable = "l", TargetFieldName = "Label" })
+        {
+            calculator.Tables = new SortedDictionary<string, FieldList> { { "l", layer.FeatureTable.Fields } };
+            calculator.FieldValuesRequested += (s, e) => e.Values = new List<object> { "b" }.AsReadOnly();
+            calculator.PreviewTableRequested += (s, e) => e.FeatureTable = layer.FeatureTable;
+            calculator.Show();
+            Application.DoEvents();
+            ListBox fields = calculator.Controls.OfType<ListBox>().First(l => l.Items.Count == 1 && l.Items[0] is Field);
+            fields.SelectedIndex = 0;
+            typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(fields, new object[] { EventArgs.Empty });
+            calculator.ExpressionLiteral += " & '-x'";
+            Find<Button>(calculator, "previewButton").PerformClick();
+            Assert.Equal("[Name] & '-x'", calculator.ExpressionLiteral);
+            Assert.Equal(new[] { "a-x", "b-x" }, calculator.PreviewValues);
+            Assert.Equal("l", calculator.SourceTable);
+            Assert.Equal("Label", calculator.TargetField.Name);
+            Assert.Null(layer.FeatureTable.Fields.GetFieldByName("Label"));
+            Assert.False(calculator.ApplyToSelection);
+        }
     }
 }
