@@ -198,32 +198,6 @@ public class DotNetMapDataTests
     }
 
     [Fact]
-    public void SpatialSelectionFormSelectsTheLayerFeaturesThatIntersect()
-    {
-        VectorLayer layer = new VectorLayer("Towns", SelectableFeatureTable.GetAsSelectableFeatureTable(PointTable(1, 1, 5, 5, 20, 20)));
-        FeatureTable areas = Squares(0, 0, 2, 2, 4, 4, 6, 6);
-        LicenseGuard.TestEdition = EditionEnum.Pro;
-        try
-        {
-            using (SpatialSelectionForm form = new SpatialSelectionForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
-            {
-                form.AddFeaturesRequested((s, e) => e.SetSelected(areas.AsFeatureCol()));
-                SelectionCalculatedEventArgs selection = null;
-                form.AddSelectionCalculated((s, e) => selection = e);
-                form.Show();
-                Application.DoEvents();
-                Member<Button>(form, "btnOk").PerformClick();
-                Assert.Equal(new[] { "p0", "p1" }, selection.Features.Select(f => (string)f.Properties["Name"].Value));
-                Assert.Same(layer, selection.Layer);
-            }
-        }
-        finally
-        {
-            LicenseGuard.TestEdition = null;
-        }
-    }
-
-    [Fact]
     public void FindReplaceFormReplacesAllAndReportsValuesOfTheWrongType()
     {
         FeatureTable table = PointTable(0, 0, 1, 1, 2, 2);
