@@ -9,6 +9,7 @@ using Zalnonor.SpatialManager.DataSources.UI.Controls;
 using System.IO;
 using Zalnonor.SpatialManager.Common;
 using Zalnonor.Common.UI.Forms;
+using Shortcut = Zalnonor.SpatialManager.DataSources.Shortcut;
 
 internal sealed class DataSourceSelectionForm : OcForm {
 	private Connection _connection;
@@ -102,7 +103,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 			info.SetSchemaName(this.GetSchemaName());
 			info.SetParametersText(userDataSource.Connection.Parameters.ToString());
 		} else if (featureClassFileNode != null || featureClassNode != null) {
-			info.SetReferenceType(ConnectionReferenceTypes.File);
+			info.SetReferenceType(ConnectionReferenceTypes.FilePath);
 			info.SetShortcutId(Guid.Empty);
 			info.SetDataSourceId(Guid.Empty);
 			info.SetConnection(connection);
@@ -123,7 +124,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 	}
 
 	private void SetCallInfo() {
-		this._referenceType = ConnectionReferenceTypes.File;
+		this._referenceType = ConnectionReferenceTypes.FilePath;
 		this._id = Guid.Empty;
 		FeatureClassFileNode f = this._selectedFeatureClass as FeatureClassFileNode;
 		if (this._selectedFeatureClass.Owner != null) {

@@ -7,7 +7,7 @@ namespace Zalnonor.SpatialManager.DataSources
     /// <summary>
     /// A named shortcut to a folder, whose files the data sources browser lists.
     /// </summary>
-    public class Shortcut
+    public class Shortcut : IDataSourceElement
     {
         public Shortcut()
         {

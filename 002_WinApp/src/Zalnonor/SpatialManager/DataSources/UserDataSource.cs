@@ -7,7 +7,7 @@ namespace Zalnonor.SpatialManager.DataSources
     /// <summary>
     /// A connection the user saved under a name.
     /// </summary>
-    public class UserDataSource
+    public class UserDataSource : IDataSourceElement
     {
         private Connection connection;
 

@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+using Xunit;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.SpatialManager.Common;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.DataSources;
+using Zalnonor.SpatialManager.DataSources.UI.Controls;
+using Zalnonor.SpatialManager.Tasks;
+using Zalnonor.SpatialManager.Tasks.UI.Controls;
+using EsriShapefile = NetTopologySuite.IO.Esri.Shapefile;
+using ConnectionMode = Zalnonor.DotNetMap.Data.Providers.ConnectionMode;
+using Shortcut = Zalnonor.SpatialManager.DataSources.Shortcut;
+using Task = Zalnonor.SpatialManager.Tasks.Task;
+
+/// <summary>
+/// The data sources browser, the feature class selection, the connection editor and the task
+/// manager, on a folder holding shapefiles written by the test.
+/// </summary>
+public class BrowserTests : IDisposable
+{
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "browser-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly Shortcut shortcut;
+    private readonly ShortcutCollection shortcuts = new ShortcutCollection();
+
+    public BrowserTests()
+    {
+        Directory.CreateDirectory(this.folder);
+        EsriShapefile.WriteAllFeatures(new[]
+        {
+            new Feature(new Point(1, 2), new AttributesTable { { "NAME", "a" } }),
+            new Feature(new Point(3, 4), new AttributesTable { { "NAME", "b" } }),
+        }, Path.Combine(this.folder, "points.shp"));
+        this.shortcut = new Shortcut("data", this.folder);
+        this.shortcuts.Add(this.shortcut);
+        LicenseGuard.TestEdition = EditionEnum.Pro;
+    }
+
+    public void Dispose()
+    {
+        LicenseGuard.TestEdition = null;
+        Directory.Delete(this.folder, true);
+    }
+
+    /// <summary>The shortcut's node, expanded: its folder's files.</summary>
+    private static TreeNode ExpandShortcut(DataSourcesBrowser browser)
+    {
+        TreeNode shortcutNode = browser.TreeView.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).OfType<ShortCutNode>().Single();
+        shortcutNode.Expand();
+        return shortcutNode;
+    }
+
+    [Fact]
+    public void ShortcutListsItsFolderShapefileWhoseDefaultActionAsksToOpenIt()
+    {
+        using (Form form = new Form())
+        {
+            DataSourcesBrowser browser = new DataSourcesBrowser { Dock = DockStyle.Fill, ProviderManager = new Manager(), ShortCuts = this.shortcuts };
+            form.Controls.Add(browser);
+            form.Show();
+            Application.DoEvents();
+            TreeNode shortcutNode = ExpandShortcut(browser);
+            Assert.Equal("data", shortcutNode.Text);
+            FeatureClassFileNode file = Assert.IsType<FeatureClassFileNode>(Assert.Single(shortcutNode.Nodes.Cast<TreeNode>()));
+            Assert.Equal("points.shp", file.Text);
+            Assert.Same(this.shortcut, file.Owner);
+
+            NodeEventArgs asked = null;
+            ((Browser)browser).NodeDefaultActionRequested += (sender, e) => asked = e;
+            browser.DoDefaultAction(shortcutNode);
+            Assert.Null(asked);
+            browser.DoDefaultAction(file);
+            Assert.Same(file, asked.FeatureClass);
+            Assert.Equal(Path.Combine(this.folder, "points.shp"), ((FileConnection)asked.FeatureClass.Connection).ConnectionFileName);
+        }
+    }
+
+    [Fact]
+    public void SelectionFormReturnsTheSourceOfTheChosenShapefileUnderItsShortcut()
+    {
+        using (DataSourceSelectionForm form = new DataSourceSelectionForm(new Manager(), new UserDataSourceCollection(), this.shortcuts, string.Empty))
+        {
+            form.Show();
+            Application.DoEvents();
+            DataSourcesBrowser browser = form.Controls.OfType<DataSourcesBrowser>().Single();
+            Button ok = (Button)form.AcceptButton;
+            TreeNode shortcutNode = ExpandShortcut(browser);
+            browser.TreeView.SelectedNode = shortcutNode;
+            Assert.False(ok.Enabled);
+            browser.TreeView.SelectedNode = shortcutNode.Nodes[0];
+            Assert.True(ok.Enabled);
+            ok.PerformClick();
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+
+            LayerSourceInfo info = form.BuildSelectionInfo();
+            Assert.Equal(ConnectionReferenceTypes.Shortcut, info.GetReferenceType());
+            Assert.Equal(this.shortcut.Id, info.GetShortcutId());
+            Assert.Equal(this.folder, info.GetDirectoryPath());
+            Assert.Equal("points.shp", info.GetFileName());
+            Assert.Equal("points", info.GetSchemaName());
+            Assert.Equal("points", info.GetFeatureClassName());
+        }
+    }
+
+    [Fact]
+    public void ConnectionEditorKeepsTheDialogOpenUntilTheEditedFileHoldsTheFeatureClass()
+    {
+        string moved = Path.Combine(this.folder, "moved");
+        Directory.CreateDirectory(moved);
+        foreach (string file in Directory.GetFiles(this.folder))
+        {
+            File.Move(file, Path.Combine(moved, Path.GetFileName(file)));
+        }
+        Connection connection = new Manager().CreateConnection(Path.Combine(this.folder, "points.shp"), ConnectionMode.ReadWrite);
+        using (ConnectionEditDialog dialog = new ConnectionEditDialog(connection, "points", "points"))
+        using (Timer answer = new Timer { Interval = 50 })
+        {
+            int refusals = 0;
+            answer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != dialog && f.Visible).ToArray())
+                {
+                    refusals++;
+                    box.Close();
+                }
+            };
+            answer.Start();
+            dialog.Show();
+            Application.DoEvents();
+            Button ok = dialog.Controls.OfType<Button>().Single(b => b.Name == "gmr");
+            DataGridView grid = FindGrid(dialog);
+            ok.PerformClick();
+            Assert.Equal(1, refusals);
+            Assert.True(dialog.Visible);
+
+            grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "File").Cells[1].Value = Path.Combine(moved, "points.shp");
+            ok.PerformClick();
+            Assert.Equal(1, refusals);
+            Assert.False(dialog.Visible);
+            Assert.False(dialog.HasConnectionChanged());
+        }
+    }
+
+    private static DataGridView FindGrid(Control control)
+    {
+        return control.Controls.OfType<DataGridView>().FirstOrDefault() ?? control.Controls.Cast<Control>().Select(FindGrid).FirstOrDefault(g => g != null);
+    }
+
+    [Fact]
+    public void TaskManagerRunsTheChosenTaskAndReportsItsEnd()
+    {
+        string target = Path.Combine(this.folder, "copy.shp");
+        EsriShapefile.WriteAllFeatures(new[] { new Feature(new Point(5, 6), new AttributesTable { { "NAME", "c" } }) }, target);
+        TaskCollection tasks = new TaskCollection();
+        Task missing = new Task { Name = "missing" };
+        missing.Source.ReferenceType = ConnectionReferenceTypes.Shortcut;
+        tasks.Add(missing);
+        Task copy = new Task { Name = "copy" };
+        copy.Source.ReferenceType = ConnectionReferenceTypes.FilePath;
+        copy.Source.ConnectionString = Path.Combine(this.folder, "points.shp");
+        copy.Target.ReferenceType = ConnectionReferenceTypes.FilePath;
+        copy.Target.ConnectionString = target;
+        tasks.Add(copy);
+
+        using (Form form = new Form())
+        {
+            TaskManager manager = new TaskManager { Dock = DockStyle.Fill, ProviderManager = new Manager(), Tasks = tasks };
+            form.Controls.Add(manager);
+            form.Show();
+            Application.DoEvents();
+            ListBox list = manager.Controls.OfType<ListBox>().Single();
+            ToolStripItem run = manager.Controls.OfType<ToolStrip>().Single().Items[0];
+            TaskStepEventArgs ended = null;
+            manager.TaskEnded += (sender, e) => ended = e;
+
+            list.SelectedItem = missing;
+            run.PerformClick();
+            Assert.Equal("missing", ended.StepName);
+            Assert.Equal(Zalnonor.SpatialManager.WinApp.Properties.Resources.strCantConnectToTheDatasource, ended.Message);
+
+            list.SelectedItem = copy;
+            run.PerformClick();
+            Assert.Equal("copy", ended.StepName);
+            Assert.Equal("2", ended.Message);
+            Assert.Equal(3, EsriShapefile.ReadAllFeatures(target).Length);
+        }
+    }
+}
