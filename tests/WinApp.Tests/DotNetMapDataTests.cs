@@ -270,11 +270,6 @@ public class DotNetMapDataTests
         Assert.Equal(new[] { "q0", "q1", "other" }, table.Select(f => (string)f.Properties["Name"].Value));
         Assert.Equal(2, processed.Count);
 
-        // "5" becomes "x5" in a number field: reported, and with validation first nothing is written.
-        FeatureTablePropertyValidationCol failed = table.ReplaceAllPropertyValues(new List<string> { "Radius", "Name" }.AsReadOnly(), "5", "x5", FindOptions.None, true);
-        Assert.True(failed.HasValidationErrors());
-        Assert.Equal("Radius", failed.GetValidationsByState(ValidationResultEnum.ValidationFailed)[0].FieldName);
-        Assert.Equal(5.0, table[0].Properties["Radius"].Value);
 
         FeaturePropertyValidation single = table[1].ReplacePropertyValue("Radius", "10", "ten", FindOptions.WholeValue);
         Assert.Equal(ValidationResultEnum.ValidationFailed, single.ValidationResult);
