@@ -270,7 +270,7 @@ public class DotNetMapDataTests
         Assert.Equal(new[] { "q0", "q1", "other" }, table.Select(f => (string)f.Properties["Name"].Value));
         Assert.Equal(2, processed.Count);
 
-
+        // One value: a text in the number field is reported with its reason and not written.
         FeaturePropertyValidation single = table[1].ReplacePropertyValue("Radius", "10", "ten", FindOptions.WholeValue);
         Assert.Equal(ValidationResultEnum.ValidationFailed, single.ValidationResult);
         Assert.NotNull(single.Reason);
