@@ -21,8 +21,6 @@ namespace Zalnonor.DotNetMap.Data.Providers
 
         public ConnectionState State { get; protected set; }
 
-        public ConnectionMode Mode { get; set; }
-
         public ConnectionParameterCollection Parameters { get; } = new ConnectionParameterCollection();
 
         public virtual string ConnectionString
@@ -325,11 +323,6 @@ namespace Zalnonor.DotNetMap.Data.Providers
         internal void ReportWarning(Exception exception)
         {
             this.WarningExceptionThrown?.Invoke(this, new WarningExceptionThrownEventArgs(exception));
-        }
-
-        internal void ReportStep(string message)
-        {
-            this.StepStarted?.Invoke(this, new StepStartedEventArgs(message));
         }
 
         private bool Report(EventHandler<FeatureProcessedEventArgs> handler, Feature feature, long position, long totalCount)

@@ -51,7 +51,6 @@ namespace Zalnonor.DotNetMap.Data.Providers
             {
                 Connection connection = new Connection(this);
                 connection.ConnectionString = connectionString;
-                connection.Mode = connectionMode;
                 return connection;
             }
         }

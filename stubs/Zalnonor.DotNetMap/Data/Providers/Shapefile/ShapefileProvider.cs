@@ -38,7 +38,6 @@ namespace Zalnonor.DotNetMap.Data.Providers.Shapefile
         {
             ShapefileConnection connection = new ShapefileConnection(this);
             connection.ConnectionString = connectionString;
-            connection.Mode = connectionMode;
             return connection;
         }
     }
