@@ -80,6 +80,39 @@ public class BrowserTests : IDisposable
     }
 
     [Fact]
+    public void ShortcutIsDeletedFromTheContextMenuOnlyWhenTheRequestIsNotCancelled()
+    {
+        using (Form form = new Form())
+        {
+            DataSourcesBrowser browser = new DataSourcesBrowser { Dock = DockStyle.Fill, CanHasContextMenu = true, ProviderManager = new Manager(), ShortCuts = this.shortcuts };
+            form.Controls.Add(browser);
+            form.Show();
+            Application.DoEvents();
+            bool cancel = true;
+            int deleted = 0;
+            browser.NodeDeleteRequested += (sender, e) => e.Cancel = cancel;
+            browser.NodeDeleted += (sender, e) => deleted++;
+            Action delete = () =>
+            {
+                browser.TreeView.SelectedNode = ExpandShortcut(browser);
+                browser.TreeView.ContextMenuStrip.Show(browser, System.Drawing.Point.Empty);
+                Application.DoEvents();
+                browser.TreeView.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == Zalnonor.SpatialManager.WinApp.Properties.Resources.strDelete).PerformClick();
+                browser.TreeView.ContextMenuStrip.Close();
+            };
+            delete();
+            Assert.Equal(0, deleted);
+            Assert.Single(this.shortcuts);
+
+            cancel = false;
+            delete();
+            Assert.Equal(1, deleted);
+            Assert.Empty(this.shortcuts);
+            Assert.Empty(browser.TreeView.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).OfType<ShortCutNode>());
+        }
+    }
+
+    [Fact]
     public void SelectionFormReturnsTheSourceOfTheChosenShapefileUnderItsShortcut()
     {
         using (DataSourceSelectionForm form = new DataSourceSelectionForm(new Manager(), new UserDataSourceCollection(), this.shortcuts, string.Empty))
