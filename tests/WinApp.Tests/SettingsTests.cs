@@ -136,7 +136,6 @@ public class SettingsTests : IDisposable
             new Feature(new Point(3, 4), new AttributesTable { { "NAME", "b" } }),
         }, source);
         string target = Path.Combine(this.root, "copy.shp");
-        EsriShapefile.WriteAllFeatures(new[] { new Feature(new Point(5, 6), new AttributesTable { { "NAME", "c" } }) }, target);
 
         Task task = new Task { Name = "copy" };
         task.Source.ReferenceType = ConnectionReferenceTypes.FilePath;
@@ -156,8 +155,7 @@ public class SettingsTests : IDisposable
         Assert.Equal(1, runner.RunTasks("copy"));
         Assert.Equal("2", processed);
         Feature[] copied = EsriShapefile.ReadAllFeatures(target);
-        Assert.Equal(3, copied.Length);
-        Assert.Equal("c", copied[0].Attributes["NAME"]);
-        Assert.Equal("b", copied[2].Attributes["NAME"]);
+        Assert.Equal(2, copied.Length);
+        Assert.Equal("b", copied[1].Attributes["NAME"]);
     }
 }

@@ -38,6 +38,7 @@ namespace Zalnonor.DotNetMap.Data.Providers.Shapefile
         {
             ShapefileConnection connection = new ShapefileConnection(this);
             connection.ConnectionString = connectionString;
+            connection.mode = connectionMode;
             return connection;
         }
     }
@@ -48,6 +49,8 @@ namespace Zalnonor.DotNetMap.Data.Providers.Shapefile
     /// </summary>
     public class ShapefileConnection : FileConnection
     {
+        internal ConnectionMode mode;
+
         internal ShapefileConnection(ShapefileProvider provider)
         {
             this.Provider = provider;
@@ -60,7 +63,8 @@ namespace Zalnonor.DotNetMap.Data.Providers.Shapefile
 
         public override void Open()
         {
-            if (!File.Exists(this.ConnectionFileName))
+            // A read-write connection may open a file that is not there yet: writing creates it.
+            if (!File.Exists(this.ConnectionFileName) && this.mode != ConnectionMode.ReadWrite)
             {
                 throw new FileNotFoundException(null, this.ConnectionFileName);
             }
