@@ -22,7 +22,7 @@ using System.Drawing.Drawing2D;
 /// reads the Get methods afterwards. Values are copied into the controls on Load and copied back
 /// only when OK is pressed.
 /// </summary>
-internal sealed class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcForm
+internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcForm
 {
     #region Private Members
 
@@ -611,10 +611,10 @@ internal sealed class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcForm
         {
             this.customSelectionColor = buttonBorderColor.SelectedColor;
         }
-        // The unboxing requires the Tag to hold a Guid. Only UpdateGallery or a gallery click puts
-        // one there, which happens when selectedProviderId matches an available id or the user
-        // picks a provider.
-        this.selectedProviderId = (Guid)gallery_SelectedBorderStyle.Tag;
+        // Only UpdateGallery or a gallery click puts a Guid in the Tag, which happens when
+        // selectedProviderId matches an available id or the user picks a provider; a stored symbol
+        // the gallery doesn't offer (the default one) leaves it empty and is kept.
+        this.selectedProviderId = (gallery_SelectedBorderStyle.Tag as Guid?) ?? this.selectedProviderId;
         // Index 0 means no smoothing. Every other index stores AntiAlias.
         this.smoothingMode = (this.qualityModeComboBox.SelectedIndex == 0 ? SmoothingMode.None : SmoothingMode.AntiAlias);
         this.mapSelectionMethod = (MapControlSelectionMethods)cursorPosCombo.SelectedIndex;

@@ -101,8 +101,11 @@ namespace DevComponents.DotNetBar
     }
 
     /// <summary>Tabs along one side; the selected tab's panel fills the rest.</summary>
-    public class SuperTabControl : Control
+    public class SuperTabControl : Control, System.ComponentModel.ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         private readonly TabStrip strip = new TabStrip();
         private int selectedTabIndex = -1;
 

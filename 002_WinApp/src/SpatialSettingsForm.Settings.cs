@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+
+/// <summary>
+/// The dialog's exchange with the user settings: filled from them before it is shown, and on OK
+/// written back to them and saved.
+/// </summary>
+internal sealed partial class SpatialSettingsForm
+{
+    /// <summary>
+    /// The symbols offered are those of the map panel (its ids and images). A feature background
+    /// colour with no alpha stands for no custom colour.
+    /// </summary>
+    internal void ReadSettings(AppUserSettings settings, ReadOnlyCollection<Guid> symbolIds, Dictionary<Guid, SymbolData> symbols)
+    {
+        this.SetUiLanguageCode(settings.Language);
+        this.SetShowIcons(settings.CheckForUpdates);
+        this.SetShowGridLines(settings.GetRibbonVisible());
+        this.SetUseAnyLayer(settings.GetAutoScrollLayerDataGrid());
+        this.SetDefaultOpenMode(settings.GetDatasourcesDefaultOpenMode());
+        this.SetGridToMapBehaviour(settings.GetGridToMapSelectionBehaviour());
+        this.SetMapSelectionMethod(settings.GetMapAreaSelectionMethod());
+        this.SetSelectionLayerScope(settings.GetMapSelectionLayerScope());
+        this.SetSmoothingMode(settings.GetMapSmoothingMode());
+        this.SetSelectionColor(Color.FromArgb(settings.GetMapBackgroundColor()));
+        this.SetLineColor(Color.FromArgb(settings.GetMapFeatureLineColor()));
+        Color custom = Color.FromArgb(settings.GetMapFeatureBackgroundColor());
+        this.SetUseCustomColor(custom.A != 0);
+        this.SetCustomSelectionColor(custom);
+        this.SetSelectedProviderId(settings.GetMapFeatureSymbolId());
+        this.SetAvailableProviderIds(symbolIds);
+        this.SetProviderImages(symbols);
+    }
+
+    /// <summary>
+    /// Only after OK: the values go back to the settings, with the proxy the proxy button set, and
+    /// are saved. Returns whether they were.
+    /// </summary>
+    internal bool WriteSettings(AppUserSettings settings)
+    {
+        if (!this.GetChangesApplied())
+        {
+            return false;
+        }
+        settings.Language = this.GetUiLanguageCode();
+        settings.CheckForUpdates = this.GetShowIcons();
+        settings.SetRibbonVisible(this.GetShowGridLines());
+        settings.SetAutoScrollLayerDataGrid(this.GetUseAnyLayer());
+        settings.SetDatasourcesDefaultOpenMode(this.GetDefaultOpenMode());
+        settings.SetGridToMapSelectionBehaviour(this.GetGridToMapBehaviour());
+        settings.SetMapAreaSelectionMethod(this.GetMapSelectionMethod());
+        settings.SetMapSelectionLayerScope(this.GetSelectionLayerScope());
+        settings.SetMapSmoothingMode(this.GetSmoothingMode());
+        settings.SetMapBackgroundColor(this.GetSelectionColor().ToArgb());
+        settings.SetMapFeatureLineColor(this.GetLineColor().ToArgb());
+        settings.SetMapFeatureBackgroundColor(this.GetUseCustomColor() ? this.GetCustomSelectionColor().ToArgb() : 0);
+        settings.SetMapFeatureSymbolId(this.GetSelectedProviderId());
+        settings.SetProxyHost(Zalnonor.Common.WebRequestProxy.ProxyHost);
+        settings.SetProxyPort(Zalnonor.Common.WebRequestProxy.ProxyPort);
+        settings.SetProxyUser(Zalnonor.Common.WebRequestProxy.ProxyUser);
+        settings.SetProxyPassword(Zalnonor.Common.WebRequestProxy.ProxyPassword);
+        settings.SetProxyDomain(Zalnonor.Common.WebRequestProxy.ProxyDomain);
+        settings.SetProxyWindowsAuthentication(Zalnonor.Common.WebRequestProxy.ProxyWindowsAuthentication);
+        settings.Save();
+        return true;
+    }
+}

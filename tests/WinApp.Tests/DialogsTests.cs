@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using Zalnonor.SpatialManager.Common.Utils;
+
+/// <summary>
+/// The settings dialog, the about box and the update check, behind the licence check and with the
+/// user folder moved to a temporary one.
+/// </summary>
+public class DialogsTests : IDisposable
+{
+    private readonly string root = Path.Combine(Path.GetTempPath(), "dialogs-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+    public DialogsTests()
+    {
+        Directory.CreateDirectory(this.root);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.root);
+        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
+    }
+
+    public void Dispose()
+    {
+        LicenseGuard.TestEdition = null;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
+        Directory.Delete(this.root, true);
+    }
+
+    private static AppUserSettings LoadSettings()
+    {
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        return settings;
+    }
+
+    /// <summary>
+    /// Runs action while a timer hands each modal form that opens, once, to onModal.
+    /// </summary>
+    private static void WhileModal(Action action, Action<Form> onModal)
+    {
+        HashSet<Form> seen = new HashSet<Form>();
+        using (Timer timer = new Timer { Interval = 50 })
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && seen.Add(f)).ToArray())
+                {
+                    onModal(form);
+                }
+            };
+            timer.Start();
+            action();
+        }
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    private static SpatialSettingsForm ShowSettings(AppUserSettings settings, params Guid[] symbolIds)
+    {
+        SpatialSettingsForm form = new SpatialSettingsForm();
+        form.ReadSettings(settings, symbolIds.ToList().AsReadOnly(), symbolIds.ToDictionary(id => id, id => new SymbolData(id, new System.Drawing.Bitmap(8, 8), double.NaN, double.NaN)));
+        form.Show();
+        Application.DoEvents();
+        return form;
+    }
+
+    [Fact]
+    public void SettingChangedInTheDialogIsSavedOnOkAndReadBack()
+    {
+        AppUserSettings settings = LoadSettings();
+        Assert.Equal(SmoothingMode.AntiAlias, settings.GetMapSmoothingMode());
+        using (SpatialSettingsForm form = ShowSettings(settings, Guid.NewGuid(), settings.GetMapFeatureSymbolId()))
+        {
+            Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
+            form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+            Assert.True(form.WriteSettings(settings));
+        }
+        AppUserSettings loaded = LoadSettings();
+        Assert.Equal(SmoothingMode.None, loaded.GetMapSmoothingMode());
+        Assert.Equal(settings.GetMapFeatureSymbolId(), loaded.GetMapFeatureSymbolId());
+        Assert.Equal(settings.GetMapBackgroundColor(), loaded.GetMapBackgroundColor());
+    }
+
+    [Fact]
+    public void OkKeepsTheStoredSymbolWhenTheDialogDoesNotOfferIt()
+    {
+        AppUserSettings settings = LoadSettings();
+        using (SpatialSettingsForm form = ShowSettings(settings, Guid.NewGuid()))
+        {
+            form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+            Assert.True(form.WriteSettings(settings));
+        }
+        Assert.Equal(new AppUserSettings().GetMapFeatureSymbolId(), LoadSettings().GetMapFeatureSymbolId());
+    }
+
+    [Fact]
+    public void ProxyAndApiKeyButtonsOpenTheirDialogs()
+    {
+        AppUserSettings settings = LoadSettings();
+        using (SpatialSettingsForm form = ShowSettings(settings))
+        {
+            List<Type> shown = new List<Type>();
+            foreach (string button in new[] { "licenseProxy", "licenseApiKeys" })
+            {
+                WhileModal(() => Field<DevComponents.DotNetBar.ButtonItem>(form, button).RaiseClick(), modal =>
+                {
+                    shown.Add(modal.GetType());
+                    modal.BeginInvoke(new Action(modal.Close));
+                });
+            }
+            Assert.Equal(new[] { typeof(Zalnonor.Common.UI.Forms.ProxySettings), typeof(Zalnonor.DotNetMap.UI.Forms.ProviderApiKeysSettings) }, shown);
+            // Closed by Cancel, nothing is written back.
+            form.Close();
+            Assert.False(form.WriteSettings(settings));
+        }
+    }
+}
