@@ -123,4 +123,17 @@ public class DialogsTests : IDisposable
             Assert.False(form.WriteSettings(settings));
         }
     }
+
+    [Fact]
+    public void AboutBoxShowsTheVersionAndTheLicenceDescription()
+    {
+        using (AboutForm form = new AboutForm(LoadSettings()))
+        {
+            form.Show();
+            Application.DoEvents();
+            string[] texts = form.Controls.OfType<Label>().Select(l => l.Text).ToArray();
+            Assert.Contains(texts, t => t.StartsWith(typeof(AboutForm).Assembly.GetName().Version.ToString() + " ", StringComparison.Ordinal));
+            Assert.Contains(LicenseGuard.GetLicenseDescription(), texts);
+        }
+    }
 }

@@ -2370,6 +2370,18 @@ namespace Zalnonor.SpatialManager.WinApp.Properties {
             }
         }
         
+        public static string strLicenseWebAddress {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106500731), resourceCulture);
+            }
+        }
+        
+        public static string strEulaTerms {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106500732), resourceCulture);
+            }
+        }
+        
         public static string strIs3D {
             get {
                 return ResourceManager.GetString(StringTable.ctw(-2106705378), resourceCulture);
