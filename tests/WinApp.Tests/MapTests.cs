@@ -17,6 +17,7 @@ using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.Map.Selection;
 using Zalnonor.DotNetMap.UI;
+using Zalnonor.DotNetMap.UI.Print;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
 
 public class MapTests
@@ -280,6 +281,29 @@ public class MapTests
             }
             asked.Sort();
             Assert.Equal(new[] { "/1/0/0.png", "/1/0/1.png", "/1/1/0.png", "/1/1/1.png" }, asked);
+        }
+    }
+
+    [Fact]
+    public void The_print_document_fits_and_aligns_the_map_extent_within_the_margins()
+    {
+        SelectableFeatureTable table = new SelectableFeatureTable();
+        table.Add(Square(0, 0, 400));
+        VectorLayer layer = new VectorLayer("wide", table);
+        layer.Style.Fill.Opacity = 100;
+        MapControl map = new MapControl { Size = new Size(400, 100) };
+        map.Layers.Add(layer);
+        map.ZoomToExtent(new BoundingBox(0, 0, 400, 100));
+        Document document = new Document(map) { MapAlignment = ContentAlignment.TopCenter };
+        Rectangle bounds = document.GetMapBounds(new Rectangle(50, 50, 400, 400), map.Extent);
+        Assert.Equal(new Rectangle(50, 50, 400, 100), bounds);
+        using (Bitmap page = new Bitmap(500, 500))
+        using (Graphics g = Graphics.FromImage(page))
+        {
+            g.Clear(Color.White);
+            typeof(Document).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { new System.Drawing.Printing.PrintPageEventArgs(g, new Rectangle(50, 50, 400, 400), new Rectangle(0, 0, 500, 500), new System.Drawing.Printing.PageSettings()) });
+            Assert.Equal(layer.Style.Fill.BackColor.ToColor(255).ToArgb(), page.GetPixel(250, 100).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), page.GetPixel(250, 300).ToArgb());
         }
     }
 }
