@@ -24,7 +24,8 @@ internal static partial class UpdateChecker
         string value = new AppUserSettings().UserFolder;
         char directorySeparatorChar = Path.DirectorySeparatorChar;
         Guid guid = Guid.NewGuid();
-        string path = value + directorySeparatorChar.ToString() + guid.ToString() + StringTable.ctw(-2106714236);
+        // Named "temp." + GUID so that the first instance's watcher ("temp.*") sees it.
+        string path = value + directorySeparatorChar.ToString() + "temp." + guid.ToString() + StringTable.ctw(-2106714236);
         string text = string.Empty;
         string[] array = args;
         for (int i = 0; i < array.Length; i++)
