@@ -18,7 +18,7 @@ using System.Threading;
 
 internal sealed class ConnectedLayer : IDisposable
 {
-    private const ConnectionReferenceTypes EmbeddedReference = (ConnectionReferenceTypes)4;
+    private const ConnectionReferenceTypes EmbeddedReference = ConnectionReferenceTypes.None;
 
     private const ConnectionState ClosedState = (ConnectionState)0;
 

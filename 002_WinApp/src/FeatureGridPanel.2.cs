@@ -71,11 +71,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
                         // The progress handler is attached only for the length of the analysis, so
                         // this panel reports progress only for this run.
-                        features.AnalysisFeatureProcessed += OnAnalysisProgress;
+                        features.AnalysisFeatureProcessed += OnFeatureProcessed;
                         var voronoiTable = features.VoronoiDiagram();
                         // Detaching here keeps later analyses on the same table from raising this
                         // panel's progress.
-                        features.AnalysisFeatureProcessed -= OnAnalysisProgress;
+                        features.AnalysisFeatureProcessed -= OnFeatureProcessed;
 
                         // Called once the analysis returns, so the progress display is closed
                         // after the layer has been built.
@@ -154,9 +154,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
                         // The handler is attached only around Centroids, the same as in the
                         // Voronoi path.
-                        features.AnalysisFeatureProcessed += OnAnalysisProgress;
+                        features.AnalysisFeatureProcessed += OnFeatureProcessed;
                         var centroids = features.Centroids();
-                        features.AnalysisFeatureProcessed -= OnAnalysisProgress;
+                        features.AnalysisFeatureProcessed -= OnFeatureProcessed;
 
                         // Establecer la visibilidad de la barra de proceso.
                         OnProgressChanged(this, null);
@@ -256,8 +256,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         // The view and its dock item are created before the file is opened, so a failed open still
         // leaves a tab whose caption is then updated.
-        MapWorkspaceControl view = CreateWorkspaceView(Path.GetFileNameWithoutExtension(sourceFile.Name));
-        DockContainerItem item = CreateDockContainerItem(view);
+        MapWorkspaceControl view = CreateMapView(Path.GetFileNameWithoutExtension(sourceFile.Name));
+        DockContainerItem item = AddDockTab(view);
         dockBar.SelectedDockContainerItem = item; //Obligatory set at this point.
         dockBar.SelectedDockContainerItem.Focus();
 
@@ -637,7 +637,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // This counts selected features outside the table shown in the grid. For example, 10
             // selected in total with 4 in the grid table gives 6.
             int count = SelectedMapTab.GetSelectedFeatures().Count - selection.Count;
-            int selectedCount = SelectedMapTab.GetSelectedLayersByPriority().Count;
+            int selectedCount = SelectedMapTab.GetSelectedLayers().Count;
             dataGrid.SetDataGridStatusBarState(selection, count, selectedCount);
             return;
         }

@@ -58,6 +58,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
             oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            oldWorkspace.RemoveTaskEndedHandler(new EventHandler(HandleTaskEnded));
             oldWorkspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
             oldWorkspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             oldWorkspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
@@ -107,7 +108,6 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
             newWorkspace.AddConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            // This subscription has no matching removal in the detach block above.
             newWorkspace.AddTaskEndedHandler(new EventHandler(HandleTaskEnded));
             newWorkspace.AddMapChangedHandler(new EventHandler(HandleMapChanged));
             newWorkspace.AddSelectionEndedHandler(new EventHandler(OnSelectionEnded));

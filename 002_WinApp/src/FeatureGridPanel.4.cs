@@ -123,13 +123,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddDataChanged(EventHandler e)
+    public void AddRefreshRequested(EventHandler e)
     {
         lock (this)
         { dataChanged2 += e; }
     }
 
-    public void RemoveDataChanged(EventHandler e)
+    public void RemoveRefreshRequested(EventHandler e)
     {
         lock (this)
         { dataChanged2 -= e; }
@@ -358,24 +358,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds bit, which OnRowsChanged raises.
+    /// This overload feeds selectionStatusHandler, which OnRowsChanged raises.
     /// </summary>
     public void AddCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { bit += e; }
+        { selectionStatusHandler += e; }
     }
 
     public void RemoveCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { bit -= e; }
+        { selectionStatusHandler -= e; }
     }
     private void OnRowsChanged(object sender, SelectionStatusEventArgs e)
     {
-        if (bit != null)
+        if (selectionStatusHandler != null)
         {
-            bit(sender, e);
+            selectionStatusHandler(sender, e);
         }
     }
 

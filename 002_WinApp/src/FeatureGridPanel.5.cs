@@ -406,7 +406,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // passed to UpdateDockTitle.
         MapWorkspaceControl workspace = (e as MapWorkspaceControl);
         UpdateDockTitle(workspace);
-        OnTaskEnded(this, EventArgs.Empty);
+        RaiseFeatureAdded(this, EventArgs.Empty);
     }
     private void HandleRowAdded(object e, LayerEventArgs2 args)
     {
@@ -433,7 +433,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         int num = SelectedMapTab.GetSelectedFeatures().Count - readOnlyCollection.Count;
         // One is subtracted from the layer count on the assumption that this grid's own layer is
         // among the selected layers. For example, 3 selected layers reports 2 other tables.
-        int num2 = SelectedMapTab.GetSelectedLayersByPriority().Count - 1;
+        int num2 = SelectedMapTab.GetSelectedLayers().Count - 1;
         args.OtherTablesCount = num2;
         args.OtherTablesSelectionCount = num;
     }

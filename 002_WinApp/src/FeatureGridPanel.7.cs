@@ -240,7 +240,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         // The previous tab is read before Workspace changes, so listeners get both the old and the
         // new tab.
         Workspace = GetWorkspaceFromDock(e.NewTab as DevComponents.DotNetBar.DockContainerItem);
-        OnSelectedMapTabChanged(lastTab, SelectedMapTab);
+        ChangeWorkspace(lastTab, SelectedMapTab);
     }
 
     private void HandleTabClosing(object sender, DockTabClosingEventArgs e)
@@ -254,19 +254,19 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
         workspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
         workspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
-        workspace.RemoveViewChangedHandler(new EventHandler(OnWorkspaceViewChanged));
+        workspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
         workspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
         workspace.RemoveConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessingCompleted));
+        workspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
         workspace.RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
-        workspace.RemoveThemeChangedHandler(new EventHandler(OnThemeChanged));
-        workspace.RemoveModeChangedHandler(new EventHandler(OnModeChanged));
+        workspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
+        workspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
         workspace.RemoveLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
-        workspace.RemoveLayerAddedHandler(new EventHandler(OnLayerAdded));
+        workspace.RemoveLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
         workspace.RemoveActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnSorting));
+        workspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
         workspace.RemoveConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
-        workspace.AddLayerRemovedHandler(new EventHandler(OnLayerRemoved));
+        workspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
         workspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
         workspace.RemoveLayerMovedHandler(new EventHandler(HandleLayerChanged));
         workspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
@@ -274,8 +274,8 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
         workspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
         workspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
-        workspace.RemoveSourcesChangedHandler(new EventHandler(OnSourcesChanged));
-        workspace.RemoveSourcesReloadedHandler(new EventHandler(OnSourcesReloaded));
+        workspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
+        workspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
         workspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
         workspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
         workspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
@@ -311,7 +311,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         // listeners are told about the change in this handler. It is then reset so the next close
         // starts fresh.
         if (selectedTabIndex == 0)
-            OnSelectedMapTabChanged(workspace, SelectedMapTab);
+            ChangeWorkspace(workspace, SelectedMapTab);
         selectedTabIndex = 0;
         // The tab's container item is removed and the workspace is disposed only after its
         // handlers and tables are gone.

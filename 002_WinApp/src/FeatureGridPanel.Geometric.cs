@@ -369,7 +369,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             case FieldSelector2.FeatureSource.Layer:
                 if (!string.IsNullOrEmpty(inputLayerName))
                 {
-                    outputTable = this.Workspace.FindSourceByName(inputLayerName).GetDataSource().FeatureTable;
+                    outputTable = this.Workspace.FindSourceByName(inputLayerName).GetLayer().FeatureTable;
                 }
                 else
                 {

@@ -287,7 +287,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // True as soon as any open tab reports the state; false with no tabs.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                if (workspace.agp())
+                if (workspace.HasSources())
                 {
                     return true;
                 }
@@ -303,7 +303,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                if (workspace.agr())
+                if (workspace.IsModified())
                 {
                     return true;
                 }
@@ -319,7 +319,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                if (workspace.ahx())
+                if (workspace.IsLayerDataOpen())
                 {
                     return true;
                 }
@@ -360,7 +360,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // without a workspace are skipped.
             foreach (DockContainerItem dockItem in this.dockBar.Items)
             {
-                workspace = this.GetWorkspaceFromDock(dockItem);
+                workspace = GetWorkspaceFromDock(dockItem);
 
                 if (workspace != null)
                 {
@@ -476,7 +476,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     }
                     else if (value == GridToMapSelectionBehaviourEnum.Zoom)
                     {
-                        this.SelectedMapTab.ajd();
+                        this.SelectedMapTab.ZoomToSelection();
                     }
                 }
 
@@ -709,7 +709,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             if (_activeView.AddConnectionSource(control, connection, referenceType, sourceId, sourceName, tableName))
             {
-                _activeView.aje();
+                _activeView.ZoomToFullExtent();
                 // The counter only advances after a source was added, so a failed or thrown
                 // attempt reuses the same tab name next time.
                 this.tabCounter++;
@@ -887,7 +887,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // if an add throws, it stays off.
         this.SelectedMapTab.SetAutoRefresh(false);
         // The layer id must be a key in the copied sources, otherwise the lookup throws.
-        FeatureLayer _getActiveLayer = this.SelectedMapTab.CopySources()[layerId].dpl();
+        FeatureLayer _getActiveLayer = this.SelectedMapTab.CopySources()[layerId].GetLayer();
 
         SpatialReferenceId _getCurrentSrid = _getActiveLayer.Srid;
 

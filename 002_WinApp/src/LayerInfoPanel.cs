@@ -115,12 +115,12 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		{
 			if (this.dc != null)
 			{
-				this.dc.RemoveCellUpdateRequested(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.dc.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
 			}
 			this.dc = value;
 			if (this.dc != null)
 			{
-				this.dc.AddCellUpdateRequested(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.dc.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
 			}
 		}
 	}
@@ -267,7 +267,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				// Anything other than the current connection or a temporary one counts as an
 				// external reference. A missing connection also falls through to "embedded".
-				if (connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.CURRENT_CONNECTION && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.TEMPORARY)
+				if (connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None)
 				{
 					dictionary.Add(string.Concat(new string[]
 					{
@@ -404,9 +404,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				switch (connectionLayer.GetConnection().GetReferenceType())
 				{
-				case ConnectionReferenceTypes.SHORTCUT:
+				case ConnectionReferenceTypes.Shortcut:
 				{
-					var shortcut = connectionLayer.GetConnection().GetShortcut();
+					var shortcut = connectionLayer.GetConnection().FindShortcut();
 					if (shortcut != null)
 					{
 						dictionary.Add(string.Concat(new string[]
@@ -424,9 +424,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					}
 					break;
 				}
-				case ConnectionReferenceTypes.FILE:
+				case ConnectionReferenceTypes.UserDataSource:
 				{
-					UserDataSource userDataSource = connectionLayer.GetConnection().GetUserDataSource();
+					UserDataSource userDataSource = connectionLayer.GetConnection().FindDataSource();
 					if (userDataSource != null)
 					{
 						dictionary.Add(string.Concat(new string[]
@@ -444,7 +444,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					}
 					break;
 				}
-				case ConnectionReferenceTypes.USER_FILE:
+				case ConnectionReferenceTypes.FilePath:
 					dictionary.Add(string.Concat(new string[]
 					{
 						Resources.strDataSource,
@@ -488,7 +488,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 						Resources.strConnection,
 						PropertyElement.PropertyDelimiter,
 						Resources.strFeatureClassName
-					}), new PropertyElement(connectionLayer.GetConnection().GetFeatureClass()));
+					}), new PropertyElement(connectionLayer.GetConnection().GetFeatureClassName()));
 				}
 			}
 			return dictionary;
@@ -539,7 +539,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				continue;
 			}
 			ConnectedLayer connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
-			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.TEMPORARY || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.CURRENT_CONNECTION)
+			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
 				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
 			}
@@ -560,7 +560,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				{
 					// With the all-layers scope every feature layer stays selectable. With the
 					// current-layer scope only the layer whose id matches the given one is.
-					featureLayer.Selectable = (this.selectionScope == SelectionLayerScopeEnum.AllLayers) || (featureLayer.Id == selectedLayer.Id);
+					featureLayer.Selectable = (this.selectionScope == SelectionLayerScopeEnum.All) || (featureLayer.Id == selectedLayer.Id);
 				}
 			}
 		}

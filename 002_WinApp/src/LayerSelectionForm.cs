@@ -420,25 +420,4 @@ internal sealed class LayerSelectionForm : OcForm
 
 }
 
-public sealed class ItemPairEventArgs : EventArgs
-{
-    MapWorkspaceControl target;
-    MapWorkspaceControl source;
-
-    internal ItemPairEventArgs(MapWorkspaceControl source, MapWorkspaceControl target)
-    {
-        this.source = source;
-        this.target = target;
-    }
-
-    internal MapWorkspaceControl Target()
-    {
-        return this.target;
-    }
-
-    internal MapWorkspaceControl Source()
-    {
-        return this.source;
-    }
-}
 

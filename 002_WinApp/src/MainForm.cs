@@ -608,26 +608,26 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		}
 		// Each handler is attached once per form instance, and nothing in this file detaches them.
 		// They are all in place before the initial refresh calls below.
-		MapView.AddCellUpdateRequested(new EventHandler<OperationEventArgs>(OnMapViewChanged));
-		MapView.AddCellUpdateRequested(new EventHandler(OnLayerStateChanged));
+		MapView.AddViewChanged(new EventHandler<OperationEventArgs>(OnMapViewChanged));
+		MapView.AddLayerAdded(new EventHandler(OnLayerStateChanged));
 		MapView.AddDismissed(new EventHandler(OnMapDismissed));
 		MapView.AddItemChanged(OnItemChanged);
-		MapView.AddExtentChanged(new EventHandler(OnExtentChanged));
-		MapView.AddLayerCreated(OnLayerCreated);
-		MapView.AddLayersChanged(OnLayersChanged);
-		MapView.AddCellUpdateRequested(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessed));
+		MapView.AddExtentChangedHandler(new EventHandler(OnExtentChanged));
+		MapView.AddLayerRemoved(OnLayerCreated);
+		MapView.AddExtentChanged(new EventHandler<OperationEventArgs>(OnLayersChanged));
+		MapView.AddFeatureProcessed(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessed));
 		MapView.AddCellUpdateRequested(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
 		MapView.AddCellUpdateRequested(new EventHandler<StepStartedEventArgs>(OnStepStarted));
 		MapView.AddExtentChanged(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessingCompleted));
-		MapView.AddGridUnloaded(OnGridUnloaded);
-		MapView.AddSymbolsChanged(OnSymbolsChanged);
+		MapView.AddContentChanged(OnGridUnloaded);
+		MapView.AddCellUpdateRequested(new EventHandler<LayerEventArgs2>(OnSymbolsChanged));
 		MapView.AddStatusChanged(OnStatusChanged);
-		MapView.AddInfoRequested(OnInfoRequested);
-		MapView.AddGridRequested(OnGridRequested);
+		MapView.ShowMyInfo += OnInfoRequested;
+		MapView.AddSorted(OnGridRequested);
 		MapView.AddDragCompleted(OnDragCompleted);
-		MapView.AddCellUpdateRequested(new EventHandler<FileDropEventArgs>(OnFileDropped));
-		MapView.AddMapChanged(OnMapChanged);
-		MapView.AddTableViewReset(OnTableViewReset);
+		MapView.AddLayerChanged(new EventHandler<FileDropEventArgs>(OnFileDropped));
+		MapView.AddFeatureRefresh(OnMapChanged);
+		MapView.AddSourceReset(OnTableViewReset);
 		MapView.AddLoaded(OnMapLoaded);
 		MapView.AddUnloaded(OnMapUnloaded);
 		MapView.AddClicked(OnMapClicked);

@@ -20,6 +20,10 @@ sealed class SymbolData
     {
     }
 
+    internal SymbolData(Guid id, Image image) : this(id, image, double.NaN, double.NaN)
+    {
+    }
+
     internal SymbolData(Guid id, Image image, double x, double y)
     {
         this.id = id;

@@ -529,6 +529,11 @@ namespace DevComponents.DotNetBar
             if (item is DockContainerItem dock)
             {
                 this.Attach(dock);
+                // A tab added to a shown bar that shows no tab becomes the selected one.
+                if (this.Created && dock.Visible && (this.selected == null || !this.selected.Visible))
+                {
+                    this.SelectedDockContainerItem = dock;
+                }
             }
             this.strip?.Changed();
         }

@@ -19,5 +19,11 @@ namespace Zalnonor.Common
         {
             get { return Path.GetFileName(this.FullName); }
         }
+
+        /// <summary>The path of the folder holding the file.</summary>
+        public string Directory
+        {
+            get { return Path.GetDirectoryName(this.FullName); }
+        }
     }
 }

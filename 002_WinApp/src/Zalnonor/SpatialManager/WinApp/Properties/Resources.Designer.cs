@@ -2778,6 +2778,18 @@ namespace Zalnonor.SpatialManager.WinApp.Properties {
             }
         }
         
+        public static string strSomethingWrong {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106500011), resourceCulture);
+            }
+        }
+        
+        public static string strUntitled {
+            get {
+                return ResourceManager.GetString(StringTable.ctw(-2106500012), resourceCulture);
+            }
+        }
+        
         public static string strNoGeometries {
             get {
                 return ResourceManager.GetString(StringTable.ctw(-2106670327), resourceCulture);

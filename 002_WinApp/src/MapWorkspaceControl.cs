@@ -1,0 +1,943 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Windows.Forms;
+using Zalnonor.Common;
+using Zalnonor.Common.Procedures;
+using Zalnonor.DotNetMap.CS;
+using Zalnonor.DotNetMap.CS.CoordinateOperations;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Geometries;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.Map.Selection;
+using Zalnonor.DotNetMap.UI;
+using Zalnonor.DotNetMap.UI.Forms;
+using Zalnonor.SpatialManager.Common;
+using Zalnonor.SpatialManager.WinApp.Base;
+using ConnectionMode = Zalnonor.DotNetMap.Data.Providers.ConnectionMode;
+
+/// <summary>
+/// One map tab: its map control, the sources (connected layers) drawn on it, keyed by layer id,
+/// the selection, the map file it was opened from, and the events the map view forwards.
+/// </summary>
+public sealed class MapWorkspaceControl : UserControl
+{
+    private readonly MapControl map = new MapControl();
+    private readonly Dictionary<Guid, ConnectedLayer> sources = new Dictionary<Guid, ConnectedLayer>();
+    private readonly Dictionary<string, Delegate> handlers = new Dictionary<string, Delegate>();
+    private Dictionary<Guid, SymbolData> symbols = new Dictionary<Guid, SymbolData>();
+    private ConnectionDefinition definition = new ConnectionDefinition(string.Empty, string.Empty, string.Empty);
+    private AppControl appControl;
+    private FileAdapter currentFile;
+    private RenderLayer activeLayer;
+    private LayerInfoPanel layerHolder;
+    private Guid symbolId;
+    private int mapSrid;
+    private bool loaded;
+    private bool autoRefresh = true;
+    private bool layoutModified;
+    private bool fillEnabled;
+    private Color fillColor;
+    private Color lineColor;
+    private SmoothingMode smoothingMode;
+
+    public MapWorkspaceControl()
+    {
+        if (!LicenseGuard.IsLicensed())
+        {
+            throw LicenseGuard.CreateLicenseException();
+        }
+        this.map.Dock = DockStyle.Fill;
+        this.Controls.Add(this.map);
+        this.map.SelectionChanged += (s, e) => this.Raise("ConnectionAdded", e);
+        this.map.ExtentChanged += (s, e) => this.Raise("ExtentChanged", e);
+        this.map.ModeChanged += (s, e) => this.Raise("ModeChanged", e);
+    }
+
+    internal MapControl GetMapControl()
+    {
+        return this.map;
+    }
+
+    #region Events
+
+    private void Listen(string name, Delegate handler, bool add)
+    {
+        string key = name + handler.GetType().FullName;
+        Delegate current;
+        this.handlers.TryGetValue(key, out current);
+        this.handlers[key] = add ? Delegate.Combine(current, handler) : Delegate.Remove(current, handler);
+    }
+
+    private void Raise(string name, EventArgs e, object sender = null)
+    {
+        Delegate handler;
+        if (this.handlers.TryGetValue(name + typeof(EventHandler).FullName, out handler) && handler != null)
+        {
+            ((EventHandler)handler)(sender ?? this, e);
+        }
+    }
+
+    private void Raise<T>(string name, T e) where T : EventArgs
+    {
+        Delegate handler;
+        if (this.handlers.TryGetValue(name + typeof(EventHandler<T>).FullName, out handler) && handler != null)
+        {
+            ((EventHandler<T>)handler)(this, e);
+        }
+    }
+
+    internal void AddConnectionAddedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionAdded", value, true);
+    internal void RemoveConnectionAddedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionAdded", value, false);
+    internal void AddConnectionRemovedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionRemoved", value, true);
+    internal void RemoveConnectionRemovedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionRemoved", value, false);
+    internal void AddConnectionRemovedHandler(EventHandler value) => this.Listen("ConnectionRemoved", value, true);
+    internal void RemoveConnectionRemovedHandler(EventHandler value) => this.Listen("ConnectionRemoved", value, false);
+    internal void AddProcedureProgressedHandler<T>(EventHandler<T> value) => this.Listen("ProcedureProgressed", value, true);
+    internal void RemoveProcedureProgressedHandler<T>(EventHandler<T> value) => this.Listen("ProcedureProgressed", value, false);
+    internal void AddProcedureProgressedHandler(EventHandler value) => this.Listen("ProcedureProgressed", value, true);
+    internal void RemoveProcedureProgressedHandler(EventHandler value) => this.Listen("ProcedureProgressed", value, false);
+    internal void AddActiveTableChangedHandler(EventHandler value) => this.Listen("ActiveTableChanged", value, true);
+    internal void RemoveActiveTableChangedHandler(EventHandler value) => this.Listen("ActiveTableChanged", value, false);
+    internal void AddDragCompletedHandler(EventHandler value) => this.Listen("DragCompleted", value, true);
+    internal void RemoveDragCompletedHandler(EventHandler value) => this.Listen("DragCompleted", value, false);
+    internal void AddEditStartedHandler(EventHandler value) => this.Listen("EditStarted", value, true);
+    internal void RemoveEditStartedHandler(EventHandler value) => this.Listen("EditStarted", value, false);
+    internal void AddExtentChangedHandler(EventHandler value) => this.Listen("ExtentChanged", value, true);
+    internal void RemoveExtentChangedHandler(EventHandler value) => this.Listen("ExtentChanged", value, false);
+    internal void AddLayerAddedHandler(EventHandler value) => this.Listen("LayerAdded", value, true);
+    internal void RemoveLayerAddedHandler(EventHandler value) => this.Listen("LayerAdded", value, false);
+    internal void AddLayerDescriptionChangedHandler(EventHandler value) => this.Listen("LayerDescriptionChanged", value, true);
+    internal void RemoveLayerDescriptionChangedHandler(EventHandler value) => this.Listen("LayerDescriptionChanged", value, false);
+    internal void AddLayerGeometryChangedHandler(EventHandler value) => this.Listen("LayerGeometryChanged", value, true);
+    internal void RemoveLayerGeometryChangedHandler(EventHandler value) => this.Listen("LayerGeometryChanged", value, false);
+    internal void AddLayerMovedHandler(EventHandler value) => this.Listen("LayerMoved", value, true);
+    internal void RemoveLayerMovedHandler(EventHandler value) => this.Listen("LayerMoved", value, false);
+    internal void AddLayerRemovedHandler(EventHandler value) => this.Listen("LayerRemoved", value, true);
+    internal void RemoveLayerRemovedHandler(EventHandler value) => this.Listen("LayerRemoved", value, false);
+    internal void AddLoadedHandler(EventHandler value) => this.Listen("Loaded", value, true);
+    internal void RemoveLoadedHandler(EventHandler value) => this.Listen("Loaded", value, false);
+    internal void AddMapChangedHandler(EventHandler value) => this.Listen("MapChanged", value, true);
+    internal void RemoveMapChangedHandler(EventHandler value) => this.Listen("MapChanged", value, false);
+    internal void AddModeChangedHandler(EventHandler value) => this.Listen("ModeChanged", value, true);
+    internal void RemoveModeChangedHandler(EventHandler value) => this.Listen("ModeChanged", value, false);
+    internal void AddProjectChangedHandler(EventHandler value) => this.Listen("ProjectChanged", value, true);
+    internal void RemoveProjectChangedHandler(EventHandler value) => this.Listen("ProjectChanged", value, false);
+    internal void AddRefreshToggledHandler(EventHandler value) => this.Listen("RefreshToggled", value, true);
+    internal void RemoveRefreshToggledHandler(EventHandler value) => this.Listen("RefreshToggled", value, false);
+    internal void AddSelectionEndedHandler(EventHandler value) => this.Listen("SelectionEnded", value, true);
+    internal void RemoveSelectionEndedHandler(EventHandler value) => this.Listen("SelectionEnded", value, false);
+    internal void AddSelectionSyncedHandler(EventHandler value) => this.Listen("SelectionSynced", value, true);
+    internal void RemoveSelectionSyncedHandler(EventHandler value) => this.Listen("SelectionSynced", value, false);
+    internal void AddTaskEndedHandler(EventHandler value) => this.Listen("TaskEnded", value, true);
+    internal void RemoveTaskEndedHandler(EventHandler value) => this.Listen("TaskEnded", value, false);
+    internal void AddUnloadedHandler(EventHandler value) => this.Listen("Unloaded", value, true);
+    internal void RemoveUnloadedHandler(EventHandler value) => this.Listen("Unloaded", value, false);
+    internal void AddUpdateEndedHandler(EventHandler value) => this.Listen("UpdateEnded", value, true);
+    internal void RemoveUpdateEndedHandler(EventHandler value) => this.Listen("UpdateEnded", value, false);
+    internal void AddValidationCompletedHandler(EventHandler value) => this.Listen("ValidationCompleted", value, true);
+    internal void RemoveValidationCompletedHandler(EventHandler value) => this.Listen("ValidationCompleted", value, false);
+    internal void AddValidationStartedHandler(EventHandler value) => this.Listen("ValidationStarted", value, true);
+    internal void RemoveValidationStartedHandler(EventHandler value) => this.Listen("ValidationStarted", value, false);
+    internal void AddViewChangedHandler(EventHandler value) => this.Listen("ViewChanged", value, true);
+    internal void RemoveViewChangedHandler(EventHandler value) => this.Listen("ViewChanged", value, false);
+
+    #endregion
+
+    #region Settings
+
+    internal void BeginLoading()
+    {
+        this.map.SuspendLayout();
+    }
+
+    /// <summary>
+    /// Ends a batch of settings; the first call marks the tab loaded and raises Loaded.
+    /// </summary>
+    internal void EndLoading()
+    {
+        this.map.ResumeLayout();
+        if (!this.loaded)
+        {
+            this.loaded = true;
+            this.Raise("Loaded", EventArgs.Empty);
+        }
+    }
+
+    internal bool IsLoaded()
+    {
+        return this.loaded;
+    }
+
+    internal void SetAutoRefresh(bool value)
+    {
+        this.autoRefresh = value;
+        if (value)
+        {
+            this.map.Invalidate();
+        }
+        this.Raise("RefreshToggled", EventArgs.Empty);
+    }
+
+    internal void SetSmoothingMode(SmoothingMode value)
+    {
+        this.smoothingMode = value;
+    }
+
+    internal void SetBackColor(Color value)
+    {
+        this.map.BackColor = value;
+    }
+
+    internal void SetFillColor(Color value)
+    {
+        this.fillColor = value;
+    }
+
+    internal void SetFillEnabled(bool value)
+    {
+        this.fillEnabled = value;
+    }
+
+    internal void SetLineColor(Color value)
+    {
+        this.lineColor = value;
+    }
+
+    internal void SetSelectionMethod(MapControlSelectionMethods value)
+    {
+        this.map.SelectionMethod = value;
+    }
+
+    internal void SetSymbolId(Guid value)
+    {
+        this.symbolId = value;
+    }
+
+    /// <summary>
+    /// The symbols are the panel's own dictionary, shared by every tab.
+    /// </summary>
+    internal void AddSymbols(Dictionary<Guid, SymbolData> value)
+    {
+        this.symbols = value;
+    }
+
+    internal void AddSymbolIfMissing(SymbolData symbol)
+    {
+        if (!this.symbols.ContainsKey(symbol.Id))
+        {
+            this.symbols.Add(symbol.Id, symbol);
+        }
+    }
+
+    internal void SetMapName(string value)
+    {
+        this.definition.Name = value;
+    }
+
+    internal string GetMapName()
+    {
+        return this.definition.Name;
+    }
+
+    /// <summary>
+    /// What the tab is saved as: its name, and the data source of its layers.
+    /// </summary>
+    internal ConnectionDefinition AddSaveRequestedHandler()
+    {
+        return this.definition;
+    }
+
+    internal string GetDefaultFileName()
+    {
+        return this.definition.Name;
+    }
+
+    internal void SetMapSrid(int value)
+    {
+        this.mapSrid = value;
+    }
+
+    internal int GetMapSrid()
+    {
+        return this.mapSrid;
+    }
+
+    internal FileAdapter GetCurrentFile()
+    {
+        return this.currentFile;
+    }
+
+    internal void SetActiveLayerHolder(LayerInfoPanel holder)
+    {
+        this.layerHolder = holder;
+        holder.CurrentMap = this.map;
+        if (this.activeLayer != null)
+        {
+            holder.SelectedLayer = this.activeLayer;
+        }
+    }
+
+    internal bool IsValid()
+    {
+        return !this.IsDisposed;
+    }
+
+    internal bool IsEmpty()
+    {
+        return this.map.Layers.Count == 0;
+    }
+
+    internal bool HasSources()
+    {
+        return this.sources.Count > 0;
+    }
+
+    internal bool IsLayerDataOpen()
+    {
+        return this.HasSources();
+    }
+
+    /// <summary>
+    /// Layers of a tab not opened from a data source of its own live in the tab itself.
+    /// </summary>
+    internal bool IsEmbeddedInProject()
+    {
+        return string.IsNullOrEmpty(this.definition.GetConnectionString());
+    }
+
+    internal bool IsModified()
+    {
+        foreach (ConnectedLayer source in this.sources.Values)
+        {
+            if (source.IsModified())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    internal bool IsLayoutModified()
+    {
+        return this.layoutModified;
+    }
+
+    #endregion
+
+    #region Sources
+
+    internal Dictionary<Guid, ConnectedLayer> CopySources()
+    {
+        return new Dictionary<Guid, ConnectedLayer>(this.sources);
+    }
+
+    internal ConnectedLayer FindSourceByName(string name)
+    {
+        foreach (ConnectedLayer source in this.sources.Values)
+        {
+            if (source.GetLayerName() == name)
+            {
+                return source;
+            }
+        }
+        return null;
+    }
+
+    internal ReadOnlyCollection<ConnectedLayer> GetSelectedSources()
+    {
+        List<ConnectedLayer> list = new List<ConnectedLayer>();
+        foreach (ConnectedLayer source in this.sources.Values)
+        {
+            if (source.IsLayerActive())
+            {
+                list.Add(source);
+            }
+        }
+        return list.AsReadOnly();
+    }
+
+    /// <summary>
+    /// Adds the feature class tableName of schema sourceName of the connection as a layer.
+    /// </summary>
+    internal bool AddConnectionSource(AppControl control, Connection connection, ConnectionReferenceTypes referenceType, Guid sourceId, string sourceName, string tableName)
+    {
+        ConnectedLayer source = new ConnectedLayer(control, tableName, referenceType, sourceId, connection, sourceName, tableName, this.symbolId);
+        return this.AddSource(control, source);
+    }
+
+    /// <summary>
+    /// Adds every feature class of the connection as a layer; label and name describe the tab.
+    /// </summary>
+    internal bool AddConnectionLayers(Connection connection, string label, string name)
+    {
+        bool added = false;
+        foreach (FeatureSchema schema in connection.Schemas)
+        {
+            foreach (FeatureClass featureClass in schema.FeatureClasses)
+            {
+                added |= this.AddConnectionSource(this.appControl, connection, ConnectionReferenceTypes.FilePath, Guid.Empty, schema.Name, featureClass.Name);
+            }
+        }
+        if (added)
+        {
+            this.definition = new ConnectionDefinition(name, string.Empty, label);
+        }
+        return added;
+    }
+
+    /// <summary>
+    /// Opens the map file: its data source's feature classes become the tab's layers.
+    /// </summary>
+    internal bool OpenProjectFile(AppControl control, FileAdapter sourceFile)
+    {
+        this.appControl = control;
+        using (Connection connection = control.CnnManager.CreateConnection(sourceFile, ConnectionMode.ReadWrite))
+        {
+            if (connection == null || !this.AddConnectionLayers(connection, string.Empty, Path.GetFileNameWithoutExtension(sourceFile.Name)))
+            {
+                return false;
+            }
+        }
+        this.currentFile = sourceFile;
+        this.layoutModified = false;
+        this.ZoomToFullExtent();
+        return true;
+    }
+
+    internal void AddFeatureTableSource(AppControl control, SelectableFeatureTable table, string name)
+    {
+        this.AddSource(control, new ConnectedLayer(control, name, table, this.symbolId));
+    }
+
+    private bool AddSource(AppControl control, ConnectedLayer source)
+    {
+        this.appControl = control;
+        source.AddFeatureLoadedHandler((s, e) => this.Raise("ConnectionAdded", new FeatureProgressEventArgs(source.GetLayerName(), e.Position, e.TotalCount)));
+        source.AddFeatureUpdatedHandler((s, e) => this.Raise("ConnectionAdded", e));
+        source.AddStepStartedHandler((s, e) => this.Raise("ConnectionAdded", e));
+        source.AddChangedHandler((s, e) => this.Raise("MapChanged", EventArgs.Empty));
+        if (!source.LoadLayer(control, false, null, this.mapSrid, this.mapSrid))
+        {
+            return false;
+        }
+        FeatureLayer layer = source.GetLayer();
+        if (this.mapSrid == 0 && this.sources.Count == 0 && layer.FeatureTable.SourceSrid.Value > 0)
+        {
+            this.mapSrid = layer.FeatureTable.SourceSrid.Value;
+        }
+        layer.Priority = this.map.RenderLayers.Count == 0 ? 0 : this.map.RenderLayers[this.map.RenderLayers.Count - 1].Priority + 1;
+        layer.NameChanged += (s, e) => this.Raise("LayerMoved", e, s);
+        layer.DescriptionChanged += (s, e) => this.Raise("LayerDescriptionChanged", e, s);
+        this.sources.Add(layer.Id, source);
+        this.map.Layers.Add(layer);
+        this.layoutModified = true;
+        if (this.sources.Count == 1)
+        {
+            this.map.ZoomAll();
+        }
+        this.SetActiveLayer(layer);
+        this.Raise("ConnectionAdded", new OperationEventArgs(true, source.GetConnection().DescribeSource(), layer.Name, string.Empty, string.Empty));
+        this.Raise("LayerAdded", EventArgs.Empty);
+        this.Raise("MapChanged", EventArgs.Empty);
+        return true;
+    }
+
+    private void OnFeaturesEdited(ConnectedLayer source)
+    {
+        source.SetModified(true);
+        this.Raise("LayerGeometryChanged", EventArgs.Empty);
+        if (this.autoRefresh)
+        {
+            this.map.Invalidate();
+        }
+    }
+
+    internal void RemoveTable(Guid layerId)
+    {
+        ConnectedLayer source;
+        if (!this.sources.TryGetValue(layerId, out source))
+        {
+            return;
+        }
+        this.sources.Remove(layerId);
+        this.map.Layers.Remove(source.GetLayer());
+        if (this.activeLayer == source.GetLayer())
+        {
+            ReadOnlyCollection<RenderLayer> layers = this.map.RenderLayers;
+            this.SetActiveLayer(layers.Count > 0 ? layers[layers.Count - 1] : null);
+        }
+        this.layoutModified = true;
+        this.Raise("ConnectionRemoved", new OperationEventArgs(true, source.GetConnection().DescribeSource(), source.GetLayerName(), string.Empty, string.Empty));
+        this.Raise("ConnectionRemoved", EventArgs.Empty);
+        this.Raise("LayerRemoved", EventArgs.Empty);
+        this.Raise("MapChanged", EventArgs.Empty);
+        source.Dispose();
+    }
+
+    /// <summary>
+    /// Writes the modified layers back to their data sources.
+    /// </summary>
+    internal void SaveLayers()
+    {
+        foreach (ConnectedLayer source in this.sources.Values)
+        {
+            this.SaveSource(source);
+        }
+        this.Raise("TaskEnded", EventArgs.Empty);
+    }
+
+    private void SaveSource(ConnectedLayer source)
+    {
+        if (source.IsModified() && source.HasConnection() && !source.UpdateTable())
+        {
+            source.SetModified(false);
+        }
+    }
+
+    internal void DoSaveActiveObject()
+    {
+        ConnectedLayer source = this.activeLayer == null ? null : this.FindSourceByName(this.activeLayer.Name);
+        if (source != null)
+        {
+            this.SaveSource(source);
+            this.Raise("TaskEnded", EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Writes the active layer's features to a new file chosen by the user, a shapefile by its extension.
+    /// </summary>
+    internal void DoSaveActiveObjectAs()
+    {
+        FeatureLayer layer = this.activeLayer as FeatureLayer;
+        if (layer == null)
+        {
+            return;
+        }
+        FileExportDialog dialog = FileExportDialog.Create(this.ParentForm, true, true, string.Empty, string.Empty, layer.Name, null);
+        dialog.Initialize();
+        if (dialog.ShowDialog() != DialogResult.OK)
+        {
+            return;
+        }
+        using (Connection connection = this.appControl.CnnManager.CreateConnection(new FileAdapter(dialog.GetFileName()), ConnectionMode.ReadWrite))
+        {
+            string name = Path.GetFileNameWithoutExtension(dialog.GetFileName());
+            connection.CreateFeatureTableAdapter(name, name).Update(layer.FeatureTable);
+        }
+        this.Raise("TaskEnded", EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Shows how each source of the tab is connected.
+    /// </summary>
+    internal void ShowTableInformation()
+    {
+        List<ConnectionSettings> items = new List<ConnectionSettings>();
+        foreach (ConnectedLayer source in this.sources.Values)
+        {
+            items.Add(source.GetConnection().PrepareLayerSource(false));
+        }
+        using (ItemListForm form = new ItemListForm(items.AsReadOnly()))
+        {
+            form.ShowDialog(this);
+        }
+    }
+
+    #endregion
+
+    #region Layers
+
+    internal int GetRenderLayerCount()
+    {
+        return this.map.RenderLayers.Count;
+    }
+
+    /// <summary>
+    /// The render layer at the index, bottom first; null outside the range.
+    /// </summary>
+    internal RenderLayer GetRenderLayer(int index)
+    {
+        ReadOnlyCollection<RenderLayer> layers = this.map.RenderLayers;
+        return index >= 0 && index < layers.Count ? layers[index] : null;
+    }
+
+    internal int IndexOfRenderLayer(RenderLayer layer)
+    {
+        return this.map.RenderLayers.IndexOf(layer);
+    }
+
+    /// <summary>
+    /// The vector layers, drawn order (lowest priority first).
+    /// </summary>
+    internal ReadOnlyCollection<FeatureLayer> GetFeatureLayersByPriority()
+    {
+        List<FeatureLayer> list = new List<FeatureLayer>();
+        foreach (RenderLayer layer in this.map.RenderLayers)
+        {
+            if (layer is VectorLayer)
+            {
+                list.Add((FeatureLayer)layer);
+            }
+        }
+        return list.AsReadOnly();
+    }
+
+    internal ReadOnlyCollection<FeatureLayer> GetFeatureLayersByName()
+    {
+        List<FeatureLayer> list = new List<FeatureLayer>(this.GetFeatureLayersByPriority());
+        list.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.CurrentCulture));
+        return list.AsReadOnly();
+    }
+
+    internal List<string> GetLayerNames()
+    {
+        List<string> names = new List<string>();
+        foreach (Layer layer in this.map.Layers)
+        {
+            names.Add(layer.Name);
+        }
+        return names;
+    }
+
+    /// <summary>
+    /// The name itself when no layer has it, else the name followed by the first free number from 2.
+    /// </summary>
+    internal string MakeUniqueName(string name)
+    {
+        List<string> names = this.GetLayerNames();
+        string unique = name;
+        for (int i = 2; names.Contains(unique); i++)
+        {
+            unique = name + i.ToString(System.Globalization.CultureInfo.CurrentCulture);
+        }
+        return unique;
+    }
+
+    internal List<KeyValuePair<string, FieldList>> GetLayerFieldLists()
+    {
+        return FeatureLayer.LayerNamesAndFields(this.GetFeatureLayersByName());
+    }
+
+    internal RenderLayer GetActiveLayer()
+    {
+        return this.activeLayer;
+    }
+
+    internal void SetActiveLayer(RenderLayer layer)
+    {
+        this.activeLayer = layer;
+        if (this.layerHolder != null && layer != null && this.layerHolder.CurrentMap == this.map)
+        {
+            this.layerHolder.SelectedLayer = layer;
+        }
+        this.Raise("ActiveTableChanged", EventArgs.Empty);
+    }
+
+    internal FeatureLayer FindLayerForFeature(Feature feature)
+    {
+        foreach (FeatureLayer layer in this.GetFeatureLayersByPriority())
+        {
+            if (layer.FeatureTable.IndexOf(feature) >= 0)
+            {
+                return layer;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The features a few pixels around a screen point, top layer first (the depth is every layer).
+    /// </summary>
+    internal ReadOnlyCollection<Feature> GetFeaturesAt(System.Drawing.Point screenPoint, HitDepth depth, bool selectableOnly)
+    {
+        System.Drawing.Point p = this.map.PointToClient(screenPoint);
+        double x1, y1, x2, y2;
+        this.map.ToMap(new System.Drawing.Point(p.X - 3, p.Y + 3), out x1, out y1);
+        this.map.ToMap(new System.Drawing.Point(p.X + 3, p.Y - 3), out x2, out y2);
+        return this.map.FindFeatures(new BoundingBox(x1, y1, x2, y2), selectableOnly).AsReadOnly();
+    }
+
+    internal bool CheckDataGridTable()
+    {
+        return !(this.activeLayer is VectorLayer);
+    }
+
+    internal bool CheckDataGridByLayer()
+    {
+        FeatureLayer layer = this.activeLayer as FeatureLayer;
+        return layer != null && layer.FeatureTable != null && layer.FeatureTable.Count > 0;
+    }
+
+    /// <summary>
+    /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file.
+    /// </summary>
+    internal void ShowLayerTable(LayerDataGrid grid, FeatureLayer layer)
+    {
+        grid.SetActiveTable(layer.Id, layer.Name, layer.FeatureTable, this.GetSelectionForLayer(layer.Id), TableDesignMode.Edit);
+    }
+
+    #endregion
+
+    #region Selection
+
+    internal ReadOnlyCollection<Feature> GetSelectedFeatures()
+    {
+        return this.map.SelectedFeatures;
+    }
+
+    internal ReadOnlyCollection<Feature> GetSelectionForLayer(Guid layerId)
+    {
+        return this.map.GetSelectionForLayer(layerId);
+    }
+
+    /// <summary>
+    /// The feature layers holding selected features, bottom first.
+    /// </summary>
+    internal ReadOnlyCollection<FeatureLayer> GetSelectedLayers()
+    {
+        List<FeatureLayer> list = new List<FeatureLayer>();
+        foreach (FeatureLayer layer in this.GetFeatureLayersByPriority())
+        {
+            if (this.GetSelectionForLayer(layer.Id).Count > 0)
+            {
+                list.Add(layer);
+            }
+        }
+        return list.AsReadOnly();
+    }
+
+    internal void SelectFeatures(ReadOnlyCollection<Feature> features)
+    {
+        this.SelectFeaturesMode(features, SelectModes.New);
+    }
+
+    internal void SelectFeaturesMode(ReadOnlyCollection<Feature> features, SelectModes mode)
+    {
+        this.map.SelectFeatures(features ?? new List<Feature>().AsReadOnly(), mode);
+        this.Raise("SelectionEnded", EventArgs.Empty);
+    }
+
+    internal void ClearSelection()
+    {
+        this.map.ClearSelection();
+        this.Raise("SelectionEnded", EventArgs.Empty);
+    }
+
+    internal void InvertSelection()
+    {
+        this.map.InvertSelection();
+        this.Raise("SelectionEnded", EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// A new table referencing the selected features (they stay in their layers' tables).
+    /// </summary>
+    internal FeatureTable CreateSelectedTable()
+    {
+        FeatureTable table = new FeatureTable();
+        foreach (Feature feature in this.GetSelectedFeatures())
+        {
+            table.Add(feature, FieldProccessingMode.LoadedByReference);
+        }
+        return table;
+    }
+
+    /// <summary>
+    /// Copies of the selected features, their geometries taken from their layer's SRID to the given one.
+    /// </summary>
+    internal FeatureTable CreateSridTable(int srid)
+    {
+        FeatureTable table = new FeatureTable();
+        CoordinateReferenceSystem target = CoordinateReferenceSystemCollection.GetCrs(srid);
+        foreach (Feature feature in this.GetSelectedFeatures())
+        {
+            Feature copy = feature.Clone();
+            FeatureLayer layer = this.FindLayerForFeature(feature);
+            CoordinateReferenceSystem source = layer == null ? null : CoordinateReferenceSystemCollection.GetCrs(layer.FeatureTable.SourceSrid.Value);
+            if (source != null && target != null && source.Code != target.Code && copy.Geometry != null)
+            {
+                copy.Geometry = new CoordinateTransformation(source, target).ApplyTransformationGeometry(copy.Geometry, source, target);
+            }
+            table.Add(copy, FieldProccessingMode.Merge);
+        }
+        return table;
+    }
+
+    internal void DeleteSelectedFeatures()
+    {
+        foreach (Feature feature in new List<Feature>(this.GetSelectedFeatures()))
+        {
+            FeatureLayer layer = this.FindLayerForFeature(feature);
+            if (layer != null)
+            {
+                layer.FeatureTable.Remove(feature);
+                this.OnFeaturesEdited(this.sources[layer.Id]);
+            }
+        }
+        this.ClearSelection();
+    }
+
+    /// <summary>
+    /// Deletes the selected features of the active layer.
+    /// </summary>
+    internal void DoRemoveNextSelectedFeature()
+    {
+        FeatureLayer layer = this.activeLayer as FeatureLayer;
+        if (layer != null)
+        {
+            foreach (Feature feature in this.GetSelectionForLayer(layer.Id))
+            {
+                layer.FeatureTable.Remove(feature);
+            }
+            this.OnFeaturesEdited(this.sources[layer.Id]);
+            this.ClearSelection();
+        }
+    }
+
+    /// <summary>
+    /// Turns each selected feature of the active layer a quarter turn about its centroid.
+    /// </summary>
+    internal void DoRotateNextSelectedFeature()
+    {
+        FeatureLayer layer = this.activeLayer as FeatureLayer;
+        if (layer == null)
+        {
+            return;
+        }
+        foreach (Feature feature in this.GetSelectionForLayer(layer.Id))
+        {
+            if (feature.Geometry != null)
+            {
+                NetTopologySuite.Geometries.Geometry geometry = feature.Geometry.ToNts();
+                NetTopologySuite.Geometries.Point centroid = geometry.Centroid;
+                feature.Geometry = Geometry.FromNts(NetTopologySuite.Geometries.Utilities.AffineTransformation.RotationInstance(Math.PI / 2, centroid.X, centroid.Y).Transform(geometry));
+            }
+        }
+        this.OnFeaturesEdited(this.sources[layer.Id]);
+    }
+
+    #endregion
+
+    #region View
+
+    internal void SetMode(MapControlModes mode)
+    {
+        this.map.Mode = mode;
+    }
+
+    /// <summary>
+    /// The joined extent of the layers' data, or null with no data.
+    /// </summary>
+    internal BoundingBox GetMapExtent()
+    {
+        BoundingBox extent = null;
+        foreach (RenderLayer layer in this.map.RenderLayers)
+        {
+            BoundingBox box = layer is TilesLayer ? null : layer.GetRenderBoundingBox(layer.BBox);
+            if (box != null)
+            {
+                extent = extent == null ? box.Clone() : extent.Join(box);
+            }
+        }
+        return extent;
+    }
+
+    private BoundingBox GetSelectionExtent()
+    {
+        BoundingBox extent = null;
+        foreach (Feature feature in this.GetSelectedFeatures())
+        {
+            FeatureLayer layer = this.FindLayerForFeature(feature);
+            if (feature.Geometry != null && layer != null)
+            {
+                BoundingBox box = layer.GetRenderBoundingBox(feature.Geometry.BoundingBox.Clone());
+                extent = extent == null ? box : extent.Join(box);
+            }
+        }
+        return extent;
+    }
+
+    internal void ZoomToFullExtent()
+    {
+        this.map.ZoomAll();
+        this.Raise("ViewChanged", EventArgs.Empty);
+    }
+
+    internal void ZoomToLayer(RenderLayer layer)
+    {
+        this.map.ZoomToLayer(layer);
+        this.Raise("ViewChanged", EventArgs.Empty);
+    }
+
+    internal void ZoomToSelection()
+    {
+        BoundingBox box = this.GetSelectionExtent();
+        if (box != null)
+        {
+            this.ZoomToBoxSafe(box, true);
+        }
+    }
+
+    internal void CenterOnSelection(bool refresh)
+    {
+        BoundingBox box = this.GetSelectionExtent();
+        if (box != null)
+        {
+            this.CenterView(box);
+        }
+    }
+
+    internal void CenterView(BoundingBox box)
+    {
+        this.map.Center = new Zalnonor.DotNetMap.Geometries.Point((box.XMin + box.XMax) / 2, (box.YMin + box.YMax) / 2);
+        this.Raise("ViewChanged", EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Shows the box; a box without width or height (a point) is only centred on, keeping the scale.
+    /// </summary>
+    internal void ZoomToBoxSafe(BoundingBox box, bool refresh)
+    {
+        if (box.XMax - box.XMin <= 0 || box.YMax - box.YMin <= 0)
+        {
+            this.CenterView(box);
+            return;
+        }
+        this.map.ZoomToExtent(box);
+        this.Raise("ViewChanged", EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Puts a picture of the map on the clipboard.
+    /// </summary>
+    internal void CopyMapToClipboard(bool firstOption, bool secondOption)
+    {
+        using (Bitmap bitmap = new Bitmap(Math.Max(1, this.map.Width), Math.Max(1, this.map.Height)))
+        {
+            this.map.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+            Clipboard.SetImage(bitmap);
+        }
+    }
+
+    #endregion
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            this.Raise("Unloaded", EventArgs.Empty);
+            foreach (ConnectedLayer source in this.sources.Values)
+            {
+                source.Dispose();
+            }
+            this.sources.Clear();
+        }
+        base.Dispose(disposing);
+    }
+}

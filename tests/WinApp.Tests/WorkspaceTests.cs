@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using AttributesTable = NetTopologySuite.Features.AttributesTable;
+using Xunit;
+using Zalnonor.Common;
+using Zalnonor.Common.UI.Dialogs;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.UI;
+using Zalnonor.DotNetMap.UI.Forms;
+using Zalnonor.SpatialManager.Common.UI.Controls;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.DataSources;
+using Zalnonor.SpatialManager.Tasks;
+using Zalnonor.SpatialManager.WinApp.Base;
+using Nts = NetTopologySuite.Geometries;
+
+/// <summary>
+/// The map view (FeatureGridPanel) shown in a form, with its layers panel, behind the licence
+/// check; the user folder is moved to a temporary one.
+/// </summary>
+public class WorkspaceTests : IDisposable
+{
+    private readonly string root = Path.Combine(Path.GetTempPath(), "workspace-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+    private readonly Form form = new Form { ClientSize = new Size(900, 640) };
+    private readonly FeatureGridPanel panel;
+    private readonly LayerInfoPanel layers;
+    private readonly AppControl appControl;
+
+    public WorkspaceTests()
+    {
+        Directory.CreateDirectory(this.root);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
+        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        this.appControl = new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
+        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl };
+        this.layers = new LayerInfoPanel { Dock = DockStyle.Left };
+        this.form.Controls.Add(this.panel);
+        this.form.Controls.Add(this.layers);
+        this.layers.Workspace = this.panel;
+        this.form.Show();
+        Application.DoEvents();
+    }
+
+    public void Dispose()
+    {
+        this.form.Dispose();
+        LicenseGuard.TestEdition = null;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
+        Directory.Delete(this.root, true);
+    }
+
+    /// <summary>Two 100 m squares, side by side.</summary>
+    private string WriteSquares()
+    {
+        string path = Path.Combine(this.root, "parcels.shp");
+        Nts.GeometryFactory factory = new Nts.GeometryFactory();
+        NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[]
+        {
+            new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1000, 1100, 2000, 2100)), new AttributesTable { { "NAME", "west" } }),
+            new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1300, 1400, 2000, 2100)), new AttributesTable { { "NAME", "east" } })
+        }, path);
+        return path;
+    }
+
+    private MapWorkspaceControl OpenSquares()
+    {
+        Assert.True(this.panel.OpenMapFile(this.appControl, new FileAdapter(this.WriteSquares())));
+        Application.DoEvents();
+        return this.panel.SelectedMapTab;
+    }
+
+    [Fact]
+    public void AShapefileOpenedInANewMapTabIsListedInTheLayersPanelAndDrawn()
+    {
+        MapWorkspaceControl tab = this.OpenSquares();
+        Assert.Single(this.panel.MapTabs);
+        Assert.Same(tab, this.panel.MapTabs[0]);
+        MapControl map = tab.GetMapControl();
+        Assert.Same(map, this.layers.CurrentMap);
+        TreeView tree = (TreeView)this.layers.Controls[0];
+        Assert.Equal(new[] { "parcels" }, new List<string> { tree.Nodes[0].Text }.ToArray());
+        Assert.Single(tree.Nodes);
+        Assert.True(map.Width > 100 && map.Height > 100);
+        using (Bitmap bitmap = new Bitmap(map.Width, map.Height))
+        {
+            map.DrawToBitmap(bitmap, new Rectangle(0, 0, map.Width, map.Height));
+            PointF inside = map.ToScreen(1050, 2050);
+            PointF between = map.ToScreen(1200, 2050);
+            Assert.NotEqual(map.BackColor.ToArgb(), bitmap.GetPixel((int)inside.X, (int)inside.Y).ToArgb());
+            Assert.Equal(map.BackColor.ToArgb(), bitmap.GetPixel((int)between.X, (int)between.Y).ToArgb());
+        }
+    }
+
+    [Fact]
+    public void BufferingTheSelectedFeaturesAddsALayerOfTheBuffers()
+    {
+        MapWorkspaceControl tab = this.OpenSquares();
+        FeatureLayer parcels = tab.GetFeatureLayersByPriority()[0];
+        tab.SelectFeaturesMode(new List<Feature>(parcels.FeatureTable).AsReadOnly(), SelectModes.New);
+        Assert.Equal(2, tab.GetSelectedFeatures().Count);
+
+        List<string> pressed = new List<string>();
+        Timer timer = new Timer { Interval = 50 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form open in Application.OpenForms)
+            {
+                if (open is BufferForm && open.Visible && !pressed.Contains("buffer"))
+                {
+                    pressed.Add("buffer");
+                    BufferOptions options = (BufferOptions)typeof(BufferForm).GetField("bufferOptionsCtrl1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open);
+                    options.Distance = 10;
+                    ((Button)typeof(BufferForm).GetField("okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open)).PerformClick();
+                    return;
+                }
+                if (open is SetString && open.Visible && !pressed.Contains("name"))
+                {
+                    pressed.Add("name");
+                    ((Button)typeof(SetString).GetField("okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open)).PerformClick();
+                    return;
+                }
+            }
+        };
+        timer.Start();
+        try
+        {
+            this.panel.BufferSelectedFeatures();
+        }
+        finally
+        {
+            timer.Dispose();
+        }
+
+        Assert.Equal(new[] { "buffer", "name" }, pressed.ToArray());
+        Assert.Equal(2, tab.GetFeatureLayersByPriority().Count);
+        FeatureLayer buffers = tab.GetFeatureLayersByPriority()[1];
+        Assert.NotEqual(parcels.Name, buffers.Name);
+        Assert.Equal(2, buffers.FeatureTable.Count);
+        foreach (Feature buffer in buffers.FeatureTable)
+        {
+            Nts.Geometry geometry = buffer.Geometry.ToNts();
+            // A 100 m square grown by 10 m: 120 x 120 less the rounded corners.
+            Assert.InRange(geometry.Area, 14000, 14400);
+        }
+        Assert.Empty(tab.GetSelectedFeatures());
+        Assert.Equal(2, ((TreeView)this.layers.Controls[0]).Nodes.Count);
+    }
+}
