@@ -136,4 +136,24 @@ public class DialogsTests : IDisposable
             Assert.Contains(LicenseGuard.GetLicenseDescription(), texts);
         }
     }
+
+    [Fact]
+    public void LicenceActionsOfTheDialogAreRefusedByTheServer()
+    {
+        using (SpatialSettingsForm form = ShowSettings(LoadSettings()))
+        {
+            Field<DevComponents.DotNetBar.SuperTabControl>(form, "tabControlMain").SelectedTabIndex = 2;
+            Application.DoEvents();
+            Control options = Field<Control>(form, "licenseOptions");
+            Button[] actions = options.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Button>()).ToArray();
+            List<string> shown = new List<string>();
+            WhileModal(() => Array.ForEach(actions, b => b.PerformClick()), modal =>
+            {
+                shown.Add(string.Join("|", modal.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).Select(c => c.Text)));
+                modal.BeginInvoke(new Action(modal.Close));
+            });
+            Assert.Equal(4, shown.Count);
+            Assert.All(shown, text => Assert.Contains(Zalnonor.SpatialManager.WinApp.Properties.Resources.strLicenseValidationFailed, text));
+        }
+    }
 }
