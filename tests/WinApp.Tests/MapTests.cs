@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Xunit;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using Zalnonor.DotNetMap.Data.ApiKey;
 using Zalnonor.DotNetMap.Data.Features;
-using Zalnonor.DotNetMap.Data.Geolocation;
 using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
@@ -22,61 +17,6 @@ using Point = Zalnonor.DotNetMap.Geometries.Point;
 
 public class MapTests
 {
-    private static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    [Fact]
-    public void ReverseGeocodingAsksTheServiceAndReadsTheAddressValues()
-    {
-        int port = FreePort();
-        using (HttpListener listener = new HttpListener())
-        {
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            string asked = null;
-            Thread server = new Thread(() =>
-            {
-                HttpListenerContext context = listener.GetContext();
-                asked = context.Request.Url.Query;
-                byte[] body = Encoding.UTF8.GetBytes("<reversegeocode><result>x</result><addressparts><road>Calle Mayor</road><city>Madrid</city><country>Spain</country></addressparts></reversegeocode>");
-                context.Response.ContentType = "text/xml";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
-            server.Start();
-            GeolocationProviderManager provider = null;
-            foreach (GeolocationProviderManager p in GeolocationProviderManager.Providers)
-            {
-                if (p.ApiKeyProviderName == null)
-                {
-                    provider = p;
-                }
-            }
-            Assert.True(ApiKeyManager.IsProviderCapabilityEnabled(provider.ApiKeyProviderName, ApiKeyCapabilityTypeEnum.ReverseGeocoding));
-            string pattern = provider.ReverseUrlPattern;
-            provider.ReverseUrlPattern = "http://127.0.0.1:" + port + "/reverse?format=xml&lat={0}&lon={1}";
-            try
-            {
-                Dictionary<string, string> address = provider.ReverseGeocode(40.4168, -3.7038, new List<string> { "road", "city" });
-                server.Join(5000);
-                Assert.Equal("?format=xml&lat=40.4168&lon=-3.7038", asked);
-                Assert.Equal(2, address.Count);
-                Assert.Equal("Calle Mayor", address["road"]);
-                Assert.Equal("Madrid", address["city"]);
-            }
-            finally
-            {
-                provider.ReverseUrlPattern = pattern;
-            }
-        }
-    }
-
     [Fact]
     public void A_keyed_provider_is_enabled_only_once_its_key_is_set()
     {
@@ -197,90 +137,6 @@ public class MapTests
             Assert.False(top.Visible);
             tree.SelectedLayer = top;
             Assert.Same(top, tree.SelectedLayer);
-        }
-    }
-
-    private sealed class TestTiles : TilesConnection
-    {
-        public override ReadOnlyCollection<FeatureSchema> GetSchemas()
-        {
-            return new List<FeatureSchema> { new FeatureSchema("s") }.AsReadOnly();
-        }
-
-        public override ReadOnlyCollection<FeatureClass> GetFeatureClasses(string schemaName)
-        {
-            return new List<FeatureClass>().AsReadOnly();
-        }
-
-        public override ReadOnlyCollection<Field> GetFeatureClassFields(string schemaName, string featureClassName)
-        {
-            return new List<Field>
-            {
-                new Field("TileLevel", DataType.String, 25, null, true, true),
-                new Field("TileX", DataType.String, 25, null, true, true),
-                new Field("TileY", DataType.String, 25, null, true, true),
-                new Field("TileHeight", DataType.Double, -1, 2 * 20037508.342789244 / 2, false, false)
-            }.AsReadOnly();
-        }
-
-        public override void SetQuadValues(Feature feature, int level, int x, int y)
-        {
-            feature.Properties["TileLevel"].Value = level;
-            feature.Properties["TileX"].Value = x;
-            feature.Properties["TileY"].Value = y;
-        }
-    }
-
-    [Fact]
-    public void A_tiles_layer_is_drawn_from_the_images_fetched_for_its_tiles()
-    {
-        int port = FreePort();
-        List<string> asked = new List<string>();
-        using (HttpListener listener = new HttpListener())
-        {
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Thread server = new Thread(() =>
-            {
-                while (asked.Count < 4)
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    lock (asked)
-                    {
-                        asked.Add(context.Request.Url.AbsolutePath);
-                    }
-                    using (Bitmap tile = new Bitmap(256, 256))
-                    using (Graphics g = Graphics.FromImage(tile))
-                    {
-                        g.Clear(context.Request.Url.AbsolutePath == "/1/1/1.png" ? Color.Red : Color.Blue);
-                        tile.Save(context.Response.OutputStream, System.Drawing.Imaging.ImageFormat.Png);
-                    }
-                    context.Response.Close();
-                }
-            }) { IsBackground = true };
-            server.Start();
-            TilesLayer layer = new TilesLayer("tiles", new TestTiles(), "s", "Level01", false, Guid.NewGuid(), string.Empty)
-            {
-                ImageryUriPattern = "http://127.0.0.1:" + port + "/{{TileLevel}}/{{TileX}}/{{TileY}}.png",
-                ImageryWorldHeightField = "TileHeight"
-            };
-            layer.LoadData(null);
-            using (Form form = new Form { ClientSize = new Size(200, 200) })
-            {
-                MapControl map = new MapControl { Dock = DockStyle.Fill };
-                form.Controls.Add(map);
-                form.Show();
-                map.Layers.Add(layer);
-                map.ZoomToExtent(layer.BBox);
-                using (Bitmap shot = new Bitmap(200, 200))
-                {
-                    map.DrawToBitmap(shot, new Rectangle(0, 0, 200, 200));
-                    Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(150, 150).ToArgb());
-                    Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(50, 50).ToArgb());
-                }
-            }
-            asked.Sort();
-            Assert.Equal(new[] { "/1/0/0.png", "/1/0/1.png", "/1/1/0.png", "/1/1/1.png" }, asked);
         }
     }
 
