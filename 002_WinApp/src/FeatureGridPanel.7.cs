@@ -288,7 +288,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         OnTaskStarted(workspace);
         // Auto-refresh is off while the closing workspace's tables are removed and is turned back
         // on afterwards.
-        SelectedMapTab.SetAutoRefresh(false);
+        workspace.SetAutoRefresh(false);
         // The source keys are copied into a list first, so removing tables does not change the
         // collection being iterated.
         List<Guid> layerIds = new List<Guid>();
@@ -297,8 +297,11 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
             layerIds.Add(lilt.Key);
         }
         foreach (Guid glit in layerIds)
-            RemoveTableById(glit);
-        SelectedMapTab.SetAutoRefresh(true);
+        {
+            workspace.RemoveTable(glit);
+            LayerGrid.RemoveTable(glit);
+        }
+        workspace.SetAutoRefresh(true);
         // -1 means no dock tab is left selected, so the active workspace and the grid bar are
         // cleared.
         if (dockBar.SelectedDockTab == -1)

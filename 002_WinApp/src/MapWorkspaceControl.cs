@@ -65,11 +65,18 @@ public sealed class MapWorkspaceControl : UserControl
 
     #region Events
 
+    /// <summary>
+    /// A handler already attached is not attached twice.
+    /// </summary>
     private void Listen(string name, Delegate handler, bool add)
     {
         string key = name + handler.GetType().FullName;
         Delegate current;
         this.handlers.TryGetValue(key, out current);
+        if (add && current != null && Array.IndexOf(current.GetInvocationList(), handler) >= 0)
+        {
+            return;
+        }
         this.handlers[key] = add ? Delegate.Combine(current, handler) : Delegate.Remove(current, handler);
     }
 

@@ -102,6 +102,28 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
+    public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNone()
+    {
+        MapWorkspaceControl first = this.OpenSquares();
+        MapWorkspaceControl second = this.OpenSquares();
+        Assert.Equal(2, this.panel.MapTabs.Count);
+        Assert.Same(second, this.panel.SelectedMapTab);
+
+        this.panel.CloseActiveTab();
+        Application.DoEvents();
+        Assert.True(second.IsDisposed);
+        Assert.Same(first, this.panel.SelectedMapTab);
+        Assert.Same(first, this.panel.MapTabs[0]);
+        Assert.Single(this.panel.MapTabs);
+        Assert.Same(first.GetMapControl(), this.layers.CurrentMap);
+
+        this.panel.CloseActiveTab();
+        Application.DoEvents();
+        Assert.Empty(this.panel.MapTabs);
+        Assert.Null(this.panel.SelectedMapTab);
+    }
+
+    [Fact]
     public void BufferingTheSelectedFeaturesAddsALayerOfTheBuffers()
     {
         MapWorkspaceControl tab = this.OpenSquares();
