@@ -433,6 +433,7 @@ public sealed class MapWorkspaceControl : UserControl
             return false;
         }
         FeatureLayer layer = source.GetLayer();
+        source.GetConnection().SetLayerName(layer.Name);
         if (this.mapSrid == 0 && this.sources.Count == 0 && layer.FeatureTable.SourceSrid.Value > 0)
         {
             this.mapSrid = layer.FeatureTable.SourceSrid.Value;

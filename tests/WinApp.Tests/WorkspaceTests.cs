@@ -102,6 +102,40 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
+    public void TheConnectionReportListsEachLayerOfTheTab()
+    {
+        MapWorkspaceControl tab = this.OpenSquares();
+        List<string> listed = new List<string>();
+        Timer timer = new Timer { Interval = 50 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form open in Application.OpenForms)
+            {
+                if (open is ItemListForm && open.Visible && listed.Count == 0)
+                {
+                    DataGridView grid = (DataGridView)typeof(ItemListForm).GetField("bondsGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open);
+                    foreach (DataGridViewRow row in grid.Rows)
+                    {
+                        listed.Add((string)row.Cells[1].Value);
+                    }
+                    open.Close();
+                    return;
+                }
+            }
+        };
+        timer.Start();
+        try
+        {
+            tab.ShowTableInformation();
+        }
+        finally
+        {
+            timer.Dispose();
+        }
+        Assert.Equal(new[] { "parcels" }, listed.ToArray());
+    }
+
+    [Fact]
     public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNone()
     {
         MapWorkspaceControl first = this.OpenSquares();
