@@ -362,6 +362,7 @@ internal sealed partial class MainForm
         this.ribbonBar4.Items.AddRange(new BaseItem[] { this.buttonItem20, this.itemContainer4 });
         this.ribbonPanel1.Controls.AddRange(new Control[] { this.ribbonBar4, this.ribbonBar3, this.ribbonBar2, this.ribbonBar1 });
         this.ribbonTabItem1.Panel = this.ribbonPanel1;
+        this.ribbonTabItem1.Text = Resources.strWorkspace;
         // Selection and edition.
         this.itemContainer5.LayoutOrientation = eOrientation.Vertical;
         this.itemContainer5.SubItems.AddRange(new BaseItem[] { this.buttonItem25, this.buttonItem26 });
@@ -371,6 +372,7 @@ internal sealed partial class MainForm
         this.ribbonBar6.Items.AddRange(new BaseItem[] { this.buttonItem32, this.buttonItem33, this.buttonItem34, this.itemContainer6 });
         this.ribbonPanel3.Controls.AddRange(new Control[] { this.ribbonBar6, this.ribbonBar5 });
         this.ribbonTabItem2.Panel = this.ribbonPanel3;
+        this.ribbonTabItem2.Text = Resources.strSelection;
         // Analysis: geoprocesses, GIS tools, geocoding.
         this.ribbonBar7.Items.AddRange(new BaseItem[] { this.buttonItem37, this.buttonItem38, this.buttonItem39, this.buttonItem40, this.buttonItem41, this.buttonItem42 });
         this.galleryContainer1.SubItems.AddRange(new BaseItem[] { this.buttonItem43, this.buttonItem44, this.buttonItem45, this.buttonItem46, this.buttonItem47, this.buttonItem48, this.buttonItem49, this.buttonItem50, this.buttonItem51, this.buttonItem52, this.buttonItem53 });
@@ -379,6 +381,7 @@ internal sealed partial class MainForm
         this.ribbonBar9.Items.Add(this.buttonItem54);
         this.ribbonPanel4.Controls.AddRange(new Control[] { this.ribbonBar9, this.ribbonBar8, this.ribbonBar7 });
         this.ribbonTabItem3.Panel = this.ribbonPanel4;
+        this.ribbonTabItem3.Text = Resources.strGeometries;
         // Layers and map style: the layers panel (placed by the constructor in the container
         // item), the layer order, the colours and the grid and selection behaviour.
         this.itemContainer7.LayoutOrientation = eOrientation.Vertical;
@@ -394,6 +397,7 @@ internal sealed partial class MainForm
         this.ribbonBar10.Items.AddRange(new BaseItem[] { this.controlContainerItem1, this.itemContainer7, this.itemContainer8, this.itemContainer9, this.itemContainer12 });
         this.ribbonPanel5.Controls.Add(this.ribbonBar10);
         this.ribbonTabItem4.Panel = this.ribbonPanel5;
+        this.ribbonTabItem4.Text = Resources.strLayers;
         this.ribbonTabItem4.Group = this.ribbonTabItemGroup1;
         this.ribbonPanel2.Visible = false;
         // The application commands sit beside the tabs.

@@ -182,10 +182,7 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnRibbonTabChanged(object sender, EventArgs e)
-    {
-        this.selectedRibbonTab = this.ribbonControl1.SelectedRibbonTabItem;
-    }
+    private void OnRibbonTabChanged(object sender, EventArgs e) => this.selectedRibbonTab = this.ribbonControl1.SelectedRibbonTabItem;
 
     /// <summary>
     /// A file of arguments written by another start of the program: its files are opened here,
@@ -402,25 +399,13 @@ internal sealed partial class MainForm
         this.UpdateLayerTools(this.ActiveFeatureLayer);
     }
 
-    private void OnMapDismissed(object sender, EventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnMapDismissed(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnItemChanged(object sender, ContextCancelEventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnItemChanged(object sender, ContextCancelEventArgs e) => this.RefreshAll();
 
-    private void OnExtentChanged(object sender, EventArgs e)
-    {
-        this.RefreshInfo();
-    }
+    private void OnExtentChanged(object sender, EventArgs e) => this.RefreshInfo();
 
-    private void OnLayerCreated(object sender, EventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnLayerCreated(object sender, EventArgs e) => this.RefreshAll();
 
     private void OnLayersChanged(object sender, EventArgs e)
     {
@@ -429,10 +414,7 @@ internal sealed partial class MainForm
     }
 
     /// <summary>Each processed feature moves the progress bar.</summary>
-    private void OnFeatureProcessed(object sender, Zalnonor.DotNetMap.Data.Providers.FeatureProcessedEventArgs e)
-    {
-        this.ShowProgress(e.Position, e.TotalCount);
-    }
+    private void OnFeatureProcessed(object sender, Zalnonor.DotNetMap.Data.Providers.FeatureProcessedEventArgs e) => this.ShowProgress(e.Position, e.TotalCount);
 
     private void OnFeatureProgress(object sender, FeatureProgressEventArgs e)
     {
@@ -460,20 +442,11 @@ internal sealed partial class MainForm
         Application.DoEvents();
     }
 
-    private void OnGridUnloaded(object sender, EventArgs e)
-    {
-        this.RefreshEditButtons();
-    }
+    private void OnGridUnloaded(object sender, EventArgs e) => this.RefreshEditButtons();
 
-    private void OnSymbolsChanged(object sender, EventArgs e)
-    {
-        this.UpdateLayerTools(this.ActiveFeatureLayer);
-    }
+    private void OnSymbolsChanged(object sender, EventArgs e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
 
-    private void OnStatusChanged(object sender, EventArgs e)
-    {
-        this.RefreshSelectionButtons();
-    }
+    private void OnStatusChanged(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     /// <summary>The properties dock shows the information of the object that asks.</summary>
     private void OnInfoRequested(object sender, EventArgs e)
@@ -485,66 +458,30 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnGridRequested(object sender, EventArgs e)
-    {
-        this.MapView.ShowDataGridDock();
-    }
+    private void OnGridRequested(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
 
-    private void OnDragCompleted(object sender, EventArgs e)
-    {
-        this.RefreshSelectionButtons();
-    }
+    private void OnDragCompleted(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     /// <summary>Files dropped on the map are opened as layers.</summary>
-    private void OnFileDropped(object sender, FileDropEventArgs e)
-    {
-        this.OpenFiles(e.GetFiles());
-    }
+    private void OnFileDropped(object sender, FileDropEventArgs e) => this.OpenFiles(e.GetFiles());
 
-    private void OnMapChanged(object sender, EventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnMapChanged(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnTableViewReset(object sender, EventArgs e)
-    {
-        this.RefreshEditButtons();
-    }
+    private void OnTableViewReset(object sender, EventArgs e) => this.RefreshEditButtons();
 
-    private void OnMapLoaded(object sender, EventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnMapLoaded(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnMapUnloaded(object sender, EventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnMapUnloaded(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnMapClicked(object sender, EventArgs e)
-    {
-        this.RefreshSelectionButtons();
-    }
+    private void OnMapClicked(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
-    private void OnContextOpening(object sender, ContextCancelEventArgs e)
-    {
-        e.Cancel = this.isProcessing;
-    }
+    private void OnContextOpening(object sender, ContextCancelEventArgs e) => e.Cancel = this.isProcessing;
 
-    private void OnContextClosing(object sender, ContextCancelEventArgs e)
-    {
-        this.RefreshAll();
-    }
+    private void OnContextClosing(object sender, ContextCancelEventArgs e) => this.RefreshAll();
 
-    private void OnDataChanged(object sender, EventArgs e)
-    {
-        this.RefreshInfo();
-    }
+    private void OnDataChanged(object sender, EventArgs e) => this.RefreshInfo();
 
-    private void OnMapRefreshed(object sender, EventArgs e)
-    {
-        this.RefreshInfo();
-    }
+    private void OnMapRefreshed(object sender, EventArgs e) => this.RefreshInfo();
 
     /// <summary>The extent the map asks for is shown in the scale label once complete.</summary>
     private void OnExtentRequested(object sender, ExtentEventArgs e)
@@ -592,10 +529,7 @@ internal sealed partial class MainForm
         this.RefreshAll();
     }
 
-    private void OnLayerNotified(object sender, LayerEventArgs2 e)
-    {
-        this.UpdateLayerTools(this.ActiveFeatureLayer);
-    }
+    private void OnLayerNotified(object sender, LayerEventArgs2 e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
 
     private void OnDataSourceValidating(object sender, DataSourceValidatingEventArgs e)
     {
@@ -603,10 +537,7 @@ internal sealed partial class MainForm
         Application.DoEvents();
     }
 
-    private void OnViewRefreshed(object sender, EventArgs e)
-    {
-        this.RefreshViewButtons();
-    }
+    private void OnViewRefreshed(object sender, EventArgs e) => this.RefreshViewButtons();
 
     /// <summary>A map tab whose task failed: its state is read again.</summary>
     private void OnTaskFaulted(object sender, ContextCancelEventArgs e)
@@ -615,10 +546,7 @@ internal sealed partial class MainForm
         this.RefreshAll();
     }
 
-    private void OnGridRefreshed(object sender, EventArgs e)
-    {
-        this.RefreshSelectionButtons();
-    }
+    private void OnGridRefreshed(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     private void OnSelectionSynced(object sender, EventArgs e)
     {
@@ -626,25 +554,16 @@ internal sealed partial class MainForm
         this.RefreshEditButtons();
     }
 
-    private void OnGridReset(object sender, EventArgs e)
-    {
-        this.RefreshEditButtons();
-    }
+    private void OnGridReset(object sender, EventArgs e) => this.RefreshEditButtons();
 
     #endregion
 
     #region Layers panel
 
     /// <summary>The layers panel's content outgrew it: it can be undocked.</summary>
-    private void OnPanelStateChanged(object sender, EventArgs e)
-    {
-        this.RefreshLayerButtons();
-    }
+    private void OnPanelStateChanged(object sender, EventArgs e) => this.RefreshLayerButtons();
 
-    private void OnPanelVisibleChanged(object sender, EventArgs e)
-    {
-        this.RefreshLayerButtons();
-    }
+    private void OnPanelVisibleChanged(object sender, EventArgs e) => this.RefreshLayerButtons();
 
     private void OnPanelClick(object sender, EventArgs e)
     {
@@ -655,15 +574,9 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnPanelDeactivate(object sender, EventArgs e)
-    {
-        this.RefreshLayerButtons();
-    }
+    private void OnPanelDeactivate(object sender, EventArgs e) => this.RefreshLayerButtons();
 
-    private void OnShowLayerInfo(object sender, EventArgs e)
-    {
-        this.objectProperties.Information = this.layerInfoPanel;
-    }
+    private void OnShowLayerInfo(object sender, EventArgs e) => this.objectProperties.Information = this.layerInfoPanel;
 
     private void OnUpdateLayerInfo(object sender, EventArgs e)
     {
@@ -715,15 +628,9 @@ internal sealed partial class MainForm
         this.RefreshAll();
     }
 
-    private void OnNodeDefaultAction(object sender, NodeEventArgs e)
-    {
-        this.OpenFeatureClass(e.FeatureClass);
-    }
+    private void OnNodeDefaultAction(object sender, NodeEventArgs e) => this.OpenFeatureClass(e.FeatureClass);
 
-    private void OnOpenFeatureClassNode(object sender, NodeEventArgs e)
-    {
-        this.OpenFeatureClass(e.FeatureClass);
-    }
+    private void OnOpenFeatureClassNode(object sender, NodeEventArgs e) => this.OpenFeatureClass(e.FeatureClass);
 
     /// <summary>Exports the feature class of a node: a task copies it to a file the user picks.</summary>
     private void OnNodeExportRequested(object sender, NodeEventArgs e)
@@ -788,20 +695,11 @@ internal sealed partial class MainForm
     }
 
     /// <summary>A data source or shortcut was deleted, edited or renamed in the browser: the lists are saved.</summary>
-    private void OnNodeDeleted(object sender, NodeEventArgs e)
-    {
-        this.SaveDataSources();
-    }
+    private void OnNodeDeleted(object sender, NodeEventArgs e) => this.SaveDataSources();
 
-    private void OnNodeEdited(object sender, NodeEventArgs e)
-    {
-        this.SaveDataSources();
-    }
+    private void OnNodeEdited(object sender, NodeEventArgs e) => this.SaveDataSources();
 
-    private void OnNodeRenamed(object sender, NodeEventArgs e)
-    {
-        this.SaveDataSources();
-    }
+    private void OnNodeRenamed(object sender, NodeEventArgs e) => this.SaveDataSources();
 
     private void SaveDataSources()
     {
@@ -825,16 +723,10 @@ internal sealed partial class MainForm
     }
 
     /// <summary>A deletion goes on only when the user agrees.</summary>
-    private void OnNodeDeleteRequested(object sender, NodeEventArgs e)
-    {
-        e.Cancel = OcMessageBox.Show(this, Resources.strDelete + " " + e.Node.Text, OcMessageBoxType.Question, OcMessageBoxButtons.YesNo) != OcDialogResult.Yes;
-    }
+    private void OnNodeDeleteRequested(object sender, NodeEventArgs e) => e.Cancel = OcMessageBox.Show(this, Resources.strDelete + " " + e.Node.Text, OcMessageBoxType.Question, OcMessageBoxButtons.YesNo) != OcDialogResult.Yes;
 
     /// <summary>A new user data source: a feature class picked in the selection form opens as a layer.</summary>
-    private void OnUserDataSourceCreationRequest(object sender, EventArgs e)
-    {
-        this.OnOpenDataSourceClick(sender, e);
-    }
+    private void OnUserDataSourceCreationRequest(object sender, EventArgs e) => this.OnOpenDataSourceClick(sender, e);
 
     #endregion
 
@@ -904,10 +796,7 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnCopyMapClick(object sender, EventArgs e)
-    {
-        this.MapView.CopyMapToClipboard(false, false);
-    }
+    private void OnCopyMapClick(object sender, EventArgs e) => this.MapView.CopyMapToClipboard(false, false);
 
     private void OnPasteFeaturesClick(object sender, EventArgs e)
     {
@@ -931,30 +820,15 @@ internal sealed partial class MainForm
         this.buttonItem24.Checked = mode == MapControlModes.Select;
     }
 
-    private void OnZoomInClick(object sender, EventArgs e)
-    {
-        this.SetMapMode(MapControlModes.ZoomIn);
-    }
+    private void OnZoomInClick(object sender, EventArgs e) => this.SetMapMode(MapControlModes.ZoomIn);
 
-    private void OnZoomOutClick(object sender, EventArgs e)
-    {
-        this.SetMapMode(MapControlModes.ZoomOut);
-    }
+    private void OnZoomOutClick(object sender, EventArgs e) => this.SetMapMode(MapControlModes.ZoomOut);
 
-    private void OnPanClick(object sender, EventArgs e)
-    {
-        this.SetMapMode(MapControlModes.Pan);
-    }
+    private void OnPanClick(object sender, EventArgs e) => this.SetMapMode(MapControlModes.Pan);
 
-    private void OnIdentifyClick(object sender, EventArgs e)
-    {
-        this.SetMapMode(MapControlModes.Identify);
-    }
+    private void OnIdentifyClick(object sender, EventArgs e) => this.SetMapMode(MapControlModes.Identify);
 
-    private void OnSelectClick(object sender, EventArgs e)
-    {
-        this.SetMapMode(MapControlModes.Select);
-    }
+    private void OnSelectClick(object sender, EventArgs e) => this.SetMapMode(MapControlModes.Select);
 
     private void OnZoomFullClick(object sender, EventArgs e)
     {
@@ -980,15 +854,9 @@ internal sealed partial class MainForm
         this.RefreshInfo();
     }
 
-    private void OnRefreshLayerClick(object sender, EventArgs e)
-    {
-        this.MapView.RefreshActiveFeatureLayer();
-    }
+    private void OnRefreshLayerClick(object sender, EventArgs e) => this.MapView.RefreshActiveFeatureLayer();
 
-    private void OnDataGridClick(object sender, EventArgs e)
-    {
-        this.MapView.ShowDataGridDock();
-    }
+    private void OnDataGridClick(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
 
     /// <summary>Shows or hides a dock tab, and its bar with it.</summary>
     private void ToggleDock(Bar bar, DockContainerItem item)
@@ -1008,20 +876,11 @@ internal sealed partial class MainForm
         this.RefreshViewState();
     }
 
-    private void OnShowBrowserClick(object sender, EventArgs e)
-    {
-        this.ToggleDock(this.bar1, this.dockContainerItem1);
-    }
+    private void OnShowBrowserClick(object sender, EventArgs e) => this.ToggleDock(this.bar1, this.dockContainerItem1);
 
-    private void OnShowTasksClick(object sender, EventArgs e)
-    {
-        this.ToggleDock(this.bar1, this.dockContainerItem2);
-    }
+    private void OnShowTasksClick(object sender, EventArgs e) => this.ToggleDock(this.bar1, this.dockContainerItem2);
 
-    private void OnShowPropertiesClick(object sender, EventArgs e)
-    {
-        this.ToggleDock(this.bar2, this.dockContainerItem4);
-    }
+    private void OnShowPropertiesClick(object sender, EventArgs e) => this.ToggleDock(this.bar2, this.dockContainerItem4);
 
     private void OnSelectByAreaClick(object sender, EventArgs e)
     {
@@ -1126,10 +985,7 @@ internal sealed partial class MainForm
         this.RefreshLayerList();
     }
 
-    private void OnUndockLayersClick(object sender, EventArgs e)
-    {
-        ((DockableForm)this.layerInfoPanel.FindForm()).Undock();
-    }
+    private void OnUndockLayersClick(object sender, EventArgs e) => ((DockableForm)this.layerInfoPanel.FindForm()).Undock();
 
     private void OnFillEnabledClick(object sender, EventArgs e)
     {
@@ -1149,20 +1005,11 @@ internal sealed partial class MainForm
         this.RefreshViewState();
     }
 
-    private void OnOutlineColorChanged(object sender, EventArgs e)
-    {
-        this.MapView.OutlineColor = this.colorPickerDropDown1.SelectedColor;
-    }
+    private void OnOutlineColorChanged(object sender, EventArgs e) => this.MapView.OutlineColor = this.colorPickerDropDown1.SelectedColor;
 
-    private void OnTextColorChanged(object sender, EventArgs e)
-    {
-        this.MapView.TextColor = this.colorPickerDropDown2.SelectedColor;
-    }
+    private void OnTextColorChanged(object sender, EventArgs e) => this.MapView.TextColor = this.colorPickerDropDown2.SelectedColor;
 
-    private void OnFillColorChanged(object sender, EventArgs e)
-    {
-        this.MapView.FillColor = this.colorPickerDropDown4.SelectedColor;
-    }
+    private void OnFillColorChanged(object sender, EventArgs e) => this.MapView.FillColor = this.colorPickerDropDown4.SelectedColor;
 
     private void OnMapBackColorChanged(object sender, EventArgs e)
     {
@@ -1306,15 +1153,9 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnCheckUpdatesClick(object sender, EventArgs e)
-    {
-        UpdateChecker.StartUpdateCheck(this, this.appControl.UserSettings, true);
-    }
+    private void OnCheckUpdatesClick(object sender, EventArgs e) => UpdateChecker.StartUpdateCheck(this, this.appControl.UserSettings, true);
 
-    private void OnLicenseClick(object sender, EventArgs e)
-    {
-        LicenseGuard.ActivateLicenseDialog();
-    }
+    private void OnLicenseClick(object sender, EventArgs e) => LicenseGuard.ActivateLicenseDialog();
 
     /// <summary>Full screen takes the frame off and maximizes the window; again restores both.</summary>
     private void OnFullScreenClick(object sender, EventArgs e)
@@ -1325,10 +1166,7 @@ internal sealed partial class MainForm
         this.RefreshViewState();
     }
 
-    private void OnExitClick(object sender, EventArgs e)
-    {
-        this.Close();
-    }
+    private void OnExitClick(object sender, EventArgs e) => this.Close();
 
     #endregion
 }
