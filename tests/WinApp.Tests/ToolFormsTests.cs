@@ -268,4 +268,29 @@ public class ToolFormsTests : IDisposable
             Assert.False(calculator.ApplyToSelection);
         }
     }
+
+    [Fact]
+    public void DissolveOptionsDialogHandsBackTheLayerGroupFieldAndSummedFields()
+    {
+        VectorLayer parcels = Layer("parcels", "a", Square(0, 0, 10), "a", Square(10, 0, 10), "b", Square(50, 0, 10));
+        parcels.FeatureTable.AddField(new Field("Area", DataType.Double, -1, 0.0, false, true));
+        foreach (Feature feature in parcels.FeatureTable)
+        {
+            feature.Properties["Area"].Value = 100.0;
+        }
+        using (DissolveOptionsDialog dialog = new DissolveOptionsDialog())
+        {
+            dialog.SetFieldLists(FeatureLayer.LayerNamesAndFields(new[] { Layer("other"), parcels }));
+            dialog.Show();
+            Application.DoEvents();
+            dialog.Controls.OfType<FieldsGroupsByNameSelector>().Single().SelectedIndex = 1;
+            dialog.Controls.OfType<FieldSelector>().Single().SelectedIndex = 1;
+            dialog.Controls.OfType<CheckedListBox>().Single().SetItemChecked(1, true);
+            Assert.Equal("parcels", dialog.GetLayerName());
+            Assert.Equal("Name", dialog.GetDissolveField());
+            Assert.Equal(new[] { "Area" }, dialog.GetSummaryFields());
+            FeatureTable dissolved = parcels.FeatureTable.Dissolve(dialog.GetDissolveField(), string.Empty, dialog.GetSummaryFields(), dialog.GetMultipartMode());
+            Assert.Equal(new object[] { 200.0, 100.0 }, dissolved.Select(f => f.Properties["Area"].Value));
+        }
+    }
 }
