@@ -61,6 +61,15 @@ public class MainFormTests : IDisposable
         return null;
     }
 
+    /// <summary>As SplashForm makes it, from the settings saved in the user folder.</summary>
+    private static AppControl NewAppControl()
+    {
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        return new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
+    }
+
     [Fact]
     public void TheFileGivenAsArgumentIsALayerOfTheMapAndOfTheLayersPanelAndARibbonButtonReachesItsCommand()
     {
@@ -70,10 +79,7 @@ public class MainFormTests : IDisposable
         {
             new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1000, 1100, 2000, 2100)), new AttributesTable { { "NAME", "west" } })
         }, path);
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        AppControl appControl = new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
+        AppControl appControl = NewAppControl();
         using (MainForm form = new MainForm(new[] { path }, appControl))
         {
             form.Show();
@@ -95,5 +101,25 @@ public class MainFormTests : IDisposable
             form.Close();
         }
         Assert.True(File.Exists(appControl.AppLayoutFile.FullName));
+    }
+
+    [Fact]
+    public void TheWindowBoundsSavedOnClosingAreThoseOfTheNextStart()
+    {
+        using (MainForm form = new MainForm(new string[0], NewAppControl()))
+        {
+            form.Show();
+            Application.DoEvents();
+            form.Bounds = new System.Drawing.Rectangle(30, 40, 900, 600);
+            Application.DoEvents();
+            form.Close();
+        }
+        using (MainForm form = new MainForm(new string[0], NewAppControl()))
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.Equal(new System.Drawing.Rectangle(30, 40, 900, 600), form.Bounds);
+            form.Close();
+        }
     }
 }
