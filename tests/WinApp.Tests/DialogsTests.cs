@@ -156,4 +156,96 @@ public class DialogsTests : IDisposable
             Assert.All(shown, text => Assert.Contains(Zalnonor.SpatialManager.WinApp.Properties.Resources.strLicenseValidationFailed, text));
         }
     }
+
+    /// <summary>
+    /// Runs an interactive update check of the settings against the local web server (set as the
+    /// proxy) answering the given version; returns the texts of the message boxes it shows.
+    /// </summary>
+    private static List<string> CheckForUpdate(AppUserSettings settings, Version latest)
+    {
+        System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
+        LocalWebServer.LatestVersion = latest.ToString();
+        Zalnonor.Common.WebRequestProxy.ProxyHost = "127.0.0.1";
+        Zalnonor.Common.WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+        List<string> shown = new List<string>();
+        try
+        {
+            using (MainForm form = new MainForm())
+            {
+                // The answer comes back through the window's handle; the window itself isn't shown.
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                WhileModal(() =>
+                {
+                    UpdateChecker.StartUpdateCheck(form, settings, true);
+                    DateTime end = DateTime.Now.AddSeconds(20);
+                    while (shown.Count == 0 && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                }, modal =>
+                {
+                    shown.Add(string.Join("|", modal.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).Select(c => c.Text)));
+                    modal.BeginInvoke(new Action(modal.Close));
+                });
+                Application.DoEvents();
+            }
+        }
+        finally
+        {
+            server.Stop();
+            LocalWebServer.LatestVersion = null;
+            Zalnonor.Common.WebRequestProxy.ProxyHost = null;
+            Zalnonor.Common.WebRequestProxy.ProxyPort = 0;
+        }
+        return shown;
+    }
+
+    [Fact]
+    public void UpdateCheckOffersANewerVersionAndNotAnEqualOne()
+    {
+        AppUserSettings settings = LoadSettings();
+        Version current = typeof(MainForm).Assembly.GetName().Version;
+        Version newer = new Version(current.Major + 1, 0, 0);
+        string offer = Assert.Single(CheckForUpdate(settings, newer));
+        Assert.Contains(string.Format(System.Globalization.CultureInfo.CurrentCulture, Zalnonor.SpatialManager.WinApp.Properties.Resources.strVersion0, newer), offer);
+        Assert.Equal(newer, LoadSettings().LastCheckedUpdateVersion);
+
+        string none = Assert.Single(CheckForUpdate(settings, new Version(current.Major, current.Minor, current.Build)));
+        Assert.Contains(Zalnonor.SpatialManager.WinApp.Properties.Resources.strThereAreNoUpdates, none);
+    }
+
+    [Fact]
+    public void FilesOfASecondInstanceAreOpenedByTheFirst()
+    {
+        string shapefile = Path.Combine(this.root, "points.shp");
+        NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { new NetTopologySuite.Features.Feature(new NetTopologySuite.Geometries.Point(1, 2), new NetTopologySuite.Features.AttributesTable { { "NAME", "a" } }) }, shapefile);
+        Zalnonor.SpatialManager.WinApp.Base.AppControl control = new Zalnonor.SpatialManager.WinApp.Base.AppControl(LoadSettings(), new Zalnonor.SpatialManager.DataSources.UserDataSourceCollection(), new Zalnonor.DotNetMap.Data.Providers.Manager(), new Zalnonor.SpatialManager.DataSources.ShortcutCollection(), new Zalnonor.SpatialManager.Tasks.TaskCollection());
+        using (MainForm form = new MainForm(new string[0], control))
+        {
+            form.Show();
+            Application.DoEvents();
+            UpdateChecker.WriteArgumentsFile(new[] { shapefile });
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (form.MapView.MapTabs.Count == 0 && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.Single(form.MapView.MapTabs);
+            Assert.Empty(Directory.GetFiles(control.UserSettings.UserFolder, "temp.*"));
+        }
+    }
+
+    [Fact]
+    public void UnhandledErrorShowsTheExceptionDialog()
+    {
+        List<Form> shown = new List<Form>();
+        WhileModal(() => Program.ShowLicenseError(new InvalidOperationException("broken")), modal =>
+        {
+            shown.Add(modal);
+            modal.BeginInvoke(new Action(modal.Close));
+        });
+        Assert.IsType<ExceptionDialog>(Assert.Single(shown));
+    }
 }
