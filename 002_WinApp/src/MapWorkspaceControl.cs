@@ -43,7 +43,6 @@ public sealed class MapWorkspaceControl : UserControl
     private bool fillEnabled;
     private Color fillColor;
     private Color lineColor;
-    private SmoothingMode smoothingMode;
 
     public MapWorkspaceControl()
     {
@@ -192,7 +191,8 @@ public sealed class MapWorkspaceControl : UserControl
 
     internal void SetSmoothingMode(SmoothingMode value)
     {
-        this.smoothingMode = value;
+        this.map.SmoothingMode = value;
+        this.map.Invalidate();
     }
 
     internal void SetBackColor(Color value)

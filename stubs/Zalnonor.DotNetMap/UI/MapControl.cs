@@ -75,6 +75,9 @@ namespace Zalnonor.DotNetMap.UI
 
         public MapControlSelectionMethods SelectionMethod { get; set; }
 
+        /// <summary>How the geometries are drawn (smoothed or not).</summary>
+        public SmoothingMode SmoothingMode { get; set; } = SmoothingMode.AntiAlias;
+
         /// <summary>The render layers in drawing order: lowest priority first, the top layer last.</summary>
         public ReadOnlyCollection<RenderLayer> RenderLayers
         {
@@ -435,7 +438,7 @@ namespace Zalnonor.DotNetMap.UI
 
         private void DrawLayers(Graphics g)
         {
-            g.SmoothingMode = SmoothingMode.AntiAlias;
+            g.SmoothingMode = this.SmoothingMode;
             BoundingBox extent = this.Extent;
             Nts.Geometry view = Geometry.Factory.ToGeometry(new Nts.Envelope(extent.XMin, extent.XMax, extent.YMin, extent.YMax));
             foreach (RenderLayer layer in this.RenderLayers)
