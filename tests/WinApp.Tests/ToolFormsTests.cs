@@ -269,6 +269,97 @@ public class ToolFormsTests : IDisposable
         }
     }
 
+    /// <summary>A map view holding the layer, its sources made with a program control over a temporary user folder.</summary>
+    private static MapWorkspaceControl Workspace(string root, params VectorLayer[] layers)
+    {
+        System.IO.Directory.CreateDirectory(root);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(root, "config"));
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        Zalnonor.SpatialManager.WinApp.Base.AppControl control = new Zalnonor.SpatialManager.WinApp.Base.AppControl(settings, new Zalnonor.SpatialManager.DataSources.UserDataSourceCollection(), new Zalnonor.DotNetMap.Data.Providers.Manager(), new Zalnonor.SpatialManager.DataSources.ShortcutCollection(), new Zalnonor.SpatialManager.Tasks.TaskCollection());
+        MapWorkspaceControl workspace = new MapWorkspaceControl();
+        foreach (VectorLayer layer in layers)
+        {
+            workspace.AddFeatureTableSource(control, layer.FeatureTable, layer.Name);
+        }
+        return workspace;
+    }
+
+    [Fact]
+    public void BufferFormHandsBackTheOptionsThatBufferTheChosenLayer()
+    {
+        string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "toolforms-" + Guid.NewGuid().ToString("N"));
+        string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        try
+        {
+            MapWorkspaceControl workspace = Workspace(root, Layer("points", "a", new Point(0, 0), "b", new Point(10000, 0)));
+            using (BufferForm form = new BufferForm(workspace))
+            {
+                form.SetLayers(workspace.GetFeatureLayersByName());
+                form.SetAutoRefresh(false);
+                form.SetSourceUnits(Zalnonor.DotNetMap.Geometries.Measurement.LengthUnitsEnum.Meters);
+                form.Show();
+                Application.DoEvents();
+                BufferOptions options = form.Controls.Find("#-2106692856", true).OfType<BufferOptions>().Single();
+                options.Distance = 2;
+                options.Units = Zalnonor.DotNetMap.Geometries.Measurement.LengthUnitsEnum.Kilometers;
+                options.Dissolve = true;
+                form.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
+
+                Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetLayerKind());
+                Assert.Equal("points", form.GetLayerName());
+                Assert.Equal(1000, form.GetDistanceFactor());
+                Assert.Null(form.GetFieldForDistance());
+                FeatureTable source = workspace.FindSourceByName(form.GetLayerName()).GetLayer().FeatureTable;
+                FeatureTable buffers = source.Buffer(form.GetDistance(), form.GetFieldForDistance(), form.GetDissolve(), form.GetEndCapStyle(), form.GetJoinStyle(), form.GetDistanceFactor());
+                Feature merged = Assert.Single(buffers);
+                Assert.InRange(merged.Geometry.ToNts().Area / (2 * Math.PI * 2000 * 2000), 0.99, 1.0);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfigHome);
+            System.IO.Directory.Delete(root, true);
+        }
+    }
+
+    [Fact]
+    public void GisToolsDialogGivesThePointsToLineOptionsTheFieldsOfTheChosenLayer()
+    {
+        string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "toolforms-" + Guid.NewGuid().ToString("N"));
+        string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        try
+        {
+            MapWorkspaceControl workspace = Workspace(root, Layer("points", "a", new Point(0, 0), "a", new Point(1, 0), "b", new Point(5, 5), "b", new Point(6, 5)));
+            using (GisToolsDialog form = new GisToolsDialog(workspace, GisToolOperationEnum.PointsToLine))
+            {
+                GisToolsPointsToLineOptions options = new GisToolsPointsToLineOptions { ClosePolylines = false, ShowClosePolylines = false };
+                form.SetCustomOptions(options);
+                form.SetLayers(workspace.GetFeatureLayersByName());
+                form.SetAutoSelect(false);
+                form.Show();
+                Application.DoEvents();
+                FieldSelector groupBy = options.Controls.OfType<FieldSelector>().Last();
+                groupBy.SelectedIndex = 1;
+                Find<Button>(form, "m_okButton").PerformClick();
+
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetSelectionMode());
+                Assert.Equal("points", form.GetSelectedFieldName());
+                GisToolsPointsToLineOptions chosen = Assert.IsType<GisToolsPointsToLineOptions>(form.GetCustomOptions());
+                Assert.Equal("Name", chosen.GroupByField.Name);
+                FeatureTable source = workspace.FindSourceByName(form.GetSelectedFieldName()).GetLayer().FeatureTable;
+                Assert.Equal(new[] { "a", "b" }, source.SeparateByFieldValue(chosen.GroupByField.Name, chosen.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty).Keys);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfigHome);
+            System.IO.Directory.Delete(root, true);
+        }
+    }
+
     [Fact]
     public void DissolveOptionsDialogHandsBackTheLayerGroupFieldAndSummedFields()
     {
