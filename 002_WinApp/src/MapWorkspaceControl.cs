@@ -438,6 +438,14 @@ public sealed class MapWorkspaceControl : UserControl
         {
             this.mapSrid = layer.FeatureTable.SourceSrid.Value;
         }
+        // A new vector layer takes the tab's feature colours: its line, and its fill when filling is on.
+        VectorLayer vector = layer as VectorLayer;
+        if (vector != null)
+        {
+            vector.Style.Line.Color = this.lineColor;
+            vector.Style.Fill.Visible = this.fillEnabled;
+            vector.Style.Fill.BackColor = this.fillColor;
+        }
         layer.Priority = this.map.RenderLayers.Count == 0 ? 0 : this.map.RenderLayers[this.map.RenderLayers.Count - 1].Priority + 1;
         layer.NameChanged += (s, e) => this.Raise("LayerMoved", e, s);
         layer.DescriptionChanged += (s, e) => this.Raise("LayerDescriptionChanged", e, s);

@@ -42,7 +42,8 @@ public class WorkspaceTests : IDisposable
         settings.LoadStep1();
         settings.LoadStep2();
         this.appControl = new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
-        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl };
+        // Set as the main window sets them from the settings: black lines, orange fill.
+        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, TextColor = Color.Black, TabsDetached = true, OutlineColor = Color.Orange };
         this.layers = new LayerInfoPanel { Dock = DockStyle.Left };
         this.form.Controls.Add(this.panel);
         this.form.Controls.Add(this.layers);
@@ -96,7 +97,8 @@ public class WorkspaceTests : IDisposable
             map.DrawToBitmap(bitmap, new Rectangle(0, 0, map.Width, map.Height));
             PointF inside = map.ToScreen(1050, 2050);
             PointF between = map.ToScreen(1200, 2050);
-            Assert.NotEqual(map.BackColor.ToArgb(), bitmap.GetPixel((int)inside.X, (int)inside.Y).ToArgb());
+            Color fill = bitmap.GetPixel((int)inside.X, (int)inside.Y);
+            Assert.True(fill.R > fill.B + 60, fill.ToString());
             Assert.Equal(map.BackColor.ToArgb(), bitmap.GetPixel((int)between.X, (int)between.Y).ToArgb());
         }
     }
