@@ -591,9 +591,9 @@ internal sealed partial class MainForm
     {
         Layer layer = this.layerInfoPanel.SelectedLayer;
         this.activeLayerId = layer == null ? Guid.Empty : layer.Id;
-        if (layer != null && this.ActiveMap != null)
+        if (layer is RenderLayer && this.ActiveMap != null)
         {
-            this.MapView.ActivateLayer(layer.Id);
+            this.ActiveMap.SetActiveLayer((RenderLayer)layer);
         }
         this.RefreshItemButtons();
         this.RefreshEditButtons();
