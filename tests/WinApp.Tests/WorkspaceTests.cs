@@ -104,6 +104,18 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
+    public void AFileNoProviderOpensIsNotOpenedAndLeavesAnEmptyTab()
+    {
+        string path = Path.Combine(this.root, "roads.dxf");
+        File.WriteAllText(path, "0");
+        Assert.False(this.panel.OpenMapFile(this.appControl, new FileAdapter(path)));
+        MapWorkspaceControl tab = this.panel.SelectedMapTab;
+        Assert.Single(this.panel.MapTabs);
+        Assert.False(tab.HasSources());
+        Assert.Null(tab.GetCurrentFile());
+    }
+
+    [Fact]
     public void TheConnectionReportListsEachLayerOfTheTab()
     {
         MapWorkspaceControl tab = this.OpenSquares();
