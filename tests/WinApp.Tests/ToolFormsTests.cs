@@ -9,6 +9,7 @@ using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
 using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.Forms;
+using Zalnonor.SpatialManager.Common.Information;
 using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.Common.UI.Forms;
@@ -382,6 +383,46 @@ public class ToolFormsTests : IDisposable
             Assert.Equal(new[] { "Area" }, dialog.GetSummaryFields());
             FeatureTable dissolved = parcels.FeatureTable.Dissolve(dialog.GetDissolveField(), string.Empty, dialog.GetSummaryFields(), dialog.GetMultipartMode());
             Assert.Equal(new object[] { 200.0, 100.0 }, dissolved.Select(f => f.Properties["Area"].Value));
+        }
+    }
+
+    private sealed class Selected : IObjectInformation
+    {
+        public Dictionary<string, PropertyElement> Info { get; set; }
+
+        public string Title { get; set; }
+
+        public event EventHandler ShowMyInfo;
+
+        public event EventHandler UpdateMyInfo;
+
+        public void PreloadInfo()
+        {
+            this.ShowMyInfo?.Invoke(this, EventArgs.Empty);
+            this.UpdateMyInfo?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    [Fact]
+    public void PropertiesDockShowsAFeatureFieldsAndTheNameOfItsLayer()
+    {
+        VectorLayer layer = Layer("roads", "a1", new Point(0, 0));
+        Feature feature = layer.FeatureTable[0];
+        feature.ExtendedProperties.Add(new FeatureProperty(new Field(Texts.P_IM_MAP_ID, DataType.String, 40, null, false, true), layer.Id.ToString()));
+        FeatureInformation information = new FeatureInformation(feature) { LayerIdField = Texts.P_IM_MAP_ID, IncludeType = true, IncludeExtendedProperties = true };
+        information.LayerIdNameTable = new Dictionary<string, string> { { layer.Id.ToString(), "roads" } };
+        using (Form form = new Form())
+        {
+            ObjectProperties dock = new ObjectProperties { Dock = DockStyle.Fill };
+            form.Controls.Add(dock);
+            form.Show();
+            dock.Information = new Selected { Title = "t", Info = information.SelectionInfo };
+            Application.DoEvents();
+            ListView rows = dock.Controls.OfType<ListView>().Single();
+            Dictionary<string, string> shown = rows.Items.Cast<ListViewItem>().ToDictionary(i => i.Group.Header + "/" + i.Text, i => i.SubItems[1].Text);
+            Assert.Equal("roads", shown[Zalnonor.SpatialManager.WinApp.Properties.Resources.strGeneral + "/" + Zalnonor.SpatialManager.WinApp.Properties.Resources.strLayer]);
+            Assert.Equal("a1", shown[Zalnonor.SpatialManager.WinApp.Properties.Resources.strFields + "/Name"]);
+            Assert.Equal(3, shown.Count);
         }
     }
 }
