@@ -73,7 +73,8 @@ namespace Zalnonor.DotNetMap.Data.Providers.Shapefile
 
         public override ReadOnlyCollection<FeatureSchema> GetSchemas()
         {
-            return new List<FeatureSchema> { new FeatureSchema(this.ClassName) }.AsReadOnly();
+            // A file not there yet (opened to be written) holds no schema.
+            return (File.Exists(this.ConnectionFileName) ? new List<FeatureSchema> { new FeatureSchema(this.ClassName) } : new List<FeatureSchema>()).AsReadOnly();
         }
 
         public override ReadOnlyCollection<FeatureClass> GetFeatureClasses(string schemaName)
