@@ -322,6 +322,8 @@ internal sealed partial class MainForm
         this.SetCommand(this.buttonItem59, "buttonItem59", Resources.Fill, this.OnFillEnabledClick);
         this.SetCommand(this.buttonItem60, "buttonItem60", Resources.Grosor2pt, this.OnSmoothingClick);
         this.SetCommand(this.buttonItem61, "buttonItem61", Resources.layer_arrange_back, this.OnAutoScrollClick);
+        this.SetCommand(this.buttonItem68, "buttonItem68", Resources.LayerDisconnect, this.OnRemoveLayerClick);
+        this.SetCommand(this.buttonItem69, "buttonItem69", Resources.LayerGear, this.OnConnectionReportClick);
         this.SetCommand(this.buttonItem62, "buttonItem62", Resources.Options, this.OnOptionsClick);
         this.SetCommand(this.buttonItem63, "buttonItem63", Resources.About, this.OnAboutClick);
         this.SetCommand(this.buttonItem64, "buttonItem64", Resources.update, this.OnCheckUpdatesClick);
@@ -394,7 +396,9 @@ internal sealed partial class MainForm
         this.itemContainer14.SubItems.AddRange(new BaseItem[] { this.labelItem7, this.comboBoxItem2 });
         this.itemContainer12.LayoutOrientation = eOrientation.Vertical;
         this.itemContainer12.SubItems.AddRange(new BaseItem[] { this.itemContainer13, this.itemContainer14 });
-        this.ribbonBar10.Items.AddRange(new BaseItem[] { this.controlContainerItem1, this.itemContainer7, this.itemContainer8, this.itemContainer9, this.itemContainer12 });
+        this.itemContainer10.LayoutOrientation = eOrientation.Vertical;
+        this.itemContainer10.SubItems.AddRange(new BaseItem[] { this.buttonItem68, this.buttonItem69 });
+        this.ribbonBar10.Items.AddRange(new BaseItem[] { this.controlContainerItem1, this.itemContainer7, this.itemContainer10, this.itemContainer8, this.itemContainer9, this.itemContainer12 });
         this.ribbonPanel5.Controls.Add(this.ribbonBar10);
         this.ribbonTabItem4.Panel = this.ribbonPanel5;
         this.ribbonTabItem4.Text = Resources.strLayers;

@@ -297,6 +297,8 @@ internal sealed partial class MainForm
         this.buttonItem16.Enabled = layer;
         this.buttonItem56.Enabled = layer;
         this.buttonItem57.Enabled = layer;
+        this.buttonItem68.Enabled = layer;
+        this.buttonItem69.Enabled = this.ActiveMap != null;
         this.buttonItem29.Enabled = feature;
         this.buttonItem38.Enabled = feature;
         this.buttonItem39.Enabled = feature;
@@ -984,6 +986,15 @@ internal sealed partial class MainForm
         this.MapView.MoveLayerDown(this.ActiveMap.GetActiveLayer());
         this.RefreshLayerList();
     }
+
+    /// <summary>The active layer leaves the map and the grid.</summary>
+    private void OnRemoveLayerClick(object sender, EventArgs e)
+    {
+        this.MapView.RemoveTableById(((Layer)this.ActiveMap.GetActiveLayer()).Id);
+        this.RefreshAll();
+    }
+
+    private void OnConnectionReportClick(object sender, EventArgs e) => this.ActiveMap.ShowTableInformation();
 
     private void OnUndockLayersClick(object sender, EventArgs e) => ((DockableForm)this.layerInfoPanel.FindForm()).Undock();
 
