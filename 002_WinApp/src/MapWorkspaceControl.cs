@@ -800,42 +800,30 @@ public sealed class MapWorkspaceControl : UserControl
     }
 
     /// <summary>
-    /// Deletes the selected features of the active layer.
+    /// Takes the first selected feature out of the selection, so the next one comes first.
     /// </summary>
     internal void DoRemoveNextSelectedFeature()
     {
-        FeatureLayer layer = this.activeLayer as FeatureLayer;
-        if (layer != null)
+        List<Feature> selected = new List<Feature>(this.GetSelectedFeatures());
+        if (selected.Count > 0)
         {
-            foreach (Feature feature in this.GetSelectionForLayer(layer.Id))
-            {
-                layer.FeatureTable.Remove(feature);
-            }
-            this.OnFeaturesEdited(this.sources[layer.Id]);
-            this.ClearSelection();
+            selected.RemoveAt(0);
+            this.SelectFeaturesMode(selected.AsReadOnly(), SelectModes.New);
         }
     }
 
     /// <summary>
-    /// Turns each selected feature of the active layer a quarter turn about its centroid.
+    /// Moves the first selected feature to the end of the selection, so the next one comes first.
     /// </summary>
     internal void DoRotateNextSelectedFeature()
     {
-        FeatureLayer layer = this.activeLayer as FeatureLayer;
-        if (layer == null)
+        List<Feature> selected = new List<Feature>(this.GetSelectedFeatures());
+        if (selected.Count > 1)
         {
-            return;
+            selected.Add(selected[0]);
+            selected.RemoveAt(0);
+            this.SelectFeaturesMode(selected.AsReadOnly(), SelectModes.New);
         }
-        foreach (Feature feature in this.GetSelectionForLayer(layer.Id))
-        {
-            if (feature.Geometry != null)
-            {
-                NetTopologySuite.Geometries.Geometry geometry = feature.Geometry.ToNts();
-                NetTopologySuite.Geometries.Point centroid = geometry.Centroid;
-                feature.Geometry = Geometry.FromNts(NetTopologySuite.Geometries.Utilities.AffineTransformation.RotationInstance(Math.PI / 2, centroid.X, centroid.Y).Transform(geometry));
-            }
-        }
-        this.OnFeaturesEdited(this.sources[layer.Id]);
     }
 
     #endregion

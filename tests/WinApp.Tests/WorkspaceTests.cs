@@ -116,6 +116,19 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
+    public void TheNextSelectedFeatureComesFirstAfterARotationOrARemoval()
+    {
+        MapWorkspaceControl tab = this.OpenSquares();
+        SelectableFeatureTable table = tab.GetFeatureLayersByPriority()[0].FeatureTable;
+        tab.SelectFeaturesMode(new List<Feature>(table).AsReadOnly(), SelectModes.New);
+        this.panel.RunWorkspaceOperationD();
+        Assert.Equal(new[] { table[1], table[0] }, tab.GetSelectedFeatures());
+        this.panel.RunWorkspaceOperationC();
+        Assert.Equal(new[] { table[0] }, tab.GetSelectedFeatures());
+        Assert.Equal(2, table.Count);
+    }
+
+    [Fact]
     public void TheConnectionReportListsEachLayerOfTheTab()
     {
         MapWorkspaceControl tab = this.OpenSquares();
