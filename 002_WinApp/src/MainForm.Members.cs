@@ -1145,13 +1145,21 @@ internal sealed partial class MainForm
         using (SpatialSettingsForm form = new SpatialSettingsForm())
         {
             form.ReadSettings(this.appControl.UserSettings, this.MapView.TrackedGuids, this.MapView.LayersById);
-            if (form.ShowDialog(this) == DialogResult.OK && form.WriteSettings(this.appControl.UserSettings))
+            // The dialog's OK closes it with no dialog result: WriteSettings knows whether OK was pressed.
+            form.ShowDialog(this);
+            string language = this.appControl.UserSettings.Language;
+            if (form.WriteSettings(this.appControl.UserSettings))
             {
                 this.ApplySettings();
-                if (form.GetRestartRequested())
+                if (language != this.appControl.UserSettings.Language)
                 {
                     OcMessageBox.Show(this, Resources.strApplicationMustBeRestartedToApplyLanguageSettings, OcMessageBoxType.Information, OcMessageBoxButtons.OK);
                 }
+            }
+            // Its update button closes it asking for the update check.
+            if (form.GetRestartRequested())
+            {
+                UpdateChecker.StartUpdateCheck(this, this.appControl.UserSettings, true);
             }
         }
     }

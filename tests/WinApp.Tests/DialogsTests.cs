@@ -6,7 +6,11 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.DataSources;
+using Zalnonor.SpatialManager.Tasks;
+using Zalnonor.SpatialManager.WinApp.Base;
 
 /// <summary>
 /// The settings dialog, the about box and the update check, behind the licence check and with the
@@ -74,20 +78,21 @@ public class DialogsTests : IDisposable
     }
 
     [Fact]
-    public void SettingChangedInTheDialogIsSavedOnOkAndReadBack()
+    public void SettingChangedInTheDialogOfTheMainWindowIsSavedOnOkAndReadBack()
     {
         AppUserSettings settings = LoadSettings();
         Assert.Equal(SmoothingMode.AntiAlias, settings.GetMapSmoothingMode());
-        using (SpatialSettingsForm form = ShowSettings(settings, Guid.NewGuid(), settings.GetMapFeatureSymbolId()))
+        using (MainForm main = new MainForm(new string[0], new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection())))
         {
-            Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
-            form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
-            Assert.True(form.WriteSettings(settings));
+            main.Show();
+            Application.DoEvents();
+            WhileModal(() => MainFormTests.FindItem(main, "buttonItem62").PerformClick(), form =>
+            {
+                Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
+                form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+            });
         }
-        AppUserSettings loaded = LoadSettings();
-        Assert.Equal(SmoothingMode.None, loaded.GetMapSmoothingMode());
-        Assert.Equal(settings.GetMapFeatureSymbolId(), loaded.GetMapFeatureSymbolId());
-        Assert.Equal(settings.GetMapBackgroundColor(), loaded.GetMapBackgroundColor());
+        Assert.Equal(SmoothingMode.None, LoadSettings().GetMapSmoothingMode());
     }
 
     [Fact]

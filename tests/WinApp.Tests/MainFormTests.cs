@@ -42,7 +42,7 @@ public class MainFormTests : IDisposable
         return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 
-    private static ToolStripItem FindItem(Control parent, string name)
+    internal static ToolStripItem FindItem(Control parent, string name)
     {
         foreach (Control control in parent.Controls)
         {
