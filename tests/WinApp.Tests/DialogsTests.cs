@@ -86,10 +86,18 @@ public class DialogsTests : IDisposable
         {
             main.Show();
             Application.DoEvents();
+            // The language, unset in a new user folder, is set by the dialog: its message is closed.
             WhileModal(() => MainFormTests.FindItem(main, "buttonItem62").PerformClick(), form =>
             {
-                Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
-                form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+                if (form is SpatialSettingsForm)
+                {
+                    Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
+                    form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+                }
+                else
+                {
+                    form.Close();
+                }
             });
         }
         Assert.Equal(SmoothingMode.None, LoadSettings().GetMapSmoothingMode());
