@@ -155,7 +155,7 @@ public class BrowserTests : IDisposable
             int refusals = 0;
             answer.Tick += (sender, e) =>
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != dialog && f.Visible).ToArray())
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                 {
                     refusals++;
                     box.Close();
