@@ -10,7 +10,7 @@ internal sealed class KeyValueEventArgs :
     /// <summary>
     /// A struct, so it starts as key zero and a null value until SetPair is called.
     /// </summary>
-    private KeyValuePair<int, string> _pair;
+    private KeyValuePair<int, string> _pair = new KeyValuePair<int, string>(-1, null);
 
     /// <returns>
     /// The <see cref="KeyValuePair{Int32, String}"/> carried.

@@ -136,7 +136,7 @@ internal sealed partial class MainForm
             e.Cancel = true;
             return;
         }
-        if (this.MapView.HasModifiedTab && OcMessageBox.Show(this, Resources.strSomeMapsHaveChanged, OcMessageBoxType.Question, OcMessageBoxButtons.YesNo) != OcDialogResult.Yes)
+        if (this.MapView.HasModifiedTab && this.SaveModifiedLayers(this.MapView.MapTabs, true) == DialogResult.Cancel)
         {
             e.Cancel = true;
             return;
@@ -444,7 +444,12 @@ internal sealed partial class MainForm
         Application.DoEvents();
     }
 
-    private void OnGridUnloaded(object sender, EventArgs e) => this.RefreshEditButtons();
+    /// <summary>Raised when the map's selection changed: the edition and selection commands follow it.</summary>
+    private void OnGridUnloaded(object sender, EventArgs e)
+    {
+        this.RefreshEditButtons();
+        this.RefreshSelectionButtons();
+    }
 
     private void OnSymbolsChanged(object sender, EventArgs e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
 
@@ -524,7 +529,7 @@ internal sealed partial class MainForm
     private void OnProcedureFinished(object sender, ProgressiveProcedureEventArgs e)
     {
         this.SetBusyState(false);
-        if (e.ProcedureProgress != null && !string.IsNullOrEmpty(e.ProcedureProgress.Message))
+        if (e != null && e.ProcedureProgress != null && !string.IsNullOrEmpty(e.ProcedureProgress.Message))
         {
             this.StatusLabel.Text = e.ProcedureProgress.Message;
         }
@@ -772,8 +777,7 @@ internal sealed partial class MainForm
 
     private void OnSaveLayersClick(object sender, EventArgs e)
     {
-        this.ActiveMap.SaveLayers();
-        this.RefreshAll();
+        this.SaveModifiedLayers(new[] { this.ActiveMap }, false);
     }
 
     private void OnCloseMapClick(object sender, EventArgs e)
@@ -1088,7 +1092,9 @@ internal sealed partial class MainForm
                 map.SelectFeaturesMode(new List<Zalnonor.DotNetMap.Data.Features.Feature> { args.Layer.FeatureTable[args.Index] }.AsReadOnly(), SelectModes.New);
             });
             form.AddFieldsRequestedHandler((object s, KeyValueEventArgs args) => args.SetPair(found));
+            Dictionary<ConnectedLayer, int> counts = CountChanges(map);
             form.ShowDialog(this);
+            MarkChanged(counts, null);
         }
         this.RefreshAll();
     }
@@ -1100,7 +1106,11 @@ internal sealed partial class MainForm
         using (LayerFieldEditorForm form = new LayerFieldEditorForm(this.ActiveFeatureLayer, map.GetFeatureLayersByName()))
         {
             form.AddApplied((object s, Zalnonor.DotNetMap.Data.Features.FeaturesLoadedEventArgs args) => args.SetSelected(map.GetSelectionForLayer(args.LayerId)));
-            form.AddApplied((object s, FeatureTableEventArgs args) => this.MapView.RefreshActiveFeatureLayer());
+            form.AddApplied((object s, FeatureTableEventArgs args) =>
+            {
+                MarkChanged(CountChanges(map), args.Table());
+                this.MapView.RefreshActiveFeatureLayer();
+            });
             form.ShowDialog(this);
         }
         this.RefreshAll();
@@ -1133,6 +1143,7 @@ internal sealed partial class MainForm
         {
             if (form.ShowDialog(this) == DialogResult.OK)
             {
+                this.ReverseGeocode(form.GetSelectedProvider(), form.FindLayerByName(), form.GetSelectedTypes());
                 this.MapView.RefreshActiveFeatureLayer();
             }
         }

@@ -637,9 +637,9 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		MapView.AddRefreshed(OnMapRefreshed);
 		MapView.AddCellUpdateRequested(new EventHandler<ExtentEventArgs>(OnExtentRequested));
 		MapView.AddNavigated(OnNavigated);
-		MapView.AddCellUpdateRequested(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+		MapView.AddCellUpdateRequested(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
 		MapView.AddExtentChanged(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
-		MapView.AddDismissed(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+		MapView.AddDismissed(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
 		MapView.AddCellUpdateRequested(new EventHandler<LayerEventArgs2>(OnLayerNotified));
 		MapView.AddCellUpdateRequested(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
 		MapView.AddViewRefreshed(OnViewRefreshed);

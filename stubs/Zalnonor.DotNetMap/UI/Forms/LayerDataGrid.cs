@@ -84,7 +84,10 @@ namespace Zalnonor.DotNetMap.UI.Forms
                 DataGridViewTextBoxColumn column = new DataGridViewTextBoxColumn { Name = field.Name, HeaderText = field.Name, ReadOnly = field.ReadOnly };
                 this.Columns.Add(column);
             }
-            this.RowCount = this.table.Count;
+            if (this.Columns.Count > 0)
+            {
+                this.RowCount = this.table.Count;
+            }
         }
 
         public override void Refresh()

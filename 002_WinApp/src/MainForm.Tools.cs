@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Zalnonor.DotNetMap.CS;
+using Zalnonor.DotNetMap.CS.CoordinateOperations;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Geolocation;
+using Zalnonor.DotNetMap.Map.Layers;
+
+/// <summary>
+/// The tool jobs of the main window that act on what a form hands back: the save question of the
+/// modified layers and the reverse geocoding of a layer's features.
+/// </summary>
+internal sealed partial class MainForm
+{
+    /// <summary>
+    /// Asks which modified layers of the maps are saved (a group per map); each checked layer is
+    /// written back to its data source. With no modified layer nothing is asked and No is given.
+    /// </summary>
+    private DialogResult SaveModifiedLayers(IEnumerable<MapWorkspaceControl> maps, bool allowCancel)
+    {
+        using (LayerSelectionForm form = new LayerSelectionForm(allowCancel))
+        {
+            bool modified = false;
+            foreach (MapWorkspaceControl map in maps)
+            {
+                Guid group = Guid.NewGuid();
+                bool grouped = false;
+                foreach (ConnectedLayer source in map.CopySources().Values)
+                {
+                    if (source.IsModified())
+                    {
+                        if (!grouped)
+                        {
+                            form.AddGroup(group, map.GetMapName());
+                            grouped = true;
+                        }
+                        form.AddItem(group, source);
+                        modified = true;
+                    }
+                }
+            }
+            if (!modified)
+            {
+                return DialogResult.No;
+            }
+            // UpdateTable answers true when the writing was cancelled: the layer stays modified and
+            // the question stays open.
+            form.AddItemCheckedHandler((s, e) =>
+            {
+                e.Cancel = e.GetLayer().UpdateTable();
+                if (!e.Cancel)
+                {
+                    e.GetLayer().SetModified(false);
+                }
+            });
+            DialogResult result = form.ShowDialog(this);
+            this.RefreshAll();
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// Asks the provider for the address of each feature of the layer (its point, or the centre of
+    /// other shapes, in WGS84); each address type given back becomes a text field of the layer.
+    /// </summary>
+    private void ReverseGeocode(GeolocationProviderManager provider, FeatureLayer layer, List<string> types)
+    {
+        FeatureTable table = (FeatureTable)layer.FeatureTable;
+        int srid = table.SourceSrid.Value;
+        CoordinateTransformation transformation = srid > 0 && srid != 4326 ? new CoordinateTransformation(CoordinateReferenceSystemCollection.GetCrs(srid), CoordinateReferenceSystemCollection.GetCrs(4326)) : null;
+        foreach (Feature feature in table)
+        {
+            if (feature.Geometry == null)
+            {
+                continue;
+            }
+            NetTopologySuite.Geometries.Point centre = feature.Geometry.ToNts().Centroid;
+            double[] lonLat = transformation == null ? new[] { centre.X, centre.Y } : transformation.Apply(centre.X, centre.Y);
+            foreach (KeyValuePair<string, string> part in provider.ReverseGeocode(lonLat[1], lonLat[0], types))
+            {
+                table.AddField(new Field(part.Key, DataType.String, 255, null, false, true));
+                feature.Properties[part.Key].Value = part.Value;
+            }
+        }
+        ConnectedLayer source = this.ActiveMap.FindSourceByName(layer.Name);
+        if (source != null)
+        {
+            source.SetModified(true);
+        }
+    }
+
+    /// <summary>The change count of each layer's table, taken before a form edits values.</summary>
+    private static Dictionary<ConnectedLayer, int> CountChanges(MapWorkspaceControl map)
+    {
+        Dictionary<ConnectedLayer, int> counts = new Dictionary<ConnectedLayer, int>();
+        foreach (ConnectedLayer source in map.CopySources().Values)
+        {
+            counts[source] = ((FeatureTable)source.GetLayer().FeatureTable).ChangesCount;
+        }
+        return counts;
+    }
+
+    /// <summary>The layers whose tables took changes since the counts, or whose table is the given one, are modified.</summary>
+    private static void MarkChanged(Dictionary<ConnectedLayer, int> counts, FeatureTable table)
+    {
+        foreach (KeyValuePair<ConnectedLayer, int> count in counts)
+        {
+            FeatureTable current = (FeatureTable)count.Key.GetLayer().FeatureTable;
+            if (current == table || current.ChangesCount != count.Value)
+            {
+                count.Key.SetModified(true);
+            }
+        }
+    }
+}

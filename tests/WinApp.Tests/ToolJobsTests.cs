@@ -1,0 +1,360 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Zalnonor.Common;
+using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
+using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.UI.Forms;
+using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.SpatialManager.Common.UI.Controls;
+using Zalnonor.SpatialManager.Common.UI.Forms;
+using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.DataSources;
+using Zalnonor.SpatialManager.Tasks;
+using Zalnonor.SpatialManager.WinApp.Base;
+using AttributesTable = NetTopologySuite.Features.AttributesTable;
+using Nts = NetTopologySuite.Geometries;
+
+/// <summary>
+/// Each tool job run from its ribbon button of the main window, behind the licence check, on a
+/// shapefile layer written by the test; the dialogs are answered by the test.
+/// </summary>
+public class ToolJobsTests : IDisposable
+{
+    private static readonly Nts.GeometryFactory Factory = new Nts.GeometryFactory();
+    private readonly string root = Path.Combine(Path.GetTempPath(), "tooljobs-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+    public ToolJobsTests()
+    {
+        Directory.CreateDirectory(this.root);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
+        LicenseGuard.TestEdition = EditionEnum.Enterprise;
+    }
+
+    public void Dispose()
+    {
+        LicenseGuard.TestEdition = null;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
+        Directory.Delete(this.root, true);
+    }
+
+    /// <summary>A shapefile of the geometries, each with its NAME.</summary>
+    private string Shapefile(string name, params object[] nameAndGeometry)
+    {
+        string path = Path.Combine(this.root, name + ".shp");
+        List<NetTopologySuite.Features.Feature> features = new List<NetTopologySuite.Features.Feature>();
+        for (int i = 0; i < nameAndGeometry.Length; i += 2)
+        {
+            features.Add(new NetTopologySuite.Features.Feature((Nts.Geometry)nameAndGeometry[i + 1], new AttributesTable { { "NAME", nameAndGeometry[i] } }));
+        }
+        NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(features, path);
+        return path;
+    }
+
+    private static Nts.Geometry Square(double x, double y, double size)
+    {
+        return Factory.ToGeometry(new Nts.Envelope(x, x + size, y, y + size));
+    }
+
+    private static Nts.Geometry Point(double x, double y)
+    {
+        return Factory.CreatePoint(new Nts.Coordinate(x, y));
+    }
+
+    /// <summary>The main window made as SplashForm makes it, with the files opened.</summary>
+    private static MainForm Open(string file)
+    {
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        MainForm form = new MainForm(new[] { file }, new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection()));
+        form.Show();
+        Application.DoEvents();
+        // Each ribbon page is shown once, so its buttons are built.
+        DevComponents.DotNetBar.RibbonControl ribbon = (DevComponents.DotNetBar.RibbonControl)typeof(MainForm).GetField("ribbonControl1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+        foreach (DevComponents.DotNetBar.RibbonTabItem tab in ribbon.Items.OfType<DevComponents.DotNetBar.RibbonTabItem>().ToArray())
+        {
+            ribbon.SelectedRibbonTabItem = tab;
+            Application.DoEvents();
+        }
+        return form;
+    }
+
+    private static T Find<T>(Control form, string name) where T : Control
+    {
+        return (T)form.Controls.Find(name, true).First();
+    }
+
+    private static IEnumerable<Control> Descendants(Control control)
+    {
+        return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+    }
+
+    /// <summary>The OK (or accept) button of a dialog is clicked.</summary>
+    private static void Ok(Form dialog)
+    {
+        Button ok = Descendants(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.OK && b.Visible) ?? dialog.AcceptButton as Button;
+        if (ok == null)
+        {
+            dialog.Close();
+            return;
+        }
+        ok.PerformClick();
+    }
+
+    /// <summary>
+    /// Clicks the ribbon button; each modal dialog it opens is handed in turn to the answers (the
+    /// last answers the rest; none: OK).
+    /// </summary>
+    private static void Run(MainForm form, string button, params Action<Form>[] answers)
+    {
+        Run(form, () =>
+        {
+            ToolStripItem item = MainFormTests.FindItem(form, button);
+            Assert.True(item != null && item.Enabled, button);
+            item.PerformClick();
+        }, answers);
+    }
+
+    /// <summary>Runs the action; each modal dialog it opens is handed in turn to the answers.</summary>
+    private static void Run(MainForm form, Action action, params Action<Form>[] answers)
+    {
+        Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
+        List<string> stuck = new List<string>();
+        int next = 0;
+        using (Timer timer = new Timer { Interval = 50 })
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    if (!seen.ContainsKey(modal))
+                    {
+                        seen[modal] = DateTime.Now;
+                        Action<Form> answer = answers.Length == 0 ? Ok : answers[Math.Min(next++, answers.Length - 1)];
+                        modal.BeginInvoke(new Action(() => answer(modal)));
+                    }
+                    else if (DateTime.Now - seen[modal] > TimeSpan.FromSeconds(10))
+                    {
+                        // A dialog the answers left open fails the test instead of hanging it.
+                        stuck.Add(modal.GetType().Name);
+                        modal.Close();
+                    }
+                }
+            };
+            timer.Start();
+            action();
+        }
+        Application.DoEvents();
+        Assert.Empty(stuck);
+    }
+
+    private static MapWorkspaceControl Map(MainForm form)
+    {
+        return form.MapView.SelectedMapTab;
+    }
+
+    private static FeatureLayer Layer(MainForm form, string name)
+    {
+        return Map(form).GetFeatureLayersByPriority().Single(l => l.Name == name);
+    }
+
+    /// <summary>The layer a job added last.</summary>
+    private static FeatureLayer Newest(MainForm form)
+    {
+        return Map(form).GetFeatureLayersByPriority().Last();
+    }
+
+    private static void SelectAll(MainForm form, string layer)
+    {
+        Map(form).SelectFeaturesMode(Layer(form, layer).FeatureTable.ToList().AsReadOnly(), SelectModes.New);
+        Application.DoEvents();
+    }
+
+    private static object[] Names(FeatureLayer layer)
+    {
+        return layer.FeatureTable.Select(f => f.Properties["NAME"].Value).ToArray();
+    }
+
+    [Fact]
+    public void SelectionAndAttributeJobsActOnTheLayer()
+    {
+        using (MainForm form = Open(this.Shapefile("parcels", "a", Square(0, 0, 10), "b", Square(5, 0, 10), "a", Square(100, 0, 10))))
+        {
+            FeatureLayer parcels = Layer(form, "parcels");
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[0] }.AsReadOnly(), SelectModes.New);
+            Run(form, "buttonItem29", dialog =>
+            {
+                Find<SpatialQuerySelector>(dialog, "sparialQuerySelector").SelectedSpatialOperation = SpatialOperation.Intersects;
+                Find<Button>(dialog, "btnOk").PerformClick();
+            });
+            Assert.Equal(new object[] { "a", "b" }, Map(form).GetSelectedFeatures().Select(f => f.Properties["NAME"].Value).OrderBy(v => v));
+
+            Run(form, "buttonItem33", dialog =>
+            {
+                Find<TextBox>(dialog, "txtOldValue").Text = "a";
+                Find<TextBox>(dialog, "txtNewValue").Text = "z";
+                Find<Button>(dialog, "btnReplaceAll").PerformClick();
+            }, Ok);
+            Assert.Equal(new object[] { "z", "b", "z" }, Names(parcels));
+
+            Run(form, "buttonItem42", dialog =>
+            {
+                Find<FieldSelector>(dialog, "_fieldCombobox").SelectedIndex = 1;
+                Find<Button>(dialog, "_checkAllButton").PerformClick();
+                Find<Button>(dialog, "_okButton").PerformClick();
+            }, Ok);
+            Assert.Equal(new[] { "parcels", "parcels_b", "parcels_z" }, Map(form).GetFeatureLayersByPriority().Select(l => l.Name).OrderBy(n => n));
+            Assert.Equal(new object[] { "z", "z" }, Names(Layer(form, "parcels_z")));
+
+            Map(form).SetActiveLayer(parcels);
+            Run(form, "buttonItem34", dialog =>
+            {
+                Find<ValueEditor>(dialog, "_popEditValue").Value = "q";
+                Find<Button>(dialog, "_buttonPopuate").PerformClick();
+                dialog.Close();
+            });
+            // The field editor writes the selection (the features the spatial selection chose).
+            Assert.Equal(new object[] { "q", "q", "z" }, Names(parcels));
+
+            // Closing asks which modified layers to save: the edited one is listed, and No keeps its file.
+            Run(form, () => form.Close(), dialog =>
+            {
+                Assert.Equal(new[] { "parcels" }, Descendants(dialog).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.Text));
+                Find<Button>(dialog, "buttonNo").PerformClick();
+            });
+            Assert.True(form.IsDisposed || !form.Visible);
+        }
+    }
+
+    [Fact]
+    public void AnalysisJobsAddTheirResultLayers()
+    {
+        using (MainForm form = Open(this.Shapefile("parcels", "a", Square(0, 0, 10), "a", Square(10, 0, 10), "b", Square(50, 0, 10))))
+        {
+            SelectAll(form, "parcels");
+            Run(form, "buttonItem39");
+            Assert.Equal(new[] { "5 5", "15 5", "55 5" }, Newest(form).FeatureTable.Select(f => f.Geometry.ToNts().Coordinate).Select(c => c.X + " " + c.Y));
+
+            SelectAll(form, "parcels");
+            Run(form, "buttonItem38");
+            FeatureLayer cells = Newest(form);
+            // A cell per distinct vertex of the parcels (the two first share two).
+            Assert.Equal(10, cells.FeatureTable.Count);
+            Assert.Single(cells.FeatureTable, f => f.Geometry.ToNts().Contains(Point(50.1, 0.1)));
+
+            SelectAll(form, "parcels");
+            Run(form, "buttonItem37", dialog =>
+            {
+                Descendants(dialog).OfType<BufferOptions>().Single().Distance = 1;
+                Ok(dialog);
+            }, Ok);
+            FeatureLayer buffers = Newest(form);
+            Assert.Equal(3, buffers.FeatureTable.Count);
+            Assert.All(buffers.FeatureTable, f => Assert.InRange(f.Geometry.ToNts().Area, 143, 144));
+
+            Run(form, "buttonItem40", dialog =>
+            {
+                FieldSelector2[] sources = Descendants(dialog).OfType<FieldSelector2>().ToArray();
+                sources[0].SelectedLayerName = buffers.Name;
+                sources[1].SelectedLayerName = "parcels";
+                Ok(dialog);
+            }, Ok);
+            Assert.Equal(300 + 2 * 10, Newest(form).FeatureTable.Sum(f => f.Geometry.ToNts().Area), 6);
+
+            Run(form, "buttonItem41", dialog =>
+            {
+                Descendants(dialog).OfType<FieldsGroupsByNameSelector>().Single().SelectedItem = Descendants(dialog).OfType<FieldsGroupsByNameSelector>().Single().Items.Cast<KeyValuePair<string, FieldList>>().Single(i => i.Key == "parcels");
+                Descendants(dialog).OfType<FieldSelector>().Single().SelectedIndex = 1;
+                Ok(dialog);
+            }, Ok);
+            Assert.Equal(new[] { 200.0, 100.0 }, Newest(form).FeatureTable.Select(f => Math.Round(f.Geometry.ToNts().Area, 6)));
+            form.Close();
+        }
+    }
+
+    [Fact]
+    public void EachGisToolAddsItsOutputLayer()
+    {
+        using (MainForm form = Open(this.Shapefile("points", "a", Point(0, 0), "a", Point(10, 0), "b", Point(10, 10), "b", Point(0, 10))))
+        {
+            Dictionary<string, string> outputs = new Dictionary<string, string>();
+            Action<string, string, string> tool = (button, layer, name) =>
+            {
+                SelectAll(form, layer);
+                int count = Map(form).GetFeatureLayersByPriority().Count;
+                Run(form, button);
+                Assert.Equal(count + 1, Map(form).GetFeatureLayersByPriority().Count);
+                outputs[name] = Newest(form).Name;
+            };
+            Func<string, Nts.Geometry[]> geometries = name => Layer(form, outputs[name]).FeatureTable.Select(f => f.Geometry.ToNts()).ToArray();
+
+            tool("buttonItem44", "points", "line");
+            Assert.Equal("LINESTRING (0 0, 10 0, 10 10, 0 10)", Assert.Single(geometries("line")).AsText());
+            tool("buttonItem46", "points", "edge");
+            Assert.Equal(100, Assert.Single(geometries("edge")).Area, 6);
+            tool("buttonItem47", "points", "hull");
+            Assert.Equal(100, Assert.Single(geometries("hull")).Area, 6);
+            tool("buttonItem50", "points", "triangles");
+            Assert.Equal(new[] { 50.0, 50.0 }, geometries("triangles").Select(g => Math.Round(g.Area, 6)));
+            tool("buttonItem53", outputs["triangles"], "envelopes");
+            Assert.All(geometries("envelopes"), g => Assert.Equal(100, g.Area, 6));
+            tool("buttonItem49", outputs["triangles"], "union");
+            Assert.Equal(100, Assert.Single(geometries("union")).Area, 6);
+            tool("buttonItem48", outputs["line"], "vertices");
+            Assert.Equal("MULTIPOINT ((0 0), (10 0), (10 10), (0 10))", Factory.BuildGeometry(geometries("vertices")).AsText());
+            tool("buttonItem51", outputs["line"], "segments");
+            Assert.Equal(new[] { 10.0, 10.0, 10.0 }, geometries("segments").Select(g => g.Length));
+            tool("buttonItem45", outputs["segments"], "aggregate");
+            Assert.Equal(30, Assert.Single(geometries("aggregate")).Length, 6);
+            tool("buttonItem52", outputs["edge"], "polygons");
+            Assert.Equal(100, Assert.Single(geometries("polygons")).Area, 6);
+            tool("buttonItem43", outputs["line"], "simplified");
+            Assert.Equal(30, Assert.Single(geometries("simplified")).Length, 6);
+            form.Close();
+        }
+    }
+
+    [Fact]
+    public void FieldCalculatorNeedsItsEditionAndSavedLayersReachTheFile()
+    {
+        string path = this.Shapefile("parcels", "a", Square(0, 0, 10), "b", Square(20, 0, 10));
+        using (MainForm form = Open(path))
+        {
+            FeatureLayer parcels = Layer(form, "parcels");
+            LicenseGuard.TestEdition = EditionEnum.Pro;
+            Run(form, "buttonItem32");
+            Assert.Equal(new object[] { "a", "b" }, Names(parcels));
+
+            LicenseGuard.TestEdition = EditionEnum.Enterprise;
+            Run(form, "buttonItem32", dialog =>
+            {
+                ((FieldCalculator)dialog).TargetFieldName = "NAME";
+                ((FieldCalculator)dialog).ExpressionLiteral = "[NAME] & '-x'";
+                Ok(dialog);
+            }, Ok);
+            Assert.Equal(new object[] { "a-x", "b-x" }, Names(parcels));
+
+            // A replacement makes the layer modified; the save question writes the checked layer.
+            Run(form, "buttonItem33", dialog =>
+            {
+                Find<TextBox>(dialog, "txtOldValue").Text = "b-x";
+                Find<TextBox>(dialog, "txtNewValue").Text = "saved";
+                Find<Button>(dialog, "btnReplaceAll").PerformClick();
+            }, Ok);
+            Run(form, "buttonItem5", dialog =>
+            {
+                ListView layers = Descendants(dialog).OfType<ListView>().Single();
+                Assert.Equal(new[] { "parcels" }, layers.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text));
+                Ok(dialog);
+            });
+            form.Close();
+        }
+        Assert.Equal(new object[] { "a-x", "saved" }, NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(path).Select(f => f.Attributes["NAME"]));
+    }
+}
