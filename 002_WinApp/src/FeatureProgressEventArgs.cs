@@ -8,6 +8,7 @@ public sealed class FeatureProgressEventArgs : EventArgs
     private string layerName;
     private long position;
     private long total;
+    private bool cancelled;
 
     internal FeatureProgressEventArgs(string layerName, long position, long total)
     {
@@ -29,5 +30,16 @@ public sealed class FeatureProgressEventArgs : EventArgs
     internal long GetTotal()
     {
         return this.total;
+    }
+
+    /// <summary>A handler that cancels stops the loading of the layer.</summary>
+    internal bool IsCancelled()
+    {
+        return this.cancelled;
+    }
+
+    internal void SetCancelled(bool value)
+    {
+        this.cancelled = value;
     }
 }

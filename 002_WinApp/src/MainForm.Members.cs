@@ -422,6 +422,7 @@ internal sealed partial class MainForm
     {
         this.StatusLabel.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.strLoading0Of1FeaturesInLayer, e.GetPosition(), e.GetTotal(), e.GetLayerName());
         this.ShowProgress(e.GetPosition(), e.GetTotal());
+        this.AskLoadingCancel(e);
     }
 
     private void OnStepStarted(object sender, Zalnonor.DotNetMap.Data.Providers.StepStartedEventArgs e)

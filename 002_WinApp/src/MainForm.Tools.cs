@@ -13,6 +13,37 @@ using Zalnonor.DotNetMap.Map.Layers;
 /// </summary>
 internal sealed partial class MainForm
 {
+    /// <summary>Set by Escape while a map loads; the loading dialog is shown at the next feature.</summary>
+    private bool loadingCancelRequested;
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+        if (e.KeyCode == Keys.Escape && this.isProcessing)
+        {
+            this.loadingCancelRequested = true;
+        }
+        base.OnKeyDown(e);
+    }
+
+    /// <summary>
+    /// After an Escape while a map loads, the loading dialog asks whether the loading of the layer
+    /// stops (it is cancelled) or goes on.
+    /// </summary>
+    private void AskLoadingCancel(FeatureProgressEventArgs e)
+    {
+        if (!this.loadingCancelRequested)
+        {
+            return;
+        }
+        this.loadingCancelRequested = false;
+        using (LoadingCancelDialog dialog = new LoadingCancelDialog(e.GetLayerName(), this.StatusLabel.Text))
+        {
+            dialog.ShowDialog(this);
+            // A drawing option picked goes on loading; None is the confirmed cancel.
+            e.SetCancelled(dialog.GetResult() == Zalnonor.Common.UI.Forms.ConnectionMode.None);
+        }
+    }
+
     /// <summary>
     /// Asks which modified layers of the maps are saved (a group per map); each checked layer is
     /// written back to its data source. With no modified layer nothing is asked and No is given.

@@ -424,7 +424,12 @@ public sealed class MapWorkspaceControl : UserControl
     private bool AddSource(AppControl control, ConnectedLayer source)
     {
         this.appControl = control;
-        source.AddFeatureLoadedHandler((s, e) => this.Raise("ConnectionAdded", new FeatureProgressEventArgs(source.GetLayerName(), e.Position, e.TotalCount)));
+        source.AddFeatureLoadedHandler((s, e) =>
+        {
+            FeatureProgressEventArgs progress = new FeatureProgressEventArgs(source.GetLayerName(), e.Position, e.TotalCount);
+            this.Raise("ConnectionAdded", progress);
+            e.Cancel = progress.IsCancelled();
+        });
         source.AddFeatureUpdatedHandler((s, e) => this.Raise("ConnectionAdded", e));
         source.AddStepStartedHandler((s, e) => this.Raise("ConnectionAdded", e));
         source.AddChangedHandler((s, e) => this.Raise("MapChanged", EventArgs.Empty));

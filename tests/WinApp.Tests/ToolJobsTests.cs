@@ -67,12 +67,17 @@ public class ToolJobsTests : IDisposable
     }
 
     /// <summary>The main window made as SplashForm makes it, with the files opened.</summary>
-    private static MainForm Open(string file)
+    private static MainForm Create(string file)
     {
         AppUserSettings settings = new AppUserSettings();
         settings.LoadStep1();
         settings.LoadStep2();
-        MainForm form = new MainForm(new[] { file }, new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection()));
+        return new MainForm(new[] { file }, new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection()));
+    }
+
+    private static MainForm Open(string file)
+    {
+        MainForm form = Create(file);
         form.Show();
         Application.DoEvents();
         // Each ribbon page is shown once, so its buttons are built.
@@ -316,6 +321,55 @@ public class ToolJobsTests : IDisposable
             Assert.Equal(100, Assert.Single(geometries("polygons")).Area, 6);
             tool("buttonItem43", outputs["line"], "simplified");
             Assert.Equal(30, Assert.Single(geometries("simplified")).Length, 6);
+            form.Close();
+        }
+    }
+
+    [Fact]
+    public void ReverseGeocodingWritesTheChosenAddressPartsOfEachPointIntoNewFields()
+    {
+        System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
+        try
+        {
+            using (MainForm form = Open(this.Shapefile("places", "m", Point(-3.9, 40.3), "p", Point(2.5, 48.7))))
+            {
+                WebRequestProxy.ProxyHost = "127.0.0.1";
+                WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+                Run(form, "buttonItem54", dialog =>
+                {
+                    Find<ComboBox>(dialog, "_cmbGeoService").SelectedItem = Zalnonor.DotNetMap.Data.Geolocation.GeolocationProviderManager.Providers[0];
+                    ((GeocodeForm)dialog).SetSelectedTypes(new List<string> { "city", "country" });
+                    Find<Button>(dialog, "_cmdOK").PerformClick();
+                });
+                FeatureTable places = Layer(form, "places").FeatureTable;
+                Assert.Equal(new[] { "NAME", "city", "country" }, places.Fields.Select(f => f.Name));
+                Assert.Equal(new object[] { "Madrid", "France" }, new[] { places[0].Properties["city"].Value, places[1].Properties["country"].Value });
+                Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+            }
+        }
+        finally
+        {
+            WebRequestProxy.ProxyHost = null;
+            WebRequestProxy.ProxyPort = 0;
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void EscapeWhileAMapLoadsAsksWhetherTheLoadingStops()
+    {
+        string path = this.Shapefile("parcels", "a", Square(0, 0, 10), "b", Square(20, 0, 10));
+        using (MainForm form = Create(path))
+        {
+            // The key reaches the window while it loads the file given to it (at its first progress).
+            Run(form, () =>
+            {
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                form.BeginInvoke(new Action(() => typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(Keys.Escape) })));
+                form.Show();
+                Application.DoEvents();
+            }, dialog => Find<Button>(dialog, "#-2106692812").PerformClick(), Ok);
+            Assert.Empty(Map(form).GetFeatureLayersByPriority());
             form.Close();
         }
     }
