@@ -860,10 +860,11 @@ internal sealed class FindReplaceForm : OcForm
         else
         {
             value = SelectedField();
-            key = _featureTable.FindNextPropertyValue(value, text, _next.Key, GetFindOptions());
-            // Example: a match at index 4 stores (5, field). A result of -1 stores (0, field), so
-            // after the end-of-table message the next search starts again from the top.
-            _next = new KeyValuePair<int, string>(key + 1, value);
+            key = _featureTable.FindNextPropertyValue(value, text, _next.Value == null ? _next.Key : _next.Key + 1, GetFindOptions());
+            // The match found is kept, as in the search over all fields, so that replace next
+            // recognises it; the next search starts after it. A result of -1 starts it again from
+            // the top.
+            _next = new KeyValuePair<int, string>(key, value);
         }
         // -1 from the table means no further match; nothing is announced in that case.
         if (key == -1)

@@ -208,14 +208,26 @@ public class ToolJobsTests : IDisposable
             }, Ok);
             Assert.Equal(new object[] { "z", "b", "z" }, Names(parcels));
 
+            // In one field, replace next replaces the match found and finds the next one.
+            Run(form, "buttonItem33", dialog =>
+            {
+                Find<FieldSelector>(dialog, "fieldsCombobox").SelectedIndex = 1;
+                Find<TextBox>(dialog, "txtOldValue").Text = "z";
+                Find<TextBox>(dialog, "txtNewValue").Text = "y";
+                Find<Button>(dialog, "btnReplace").PerformClick();
+                Find<Button>(dialog, "btnReplaceNext").PerformClick();
+                dialog.Close();
+            });
+            Assert.Equal(new object[] { "y", "b", "z" }, Names(parcels));
+
             Run(form, "buttonItem42", dialog =>
             {
                 Find<FieldSelector>(dialog, "_fieldCombobox").SelectedIndex = 1;
                 Find<Button>(dialog, "_checkAllButton").PerformClick();
                 Find<Button>(dialog, "_okButton").PerformClick();
             }, Ok);
-            Assert.Equal(new[] { "parcels", "parcels_b", "parcels_z" }, Map(form).GetFeatureLayersByPriority().Select(l => l.Name).OrderBy(n => n));
-            Assert.Equal(new object[] { "z", "z" }, Names(Layer(form, "parcels_z")));
+            Assert.Equal(new[] { "parcels", "parcels_b", "parcels_y", "parcels_z" }, Map(form).GetFeatureLayersByPriority().Select(l => l.Name).OrderBy(n => n));
+            Assert.Equal(new object[] { "z" }, Names(Layer(form, "parcels_z")));
 
             Map(form).SetActiveLayer(parcels);
             Run(form, "buttonItem34", dialog =>
@@ -224,8 +236,8 @@ public class ToolJobsTests : IDisposable
                 Find<Button>(dialog, "_buttonPopuate").PerformClick();
                 dialog.Close();
             });
-            // The field editor writes the selection (the features the spatial selection chose).
-            Assert.Equal(new object[] { "q", "q", "z" }, Names(parcels));
+            // The field editor writes the selection: the last match found, selected on the map.
+            Assert.Equal(new object[] { "y", "b", "q" }, Names(parcels));
 
             // Closing asks which modified layers to save: the edited one is listed, and No keeps its file.
             Run(form, () => form.Close(), dialog =>
