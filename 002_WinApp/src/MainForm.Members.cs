@@ -783,6 +783,10 @@ internal sealed partial class MainForm
 
     private void OnCloseMapClick(object sender, EventArgs e)
     {
+        if (this.ActiveMap.IsModified() && this.SaveModifiedLayers(new[] { this.ActiveMap }, true) == DialogResult.Cancel)
+        {
+            return;
+        }
         this.MapView.CloseActiveTab();
         this.RefreshAll();
     }

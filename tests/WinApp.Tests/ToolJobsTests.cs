@@ -419,6 +419,18 @@ public class ToolJobsTests : IDisposable
                 Assert.Equal(new[] { "parcels" }, layers.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text));
                 Ok(dialog);
             });
+
+            // Closing the map asks again for a layer modified since: Cancel keeps the map, No closes it unsaved.
+            Run(form, "buttonItem33", dialog =>
+            {
+                Find<TextBox>(dialog, "txtOldValue").Text = "a-x";
+                Find<TextBox>(dialog, "txtNewValue").Text = "lost";
+                Find<Button>(dialog, "btnReplaceAll").PerformClick();
+            }, Ok);
+            Run(form, "buttonItem6", dialog => Find<Button>(dialog, "buttonCancel").PerformClick());
+            Assert.Same(parcels, Layer(form, "parcels"));
+            Run(form, "buttonItem6", dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+            Assert.Empty(form.MapView.MapTabs);
             form.Close();
         }
         Assert.Equal(new object[] { "a-x", "saved" }, NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(path).Select(f => f.Attributes["NAME"]));
