@@ -251,6 +251,7 @@ internal sealed partial class MainForm
         this.buttonItem118 = new ButtonItem();
         this.SuspendLayout();
         // The commands: each button shows the bitmap of its command.
+        this.SetCommand(this.buttonItem55, "buttonItem55", Resources.World, this.OnNewMapClick);
         this.SetCommand(this.buttonItem1, "buttonItem1", Resources.Open, this.OnOpenFileClick);
         this.SetCommand(this.buttonItem2, "buttonItem2", Resources.Datasource, this.OnOpenDataSourceClick);
         this.SetCommand(this.buttonItem3, "buttonItem3", Resources.Save, this.OnSaveClick);
@@ -352,7 +353,7 @@ internal sealed partial class MainForm
         // Home: file, clipboard, navigation, view.
         this.itemContainer1.LayoutOrientation = eOrientation.Vertical;
         this.itemContainer1.SubItems.AddRange(new BaseItem[] { this.buttonItem5, this.buttonItem6, this.buttonItem7 });
-        this.ribbonBar1.Items.AddRange(new BaseItem[] { this.buttonItem1, this.buttonItem2, this.buttonItem3, this.buttonItem4, this.itemContainer1 });
+        this.ribbonBar1.Items.AddRange(new BaseItem[] { this.buttonItem55, this.buttonItem1, this.buttonItem2, this.buttonItem3, this.buttonItem4, this.itemContainer1 });
         this.ribbonBar2.Items.AddRange(new BaseItem[] { this.buttonItem8, this.buttonItem9, this.buttonItem10 });
         this.itemContainer2.LayoutOrientation = eOrientation.Vertical;
         this.itemContainer2.SubItems.AddRange(new BaseItem[] { this.buttonItem15, this.buttonItem16, this.buttonItem17 });

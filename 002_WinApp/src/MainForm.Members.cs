@@ -740,6 +740,12 @@ internal sealed partial class MainForm
 
     #region Commands
 
+    private void OnNewMapClick(object sender, EventArgs e)
+    {
+        this.MapView.AddMapTab();
+        this.RefreshAll();
+    }
+
     private void OnOpenFileClick(object sender, EventArgs e)
     {
         using (OpenFileDialog dialog = new OpenFileDialog { Multiselect = true })

@@ -98,6 +98,11 @@ public class MainFormTests : IDisposable
             zoomIn.PerformClick();
             Assert.Equal(MapControlModes.ZoomIn, form.MapView.SelectedMapTab.GetMapControl().Mode);
 
+            // The new map button adds an empty map tab and selects it.
+            FindItem(form, "buttonItem55").PerformClick();
+            Assert.Equal(2, form.MapView.MapTabs.Count);
+            Assert.Empty(form.MapView.SelectedMapTab.GetFeatureLayersByPriority());
+
             form.Close();
         }
         Assert.True(File.Exists(appControl.AppLayoutFile.FullName));
