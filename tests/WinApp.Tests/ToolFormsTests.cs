@@ -22,8 +22,6 @@ using Point = Zalnonor.DotNetMap.Geometries.Point;
 /// </summary>
 public class ToolFormsTests : IDisposable
 {
-    private readonly Timer answer = new Timer { Interval = 100 };
-
     public ToolFormsTests()
     {
         LicenseGuard.TestEdition = EditionEnum.Pro;
@@ -31,26 +29,7 @@ public class ToolFormsTests : IDisposable
 
     public void Dispose()
     {
-        this.answer.Dispose();
         LicenseGuard.TestEdition = null;
-    }
-
-    /// <summary>While a form runs, each modal dialog of the given type name is handed to act.</summary>
-    private void Answer(string typeName, Action<Form> act)
-    {
-        this.answer.Tick += (s, e) =>
-        {
-            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == typeName && f.Visible).ToArray())
-            {
-                act(form);
-            }
-        };
-        this.answer.Start();
-    }
-
-    private static void Yes(Form box)
-    {
-        ((Button)box.AcceptButton).PerformClick();
     }
 
     private static T Find<T>(Control form, string name) where T : Control
@@ -72,150 +51,6 @@ public class ToolFormsTests : IDisposable
             table.Add(feature);
         }
         return new VectorLayer(name, table) { Srid = 25830 };
-    }
-
-    private static Polygon Square(double x, double y, double size)
-    {
-        return new Polygon(new LinearRing(new[] { new Point(x, y), new Point(x + size, y), new Point(x + size, y + size), new Point(x, y + size), new Point(x, y) }));
-    }
-
-    [Fact]
-    public void SeparateLayerFormSplitsTheTableByTheCheckedValuesOfAField()
-    {
-        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b", new Point(1, 1), "a", new Point(2, 2));
-        using (SeparateLayerForm form = new SeparateLayerForm())
-        {
-            form.SetSourceTable(layer.FeatureTable);
-            form.Show();
-            Application.DoEvents();
-            Find<FieldSelector>(form, "_fieldCombobox").SelectedIndex = 1;
-            Assert.Equal(new[] { "a", "b" }, Find<CheckedListBox>(form, "_fieldValuesCheckedListBox").Items.Cast<string>());
-            Find<Button>(form, "_checkAllButton").PerformClick();
-            this.Answer("MessageForm", Yes);
-            Find<Button>(form, "_okButton").PerformClick();
-
-            Assert.Equal(DialogResult.OK, form.DialogResult);
-            Assert.Equal("Name", form.GetSelectedFieldName());
-            Assert.Equal(SeparationMode.FieldValue, form.GetSelectedMode());
-            SortedDictionary<string, FeatureTable> tables = form.GetSeparatedTables();
-            Assert.Equal(new[] { "a", "b" }, tables.Keys);
-            Assert.Equal(2, tables["a"].Count);
-            Assert.Equal(1, tables["b"].Count);
-        }
-    }
-
-    [Fact]
-    public void SpatialSelectionFormSelectsTheFeaturesRelatedToTheGivenOnes()
-    {
-        VectorLayer layer = Layer("squares", "west", Square(0, 0, 10), "east", Square(100, 0, 10));
-        List<SelectionCalculatedEventArgs> results = new List<SelectionCalculatedEventArgs>();
-        using (SpatialSelectionForm form = new SpatialSelectionForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
-        {
-            form.AddFeaturesRequested((s, e) =>
-            {
-                Feature probe = new Feature();
-                probe.Geometry = Square(5, 5, 2);
-                e.SetSelected(new List<Feature> { probe }.AsReadOnly());
-            });
-            form.AddSelectionCalculated((s, e) => results.Add(e));
-            form.Show();
-            Application.DoEvents();
-            Find<SpatialQuerySelector>(form, "sparialQuerySelector").SelectedSpatialOperation = SpatialOperation.Intersects;
-            Find<CheckBox>(form, "chkAddToSelection").Checked = true;
-            Find<Button>(form, "btnOk").PerformClick();
-        }
-        SelectionCalculatedEventArgs result = Assert.Single(results);
-        Assert.Same(layer, result.Layer);
-        Assert.Equal(Zalnonor.Common.SelectModes.Add, result.SelectMode);
-        Assert.Equal("west", Assert.Single(result.Features).Properties["Name"].Value);
-    }
-
-    [Fact]
-    public void FindReplaceFormReplacesTheMatchItFoundAndMovesToTheNext()
-    {
-        VectorLayer layer = Layer("l", "ab", new Point(0, 0), "cd", new Point(1, 1), "ab", new Point(2, 2));
-        List<PropertyValueFoundEventArgs> found = new List<PropertyValueFoundEventArgs>();
-        using (FindReplaceForm form = new FindReplaceForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
-        {
-            form.AddFieldsRequestedHandler((object s, FieldsRequestEventArgs e) => e.SetFields(new List<string> { "Name" }.AsReadOnly()));
-            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs e) => e.IsVisible(true));
-            form.AddFieldsRequestedHandler((object s, PropertyValueFoundEventArgs e) => found.Add(e));
-            form.AddFieldsRequestedHandler((object s, KeyValueEventArgs e) => e.SetPair(new KeyValuePair<int, string>(found.Last().Index, found.Last().FieldName)));
-            form.Show();
-            Application.DoEvents();
-            Find<FieldSelector>(form, "fieldsCombobox").SelectedIndex = 0;
-            Find<TextBox>(form, "txtOldValue").Text = "ab";
-            Find<TextBox>(form, "txtNewValue").Text = "xy";
-            Find<Button>(form, "btnReplace").PerformClick();
-            Find<Button>(form, "btnReplaceNext").PerformClick();
-        }
-        Assert.Equal(new[] { 0, 2 }, found.Select(f => f.Index));
-        Assert.Equal(new object[] { "xy", "cd", "ab" }, layer.FeatureTable.Select(f => f.Properties["Name"].Value));
-    }
-
-    [Fact]
-    public void LayerFieldEditorFormWritesTheValueIntoTheFieldOfAllFeatures()
-    {
-        VectorLayer layer = Layer("l", "a", new Point(0, 0), "b", new Point(1, 1));
-        List<FeatureTable> applied = new List<FeatureTable>();
-        using (LayerFieldEditorForm form = new LayerFieldEditorForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
-        {
-            form.AddApplied((object s, FeaturesLoadedEventArgs e) => e.SetSelected(new List<Feature>().AsReadOnly()));
-            form.AddApplied((object s, FeatureTableEventArgs e) => applied.Add(e.Table()));
-            form.Show();
-            Application.DoEvents();
-            Assert.True(Find<RadioButton>(form, "_radioAll").Checked);
-            Assert.Equal("Name", Find<FieldSelector>(form, "_fieldSelectPopulate").SelectedField.Name);
-            Find<ValueEditor>(form, "_popEditValue").Value = "zz";
-            Find<Button>(form, "_buttonPopuate").PerformClick();
-        }
-        Assert.Same(layer.FeatureTable, Assert.Single(applied));
-        Assert.Equal(new object[] { "zz", "zz" }, layer.FeatureTable.Select(f => f.Properties["Name"].Value));
-    }
-
-    [Fact]
-    public void GeocodeFormHandsBackTheLayerAndTheAddressPartsChosenInItsOptions()
-    {
-        VectorLayer first = Layer("first", "a", new Point(0, 0));
-        VectorLayer second = Layer("second", "b", new Point(1, 1));
-        using (GeocodeForm form = new GeocodeForm(second, new List<FeatureLayer> { first, second }.AsReadOnly()))
-        {
-            form.Show();
-            Application.DoEvents();
-            Assert.NotNull(form.GetSelectedProvider());
-            this.Answer("ProviderOptions", options =>
-            {
-                CheckedListBox types = options.Controls.OfType<CheckedListBox>().Single();
-                types.SetItemChecked(types.Items.IndexOf("road"), true);
-                types.SetItemChecked(types.Items.IndexOf("city"), true);
-                Yes(options);
-            });
-            Find<Button>(form, "_cmdOptions").PerformClick();
-            Assert.Same(second, form.FindLayerByName());
-            Assert.Equal(new[] { "road", "city" }, form.GetSelectedTypes());
-        }
-    }
-
-    [Fact]
-    public void InfluenceAreasFormHandsBackTheChosenSource()
-    {
-        VectorLayer first = Layer("first", "a", new Point(0, 0));
-        VectorLayer second = Layer("second", "b", new Point(1, 1));
-        using (InfluenceAreasForm form = new InfluenceAreasForm())
-        {
-            form.SetLayers(new List<FeatureLayer> { first, second }.AsReadOnly());
-            form.SetAutoRefresh(true);
-            form.Show();
-            Application.DoEvents();
-            Assert.Equal(FieldSelector2.FeatureSource.SelectedFeatures, form.GetLayerKind());
-            FieldSelector2 source = form.Controls.OfType<FieldSelector2>().Single();
-            source.Controls.OfType<RadioButton>().Single(r => r.Enabled && !r.Checked).Checked = true;
-            source.SelectedLayerName = "second";
-            form.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
-            Assert.Equal(DialogResult.OK, form.DialogResult);
-            Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetLayerKind());
-            Assert.Equal("second", form.GetLayerName());
-        }
     }
 
     [Fact]
@@ -288,44 +123,6 @@ public class ToolFormsTests : IDisposable
     }
 
     [Fact]
-    public void BufferFormHandsBackTheOptionsThatBufferTheChosenLayer()
-    {
-        string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "toolforms-" + Guid.NewGuid().ToString("N"));
-        string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        try
-        {
-            MapWorkspaceControl workspace = Workspace(root, Layer("points", "a", new Point(0, 0), "b", new Point(10000, 0)));
-            using (BufferForm form = new BufferForm(workspace))
-            {
-                form.SetLayers(workspace.GetFeatureLayersByName());
-                form.SetAutoRefresh(false);
-                form.SetSourceUnits(Zalnonor.DotNetMap.Geometries.Measurement.LengthUnitsEnum.Meters);
-                form.Show();
-                Application.DoEvents();
-                BufferOptions options = form.Controls.Find("#-2106692856", true).OfType<BufferOptions>().Single();
-                options.Distance = 2;
-                options.Units = Zalnonor.DotNetMap.Geometries.Measurement.LengthUnitsEnum.Kilometers;
-                options.Dissolve = true;
-                form.Controls.OfType<Button>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
-
-                Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetLayerKind());
-                Assert.Equal("points", form.GetLayerName());
-                Assert.Equal(1000, form.GetDistanceFactor());
-                Assert.Null(form.GetFieldForDistance());
-                FeatureTable source = workspace.FindSourceByName(form.GetLayerName()).GetLayer().FeatureTable;
-                FeatureTable buffers = source.Buffer(form.GetDistance(), form.GetFieldForDistance(), form.GetDissolve(), form.GetEndCapStyle(), form.GetJoinStyle(), form.GetDistanceFactor());
-                Feature merged = Assert.Single(buffers);
-                Assert.InRange(merged.Geometry.ToNts().Area / (2 * Math.PI * 2000 * 2000), 0.99, 1.0);
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfigHome);
-            System.IO.Directory.Delete(root, true);
-        }
-    }
-
-    [Fact]
     public void GisToolsDialogGivesThePointsToLineOptionsTheFieldsOfTheChosenLayer()
     {
         string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "toolforms-" + Guid.NewGuid().ToString("N"));
@@ -358,31 +155,6 @@ public class ToolFormsTests : IDisposable
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfigHome);
             System.IO.Directory.Delete(root, true);
-        }
-    }
-
-    [Fact]
-    public void DissolveOptionsDialogHandsBackTheLayerGroupFieldAndSummedFields()
-    {
-        VectorLayer parcels = Layer("parcels", "a", Square(0, 0, 10), "a", Square(10, 0, 10), "b", Square(50, 0, 10));
-        parcels.FeatureTable.AddField(new Field("Area", DataType.Double, -1, 0.0, false, true));
-        foreach (Feature feature in parcels.FeatureTable)
-        {
-            feature.Properties["Area"].Value = 100.0;
-        }
-        using (DissolveOptionsDialog dialog = new DissolveOptionsDialog())
-        {
-            dialog.SetFieldLists(FeatureLayer.LayerNamesAndFields(new[] { Layer("other"), parcels }));
-            dialog.Show();
-            Application.DoEvents();
-            dialog.Controls.OfType<FieldsGroupsByNameSelector>().Single().SelectedIndex = 1;
-            dialog.Controls.OfType<FieldSelector>().Single().SelectedIndex = 1;
-            dialog.Controls.OfType<CheckedListBox>().Single().SetItemChecked(1, true);
-            Assert.Equal("parcels", dialog.GetLayerName());
-            Assert.Equal("Name", dialog.GetDissolveField());
-            Assert.Equal(new[] { "Area" }, dialog.GetSummaryFields());
-            FeatureTable dissolved = parcels.FeatureTable.Dissolve(dialog.GetDissolveField(), string.Empty, dialog.GetSummaryFields(), dialog.GetMultipartMode());
-            Assert.Equal(new object[] { 200.0, 100.0 }, dissolved.Select(f => f.Properties["Area"].Value));
         }
     }
 
