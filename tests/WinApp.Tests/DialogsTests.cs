@@ -16,23 +16,10 @@ using Zalnonor.SpatialManager.WinApp.Base;
 /// The settings dialog, the about box and the update check, behind the licence check and with the
 /// user folder moved to a temporary one.
 /// </summary>
-public class DialogsTests : IDisposable
+public class DialogsTests : UserFolderTest
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "dialogs-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-    public DialogsTests()
+    public DialogsTests() : base(EditionEnum.SpMap_Manager)
     {
-        Directory.CreateDirectory(this.root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.root);
-        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
-        Directory.Delete(this.root, true);
     }
 
     private static AppUserSettings LoadSettings()

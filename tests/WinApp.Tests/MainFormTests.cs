@@ -18,23 +18,10 @@ using Nts = NetTopologySuite.Geometries;
 /// The main window made the way SplashForm makes it, behind the licence check, with the user
 /// folder moved to a temporary one.
 /// </summary>
-public class MainFormTests : IDisposable
+public class MainFormTests : UserFolderTest
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "mainform-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-    public MainFormTests()
+    public MainFormTests() : base(EditionEnum.SpMap_Manager)
     {
-        Directory.CreateDirectory(this.root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
-        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
-        Directory.Delete(this.root, true);
     }
 
     private static T Field<T>(object owner, string name)

@@ -15,23 +15,10 @@ using EsriShapefile = NetTopologySuite.IO.Esri.Shapefile;
 /// The settings and the data model, with the user folder moved to a temporary one (the user
 /// folder lies under XDG_CONFIG_HOME on Mono).
 /// </summary>
-public class SettingsTests : IDisposable
+public class SettingsTests : UserFolderTest
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "settings-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-    public SettingsTests()
+    public SettingsTests() : base(EditionEnum.SpMap_Manager)
     {
-        Directory.CreateDirectory(this.root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
-        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
-        Directory.Delete(this.root, true);
     }
 
     private static AppUserSettings LoadSettings()

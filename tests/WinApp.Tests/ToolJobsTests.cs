@@ -23,24 +23,12 @@ using Nts = NetTopologySuite.Geometries;
 /// Each tool job run from its ribbon button of the main window, behind the licence check, on a
 /// shapefile layer written by the test; the dialogs are answered by the test.
 /// </summary>
-public class ToolJobsTests : IDisposable
+public class ToolJobsTests : UserFolderTest
 {
     private static readonly Nts.GeometryFactory Factory = new Nts.GeometryFactory();
-    private readonly string root = Path.Combine(Path.GetTempPath(), "tooljobs-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-    public ToolJobsTests()
+    public ToolJobsTests() : base(EditionEnum.Enterprise)
     {
-        Directory.CreateDirectory(this.root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
-        LicenseGuard.TestEdition = EditionEnum.Enterprise;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
-        Directory.Delete(this.root, true);
     }
 
     /// <summary>A shapefile of the geometries, each with its NAME.</summary>

@@ -24,20 +24,15 @@ using Nts = NetTopologySuite.Geometries;
 /// The map view (FeatureGridPanel) shown in a form, with its layers panel, behind the licence
 /// check; the user folder is moved to a temporary one.
 /// </summary>
-public class WorkspaceTests : IDisposable
+public class WorkspaceTests : UserFolderTest
 {
-    private readonly string root = Path.Combine(Path.GetTempPath(), "workspace-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
     private readonly Form form = new Form { ClientSize = new Size(900, 640) };
     private readonly FeatureGridPanel panel;
     private readonly LayerInfoPanel layers;
     private readonly AppControl appControl;
 
-    public WorkspaceTests()
+    public WorkspaceTests() : base(EditionEnum.SpMap_Manager)
     {
-        Directory.CreateDirectory(this.root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
-        LicenseGuard.TestEdition = EditionEnum.SpMap_Manager;
         AppUserSettings settings = new AppUserSettings();
         settings.LoadStep1();
         settings.LoadStep2();
@@ -52,12 +47,10 @@ public class WorkspaceTests : IDisposable
         Application.DoEvents();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         this.form.Dispose();
-        LicenseGuard.TestEdition = null;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", this.savedConfigHome);
-        Directory.Delete(this.root, true);
+        base.Dispose();
     }
 
     /// <summary>Two 100 m squares, side by side.</summary>
