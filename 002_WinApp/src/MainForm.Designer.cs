@@ -6,6 +6,7 @@ using DevComponents.Editors;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.WinApp.Properties;
 using Zalnonor.SpatialManager.WinApp.Workspaces;
+using OsmTiles = Zalnonor.DotNetMap.Data.Providers.OsmTiles.Connection;
 
 internal sealed partial class MainForm
 {
@@ -331,6 +332,27 @@ internal sealed partial class MainForm
         this.SetCommand(this.buttonItem65, "buttonItem65", Resources.license, this.OnLicenseClick);
         this.SetCommand(this.buttonItem66, "buttonItem66", Resources.RestorePosition, this.OnFullScreenClick);
         this.SetCommand(this.buttonItem67, "buttonItem67", Resources.CloseAll, this.OnExitClick);
+        // The background maps: an OSM tiles schema each.
+        this.SetCommand(this.buttonItem70, "buttonItem70", Resources.OsmOpenCycleMap, this.OnBackgroundMapClick);
+        this.buttonItem70.Tag = OsmTiles.OpenCycleMapSchemaName;
+        this.SetCommand(this.buttonItem71, "buttonItem71", Resources.OsmTransport, this.OnBackgroundMapClick);
+        this.buttonItem71.Tag = OsmTiles.TransportSchemaName;
+        this.SetCommand(this.buttonItem72, "buttonItem72", Resources.OsmLandscape, this.OnBackgroundMapClick);
+        this.buttonItem72.Tag = OsmTiles.LandScapeSchemaName;
+        this.SetCommand(this.buttonItem73, "buttonItem73", Resources.OsmOutdoors, this.OnBackgroundMapClick);
+        this.buttonItem73.Tag = OsmTiles.OutdoorsSchemaName;
+        this.SetCommand(this.buttonItem74, "buttonItem74", Resources.OsmToner, this.OnBackgroundMapClick);
+        this.buttonItem74.Tag = OsmTiles.TonerSchemaName;
+        this.SetCommand(this.buttonItem75, "buttonItem75", Resources.OsmTonerLite, this.OnBackgroundMapClick);
+        this.buttonItem75.Tag = OsmTiles.TonerLiteSchemaName;
+        this.SetCommand(this.buttonItem76, "buttonItem76", Resources.OsmTonerBackground, this.OnBackgroundMapClick);
+        this.buttonItem76.Tag = OsmTiles.TonerBackgroundSchemaName;
+        this.SetCommand(this.buttonItem77, "buttonItem77", Resources.OsmTerrain, this.OnBackgroundMapClick);
+        this.buttonItem77.Tag = OsmTiles.TerrainSchemaName;
+        this.SetCommand(this.buttonItem78, "buttonItem78", Resources.OsmTerrainBackground, this.OnBackgroundMapClick);
+        this.buttonItem78.Tag = OsmTiles.TerrainBackgroundSchemaName;
+        this.SetCommand(this.buttonItem79, "buttonItem79", Resources.OsmWatercolor, this.OnBackgroundMapClick);
+        this.buttonItem79.Tag = OsmTiles.WatercolorSchemaName;
         this.colorPickerDropDown1.Image = Resources.Stroke;
         this.colorPickerDropDown1.SelectedColorChanged += this.OnOutlineColorChanged;
         this.colorPickerDropDown2.Image = Resources.ColorManagement;
@@ -413,7 +435,8 @@ internal sealed partial class MainForm
         this.ribbonControl1.SelectedRibbonTabChanged += this.OnRibbonTabChanged;
         this.styleManager1.ManagerStyle = eStyle.Office2007Blue;
         // The docks: data sources and tasks on the left, properties on the right, the map view
-        // in the fill site, the map background picker on top and the status bar at the bottom.
+        // in the fill site, the map background colour and maps on top and the status bar at the
+        // bottom.
         this.dataSourcesBrowser.Dock = DockStyle.Fill;
         this.dataSourcesBrowser.CanHasContextMenu = true;
         this.dataSourcesBrowser.ShowDirectImportExportActions = true;
@@ -464,7 +487,9 @@ internal sealed partial class MainForm
         this.bar3.Items.AddRange(new BaseItem[] { this.StatusLabel, this.progressBarItem1, this.ScaleLabel });
         this.dockSite4.Name = "dockSite4";
         this.dockSite4.Controls.Add(this.bar3);
-        this.itemContainer17.SubItems.Add(this.colorPickerDropDown3);
+        this.galleryContainer4.SubItems.AddRange(new BaseItem[] { this.buttonItem70, this.buttonItem71, this.buttonItem72, this.buttonItem73, this.buttonItem74, this.buttonItem75, this.buttonItem76, this.buttonItem77, this.buttonItem78, this.buttonItem79 });
+        this.galleryContainer4.MinimumSize = new Size(180, 24);
+        this.itemContainer17.SubItems.AddRange(new BaseItem[] { this.colorPickerDropDown3, this.galleryContainer4 });
         this.bar4.Name = "bar4";
         this.bar4.Items.Add(this.itemContainer17);
         this.dockSite7.Name = "dockSite7";

@@ -640,6 +640,31 @@ internal sealed partial class MainForm
 
     private void OnOpenFeatureClassNode(object sender, NodeEventArgs e) => this.OpenFeatureClass(e.FeatureClass);
 
+    /// <summary>
+    /// Adds the OSM tiles map of the button (its tag names the schema) under the layers of the
+    /// active map, or to a new map: a layer per tile level, each shown at the scales of its level.
+    /// </summary>
+    private void OnBackgroundMapClick(object sender, EventArgs e)
+    {
+        string schema = (string)((ButtonItem)sender).Tag;
+        Connection connection = this.appControl.CnnManager.CreateConnection("Provider=DOTNETMAPOSMTILES;", Zalnonor.DotNetMap.Data.Providers.ConnectionMode.ReadOnly);
+        int bottom = this.ActiveMap == null || this.ActiveMap.GetRenderLayerCount() == 0 ? 0 : this.ActiveMap.GetRenderLayer(0).Priority;
+        this.SetBusyState(true);
+        try
+        {
+            foreach (FeatureClass level in connection.Schemas[schema].FeatureClasses)
+            {
+                this.MapView.AddConnectionTab(this.appControl, connection, ConnectionReferenceTypes.None, Guid.Empty, schema, level.Name, true);
+                this.ActiveMap.GetActiveLayer().Priority = bottom - 1;
+            }
+        }
+        finally
+        {
+            this.SetBusyState(false);
+        }
+        this.RefreshAll();
+    }
+
     /// <summary>Exports the feature class of a node: a task copies it to a file the user picks.</summary>
     private void OnNodeExportRequested(object sender, NodeEventArgs e)
     {

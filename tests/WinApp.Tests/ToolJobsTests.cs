@@ -18,6 +18,7 @@ using Zalnonor.SpatialManager.Tasks;
 using Zalnonor.SpatialManager.WinApp.Base;
 using AttributesTable = NetTopologySuite.Features.AttributesTable;
 using Nts = NetTopologySuite.Geometries;
+using BoundingBox = Zalnonor.DotNetMap.Geometries.BoundingBox;
 
 /// <summary>
 /// Each tool job run from its ribbon button of the main window, behind the licence check, on a
@@ -344,6 +345,45 @@ public class ToolJobsTests : UserFolderTest
                 FeatureTable places = Layer(form, "places").FeatureTable;
                 Assert.Equal(new[] { "NAME", "city", "country" }, places.Fields.Select(f => f.Name));
                 Assert.Equal(new object[] { "Madrid", "France" }, new[] { places[0].Properties["city"].Value, places[1].Properties["country"].Value });
+                Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+            }
+        }
+        finally
+        {
+            WebRequestProxy.ProxyHost = null;
+            WebRequestProxy.ProxyPort = 0;
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void ABackgroundMapGoesUnderTheLayersAndShowsTheTilesOfTheProxyForTheMapScale()
+    {
+        System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
+        try
+        {
+            using (MainForm form = Open(this.Shapefile("parcels", "a", Square(1000000, 1000000, 100000))))
+            {
+                WebRequestProxy.ProxyHost = "127.0.0.1";
+                WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+                Run(form, "buttonItem70");
+                MapWorkspaceControl map = Map(form);
+                Assert.Equal(19, map.GetRenderLayerCount());
+                Assert.Equal("parcels", map.GetRenderLayer(18).Name);
+                Zalnonor.DotNetMap.UI.MapControl control = map.GetMapControl();
+                TilesLayer shown = (TilesLayer)Assert.Single(Enumerable.Range(0, 18).Select(map.GetRenderLayer), l => l.IsVisibleAtScale(control.Scale));
+                // The view is centred three quarters into a tile of the level shown, away from its label and border.
+                double half = 20037508.342789244, size = 2 * half / (1 << shown.Level);
+                int x = (int)Math.Floor((half + 2000000) / size), y = (int)Math.Floor((half - 2000000) / size);
+                double cx = -half + (x + 0.75) * size, cy = half - (y + 0.75) * size;
+                BoundingBox extent = control.Extent;
+                control.ZoomToExtent(new BoundingBox(cx - (extent.XMax - extent.XMin) / 2, cy - (extent.YMax - extent.YMin) / 2, cx + (extent.XMax - extent.XMin) / 2, cy + (extent.YMax - extent.YMin) / 2));
+                using (System.Drawing.Bitmap expected = new System.Drawing.Bitmap(new MemoryStream(LocalWebServer.Tile(shown.Level, x, y))))
+                using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(control.Width, control.Height))
+                {
+                    control.DrawToBitmap(shot, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
+                    Assert.Equal(expected.GetPixel(192, 192).ToArgb(), shot.GetPixel(control.Width / 2, control.Height / 2).ToArgb());
+                }
                 Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             }
         }
