@@ -267,7 +267,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				// Anything other than the current connection or a temporary one counts as an
 				// external reference. A missing connection also falls through to "embedded".
-				if (connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None)
+				if (connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None)
 				{
 					dictionary.Add(string.Concat(new string[]
 					{
@@ -539,7 +539,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				continue;
 			}
 			ConnectedLayer connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
-			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
+			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
 				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
 			}

@@ -13,8 +13,8 @@ internal sealed partial class MainForm
     /// <summary>
     /// Creates the ribbon (its tabs hold a button for each command of the map view and of the tool
     /// forms), the docks (data sources browser and task manager on the left, properties on the
-    /// right), the map view in the middle and the status bar. Buttons that no command of the code
-    /// stands behind are created but not placed; texts are left out.
+    /// right), the map view in the middle and the status bar. Items that no command of the code
+    /// stands behind are not created; texts are left out.
     /// </summary>
     private void InitializeComponent()
     {
@@ -88,7 +88,6 @@ internal sealed partial class MainForm
         this.itemContainer7 = new ItemContainer();
         this.colorPickerDropDown1 = new ColorPickerDropDown();
         this.buttonItem18 = new ButtonItem();
-        this.labelItem1 = new LabelItem();
         this.galleryContainer1 = new GalleryContainer();
         this.buttonItem19 = new ButtonItem();
         this.buttonItem20 = new ButtonItem();
@@ -97,24 +96,18 @@ internal sealed partial class MainForm
         this.buttonItem23 = new ButtonItem();
         this.colorPickerDropDown2 = new ColorPickerDropDown();
         this.buttonItem24 = new ButtonItem();
-        this.labelItem2 = new LabelItem();
-        this.galleryContainer2 = new GalleryContainer();
         this.buttonItem25 = new ButtonItem();
         this.buttonItem26 = new ButtonItem();
         this.buttonItem27 = new ButtonItem();
         this.buttonItem28 = new ButtonItem();
-        this.labelItem3 = new LabelItem();
-        this.galleryContainer3 = new GalleryContainer();
         this.buttonItem29 = new ButtonItem();
         this.buttonItem30 = new ButtonItem();
         this.buttonItem31 = new ButtonItem();
         this.buttonItem32 = new ButtonItem();
         this.buttonItem33 = new ButtonItem();
-        this.labelItem4 = new LabelItem();
         this.buttonItem34 = new ButtonItem();
         this.itemContainer8 = new ItemContainer();
         this.buttonItem35 = new ButtonItem();
-        this.labelItem5 = new LabelItem();
         this.buttonItem36 = new ButtonItem();
         this.ribbonPanel5 = new RibbonPanel();
         this.ribbonBar6 = new RibbonBar();
@@ -123,7 +116,6 @@ internal sealed partial class MainForm
         this.buttonItem37 = new ButtonItem();
         this.buttonItem38 = new ButtonItem();
         this.itemContainer10 = new ItemContainer();
-        this.itemContainer11 = new ItemContainer();
         this.buttonItem39 = new ButtonItem();
         this.buttonItem40 = new ButtonItem();
         this.ribbonBar7 = new RibbonBar();
@@ -152,25 +144,18 @@ internal sealed partial class MainForm
         this.comboItem4 = new ComboItem();
         this.comboItem5 = new ComboItem();
         this.buttonItem51 = new ButtonItem();
-        this.itemContainer15 = new ItemContainer();
         this.buttonItem52 = new ButtonItem();
         this.buttonItem53 = new ButtonItem();
         this.buttonItem54 = new ButtonItem();
-        this.itemContainer16 = new ItemContainer();
         this.buttonItem55 = new ButtonItem();
         this.buttonItem56 = new ButtonItem();
         this.buttonItem57 = new ButtonItem();
         this.bar4 = new Bar();
         this.itemContainer17 = new ItemContainer();
         this.colorPickerDropDown3 = new ColorPickerDropDown();
-        this.sliderItem1 = new SliderItem();
         this.galleryContainer4 = new GalleryContainer();
-        this.itemContainer18 = new ItemContainer();
-        this.itemContainer19 = new ItemContainer();
         this.buttonItem58 = new ButtonItem();
-        this.itemContainer20 = new ItemContainer();
         this.buttonItem59 = new ButtonItem();
-        this.printDialog1 = new PrintDialog();
         this.buttonItem60 = new ButtonItem();
         this.buttonItem61 = new ButtonItem();
         this.buttonItem62 = new ButtonItem();
@@ -192,64 +177,8 @@ internal sealed partial class MainForm
         this.buttonItem77 = new ButtonItem();
         this.buttonItem78 = new ButtonItem();
         this.buttonItem79 = new ButtonItem();
-        this.itemContainer21 = new ItemContainer();
         this.controlContainerItem1 = new ControlContainerItem();
-        this.buttonItem80 = new ButtonItem();
-        this.buttonItem81 = new ButtonItem();
-        this.buttonItem82 = new ButtonItem();
-        this.buttonItem83 = new ButtonItem();
-        this.buttonItem84 = new ButtonItem();
-        this.itemContainer22 = new ItemContainer();
-        this.buttonItem85 = new ButtonItem();
-        this.buttonItem86 = new ButtonItem();
-        this.buttonItem87 = new ButtonItem();
-        this.buttonItem88 = new ButtonItem();
-        this.buttonItem89 = new ButtonItem();
-        this.buttonItem90 = new ButtonItem();
-        this.buttonItem91 = new ButtonItem();
-        this.labelItem8 = new LabelItem();
-        this.labelItem9 = new LabelItem();
-        this.buttonItem92 = new ButtonItem();
-        this.labelItem10 = new LabelItem();
-        this.labelItem11 = new LabelItem();
-        this.buttonItem93 = new ButtonItem();
-        this.labelItem12 = new LabelItem();
-        this.labelItem13 = new LabelItem();
-        this.labelItem14 = new LabelItem();
-        this.itemContainer23 = new ItemContainer();
-        this.itemContainer24 = new ItemContainer();
-        this.labelItem15 = new LabelItem();
-        this.labelItem16 = new LabelItem();
-        this.labelItem17 = new LabelItem();
-        this.labelItem18 = new LabelItem();
-        this.labelItem19 = new LabelItem();
-        this.labelItem20 = new LabelItem();
-        this.buttonItem94 = new ButtonItem();
-        this.buttonItem95 = new ButtonItem();
-        this.buttonItem96 = new ButtonItem();
-        this.buttonItem97 = new ButtonItem();
         this.ribbonBar10 = new RibbonBar();
-        this.buttonItem98 = new ButtonItem();
-        this.buttonItem99 = new ButtonItem();
-        this.buttonItem100 = new ButtonItem();
-        this.buttonItem101 = new ButtonItem();
-        this.buttonItem102 = new ButtonItem();
-        this.buttonItem103 = new ButtonItem();
-        this.buttonItem104 = new ButtonItem();
-        this.buttonItem105 = new ButtonItem();
-        this.buttonItem106 = new ButtonItem();
-        this.buttonItem107 = new ButtonItem();
-        this.buttonItem108 = new ButtonItem();
-        this.buttonItem109 = new ButtonItem();
-        this.buttonItem110 = new ButtonItem();
-        this.buttonItem111 = new ButtonItem();
-        this.buttonItem112 = new ButtonItem();
-        this.buttonItem113 = new ButtonItem();
-        this.buttonItem114 = new ButtonItem();
-        this.buttonItem115 = new ButtonItem();
-        this.buttonItem116 = new ButtonItem();
-        this.buttonItem117 = new ButtonItem();
-        this.buttonItem118 = new ButtonItem();
         this.SuspendLayout();
         // The commands: each button shows the bitmap of its command.
         this.SetCommand(this.buttonItem55, "buttonItem55", Resources.World, this.OnNewMapClick);
@@ -432,7 +361,6 @@ internal sealed partial class MainForm
         this.ribbonControl1.TabGroups.Add(this.ribbonTabItemGroup1);
         this.ribbonControl1.Controls.AddRange(new Control[] { this.ribbonPanel1, this.ribbonPanel2, this.ribbonPanel3, this.ribbonPanel4, this.ribbonPanel5 });
         this.ribbonControl1.Name = "ribbonControl1";
-        this.ribbonControl1.SelectedRibbonTabChanged += this.OnRibbonTabChanged;
         this.styleManager1.ManagerStyle = eStyle.Office2007Blue;
         // The docks: data sources and tasks on the left, properties on the right, the map view
         // in the fill site, the map background colour and maps on top and the status bar at the
@@ -509,7 +437,6 @@ internal sealed partial class MainForm
         this.dotNetBarManager1.ToolbarBottomDockSite = this.dockSite8;
         this.dotNetBarManager1.FillDockSite = this.dockSite9;
         this.dotNetBarManager1.Style = eDotNetBarStyle.StyleManagerControlled;
-        this.printDialog1.UseEXDialog = true;
         // The fill site first, so the side sites and the ribbon take their room before it.
         this.Controls.Add(this.dockSite9);
         this.Controls.Add(this.dockSite1);

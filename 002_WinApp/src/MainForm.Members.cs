@@ -118,8 +118,6 @@ internal sealed partial class MainForm
     /// <summary>The files given on the command line are opened once the window is shown.</summary>
     private void OnMainFormShown(object sender, EventArgs e)
     {
-        isStarted = true;
-        this.isInitialized = true;
         List<string> files = new List<string>(this.filesToOpen);
         this.filesToOpen.Clear();
         this.OpenFiles(files);
@@ -181,8 +179,6 @@ internal sealed partial class MainForm
             bar.RecalcLayout();
         }
     }
-
-    private void OnRibbonTabChanged(object sender, EventArgs e) => this.selectedRibbonTab = this.ribbonControl1.SelectedRibbonTabItem;
 
     /// <summary>
     /// A file of arguments written by another start of the program: its files are opened here,

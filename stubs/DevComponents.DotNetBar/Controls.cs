@@ -122,8 +122,6 @@ namespace DevComponents.DotNetBar
         public bool ReorderTabsEnabled { get; set; }
         public eTabStripAlignment TabAlignment { get; set; }
 
-        public event EventHandler SelectedTabChanged;
-
         public int SelectedTabIndex
         {
             get { return this.selectedTabIndex; }
@@ -133,7 +131,6 @@ namespace DevComponents.DotNetBar
                 {
                     this.selectedTabIndex = value;
                     this.RecalcLayout();
-                    this.SelectedTabChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
@@ -142,10 +139,10 @@ namespace DevComponents.DotNetBar
 
         internal void RecalcLayout()
         {
-            bool vertical = this.TabAlignment == eTabStripAlignment.Left || this.TabAlignment == eTabStripAlignment.Right;
+            bool vertical = this.TabAlignment == eTabStripAlignment.Left;
             this.strip.Vertical = vertical;
             this.strip.TabHeight = this.FixedTabSize.Height;
-            this.strip.Dock = this.TabAlignment == eTabStripAlignment.Left ? DockStyle.Left : this.TabAlignment == eTabStripAlignment.Right ? DockStyle.Right : this.TabAlignment == eTabStripAlignment.Bottom ? DockStyle.Bottom : DockStyle.Top;
+            this.strip.Dock = vertical ? DockStyle.Left : this.TabAlignment == eTabStripAlignment.Bottom ? DockStyle.Bottom : DockStyle.Top;
             if (vertical)
             {
                 this.strip.Width = this.FixedTabSize.Width > 0 ? this.FixedTabSize.Width : 120;

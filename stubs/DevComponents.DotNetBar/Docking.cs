@@ -25,13 +25,11 @@ namespace DevComponents.DotNetBar
 
     public class DockTabChangeEventArgs : EventArgs
     {
-        public DockTabChangeEventArgs(BaseItem oldTab, BaseItem newTab)
+        public DockTabChangeEventArgs(BaseItem newTab)
         {
-            this.OldTab = oldTab;
             this.NewTab = newTab;
         }
 
-        public BaseItem OldTab { get; }
         public BaseItem NewTab { get; }
     }
 
@@ -44,10 +42,6 @@ namespace DevComponents.DotNetBar
         public delegate void DockTabChangeEventHandler(object sender, DockTabChangeEventArgs e);
 
         private readonly DockSite[] sites = new DockSite[9];
-
-        public DotNetBarManager()
-        {
-        }
 
         public DotNetBarManager(IContainer container)
         {
@@ -224,7 +218,7 @@ namespace DevComponents.DotNetBar
         }
 
         public List<DocumentBaseContainer> Documents { get; } = new List<DocumentBaseContainer>();
-        public eOrientation Orientation { get; set; }
+        public eOrientation Orientation { get; }
     }
 
     /// <summary>
@@ -360,7 +354,7 @@ namespace DevComponents.DotNetBar
 
         public Image Image { get { return this.image; } set { this.image = value; this.Sync(); } }
 
-        public override bool Focus()
+        public bool Focus()
         {
             return this.control?.Focus() ?? false;
         }
@@ -455,10 +449,9 @@ namespace DevComponents.DotNetBar
                 {
                     return;
                 }
-                DockContainerItem old = this.selected;
                 this.selected = value;
                 this.RecalcLayout();
-                this.DockTabChange?.Invoke(this, new DockTabChangeEventArgs(old, value));
+                this.DockTabChange?.Invoke(this, new DockTabChangeEventArgs(value));
             }
         }
 

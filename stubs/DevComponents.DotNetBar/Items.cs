@@ -66,7 +66,6 @@ namespace DevComponents.DotNetBar
     {
         private string name;
         private string text;
-        private string tooltip;
         private bool enabled = true;
         private bool visible = true;
         private Control containerControl;
@@ -79,7 +78,6 @@ namespace DevComponents.DotNetBar
 
         public string Name { get { return this.name; } set { this.name = value; this.Sync(); } }
         public virtual string Text { get { return this.text; } set { this.text = value; this.Sync(); } }
-        public string Tooltip { get { return this.tooltip; } set { this.tooltip = value; this.Sync(); } }
         public bool Enabled { get { return this.enabled; } set { this.enabled = value; this.Sync(); } }
         public bool Visible { get { return this.visible; } set { this.visible = value; this.Sync(); } }
         public object Tag { get; set; }
@@ -101,11 +99,6 @@ namespace DevComponents.DotNetBar
         public virtual void RaiseClick()
         {
             this.Click?.Invoke(this, EventArgs.Empty);
-        }
-
-        public virtual bool Focus()
-        {
-            return this.view?.Owner?.Focus() ?? false;
         }
 
         internal ToolStripItem GetView()
@@ -151,7 +144,6 @@ namespace DevComponents.DotNetBar
             }
             this.view.Enabled = this.enabled;
             this.view.Visible = this.visible;
-            this.view.ToolTipText = this.tooltip;
         }
 
         protected virtual void OnSubItemsChanged()
@@ -189,16 +181,6 @@ namespace DevComponents.DotNetBar
     {
         private Image image;
         private bool isChecked;
-
-        public ButtonItem()
-        {
-        }
-
-        public ButtonItem(string name, string text)
-        {
-            this.Name = name;
-            this.Text = text;
-        }
 
         public Image Image { get { return this.image; } set { this.image = value; this.Sync(); } }
         public bool Checked { get { return this.isChecked; } set { this.isChecked = value; this.Sync(); } }
@@ -245,7 +227,6 @@ namespace DevComponents.DotNetBar
                 return;
             }
             this.view.Image = this.ShownImage();
-            this.view.DisplayStyle = this.ButtonStyle == eButtonStyle.TextOnlyAlways ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
             if (!this.FixedSize.IsEmpty)
             {
                 this.view.AutoSize = false;
@@ -325,14 +306,11 @@ namespace DevComponents.DotNetBar
                 {
                     this.isChecked = value;
                     this.Sync();
-                    this.CheckedChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
 
         public eCheckBoxStyle CheckBoxStyle { get; set; }
-
-        public event EventHandler CheckedChanged;
 
         protected override ToolStripItem CreateView()
         {
@@ -454,52 +432,9 @@ namespace DevComponents.DotNetBar
         }
     }
 
-    /// <summary>A slider that holds a value between Minimum and Maximum.</summary>
+    /// <summary>A slider.</summary>
     public class SliderItem : BaseItem
     {
-        private int value;
-
-        public int Minimum { get; set; }
-        public int Maximum { get; set; } = 100;
-        public int Step { get; set; } = 1;
-        public int Width { get; set; } = 100;
-
-        public int Value
-        {
-            get { return this.value; }
-            set
-            {
-                int v = Math.Max(this.Minimum, Math.Min(this.Maximum, value));
-                if (v != this.value)
-                {
-                    this.value = v;
-                    this.Sync();
-                    this.ValueChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public event EventHandler ValueChanged;
-
-        protected override ToolStripItem CreateView()
-        {
-            TrackBar bar = new TrackBar { AutoSize = false, Height = 24, TickStyle = TickStyle.None };
-            bar.ValueChanged += (s, e) => this.Value = bar.Value;
-            return new ToolStripControlHost(bar);
-        }
-
-        protected override void Sync()
-        {
-            base.Sync();
-            if (this.view is ToolStripControlHost host)
-            {
-                TrackBar bar = (TrackBar)host.Control;
-                bar.Width = this.Width;
-                bar.SetRange(this.Minimum, this.Maximum);
-                bar.SmallChange = this.Step;
-                bar.Value = this.value;
-            }
-        }
     }
 
     /// <summary>A progress bar.</summary>
@@ -509,7 +444,6 @@ namespace DevComponents.DotNetBar
 
         public int Minimum { get; set; }
         public int Maximum { get; set; } = 100;
-        public int Width { get; set; } = 100;
         public int Value { get { return this.value; } set { this.value = Math.Max(this.Minimum, Math.Min(this.Maximum, value)); this.Sync(); } }
 
         protected override ToolStripItem CreateView()
@@ -522,7 +456,6 @@ namespace DevComponents.DotNetBar
             base.Sync();
             if (this.view is ToolStripProgressBar bar)
             {
-                bar.Width = this.Width;
                 bar.Minimum = this.Minimum;
                 bar.Maximum = this.Maximum;
                 bar.Value = this.value;

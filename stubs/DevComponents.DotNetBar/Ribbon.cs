@@ -17,10 +17,6 @@ namespace DevComponents.DotNetBar
     /// <summary>Holds the application style.</summary>
     public class StyleManager : Component
     {
-        public StyleManager()
-        {
-        }
-
         public StyleManager(IContainer container)
         {
             container.Add(this);
@@ -107,22 +103,6 @@ namespace DevComponents.DotNetBar
 
         public RibbonTabItemGroup Group { get; set; }
 
-        public bool Checked
-        {
-            get { return this.isChecked; }
-            set
-            {
-                if (value && this.ContainerControl is RibbonControl ribbon)
-                {
-                    ribbon.SelectedRibbonTabItem = this;
-                }
-                else
-                {
-                    this.SetChecked(value);
-                }
-            }
-        }
-
         internal void SetChecked(bool value)
         {
             this.isChecked = value;
@@ -134,7 +114,14 @@ namespace DevComponents.DotNetBar
             ToolStripButton button = new ToolStripButton();
             button.Click += (s, e) =>
             {
-                this.Checked = true;
+                if (this.ContainerControl is RibbonControl ribbon)
+                {
+                    ribbon.SelectedRibbonTabItem = this;
+                }
+                else
+                {
+                    this.SetChecked(true);
+                }
                 this.RaiseClick();
             };
             return button;
@@ -162,7 +149,6 @@ namespace DevComponents.DotNetBar
     /// <summary>A named group of ribbon tabs.</summary>
     public class RibbonTabItemGroup : Component
     {
-        public string Name { get; set; }
         public string GroupTitle { get; set; }
     }
 

@@ -14,7 +14,7 @@ using Zalnonor.Common.UI.Dialogs;
 
 public class CommonTests
 {
-    private static int FreePort()
+    internal static int FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -22,18 +22,10 @@ public class DialogsTests : UserFolderTest
     {
     }
 
-    private static AppUserSettings LoadSettings()
-    {
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        return settings;
-    }
-
     /// <summary>
     /// Runs action while a timer hands each modal form that opens, once, to onModal.
     /// </summary>
-    private static void WhileModal(Action action, Action<Form> onModal)
+    internal static void WhileModal(Action action, Action<Form> onModal)
     {
         HashSet<Form> seen = new HashSet<Form>();
         using (Timer timer = new Timer { Interval = 50 })
@@ -149,7 +141,7 @@ public class DialogsTests : UserFolderTest
             List<string> shown = new List<string>();
             WhileModal(() => Array.ForEach(actions, b => b.PerformClick()), modal =>
             {
-                shown.Add(string.Join("|", modal.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).Select(c => c.Text)));
+                shown.Add(string.Join("|", ToolJobsTests.Descendants(modal).Select(c => c.Text)));
                 modal.BeginInvoke(new Action(modal.Close));
             });
             Assert.Equal(4, shown.Count);
@@ -185,7 +177,7 @@ public class DialogsTests : UserFolderTest
                     }
                 }, modal =>
                 {
-                    shown.Add(string.Join("|", modal.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).Select(c => c.Text)));
+                    shown.Add(string.Join("|", ToolJobsTests.Descendants(modal).Select(c => c.Text)));
                     modal.BeginInvoke(new Action(modal.Close));
                 });
                 Application.DoEvents();
@@ -220,7 +212,7 @@ public class DialogsTests : UserFolderTest
     {
         string shapefile = Path.Combine(this.root, "points.shp");
         NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { new NetTopologySuite.Features.Feature(new NetTopologySuite.Geometries.Point(1, 2), new NetTopologySuite.Features.AttributesTable { { "NAME", "a" } }) }, shapefile);
-        Zalnonor.SpatialManager.WinApp.Base.AppControl control = new Zalnonor.SpatialManager.WinApp.Base.AppControl(LoadSettings(), new Zalnonor.SpatialManager.DataSources.UserDataSourceCollection(), new Zalnonor.DotNetMap.Data.Providers.Manager(), new Zalnonor.SpatialManager.DataSources.ShortcutCollection(), new Zalnonor.SpatialManager.Tasks.TaskCollection());
+        AppControl control = CreateAppControl();
         using (MainForm form = new MainForm(new string[0], control))
         {
             form.Show();

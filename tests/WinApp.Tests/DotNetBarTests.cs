@@ -29,7 +29,7 @@ public class DotNetBarTests
             form.Show();
             Application.DoEvents();
 
-            ToolStripItem shown = FindItem(form, "buttonItem1");
+            ToolStripItem shown = MainFormTests.FindItem(form, "buttonItem1");
             Assert.NotNull(shown);
             Assert.True(shown.Visible);
             shown.PerformClick();
@@ -41,22 +41,5 @@ public class DotNetBarTests
             Assert.False(shown.Enabled);
             Assert.Equal(1, clicks);
         }
-    }
-
-    private static ToolStripItem FindItem(Control parent, string name)
-    {
-        foreach (Control c in parent.Controls)
-        {
-            if (c is ToolStrip strip && strip.Items[name] != null)
-            {
-                return strip.Items[name];
-            }
-            ToolStripItem found = FindItem(c, name);
-            if (found != null)
-            {
-                return found;
-            }
-        }
-        return null;
     }
 }

@@ -11,34 +11,6 @@ using Zalnonor.SpatialManager.WinApp.Properties;
 
 public class LicenseTests
 {
-    /// <summary>
-    /// Runs action while a timer hands each modal form that opens, once, to onModal.
-    /// </summary>
-    private static void WhileModal(Action action, Action<Form> onModal)
-    {
-        HashSet<Form> seen = new HashSet<Form>();
-        using (Timer timer = new Timer { Interval = 50 })
-        {
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                {
-                    if (form.Modal && form.Visible && seen.Add(form))
-                    {
-                        onModal(form);
-                    }
-                }
-            };
-            timer.Start();
-            action();
-        }
-    }
-
-    private static IEnumerable<Control> Descendants(Control control)
-    {
-        return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(LicenseTests.Descendants(c)));
-    }
-
     [Fact]
     public void EveryCheckRefusesByDefault()
     {
@@ -108,9 +80,9 @@ public class LicenseTests
             dialog.Show();
             Application.DoEvents();
             List<string> shown = new List<string>();
-            WhileModal(() => LicenseGuard.ActivateLicenseDialog(dialog), form =>
+            DialogsTests.WhileModal(() => LicenseGuard.ActivateLicenseDialog(dialog), form =>
             {
-                shown.Add(string.Join("|", LicenseTests.Descendants(form).Select(c => c.Text)));
+                shown.Add(string.Join("|", ToolJobsTests.Descendants(form).Select(c => c.Text)));
                 form.BeginInvoke(new Action(form.Close));
             });
             Assert.Single(shown);
@@ -124,7 +96,7 @@ public class LicenseTests
     {
         string details = null;
         string[] report = null;
-        WhileModal(() => ExceptionDialog.ShowException(null, new InvalidOperationException("broken")), form =>
+        DialogsTests.WhileModal(() => ExceptionDialog.ShowException(null, new InvalidOperationException("broken")), form =>
         {
             if (form is ExceptionDialog)
             {

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
-using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common.Utils;
-using Zalnonor.SpatialManager.DataSources;
-using Zalnonor.SpatialManager.Tasks;
 using Zalnonor.SpatialManager.WinApp.Base;
 using AttributesTable = NetTopologySuite.Features.AttributesTable;
 using Nts = NetTopologySuite.Geometries;
@@ -48,15 +45,6 @@ public class MainFormTests : UserFolderTest
         return null;
     }
 
-    /// <summary>As SplashForm makes it, from the settings saved in the user folder.</summary>
-    private static AppControl NewAppControl()
-    {
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        return new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
-    }
-
     [Fact]
     public void TheFileGivenAsArgumentIsALayerOfTheMapAndOfTheLayersPanelAndARibbonButtonReachesItsCommand()
     {
@@ -66,7 +54,7 @@ public class MainFormTests : UserFolderTest
         {
             new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1000, 1100, 2000, 2100)), new AttributesTable { { "NAME", "west" } })
         }, path);
-        AppControl appControl = NewAppControl();
+        AppControl appControl = CreateAppControl();
         using (MainForm form = new MainForm(new[] { path }, appControl))
         {
             form.Show();
@@ -98,7 +86,7 @@ public class MainFormTests : UserFolderTest
     [Fact]
     public void TheWindowBoundsSavedOnClosingAreThoseOfTheNextStart()
     {
-        using (MainForm form = new MainForm(new string[0], NewAppControl()))
+        using (MainForm form = new MainForm(new string[0], CreateAppControl()))
         {
             form.Show();
             Application.DoEvents();
@@ -106,7 +94,7 @@ public class MainFormTests : UserFolderTest
             Application.DoEvents();
             form.Close();
         }
-        using (MainForm form = new MainForm(new string[0], NewAppControl()))
+        using (MainForm form = new MainForm(new string[0], CreateAppControl()))
         {
             form.Show();
             Application.DoEvents();

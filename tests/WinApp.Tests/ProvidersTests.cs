@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using NetTopologySuite.Features;
@@ -129,11 +128,7 @@ public class ProvidersTests
     [Fact]
     public void ABackgroundMapReadsItsTileMapAndIsOfferedUnlessSkipped()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        string root = "http://127.0.0.1:" + port + "/";
+        string root = "http://127.0.0.1:" + CommonTests.FreePort() + "/";
         TileMapDefinition map = new TileMapDefinition { Name = "tms-" + Guid.NewGuid(), TileMapUrl = root + "1.0.0/streets/" };
         using (HttpListener listener = new HttpListener())
         {

@@ -3,7 +3,6 @@ using System.IO;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using Xunit;
-using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.DataSources;
@@ -19,19 +18,6 @@ public class SettingsTests : UserFolderTest
 {
     public SettingsTests() : base(EditionEnum.SpMap_Manager)
     {
-    }
-
-    private static AppUserSettings LoadSettings()
-    {
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        return settings;
-    }
-
-    private static AppControl CreateAppControl()
-    {
-        return new AppControl(LoadSettings(), new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
     }
 
     [Fact]

@@ -20,16 +20,10 @@ using Point = Zalnonor.DotNetMap.Geometries.Point;
 /// The tool forms, behind the licence check: each is filled on a shown form and what it hands its
 /// caller is read back.
 /// </summary>
-public class ToolFormsTests : IDisposable
+public class ToolFormsTests : UserFolderTest
 {
-    public ToolFormsTests()
+    public ToolFormsTests() : base(EditionEnum.Pro)
     {
-        LicenseGuard.TestEdition = EditionEnum.Pro;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
     }
 
     private static T Find<T>(Control form, string name) where T : Control
@@ -105,15 +99,10 @@ public class ToolFormsTests : IDisposable
         }
     }
 
-    /// <summary>A map view holding the layer, its sources made with a program control over a temporary user folder.</summary>
-    private static MapWorkspaceControl Workspace(string root, params VectorLayer[] layers)
+    /// <summary>A map view holding the layer, its sources made with a program control over the temporary user folder.</summary>
+    private static MapWorkspaceControl Workspace(params VectorLayer[] layers)
     {
-        System.IO.Directory.CreateDirectory(root);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(root, "config"));
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        Zalnonor.SpatialManager.WinApp.Base.AppControl control = new Zalnonor.SpatialManager.WinApp.Base.AppControl(settings, new Zalnonor.SpatialManager.DataSources.UserDataSourceCollection(), new Zalnonor.DotNetMap.Data.Providers.Manager(), new Zalnonor.SpatialManager.DataSources.ShortcutCollection(), new Zalnonor.SpatialManager.Tasks.TaskCollection());
+        Zalnonor.SpatialManager.WinApp.Base.AppControl control = CreateAppControl();
         MapWorkspaceControl workspace = new MapWorkspaceControl();
         foreach (VectorLayer layer in layers)
         {
@@ -125,36 +114,26 @@ public class ToolFormsTests : IDisposable
     [Fact]
     public void GisToolsDialogGivesThePointsToLineOptionsTheFieldsOfTheChosenLayer()
     {
-        string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "toolforms-" + Guid.NewGuid().ToString("N"));
-        string savedConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        try
+        MapWorkspaceControl workspace = Workspace(Layer("points", "a", new Point(0, 0), "a", new Point(1, 0), "b", new Point(5, 5), "b", new Point(6, 5)));
+        using (GisToolsDialog form = new GisToolsDialog(workspace, GisToolOperationEnum.PointsToLine))
         {
-            MapWorkspaceControl workspace = Workspace(root, Layer("points", "a", new Point(0, 0), "a", new Point(1, 0), "b", new Point(5, 5), "b", new Point(6, 5)));
-            using (GisToolsDialog form = new GisToolsDialog(workspace, GisToolOperationEnum.PointsToLine))
-            {
-                GisToolsPointsToLineOptions options = new GisToolsPointsToLineOptions { ClosePolylines = false, ShowClosePolylines = false };
-                form.SetCustomOptions(options);
-                form.SetLayers(workspace.GetFeatureLayersByName());
-                form.SetAutoSelect(false);
-                form.Show();
-                Application.DoEvents();
-                FieldSelector groupBy = options.Controls.OfType<FieldSelector>().Last();
-                groupBy.SelectedIndex = 1;
-                Find<Button>(form, "m_okButton").PerformClick();
+            GisToolsPointsToLineOptions options = new GisToolsPointsToLineOptions { ClosePolylines = false, ShowClosePolylines = false };
+            form.SetCustomOptions(options);
+            form.SetLayers(workspace.GetFeatureLayersByName());
+            form.SetAutoSelect(false);
+            form.Show();
+            Application.DoEvents();
+            FieldSelector groupBy = options.Controls.OfType<FieldSelector>().Last();
+            groupBy.SelectedIndex = 1;
+            Find<Button>(form, "m_okButton").PerformClick();
 
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-                Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetSelectionMode());
-                Assert.Equal("points", form.GetSelectedFieldName());
-                GisToolsPointsToLineOptions chosen = Assert.IsType<GisToolsPointsToLineOptions>(form.GetCustomOptions());
-                Assert.Equal("Name", chosen.GroupByField.Name);
-                FeatureTable source = workspace.FindSourceByName(form.GetSelectedFieldName()).GetLayer().FeatureTable;
-                Assert.Equal(new[] { "a", "b" }, source.SeparateByFieldValue(chosen.GroupByField.Name, chosen.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty).Keys);
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedConfigHome);
-            System.IO.Directory.Delete(root, true);
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetSelectionMode());
+            Assert.Equal("points", form.GetSelectedFieldName());
+            GisToolsPointsToLineOptions chosen = Assert.IsType<GisToolsPointsToLineOptions>(form.GetCustomOptions());
+            Assert.Equal("Name", chosen.GroupByField.Name);
+            FeatureTable source = workspace.FindSourceByName(form.GetSelectedFieldName()).GetLayer().FeatureTable;
+            Assert.Equal(new[] { "a", "b" }, source.SeparateByFieldValue(chosen.GroupByField.Name, chosen.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty).Keys);
         }
     }
 

@@ -9,11 +9,9 @@ using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.Forms;
-using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.UI.Forms;
 using Zalnonor.SpatialManager.Common.Utils;
-using Zalnonor.SpatialManager.DataSources;
 using Zalnonor.SpatialManager.Tasks;
 using Zalnonor.SpatialManager.WinApp.Base;
 using AttributesTable = NetTopologySuite.Features.AttributesTable;
@@ -58,10 +56,7 @@ public class ToolJobsTests : UserFolderTest
     /// <summary>The main window made as SplashForm makes it, with the files opened.</summary>
     private static MainForm Create(string file)
     {
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        return new MainForm(new[] { file }, new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection()));
+        return new MainForm(new[] { file }, CreateAppControl());
     }
 
     private static MainForm Open(string file)
@@ -84,7 +79,7 @@ public class ToolJobsTests : UserFolderTest
         return (T)form.Controls.Find(name, true).First();
     }
 
-    private static IEnumerable<Control> Descendants(Control control)
+    internal static IEnumerable<Control> Descendants(Control control)
     {
         return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
     }
@@ -326,16 +321,31 @@ public class ToolJobsTests : UserFolderTest
         }
     }
 
-    [Fact]
-    public void ReverseGeocodingWritesTheChosenAddressPartsOfEachPointIntoNewFields()
+    /// <summary>Runs the test with the local web server set as the program's web proxy.</summary>
+    private static void WithLocalWebServerAsProxy(Action test)
     {
         System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
         try
         {
+            WebRequestProxy.ProxyHost = "127.0.0.1";
+            WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+            test();
+        }
+        finally
+        {
+            WebRequestProxy.ProxyHost = null;
+            WebRequestProxy.ProxyPort = 0;
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void ReverseGeocodingWritesTheChosenAddressPartsOfEachPointIntoNewFields()
+    {
+        WithLocalWebServerAsProxy(() =>
+        {
             using (MainForm form = Open(this.Shapefile("places", "m", Point(-3.9, 40.3), "p", Point(2.5, 48.7))))
             {
-                WebRequestProxy.ProxyHost = "127.0.0.1";
-                WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
                 Run(form, "buttonItem54", dialog =>
                 {
                     Find<ComboBox>(dialog, "_cmbGeoService").SelectedItem = Zalnonor.DotNetMap.Data.Geolocation.GeolocationProviderManager.Providers[0];
@@ -347,25 +357,16 @@ public class ToolJobsTests : UserFolderTest
                 Assert.Equal(new object[] { "Madrid", "France" }, new[] { places[0].Properties["city"].Value, places[1].Properties["country"].Value });
                 Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             }
-        }
-        finally
-        {
-            WebRequestProxy.ProxyHost = null;
-            WebRequestProxy.ProxyPort = 0;
-            server.Stop();
-        }
+        });
     }
 
     [Fact]
     public void ABackgroundMapGoesUnderTheLayersAndShowsTheTilesOfTheProxyForTheMapScale()
     {
-        System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
-        try
+        WithLocalWebServerAsProxy(() =>
         {
             using (MainForm form = Open(this.Shapefile("parcels", "a", Square(1000000, 1000000, 100000))))
             {
-                WebRequestProxy.ProxyHost = "127.0.0.1";
-                WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
                 Run(form, "buttonItem70");
                 MapWorkspaceControl map = Map(form);
                 Assert.Equal(19, map.GetRenderLayerCount());
@@ -386,13 +387,7 @@ public class ToolJobsTests : UserFolderTest
                 }
                 Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             }
-        }
-        finally
-        {
-            WebRequestProxy.ProxyHost = null;
-            WebRequestProxy.ProxyPort = 0;
-            server.Stop();
-        }
+        });
     }
 
     [Fact]

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common.Utils;
+using Zalnonor.SpatialManager.DataSources;
+using Zalnonor.SpatialManager.Tasks;
+using Zalnonor.SpatialManager.WinApp.Base;
 
 /// <summary>
 /// A test behind the licence check with the given edition and with the user folder moved to a
@@ -16,6 +20,21 @@ public abstract class UserFolderTest : IDisposable
         Directory.CreateDirectory(this.root);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(this.root, "config"));
         LicenseGuard.TestEdition = edition;
+    }
+
+    /// <summary>The settings saved in the user folder, loaded as SplashForm loads them.</summary>
+    private protected static AppUserSettings LoadSettings()
+    {
+        AppUserSettings settings = new AppUserSettings();
+        settings.LoadStep1();
+        settings.LoadStep2();
+        return settings;
+    }
+
+    /// <summary>As SplashForm makes it, from the settings saved in the user folder.</summary>
+    private protected static AppControl CreateAppControl()
+    {
+        return new AppControl(LoadSettings(), new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
     }
 
     public virtual void Dispose()

@@ -9,14 +9,11 @@ using Xunit;
 using Zalnonor.Common;
 using Zalnonor.Common.UI.Dialogs;
 using Zalnonor.DotNetMap.Data.Features;
-using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.Utils;
-using Zalnonor.SpatialManager.DataSources;
-using Zalnonor.SpatialManager.Tasks;
 using Zalnonor.SpatialManager.WinApp.Base;
 using Nts = NetTopologySuite.Geometries;
 
@@ -33,10 +30,7 @@ public class WorkspaceTests : UserFolderTest
 
     public WorkspaceTests() : base(EditionEnum.SpMap_Manager)
     {
-        AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
-        this.appControl = new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection());
+        this.appControl = CreateAppControl();
         // Set as the main window sets them from the settings: black lines, orange fill.
         this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, TextColor = Color.Black, TabsDetached = true, OutlineColor = Color.Orange };
         this.layers = new LayerInfoPanel { Dock = DockStyle.Left };

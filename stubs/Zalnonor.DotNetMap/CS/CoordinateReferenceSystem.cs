@@ -38,8 +38,6 @@ namespace Zalnonor.DotNetMap.CS
 
         public string Name => this.ProjNetSystem.Name;
 
-        public string Wkt => this.ProjNetSystem.WKT;
-
         public CoordinateReferenceSystemType CrsType { get; }
 
         public CoordinateSystem CoordinateSystem { get; }
@@ -67,7 +65,7 @@ namespace Zalnonor.DotNetMap.CS
 
     /// <summary>
     /// The known systems by EPSG code: 4326 (WGS 84), 3857 (Web Mercator) and the WGS 84 UTM zones
-    /// (326xx north, 327xx south); others are added from their WKT.
+    /// (326xx north, 327xx south).
     /// </summary>
     public class CoordinateReferenceSystemCollection
     {
@@ -96,17 +94,6 @@ namespace Zalnonor.DotNetMap.CS
                 }
                 return crs;
             }
-        }
-
-        /// <summary>Reads a system from its WKT (as in a .prj file) and keeps it under its code.</summary>
-        public static CoordinateReferenceSystem AddFromWkt(int code, string wkt)
-        {
-            CoordinateReferenceSystem crs = new CoordinateReferenceSystem(code, (PCS.CoordinateSystem)new PCS.CoordinateSystemFactory().CreateFromWkt(wkt));
-            lock (Known)
-            {
-                Known[code] = crs;
-            }
-            return crs;
         }
 
         private static PCS.CoordinateSystem Create(int code)

@@ -42,11 +42,6 @@ namespace Zalnonor.DotNetMap.Geometries
             return new BoundingBox(Math.Min(this.XMin, other.XMin), Math.Min(this.YMin, other.YMin), Math.Max(this.XMax, other.XMax), Math.Max(this.YMax, other.YMax));
         }
 
-        public bool Intersects(BoundingBox other)
-        {
-            return other != null && this.XMin <= other.XMax && other.XMin <= this.XMax && this.YMin <= other.YMax && other.YMin <= this.YMax;
-        }
-
         public Polygon ToPolygon()
         {
             return new Polygon(new LinearRing(new[] { new Point(this.XMin, this.YMin), new Point(this.XMax, this.YMin), new Point(this.XMax, this.YMax), new Point(this.XMin, this.YMax), new Point(this.XMin, this.YMin) }));

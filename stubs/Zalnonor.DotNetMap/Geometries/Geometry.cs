@@ -191,10 +191,6 @@ namespace Zalnonor.DotNetMap.Geometries
     {
         public List<Geometry> Geometries { get; } = new List<Geometry>();
 
-        public int Count => this.Geometries.Count;
-
-        public Geometry this[int index] => this.Geometries[index];
-
         public void Add(Geometry geometry)
         {
             this.Geometries.Add(geometry);

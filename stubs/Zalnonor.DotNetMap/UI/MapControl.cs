@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using System.Windows.Forms;
 using Zalnonor.Common;
 using Zalnonor.DotNetMap.Data.Features;
@@ -20,7 +21,7 @@ namespace Zalnonor.DotNetMap.UI
     /// <summary>
     /// Shows the visible render layers, bottom (lowest priority) first, in the current extent:
     /// tiles layers as their images, vector layers' features with their style, the selection on
-    /// top. The mouse zooms, pans, selects (click or rectangle) and identifies by Mode.
+    /// top. The mouse zooms, pans and selects (click or rectangle) by Mode.
     /// </summary>
     public class MapControl : Control
     {
@@ -54,9 +55,6 @@ namespace Zalnonor.DotNetMap.UI
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
-        /// <summary>Raised by a click in Identify mode with the features under the point.</summary>
-        public event EventHandler<SelectionChangedEventArgs> FeaturesIdentified;
-
         public LayerCollection Layers { get; private set; }
 
         private MapControlModes mode;
@@ -83,18 +81,8 @@ namespace Zalnonor.DotNetMap.UI
         {
             get
             {
-                List<RenderLayer> list = new List<RenderLayer>();
-                foreach (Layer layer in this.Layers)
-                {
-                    if (layer is RenderLayer renderLayer)
-                    {
-                        list.Add(renderLayer);
-                    }
-                }
-                // A stable sort: layers of equal priority keep their order in Layers.
-                List<RenderLayer> sorted = new List<RenderLayer>(list);
-                sorted.Sort((a, b) => a.Priority != b.Priority ? a.Priority.CompareTo(b.Priority) : list.IndexOf(a).CompareTo(list.IndexOf(b)));
-                return sorted.AsReadOnly();
+                // OrderBy is stable: layers of equal priority keep their order in Layers.
+                return this.Layers.OfType<RenderLayer>().OrderBy(layer => layer.Priority).ToList().AsReadOnly();
             }
         }
 
@@ -104,19 +92,13 @@ namespace Zalnonor.DotNetMap.UI
             set { this.SetView(value.X, value.Y, this.unitsPerPixel); }
         }
 
-        /// <summary>Map units per screen pixel.</summary>
-        public double Resolution
-        {
-            get { return this.unitsPerPixel; }
-        }
-
         /// <summary>The scale denominator at 96 dpi for a map in metres.</summary>
         public double Scale
         {
             get { return this.unitsPerPixel * 96.0 / 0.0254; }
         }
 
-        /// <summary>The box shown; setting it shows the whole box, centred.</summary>
+        /// <summary>The box shown.</summary>
         public BoundingBox Extent
         {
             get
@@ -125,7 +107,6 @@ namespace Zalnonor.DotNetMap.UI
                 double halfHeight = this.unitsPerPixel * Math.Max(1, this.ViewSize.Height) / 2;
                 return new BoundingBox(this.centerX - halfWidth, this.centerY - halfHeight, this.centerX + halfWidth, this.centerY + halfHeight);
             }
-            set { this.ZoomToExtent(value); }
         }
 
         /// <summary>The size drawn to: the control's, or the one Render is given.</summary>
@@ -178,11 +159,6 @@ namespace Zalnonor.DotNetMap.UI
             this.ToMap(screen, out x, out y);
             double resolution = this.unitsPerPixel / factor;
             this.SetView(x - (screen.X - this.ClientSize.Width / 2.0) * resolution, y + (screen.Y - this.ClientSize.Height / 2.0) * resolution, resolution);
-        }
-
-        public void Zoom(double factor)
-        {
-            this.SetView(this.centerX, this.centerY, this.unitsPerPixel / factor);
         }
 
         /// <summary>Moves the view by screen pixels (the map follows the pointer).</summary>
@@ -361,9 +337,6 @@ namespace Zalnonor.DotNetMap.UI
                 case MapControlModes.ZoomOut:
                     this.ZoomAt(e.Location, 0.5);
                     break;
-                case MapControlModes.Identify:
-                    this.FeaturesIdentified?.Invoke(this, new SelectionChangedEventArgs(this.FindFeatures(this.ScreenBox(e.Location, e.Location, ClickTolerance), false), false));
-                    break;
                 case MapControlModes.Default:
                 case MapControlModes.Select:
                     if (this.SelectionMethod == MapControlSelectionMethods.Click && click)
@@ -440,7 +413,7 @@ namespace Zalnonor.DotNetMap.UI
         {
             g.SmoothingMode = this.SmoothingMode;
             BoundingBox extent = this.Extent;
-            Nts.Geometry view = Geometry.Factory.ToGeometry(new Nts.Envelope(extent.XMin, extent.XMax, extent.YMin, extent.YMax));
+            Nts.Envelope view = new Nts.Envelope(extent.XMin, extent.XMax, extent.YMin, extent.YMax);
             foreach (RenderLayer layer in this.RenderLayers)
             {
                 if (!layer.Visible || !layer.IsVisibleAtScale(this.Scale))
@@ -468,7 +441,7 @@ namespace Zalnonor.DotNetMap.UI
                         foreach (Feature feature in vector.FeatureTable)
                         {
                             Nts.Geometry geometry = feature.Geometry == null ? null : vector.ToRender(feature.Geometry.ToNts());
-                            if (geometry != null && geometry.EnvelopeInternal.Intersects(view.EnvelopeInternal))
+                            if (geometry != null && geometry.EnvelopeInternal.Intersects(view))
                             {
                                 this.Draw(g, geometry, style.Fill.Visible ? fill : null, style.Edge.Visible ? line : null, line, style.SymbolSize);
                             }

@@ -14,6 +14,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web;
 
 public static class LocalWebServer
 {
@@ -91,7 +92,7 @@ public static class LocalWebServer
             contentType = "image/png";
             return Tile(int.Parse(tile.Groups[1].Value), int.Parse(tile.Groups[2].Value), int.Parse(tile.Groups[3].Value));
         }
-        NameValueCollection query = ParseQuery(url.Query);
+        NameValueCollection query = HttpUtility.ParseQueryString(url.Query);
         if (query["productVersion"] != null)
         {
             // The update check: the newest version (the one given at start, else the asked one) and
@@ -110,17 +111,6 @@ public static class LocalWebServer
 
     /// <summary>The version the update check answers; null answers the version that is asked.</summary>
     public static string LatestVersion { get; set; }
-
-    static NameValueCollection ParseQuery(string query)
-    {
-        NameValueCollection values = new NameValueCollection();
-        foreach (string pair in query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-        {
-            int equals = pair.IndexOf('=');
-            values[Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals))] = equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1));
-        }
-        return values;
-    }
 
     /// <summary>The address of the nearest place of the shipped gazetteer (places.csv), as XML address parts.</summary>
     public static string ReverseGeocode(double latitude, double longitude)

@@ -8,10 +8,6 @@ namespace Zalnonor.Common.UI.Controls
     {
         private int fontStyle;
 
-        public OcTreeNode()
-        {
-        }
-
         public OcTreeNode(string text)
             : base(text)
         {

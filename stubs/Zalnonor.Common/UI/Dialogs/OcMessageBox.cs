@@ -8,9 +8,7 @@ namespace Zalnonor.Common.UI.Dialogs
     public enum OcMessageBoxButtons
     {
         OK,
-        OKCancel,
         YesNo,
-        YesNoCancel,
     }
 
     public enum OcMessageBoxIcon
@@ -30,7 +28,6 @@ namespace Zalnonor.Common.UI.Dialogs
     {
         Information,
         Warning,
-        Error,
         Question,
     }
 
@@ -38,7 +35,6 @@ namespace Zalnonor.Common.UI.Dialogs
     {
         None,
         OK,
-        Cancel,
         Yes,
         No,
     }
@@ -51,7 +47,6 @@ namespace Zalnonor.Common.UI.Dialogs
         public static OcDialogResult Show(IWin32Window owner, string text, OcMessageBoxType type, OcMessageBoxButtons buttons)
         {
             OcMessageBoxIcon icon = type == OcMessageBoxType.Warning ? OcMessageBoxIcon.Warning
-                : type == OcMessageBoxType.Error ? OcMessageBoxIcon.Error
                 : type == OcMessageBoxType.Question ? OcMessageBoxIcon.Question
                 : OcMessageBoxIcon.Information;
             return Show(owner, text, Application.ProductName, buttons, icon, null, null);
@@ -95,8 +90,7 @@ namespace Zalnonor.Common.UI.Dialogs
                 {
                     layout.Controls.Add(new PictureBox { Image = systemIcon.ToBitmap(), SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(0, 0, 12, 0) }, 0, 0);
                 }
-                this.MessageLabel = new Label { Text = text, AutoSize = true, MaximumSize = new Size(480, 0) };
-                layout.Controls.Add(this.MessageLabel, 1, 0);
+                layout.Controls.Add(new Label { Text = text, AutoSize = true, MaximumSize = new Size(480, 0) }, 1, 0);
 
                 FlowLayoutPanel buttonPanel = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Dock = DockStyle.Fill, Margin = new Padding(0, 12, 0, 0) };
                 layout.Controls.Add(buttonPanel, 0, 1);
@@ -110,25 +104,13 @@ namespace Zalnonor.Common.UI.Dialogs
                     case OcMessageBoxButtons.OK:
                         this.AcceptButton = this.CancelButton = this.AddButton(buttonPanel, button1Text ?? OcDialogResult.OK.ToString(), OcDialogResult.OK);
                         break;
-                    case OcMessageBoxButtons.OKCancel:
-                        this.CancelButton = this.AddButton(buttonPanel, button2Text ?? OcDialogResult.Cancel.ToString(), OcDialogResult.Cancel);
-                        this.AcceptButton = this.AddButton(buttonPanel, button1Text ?? OcDialogResult.OK.ToString(), OcDialogResult.OK);
-                        break;
                     case OcMessageBoxButtons.YesNo:
                         this.CancelButton = this.AddButton(buttonPanel, button2Text ?? OcDialogResult.No.ToString(), OcDialogResult.No);
                         this.AcceptButton = this.AddButton(buttonPanel, button1Text ?? OcDialogResult.Yes.ToString(), OcDialogResult.Yes);
                         break;
-                    default:
-                        this.CancelButton = this.AddButton(buttonPanel, OcDialogResult.Cancel.ToString(), OcDialogResult.Cancel);
-                        this.AddButton(buttonPanel, button2Text ?? OcDialogResult.No.ToString(), OcDialogResult.No);
-                        this.AcceptButton = this.AddButton(buttonPanel, button1Text ?? OcDialogResult.Yes.ToString(), OcDialogResult.Yes);
-                        break;
                 }
-                this.Result = buttons == OcMessageBoxButtons.YesNo ? OcDialogResult.No
-                    : buttons == OcMessageBoxButtons.OK ? OcDialogResult.OK : OcDialogResult.Cancel;
+                this.Result = buttons == OcMessageBoxButtons.YesNo ? OcDialogResult.No : OcDialogResult.OK;
             }
-
-            internal Label MessageLabel { get; private set; }
 
             internal OcDialogResult Result { get; private set; }
 

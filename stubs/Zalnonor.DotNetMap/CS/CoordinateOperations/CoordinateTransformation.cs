@@ -23,9 +23,6 @@ namespace Zalnonor.DotNetMap.CS.CoordinateOperations
 
         public CoordinateReferenceSystem Target { get; }
 
-        /// <summary>A code for the transformation, from its two systems' codes.</summary>
-        public int Code => this.Source.Code * 100000 + this.Target.Code;
-
         public double[] Apply(double x, double y)
         {
             return this.transform.Transform(new[] { x, y });
@@ -42,9 +39,20 @@ namespace Zalnonor.DotNetMap.CS.CoordinateOperations
                 return null;
             }
             MathTransform math = source != null && source.Code == this.Target.Code && target != null && target.Code == this.Source.Code ? this.transform.Inverse() : this.transform;
-            Nts.Geometry nts = geometry.ToNts().Copy();
+            return Geometry.FromNts(Transform(geometry.ToNts(), math));
+        }
+
+        /// <summary>A transformed copy of the NetTopologySuite geometry, from source to target.</summary>
+        internal Nts.Geometry Transform(Nts.Geometry geometry)
+        {
+            return Transform(geometry, this.transform);
+        }
+
+        private static Nts.Geometry Transform(Nts.Geometry geometry, MathTransform math)
+        {
+            Nts.Geometry nts = geometry.Copy();
             nts.Apply(new TransformFilter(math));
-            return Geometry.FromNts(nts);
+            return nts;
         }
 
         private sealed class TransformFilter : Nts.ICoordinateSequenceFilter

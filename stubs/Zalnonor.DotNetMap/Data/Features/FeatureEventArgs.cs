@@ -76,15 +76,6 @@ namespace Zalnonor.DotNetMap.Data.Features
     /// <summary>A sort of features by a field.</summary>
     public class SortEventArgs : EventArgs
     {
-        public SortEventArgs(string fieldName, SortOrder order)
-        {
-            this.FieldName = fieldName;
-            this.Order = order;
-        }
-
-        public string FieldName { get; }
-
-        public SortOrder Order { get; }
     }
 
     /// <summary>How the layers made by separating a layer are named.</summary>

@@ -264,8 +264,7 @@ namespace Zalnonor.DotNetMap.Data.Features
         /// </summary>
         public FeatureTable Overlay(FeatureTable other, OverlayMode mode)
         {
-            FeatureTable result = new FeatureTable { Srid = this.Srid };
-            result.AddFieldList(this.Fields);
+            FeatureTable result = this.CreateEmptyCopy();
             result.AddFieldList(other.Fields.Where(f => this.Fields.GetFieldByName(f.Name) == null).ToList());
             List<Nts.Geometry> others = other.AllGeometries() ?? new List<Nts.Geometry>();
             Nts.Geometry otherUnion = others.Count == 0 ? Gf.CreateGeometryCollection() : UnaryUnionOp.Union(others);

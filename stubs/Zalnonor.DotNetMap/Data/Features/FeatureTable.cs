@@ -178,11 +178,6 @@ namespace Zalnonor.DotNetMap.Data.Features
             return removed;
         }
 
-        public void Clear()
-        {
-            this.features.Clear();
-        }
-
         private void CompleteProperties(Feature feature)
         {
             foreach (Field field in this.Fields)
@@ -241,18 +236,6 @@ namespace Zalnonor.DotNetMap.Data.Features
         public FeatureReader CreateFeatureReader()
         {
             return new FeatureReader(this.features, this.Fields);
-        }
-
-        /// <summary>A new table with the same fields and SRID and copies of the features.</summary>
-        public FeatureTable Clone()
-        {
-            FeatureTable table = this.CreateEmptyCopy();
-            foreach (Feature feature in this.features)
-            {
-                table.Add(feature.Clone(), FieldProccessingMode.LoadedByReference);
-            }
-            table.ChangesCount = 0;
-            return table;
         }
 
         /// <summary>A new empty table with the fields and the SRID of this one.</summary>

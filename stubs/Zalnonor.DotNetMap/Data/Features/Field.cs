@@ -79,11 +79,6 @@ namespace Zalnonor.DotNetMap.Data.Features
 
         public bool AllowNull { get; set; }
 
-        public Field Clone()
-        {
-            return new Field(this.Name, this.DataType, this.Length, this.DefaultValue, this.ReadOnly, this.AllowNull) { TableName = this.TableName };
-        }
-
         public Type ClrType
         {
             get
@@ -207,23 +202,6 @@ namespace Zalnonor.DotNetMap.Data.Features
                 }
             }
             return null;
-        }
-
-        public bool ContainsField(string name)
-        {
-            return this.GetFieldByName(name) != null;
-        }
-
-        public Field this[string name] => this.GetFieldByName(name);
-
-        public FieldList Clone()
-        {
-            FieldList list = new FieldList();
-            foreach (Field field in this)
-            {
-                list.Add(field.Clone());
-            }
-            return list;
         }
     }
 

@@ -45,7 +45,7 @@ namespace Zalnonor.DotNetMap.Data.Geolocation
 
         public string ApiKeyProviderName { get; private set; }
 
-        public string ReverseUrlPattern { get; set; }
+        public string ReverseUrlPattern { get; private set; }
 
         /// <summary>The address types the provider can give back.</summary>
         public List<string> ReverseOptions { get; private set; }

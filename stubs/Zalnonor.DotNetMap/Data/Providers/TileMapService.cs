@@ -3,8 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Providers.Utils;
 
@@ -152,14 +154,6 @@ namespace Zalnonor.DotNetMap.Data.Providers
             this.UriPattern = href.Substring(0, href.LastIndexOf('/') + 1) + "{TileLevel}/{TileX}/{TileYTms}." + (string)format.Attribute("extension");
         }
     }
-}
-
-namespace Zalnonor.DotNetMap.Data.Providers
-{
-    using System.Collections.Generic;
-    using System.Collections.ObjectModel;
-    using System.IO;
-    using System.Xml.Serialization;
 
     /// <summary>The user's background maps, kept in an XML file.</summary>
     public class TileMapDefinitionCollection : Collection<TileMapDefinition>
@@ -188,12 +182,9 @@ namespace Zalnonor.DotNetMap.Data.Providers
         }
     }
 
-    /// <summary>A named group of background maps.</summary>
+    /// <summary>A group of background maps.</summary>
     public class TilesGroup
     {
-        public string Name { get; set; }
-
-        public List<string> MapNames { get; } = new List<string>();
     }
 
     public class TilesGroupCollection : Collection<TilesGroup>

@@ -14,10 +14,6 @@ namespace Zalnonor.DotNetMap.Map.Layers
 {
     public class LayerEventArgs : EventArgs
     {
-        public LayerEventArgs()
-        {
-        }
-
         public LayerEventArgs(Layer layer)
         {
             this.Layer = layer;
@@ -30,7 +26,6 @@ namespace Zalnonor.DotNetMap.Map.Layers
     public abstract class Layer : IDisposable
     {
         private string name;
-        private string description;
         private bool visible = true;
 
         protected Layer(string name, Guid id)
@@ -67,19 +62,6 @@ namespace Zalnonor.DotNetMap.Map.Layers
                 {
                     this.name = value;
                     this.NameChanged?.Invoke(this, EventArgs.Empty);
-                }
-            }
-        }
-
-        public string Description
-        {
-            get { return this.description; }
-            set
-            {
-                if (this.description != value)
-                {
-                    this.description = value;
-                    this.DescriptionChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
@@ -186,7 +168,7 @@ namespace Zalnonor.DotNetMap.Map.Layers
         public Nts.Geometry ToRender(Nts.Geometry geometry)
         {
             CoordinateTransformation transformation = this.GetRenderTransformation();
-            return transformation == null || geometry == null ? geometry : transformation.ApplyTransformationGeometry(Geometry.FromNts(geometry), transformation.Source, transformation.Target).ToNts();
+            return transformation == null || geometry == null ? geometry : transformation.Transform(geometry);
         }
 
         private CoordinateTransformation GetRenderTransformation()

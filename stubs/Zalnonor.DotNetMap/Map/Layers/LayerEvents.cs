@@ -13,13 +13,10 @@ namespace Zalnonor.DotNetMap.Map.Layers
         {
             this.Features = features;
             this.SelectMode = selectMode;
-            this.Layer = layer;
         }
 
         public ReadOnlyCollection<Feature> Features { get; private set; }
 
         public SelectModes SelectMode { get; private set; }
-
-        public FeatureLayer Layer { get; private set; }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for the vendor's GIS library (Zalnonor.DotNetMap): point symbols made of render objects.
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using Zalnonor.DotNetMap.Geometries;
 
 namespace Zalnonor.DotNetMap.UI.Drawing
@@ -16,10 +14,7 @@ namespace Zalnonor.DotNetMap.UI.Drawing
     {
         public RenderObject(RenderObjectTypes type)
         {
-            this.Type = type;
         }
-
-        public RenderObjectTypes Type { get; private set; }
 
         /// <summary>The image (RenderObjectTypes.Image) or the text (RenderObjectTypes.Text).</summary>
         public object ObjectValue { get; set; }
@@ -28,18 +23,11 @@ namespace Zalnonor.DotNetMap.UI.Drawing
         public Geometry Geometry { get; set; }
     }
 
+    /// <summary>A point symbol; nothing draws symbols, so its parts are not kept.</summary>
     public class Symbol
     {
-        private readonly List<RenderObject> renderObjects = new List<RenderObject>();
-
-        public ReadOnlyCollection<RenderObject> RenderObjects
-        {
-            get { return this.renderObjects.AsReadOnly(); }
-        }
-
         public void AddRenderObject(RenderObject renderObject)
         {
-            this.renderObjects.Add(renderObject);
         }
     }
 }

@@ -22,11 +22,8 @@ namespace Zalnonor.DotNetMap.UI.Forms
     /// <summary>Shows which operation the tool runs.</summary>
     public class GisToolsPreview : Label
     {
-        public GisToolOperationEnum Operation { get; private set; }
-
         public void SetOperation(GisToolOperationEnum operation)
         {
-            this.Operation = operation;
             this.Text = operation.ToString();
         }
     }

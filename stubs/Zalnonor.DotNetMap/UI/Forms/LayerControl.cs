@@ -30,7 +30,7 @@ namespace Zalnonor.DotNetMap.UI.Forms
     public class LayerControl : TreeView
     {
         private readonly Dictionary<int, Font> fonts = new Dictionary<int, Font>();
-        private readonly List<Layer> watched = new List<Layer>();
+        private readonly List<RenderLayer> watched = new List<RenderLayer>();
         private MapControl mapControl;
         private bool building;
 
@@ -117,11 +117,11 @@ namespace Zalnonor.DotNetMap.UI.Forms
         private void Rebuild()
         {
             Layer selected = this.SelectedLayer;
-            foreach (Layer layer in this.watched)
+            foreach (RenderLayer layer in this.watched)
             {
                 layer.NameChanged -= this.OnLayerChanged;
                 layer.VisibilityChanged -= this.OnLayerChanged;
-                ((RenderLayer)layer).PriorityChanged -= this.OnLayerChanged;
+                layer.PriorityChanged -= this.OnLayerChanged;
             }
             this.watched.Clear();
             this.building = true;

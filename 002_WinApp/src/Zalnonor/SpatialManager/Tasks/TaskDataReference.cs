@@ -1,7 +1,6 @@
 namespace Zalnonor.SpatialManager.Tasks
 {
     using System;
-    using System.Xml.Serialization;
     using Zalnonor.SpatialManager.Common;
     using Zalnonor.SpatialManager.DataSources;
 
@@ -28,12 +27,6 @@ namespace Zalnonor.SpatialManager.Tasks
         public string SchemaName { get; set; }
 
         public string FeatureClassName { get; set; }
-
-        [XmlIgnore]
-        public UserDataSource DataSource
-        {
-            get { return this.dataSource; }
-        }
 
         /// <summary>
         /// Finds the shortcut or user data source referred to; a missing one leaves the reference

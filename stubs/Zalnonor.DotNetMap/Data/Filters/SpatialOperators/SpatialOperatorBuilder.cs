@@ -31,7 +31,6 @@ namespace Zalnonor.DotNetMap.Data.Filters.SpatialOperators
         public SpatialFilter(SpatialOperation operation, Geometry geometry)
         {
             this.Operation = operation;
-            this.Geometry = geometry;
             Nts.Geometry nts = geometry.ToNts();
             // The parts of a collection are merged into one geometry, which every predicate accepts.
             this.filterGeometry = nts is Nts.GeometryCollection && !nts.IsEmpty ? NetTopologySuite.Operation.Union.UnaryUnionOp.Union(nts) : nts;
@@ -39,8 +38,6 @@ namespace Zalnonor.DotNetMap.Data.Filters.SpatialOperators
         }
 
         public SpatialOperation Operation { get; }
-
-        public Geometry Geometry { get; }
 
         /// <summary>Whether the feature's geometry stands in the relation with the filter geometry (a feature without geometry never does).</summary>
         public override bool Evaluate(Feature feature)

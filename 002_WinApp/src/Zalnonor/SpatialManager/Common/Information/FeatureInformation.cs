@@ -9,7 +9,7 @@ namespace Zalnonor.SpatialManager.Common.Information
 {
     /// <summary>
     /// The properties of selected features for the properties dock: the field values of one feature,
-    /// or the count and geometry types of several. LayerIdField names the extended property holding
+    /// or the count of several and their count per layer. LayerIdField names the extended property holding
     /// a feature's layer id, shown as the layer's name through LayerIdNameTable.
     /// </summary>
     public class FeatureListInformation
