@@ -11,6 +11,7 @@ using Zalnonor.Common;
 using Zalnonor.Common.Procedures;
 using Zalnonor.Common.UI.Dialogs;
 using Zalnonor.DotNetMap.Data.Providers;
+using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.UI.DataSources;
 using Zalnonor.DotNetMap.UI.Forms;
@@ -269,7 +270,9 @@ internal sealed partial class MainForm
     {
         string product = AssemblyAttributes.AssemblyProduct(System.Reflection.Assembly.GetExecutingAssembly());
         this.Text = this.ActiveMap == null ? product : product + " - " + this.ActiveMap.GetMapName();
-        this.ScaleLabel.Text = this.ActiveMap == null || this.ActiveMap.IsEmpty() ? string.Empty : this.ActiveMap.GetMapExtent().Width.ToString("N0", System.Globalization.CultureInfo.CurrentCulture);
+        // A map of tile layers alone has no extent of its own.
+        BoundingBox extent = this.ActiveMap == null ? null : this.ActiveMap.GetMapExtent();
+        this.ScaleLabel.Text = extent == null ? string.Empty : extent.Width.ToString("N0", System.Globalization.CultureInfo.CurrentCulture);
     }
 
     /// <summary>Edition commands need an active feature layer that is not read only.</summary>

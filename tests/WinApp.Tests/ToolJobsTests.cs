@@ -54,14 +54,14 @@ public class ToolJobsTests : UserFolderTest
     }
 
     /// <summary>The main window made as SplashForm makes it, with the files opened.</summary>
-    private static MainForm Create(string file)
+    private static MainForm Create(params string[] files)
     {
-        return new MainForm(new[] { file }, CreateAppControl());
+        return new MainForm(files, CreateAppControl());
     }
 
-    private static MainForm Open(string file)
+    private static MainForm Open(params string[] files)
     {
-        MainForm form = Create(file);
+        MainForm form = Create(files);
         form.Show();
         Application.DoEvents();
         // Each ribbon page is shown once, so its buttons are built.
@@ -385,6 +385,21 @@ public class ToolJobsTests : UserFolderTest
                     control.DrawToBitmap(shot, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
                     Assert.Equal(expected.GetPixel(192, 192).ToArgb(), shot.GetPixel(control.Width / 2, control.Height / 2).ToArgb());
                 }
+                Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+            }
+        });
+    }
+
+    [Fact]
+    public void ABackgroundMapWithNoMapOpenIsANewMapOfItsLevels()
+    {
+        WithLocalWebServerAsProxy(() =>
+        {
+            using (MainForm form = Open())
+            {
+                Run(form, "buttonItem70");
+                Assert.Single(form.MapView.MapTabs);
+                Assert.Equal(18, Map(form).GetRenderLayerCount());
                 Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             }
         });
