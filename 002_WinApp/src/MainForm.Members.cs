@@ -194,7 +194,13 @@ internal sealed partial class MainForm
         string text;
         try
         {
+            // The watcher reports the file once it is created, which can be before its text is in.
             text = File.ReadAllText(e.FullPath);
+            for (int wait = 0; wait < 50 && text.Length == 0; wait++)
+            {
+                System.Threading.Thread.Sleep(20);
+                text = File.ReadAllText(e.FullPath);
+            }
             File.Delete(e.FullPath);
         }
         catch (IOException)
