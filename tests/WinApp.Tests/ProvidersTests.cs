@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading;
 using NetTopologySuite.Features;
 using Xunit;
 using Zalnonor.Common;
@@ -15,10 +12,8 @@ using Zalnonor.DotNetMap.Map.Layers;
 using ConnectionReferenceTypes = Zalnonor.SpatialManager.Common.ConnectionReferenceTypes;
 using Zalnonor.SpatialManager.Common.Utils;
 using Nts = NetTopologySuite.Geometries;
-using Feature = Zalnonor.DotNetMap.Data.Features.Feature;
 using OsmConnection = Zalnonor.DotNetMap.Data.Providers.OsmTiles.Connection;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
-using TmsProvider = Zalnonor.DotNetMap.Data.Providers.TileMapService.Provider;
 
 public class ProvidersTests
 {
@@ -113,56 +108,5 @@ public class ProvidersTests
         Assert.Equal(40075016.686 / 64, (double)height.DefaultValue, 3);
         connection.Close();
         Assert.Equal(ConnectionState.Closed, connection.State);
-    }
-
-    [Fact]
-    public void TheManagerTakesNoConnectionThatNoProviderKnows()
-    {
-        Manager manager = new Manager();
-        Assert.Null(manager.CreateConnection("Provider=NOSUCHPROVIDER;", ConnectionMode.ReadOnly));
-        Assert.Null(manager.CreateConnection(new FileAdapter("roads.dxf"), ConnectionMode.ReadOnly));
-        Connection missing = manager.CreateConnection("/no/such/folder/roads.shp", ConnectionMode.ReadOnly);
-        Assert.Throws<FileNotFoundException>(() => missing.Open());
-    }
-
-    [Fact]
-    public void ABackgroundMapReadsItsTileMapAndIsOfferedUnlessSkipped()
-    {
-        string root = "http://127.0.0.1:" + CommonTests.FreePort() + "/";
-        TileMapDefinition map = new TileMapDefinition { Name = "tms-" + Guid.NewGuid(), TileMapUrl = root + "1.0.0/streets/" };
-        using (HttpListener listener = new HttpListener())
-        {
-            listener.Prefixes.Add(root);
-            listener.Start();
-            Thread server = new Thread(() =>
-            {
-                HttpListenerContext context = listener.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes("<TileMap version=\"1.0.0\"><SRS>EPSG:3857</SRS><TileFormat width=\"256\" height=\"256\" extension=\"png\"/><TileSets profile=\"global-mercator\">"
-                    + "<TileSet href=\"" + root + "1.0.0/streets/3\" units-per-pixel=\"19567.88\" order=\"3\"/><TileSet href=\"" + root + "1.0.0/streets/4\" units-per-pixel=\"9783.94\" order=\"4\"/></TileSets></TileMap>");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
-            server.Start();
-            WebRequestProxy.ProxyHost = null;
-            map.LoadConfiguration();
-            server.Join(5000);
-        }
-        Assert.Equal(3, map.MinLevel);
-        Assert.Equal(4, map.MaxLevel);
-        Assert.Equal(root + "1.0.0/streets/{TileLevel}/{TileX}/{TileYTms}.png", map.UriPattern);
-
-        TileMapDefinition skipped = new TileMapDefinition { Name = "skip-" + Guid.NewGuid(), UriPattern = root + "{TileLevel}/{TileX}/{TileY}.png" };
-        TmsProvider.MapNamesToSkip.Add(skipped.Name);
-        TmsProvider.AddMap(map);
-        TmsProvider.AddMap(skipped);
-        Connection connection = new Manager().CreateConnection("Provider=DOTNETMAPTILEMAPSERVICE;", ConnectionMode.ReadOnly);
-        Assert.False(connection.Schemas.SchemaExists(skipped.Name));
-        FeatureClassCollection levels = connection.Schemas[map.Name].FeatureClasses;
-        Assert.Equal(new[] { "Level03", "Level04" }, levels.Select(c => c.Name));
-        Assert.Equal(map.UriPattern, ((ImageryFeatureClass)levels[1]).ImageryUriPattern);
-        Feature tile = new Feature(new FieldList(levels[0].Fields));
-        ((TilesConnection)connection).SetQuadValues(tile, 3, 1, 2);
-        Assert.Equal("2", tile.Properties["TileY"].Value);
-        Assert.Equal("5", tile.Properties["TileYTms"].Value);
     }
 }

@@ -14,6 +14,7 @@ using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.Common.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Forms.Geocoding.Reverse;
+using Zalnonor.SpatialManager.WinApp.Base.UI.Forms;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
 
 /// <summary>
@@ -174,6 +175,43 @@ public class ToolFormsTests : UserFolderTest
             Assert.Equal("roads", shown[Zalnonor.SpatialManager.WinApp.Properties.Resources.strGeneral + "/" + Zalnonor.SpatialManager.WinApp.Properties.Resources.strLayer]);
             Assert.Equal("a1", shown[Zalnonor.SpatialManager.WinApp.Properties.Resources.strFields + "/Name"]);
             Assert.Equal(3, shown.Count);
+        }
+    }
+
+    [Fact]
+    public void FindReplaceFormReportsATextForANumberFieldWritesNothingAndStaysOpen()
+    {
+        FieldList fields = new FieldList();
+        fields.Add(new Field("Radius", DataType.Double, -1, 0.0, false, true));
+        SelectableFeatureTable table = new SelectableFeatureTable();
+        table.AddFieldList(fields);
+        Feature feature = new Feature(fields) { Geometry = new Point(0, 0) };
+        feature.Properties["Radius"].Value = 5.0;
+        table.Add(feature);
+        VectorLayer layer = new VectorLayer("Towns", table);
+        List<FeatureTablePropertyValidationCol> reports = new List<FeatureTablePropertyValidationCol>();
+        using (Timer closer = new Timer { Interval = 50 })
+        using (FindReplaceForm form = new FindReplaceForm(layer, new List<FeatureLayer> { layer }.AsReadOnly()))
+        {
+            closer.Tick += (s, e) =>
+            {
+                foreach (ValidationResults results in Application.OpenForms.OfType<ValidationResults>().ToList())
+                {
+                    reports.Add((FeatureTablePropertyValidationCol)results.GetType().GetField("validationList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(results));
+                    results.Close();
+                }
+            };
+            form.AddFieldsRequestedHandler(new EventHandler<FieldsRequestEventArgs>((s, e) => e.SetFields(e.Layer.FeatureTable.Fields.Select(f => f.Name).ToList().AsReadOnly())));
+            form.Show();
+            Application.DoEvents();
+            closer.Start();
+            Find<ComboBox>(form, "fieldsCombobox").SelectedItem = fields.GetFieldByName("Radius");
+            Find<TextBox>(form, "txtOldValue").Text = "5";
+            Find<TextBox>(form, "txtNewValue").Text = "x";
+            Find<Button>(form, "btnReplaceAll").PerformClick();
+            Assert.True(Assert.Single(reports).HasValidationErrors());
+            Assert.Equal(5.0, feature.Properties["Radius"].Value);
+            Assert.True(form.Visible);
         }
     }
 }

@@ -321,6 +321,47 @@ public class ToolJobsTests : UserFolderTest
         }
     }
 
+    [Fact]
+    public void PrintPreviewPlacesTheMapByTheChosenAlignmentWithinTheMargins()
+    {
+        using (MainForm form = Open(this.Shapefile("parcels", "a", Square(0, 0, 10))))
+        {
+            Zalnonor.DotNetMap.UI.Print.Document document = null;
+            Run(form, "buttonItem7", dialog =>
+            {
+                Find<DevComponents.DotNetBar.ButtonX>(dialog, "topButton").PerformClick();
+                document = ((Zalnonor.SpatialManager.WinApp.PrintPreviewForm)dialog).GetDocument();
+                dialog.Close();
+            });
+            System.Drawing.Printing.PreviewPrintController pages = new System.Drawing.Printing.PreviewPrintController();
+            document.PrintController = pages;
+            document.Print();
+            System.Drawing.Printing.PageSettings page = document.DefaultPageSettings;
+            System.Drawing.Rectangle margins = new System.Drawing.Rectangle(page.Margins.Left, page.Margins.Top, page.PaperSize.Width - page.Margins.Left - page.Margins.Right, page.PaperSize.Height - page.Margins.Top - page.Margins.Bottom);
+            using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(pages.GetPreviewPageInfo()[0].Image))
+            {
+                // The drawn map (all that is not white) spans the margins' width from their top, and not their height.
+                double scale = image.Width / (double)page.PaperSize.Width;
+                List<System.Drawing.Point> drawn = new List<System.Drawing.Point>();
+                for (int y = 0; y < image.Height; y += 2)
+                {
+                    for (int x = 0; x < image.Width; x += 2)
+                    {
+                        if (image.GetPixel(x, y).ToArgb() != System.Drawing.Color.White.ToArgb())
+                        {
+                            drawn.Add(new System.Drawing.Point(x, y));
+                        }
+                    }
+                }
+                Assert.InRange(drawn.Min(p => p.Y), margins.Top * scale - 3, margins.Top * scale + 3);
+                Assert.InRange(drawn.Min(p => p.X), margins.Left * scale - 3, margins.Left * scale + 3);
+                Assert.InRange(drawn.Max(p => p.X), margins.Right * scale - 3, margins.Right * scale + 3);
+                Assert.True(drawn.Max(p => p.Y) < margins.Top * scale + margins.Height * scale * 0.75);
+            }
+            form.Close();
+        }
+    }
+
     /// <summary>Runs the test with the local web server set as the program's web proxy.</summary>
     private static void WithLocalWebServerAsProxy(Action test)
     {
