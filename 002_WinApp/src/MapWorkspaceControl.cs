@@ -696,11 +696,23 @@ public sealed class MapWorkspaceControl : UserControl
     }
 
     /// <summary>
-    /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file.
+    /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file; a
+    /// value written in the grid marks the layer modified.
     /// </summary>
     internal void ShowLayerTable(LayerDataGrid grid, FeatureLayer layer)
     {
+        grid.CellValuePushed -= this.OnGridValuePushed;
+        grid.CellValuePushed += this.OnGridValuePushed;
         grid.SetActiveTable(layer.Id, layer.Name, layer.FeatureTable, this.GetSelectionForLayer(layer.Id), TableDesignMode.Edit);
+    }
+
+    private void OnGridValuePushed(object sender, DataGridViewCellValueEventArgs e)
+    {
+        ConnectedLayer source;
+        if (this.sources.TryGetValue(((LayerDataGrid)sender).TableId, out source))
+        {
+            source.SetModified(true);
+        }
     }
 
     #endregion

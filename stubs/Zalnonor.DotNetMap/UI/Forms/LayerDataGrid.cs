@@ -131,6 +131,13 @@ namespace Zalnonor.DotNetMap.UI.Forms
             }
         }
 
+        /// <summary>A value the cell can't take is refused: the edit is cancelled, the cell keeps the value it had.</summary>
+        protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
+        {
+            base.OnDataError(displayErrorDialogIfNoHandler, e);
+            this.CancelEdit();
+        }
+
         protected override void OnUserDeletingRow(DataGridViewRowCancelEventArgs e)
         {
             base.OnUserDeletingRow(e);
