@@ -117,6 +117,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                             {
                                 var result = expression.Evaluate(feature, null);
                                 feature.Properties[targetField.Name].Value = result;
+                                source.SetModified(true);
                                 progress++;
                             }
                             catch
