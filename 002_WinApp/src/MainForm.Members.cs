@@ -847,7 +847,9 @@ internal sealed partial class MainForm
 
     private void OnPasteFeaturesClick(object sender, EventArgs e)
     {
+        Dictionary<ConnectedLayer, int> counts = CountChanges(this.ActiveMap);
         this.MapView.PasteFeaturesFromClipboard(this.activeLayerId);
+        MarkChanged(counts, null);
         this.RefreshAll();
     }
 

@@ -132,13 +132,16 @@ internal sealed partial class MainForm
         return counts;
     }
 
-    /// <summary>The layers whose tables took changes since the counts, or whose table is the given one, are modified.</summary>
+    /// <summary>
+    /// The layers whose tables took changes since the counts, or that hold the features of the given
+    /// table (the layer's own table, or a table of its selected features), are modified.
+    /// </summary>
     private static void MarkChanged(Dictionary<ConnectedLayer, int> counts, FeatureTable table)
     {
         foreach (KeyValuePair<ConnectedLayer, int> count in counts)
         {
             FeatureTable current = (FeatureTable)count.Key.GetLayer().FeatureTable;
-            if (current == table || current.ChangesCount != count.Value)
+            if (current.ChangesCount != count.Value || (table != null && table.Count > 0 && current.IndexOf(table[0]) >= 0))
             {
                 count.Key.SetModified(true);
             }
