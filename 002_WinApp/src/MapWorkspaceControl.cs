@@ -769,14 +769,14 @@ public sealed class MapWorkspaceControl : UserControl
     }
 
     /// <summary>
-    /// A new table referencing the selected features (they stay in their layers' tables).
+    /// A new table holding copies of the selected features.
     /// </summary>
     internal FeatureTable CreateSelectedTable()
     {
         FeatureTable table = new FeatureTable();
         foreach (Feature feature in this.GetSelectedFeatures())
         {
-            table.Add(feature, FieldProccessingMode.LoadedByReference);
+            table.Add(feature, FieldProccessingMode.Copy);
         }
         return table;
     }
