@@ -540,7 +540,7 @@ public sealed class MapWorkspaceControl : UserControl
         {
             return;
         }
-        FileExportDialog dialog = FileExportDialog.Create(this.ParentForm, true, true, string.Empty, string.Empty, layer.Name, null);
+        FileExportDialog dialog = FileExportDialog.Create(this.ParentForm, true, true, "*.shp|*.shp", string.Empty, layer.Name, null);
         dialog.Initialize();
         if (dialog.ShowDialog() != DialogResult.OK)
         {
