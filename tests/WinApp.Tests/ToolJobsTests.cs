@@ -37,7 +37,7 @@ public class ToolJobsTests : UserFolderTest
         List<NetTopologySuite.Features.Feature> features = new List<NetTopologySuite.Features.Feature>();
         for (int i = 0; i < nameAndGeometry.Length; i += 2)
         {
-            features.Add(new NetTopologySuite.Features.Feature((Nts.Geometry)nameAndGeometry[i + 1], new AttributesTable { { "NAME", nameAndGeometry[i] } }));
+            features.Add(new NetTopologySuite.Features.Feature((Nts.Geometry)nameAndGeometry[i + 1], new AttributesTable { { "NAME", nameAndGeometry[i] }, { "NUM", i / 2 } }));
         }
         NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(features, path);
         return path;
@@ -170,10 +170,16 @@ public class ToolJobsTests : UserFolderTest
         return layer.FeatureTable.Select(f => f.Properties["NAME"].Value).ToArray();
     }
 
+    private static object[] Names(string path)
+    {
+        return NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(path).Select(f => f.Attributes["NAME"]).ToArray();
+    }
+
     [Fact]
     public void SelectionAndAttributeJobsActOnTheLayer()
     {
-        using (MainForm form = Open(this.Shapefile("parcels", "a", Square(0, 0, 10), "b", Square(5, 0, 10), "a", Square(100, 0, 10))))
+        string path = this.Shapefile("parcels", "a", Square(0, 0, 10), "b", Square(5, 0, 10), "a", Square(100, 0, 10));
+        using (MainForm form = Open(path))
         {
             FeatureLayer parcels = Layer(form, "parcels");
             Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[0] }.AsReadOnly(), SelectModes.New);
@@ -214,21 +220,60 @@ public class ToolJobsTests : UserFolderTest
             Assert.Equal(new object[] { "z" }, Names(Layer(form, "parcels_z")));
 
             Map(form).SetActiveLayer(parcels);
-            Run(form, "buttonItem34", dialog =>
+            Run(form, "buttonItem3");
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[0], parcels.FeatureTable[2] }.AsReadOnly(), SelectModes.New);
+            Action<string> fieldEditor = value => Run(form, "buttonItem34", dialog =>
             {
-                Find<ValueEditor>(dialog, "_popEditValue").Value = "q";
+                Find<ValueEditor>(dialog, "_popEditValue").Value = value;
                 Find<Button>(dialog, "_buttonPopuate").PerformClick();
                 dialog.Close();
             });
-            // The field editor writes the selection: the last match found, selected on the map.
-            Assert.Equal(new object[] { "y", "b", "q" }, Names(parcels));
+            fieldEditor("q");
+            // The field editor writes the selection, and Save writes it to the file.
+            Assert.Equal(new object[] { "q", "b", "q" }, Names(parcels));
+            Run(form, "buttonItem3");
+            Assert.Equal(new object[] { "q", "b", "q" }, Names(path));
 
-            // Closing asks which modified layers to save: the edited one is listed, and No keeps its file.
-            Run(form, () => form.Close(), dialog =>
+            // In the grid, text in a number cell is refused and leaves its value; the names typed are saved.
+            Run(form, "buttonItem20");
+            LayerDataGrid grid = form.MapView.LayerGrid;
+            Action<int, int, string> type = (column, row, text) =>
             {
-                Assert.Equal(new[] { "parcels" }, Descendants(dialog).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.Text));
-                Find<Button>(dialog, "buttonNo").PerformClick();
+                grid.CurrentCell = grid[column, row];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+                grid.EndEdit();
+            };
+            type(1, 0, "x");
+            type(0, 0, "g");
+            type(0, 1, "h");
+            Assert.Equal(0L, parcels.FeatureTable[0].Properties["NUM"].Value);
+            Run(form, "buttonItem3");
+            Assert.Equal(new object[] { "g", "h", "q" }, Names(path));
+
+            // Paste adds copies of the selected features to the active layer.
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[1], parcels.FeatureTable[2] }.AsReadOnly(), SelectModes.New);
+            Run(form, "buttonItem9");
+            Run(form, "buttonItem3");
+            Assert.Equal(new object[] { "g", "h", "q", "h", "q" }, Names(path));
+
+            // A layer from the selection holds copies: editing it leaves the source, and Save as writes it.
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[0], parcels.FeatureTable[1] }.AsReadOnly(), SelectModes.New);
+            Run(form, "buttonItem10", dialog =>
+            {
+                Descendants(dialog).OfType<TextBox>().Single().Text = "sel";
+                Ok(dialog);
             });
+            Map(form).SetActiveLayer(Layer(form, "sel"));
+            fieldEditor("n");
+            Assert.Equal(new object[] { "g", "h", "q", "h", "q" }, Names(parcels));
+            Run(form, "buttonItem4", dialog =>
+            {
+                Descendants(dialog).OfType<ComboBox>().Single(c => c.Text == "sel").Text = Path.Combine(this.root, "sel");
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Assert.Equal(new object[] { "n", "n" }, Names(Path.Combine(this.root, "sel.shp")));
+            Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             Assert.True(form.IsDisposed || !form.Visible);
         }
     }
@@ -353,7 +398,7 @@ public class ToolJobsTests : UserFolderTest
                     Find<Button>(dialog, "_cmdOK").PerformClick();
                 });
                 FeatureTable places = Layer(form, "places").FeatureTable;
-                Assert.Equal(new[] { "NAME", "city", "country" }, places.Fields.Select(f => f.Name));
+                Assert.Equal(new[] { "NAME", "NUM", "city", "country" }, places.Fields.Select(f => f.Name));
                 Assert.Equal(new object[] { "Madrid", "France" }, new[] { places[0].Properties["city"].Value, places[1].Properties["country"].Value });
                 Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             }
@@ -443,6 +488,7 @@ public class ToolJobsTests : UserFolderTest
                 Ok(dialog);
             }, Ok);
             Assert.Equal(new object[] { "a-x", "b-x" }, Names(parcels));
+            Assert.Equal(new object[] { "a-x", "b-x" }, Names(path));
 
             // A replacement makes the layer modified; the save question writes the checked layer.
             Run(form, "buttonItem33", dialog =>
@@ -471,6 +517,6 @@ public class ToolJobsTests : UserFolderTest
             Assert.Empty(form.MapView.MapTabs);
             form.Close();
         }
-        Assert.Equal(new object[] { "a-x", "saved" }, NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(path).Select(f => f.Attributes["NAME"]));
+        Assert.Equal(new object[] { "a-x", "saved" }, Names(path));
     }
 }
