@@ -540,7 +540,7 @@ public sealed class MapWorkspaceControl : UserControl
         {
             return;
         }
-        FileExportDialog dialog = FileExportDialog.Create(this.ParentForm, true, true, string.Empty, string.Empty, layer.Name, null);
+        FileExportDialog dialog = FileExportDialog.Create(this.ParentForm, true, true, "*.shp|*.shp", string.Empty, layer.Name, null);
         dialog.Initialize();
         if (dialog.ShowDialog() != DialogResult.OK)
         {
@@ -696,11 +696,23 @@ public sealed class MapWorkspaceControl : UserControl
     }
 
     /// <summary>
-    /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file.
+    /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file; a
+    /// value written in the grid marks the layer modified.
     /// </summary>
     internal void ShowLayerTable(LayerDataGrid grid, FeatureLayer layer)
     {
+        grid.CellValuePushed -= this.OnGridValuePushed;
+        grid.CellValuePushed += this.OnGridValuePushed;
         grid.SetActiveTable(layer.Id, layer.Name, layer.FeatureTable, this.GetSelectionForLayer(layer.Id), TableDesignMode.Edit);
+    }
+
+    private void OnGridValuePushed(object sender, DataGridViewCellValueEventArgs e)
+    {
+        ConnectedLayer source;
+        if (this.sources.TryGetValue(((LayerDataGrid)sender).TableId, out source))
+        {
+            source.SetModified(true);
+        }
     }
 
     #endregion
@@ -757,14 +769,14 @@ public sealed class MapWorkspaceControl : UserControl
     }
 
     /// <summary>
-    /// A new table referencing the selected features (they stay in their layers' tables).
+    /// A new table holding copies of the selected features.
     /// </summary>
     internal FeatureTable CreateSelectedTable()
     {
         FeatureTable table = new FeatureTable();
         foreach (Feature feature in this.GetSelectedFeatures())
         {
-            table.Add(feature, FieldProccessingMode.LoadedByReference);
+            table.Add(feature, FieldProccessingMode.Copy);
         }
         return table;
     }
