@@ -626,9 +626,19 @@ internal sealed partial class MainForm
         }
         ConnectionReferenceTypes referenceType = node.Owner is Zalnonor.SpatialManager.DataSources.Shortcut ? ConnectionReferenceTypes.Shortcut : node.Owner is UserDataSource ? ConnectionReferenceTypes.UserDataSource : ConnectionReferenceTypes.FilePath;
         Guid ownerId = node.Owner == null ? Guid.Empty : node.Owner.Id;
+        // A file node's feature class is the one of its connection's first schema, as in DataSourceSelectionForm.
         FeatureClassNode featureClass = node as FeatureClassNode;
-        string schema = featureClass == null ? null : featureClass.Schema.Name;
-        string table = featureClass == null ? ((TreeNode)node).Text : featureClass.FeatureClass.Name;
+        bool closed = featureClass == null && node.Connection.State == ConnectionState.Closed;
+        if (closed)
+        {
+            node.Connection.Open();
+        }
+        string schema = featureClass == null ? node.Connection.Schemas[0].Name : featureClass.Schema.Name;
+        string table = featureClass == null ? node.Connection.Schemas[0].FeatureClasses[0].Name : featureClass.FeatureClass.Name;
+        if (closed)
+        {
+            node.Connection.Close();
+        }
         this.SetBusyState(true);
         try
         {
