@@ -29,6 +29,10 @@ internal sealed class ConnectionEditDialog : Zalnonor.Common.UI.Forms.OcForm {
         return connectionChanged;
     }
 
+    internal Zalnonor.DotNetMap.Data.Providers.Connection GetConnection() {
+        return connection;
+    }
+
     void okButton_Click(object obj, EventArgs args) {
         if (connectionParameters.TestParameters(false)) {
             connectionChanged = false;

@@ -766,7 +766,13 @@ internal sealed partial class MainForm
         }
         using (ConnectionEditDialog dialog = new ConnectionEditDialog(node.DataSource.Connection, null, null))
         {
-            e.Cancel = dialog.ShowDialog(this) != DialogResult.OK;
+            // The dialog closes with no DialogResult: an edit applied by OK leaves HasConnectionChanged false.
+            dialog.ShowDialog(this);
+            e.Cancel = dialog.HasConnectionChanged();
+            if (!e.Cancel)
+            {
+                node.DataSource.ConnectionString = dialog.GetConnection().ConnectionString;
+            }
         }
     }
 

@@ -10,6 +10,7 @@ namespace Zalnonor.SpatialManager.DataSources
     public class UserDataSource : IDataSourceElement
     {
         private Connection connection;
+        private string connectionString;
 
         public UserDataSource()
         {
@@ -20,7 +21,16 @@ namespace Zalnonor.SpatialManager.DataSources
 
         public string Name { get; set; }
 
-        public string ConnectionString { get; set; }
+        /// <summary>The connection string; a new one makes the connection again on next use.</summary>
+        public string ConnectionString
+        {
+            get { return this.connectionString; }
+            set
+            {
+                this.connectionString = value;
+                this.connection = null;
+            }
+        }
 
         [XmlIgnore]
         internal Manager ProviderManager { get; set; }
