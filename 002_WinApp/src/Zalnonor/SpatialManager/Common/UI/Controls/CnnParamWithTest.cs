@@ -73,15 +73,15 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
         }
 
         /// <summary>
-        /// True when a connection made from the edited values opens and holds the schema and
-        /// feature class; else the user is told and false is returned.
+        /// True when a read-only connection made from the edited values opens (a missing file does
+        /// not) and holds the schema and feature class; else the user is told and false is returned.
         /// </summary>
         public bool TestParameters(bool showSuccessMessage)
         {
             bool valid = false;
             try
             {
-                using (Connection test = this.CreateEditedConnection())
+                using (Connection test = this.CreateEditedConnection(Zalnonor.DotNetMap.Data.Providers.ConnectionMode.ReadOnly))
                 {
                     if (test != null)
                     {
@@ -111,14 +111,14 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
         /// <summary>The connection becomes one made from the edited values.</summary>
         public void SaveConnectionProperties()
         {
-            Connection edited = this.CreateEditedConnection();
+            Connection edited = this.CreateEditedConnection(Zalnonor.DotNetMap.Data.Providers.ConnectionMode.ReadWrite);
             if (edited != null)
             {
                 this.Connection = edited;
             }
         }
 
-        private Connection CreateEditedConnection()
+        private Connection CreateEditedConnection(Zalnonor.DotNetMap.Data.Providers.ConnectionMode mode)
         {
             if (this.connection == null)
             {
@@ -130,7 +130,7 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
             {
                 text.Append(row.Cells[0].Value).Append('=').Append(row.Cells[1].Value).Append(';');
             }
-            return this.connection.Provider.CreateConnection(text.ToString(), Zalnonor.DotNetMap.Data.Providers.ConnectionMode.ReadWrite);
+            return this.connection.Provider.CreateConnection(text.ToString(), mode);
         }
     }
 }
