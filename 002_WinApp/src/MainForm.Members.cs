@@ -779,8 +779,18 @@ internal sealed partial class MainForm
     /// <summary>A deletion goes on only when the user agrees.</summary>
     private void OnNodeDeleteRequested(object sender, NodeEventArgs e) => e.Cancel = OcMessageBox.Show(this, Resources.strDelete + " " + e.Node.Text, OcMessageBoxType.Question, OcMessageBoxButtons.YesNo) != OcDialogResult.Yes;
 
-    /// <summary>A new user data source: a feature class picked in the selection form opens as a layer.</summary>
-    private void OnUserDataSourceCreationRequest(object sender, EventArgs e) => this.OnOpenDataSourceClick(sender, e);
+    /// <summary>A new user data source, named as its feature class: the connection of the one picked in the selection form; it is listed and saved.</summary>
+    private void OnUserDataSourceCreationRequest(object sender, EventArgs e)
+    {
+        using (DataSourceSelectionForm form = new DataSourceSelectionForm(this.appControl.CnnManager, this.appControl.DataSources, this.appControl.ShortCuts, Resources.strCreateTaskSourceSelectionDescription))
+        {
+            if (form.ShowDialog(this) == DialogResult.OK && form.GetSelectedConnection() != null)
+            {
+                this.appControl.DataSources.Add(new UserDataSource { Name = form.GetFeatureClassName(), ConnectionString = form.GetSelectedConnection().ConnectionString });
+                this.SaveDataSources();
+            }
+        }
+    }
 
     #endregion
 
