@@ -28,7 +28,8 @@ namespace Zalnonor.SpatialManager.DataSources.UI.Controls
             this.TreeView.LabelEdit = true;
             this.TreeView.BeforeLabelEdit += this.OnBeforeLabelEdit;
             this.TreeView.AfterLabelEdit += this.OnAfterLabelEdit;
-            this.TreeView.NodeMouseClick += (sender, e) => this.TreeView.SelectedNode = e.Node;
+            // The press comes before the context menu opens (under Mono NodeMouseClick comes after it).
+            this.TreeView.MouseDown += (sender, e) => this.TreeView.SelectedNode = this.TreeView.GetNodeAt(e.Location) ?? this.TreeView.SelectedNode;
             this.menu.Opening += this.OnMenuOpening;
         }
 
