@@ -820,7 +820,15 @@ internal sealed partial class MainForm
         {
             if (form.ShowDialog(this) == DialogResult.OK && form.GetSelectedConnection() != null)
             {
-                this.MapView.AddConnectionTab(this.appControl, form.GetSelectedConnection(), form.GetReferenceType(), form.GetOwnerId(), form.GetSchemaName(), form.GetFeatureClassName(), true);
+                this.SetBusyState(true);
+                try
+                {
+                    this.MapView.AddConnectionTab(this.appControl, form.GetSelectedConnection(), form.GetReferenceType(), form.GetOwnerId(), form.GetSchemaName(), form.GetFeatureClassName(), true);
+                }
+                finally
+                {
+                    this.SetBusyState(false);
+                }
                 this.RefreshAll();
             }
         }
