@@ -12,23 +12,26 @@ using Zalnonor.SpatialManager.DataSources;
 using Zalnonor.SpatialManager.DataSources.UI.Controls;
 using Zalnonor.SpatialManager.Tasks;
 using Zalnonor.SpatialManager.Tasks.UI.Controls;
+using Zalnonor.SpatialManager.WinApp.Base;
+using Zalnonor.SpatialManager.WinApp.Properties;
 using EsriShapefile = NetTopologySuite.IO.Esri.Shapefile;
 using ConnectionMode = Zalnonor.DotNetMap.Data.Providers.ConnectionMode;
 using Shortcut = Zalnonor.SpatialManager.DataSources.Shortcut;
 using Task = Zalnonor.SpatialManager.Tasks.Task;
 
 /// <summary>
-/// The data sources browser, the feature class selection, the connection editor and the task
-/// manager, on a folder holding shapefiles written by the test.
+/// The data sources browser, alone and in the main window, the feature class selection, the
+/// connection editor and the task manager, on a folder holding shapefiles written by the test.
 /// </summary>
-public class BrowserTests : IDisposable
+public class BrowserTests : UserFolderTest
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "browser-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string folder;
     private readonly Shortcut shortcut;
     private readonly ShortcutCollection shortcuts = new ShortcutCollection();
 
-    public BrowserTests()
+    public BrowserTests() : base(EditionEnum.Pro)
     {
+        this.folder = Path.Combine(this.root, "data");
         Directory.CreateDirectory(this.folder);
         EsriShapefile.WriteAllFeatures(new[]
         {
@@ -37,13 +40,6 @@ public class BrowserTests : IDisposable
         }, Path.Combine(this.folder, "points.shp"));
         this.shortcut = new Shortcut("data", this.folder);
         this.shortcuts.Add(this.shortcut);
-        LicenseGuard.TestEdition = EditionEnum.Pro;
-    }
-
-    public void Dispose()
-    {
-        LicenseGuard.TestEdition = null;
-        Directory.Delete(this.folder, true);
     }
 
     /// <summary>The shortcut's node, expanded: its folder's files.</summary>
@@ -92,14 +88,7 @@ public class BrowserTests : IDisposable
             int deleted = 0;
             browser.NodeDeleteRequested += (sender, e) => e.Cancel = cancel;
             browser.NodeDeleted += (sender, e) => deleted++;
-            Action delete = () =>
-            {
-                browser.TreeView.SelectedNode = ExpandShortcut(browser);
-                browser.TreeView.ContextMenuStrip.Show(browser, System.Drawing.Point.Empty);
-                Application.DoEvents();
-                browser.TreeView.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == Zalnonor.SpatialManager.WinApp.Properties.Resources.strDelete).PerformClick();
-                browser.TreeView.ContextMenuStrip.Close();
-            };
+            Action delete = () => ClickMenuItem(browser, ExpandShortcut(browser), Resources.strDelete);
             delete();
             Assert.Equal(0, deleted);
             Assert.Single(this.shortcuts);
@@ -109,6 +98,97 @@ public class BrowserTests : IDisposable
             Assert.Equal(1, deleted);
             Assert.Empty(this.shortcuts);
             Assert.Empty(browser.TreeView.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).OfType<ShortCutNode>());
+        }
+    }
+
+    /// <summary>The item of the node's context menu is clicked.</summary>
+    private static void ClickMenuItem(DataSourcesBrowser browser, TreeNode node, string item)
+    {
+        browser.TreeView.SelectedNode = node;
+        browser.TreeView.ContextMenuStrip.Show(browser, System.Drawing.Point.Empty);
+        Application.DoEvents();
+        browser.TreeView.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+        browser.TreeView.ContextMenuStrip.Close();
+    }
+
+    /// <summary>
+    /// Runs the action; the first modal dialog it opens gets the answer (closed if still open after
+    /// ten seconds), the boxes opened after it are closed and counted.
+    /// </summary>
+    private static int Answer(Action action, Action<Form> answer)
+    {
+        int boxes = 0;
+        Form dialog = null;
+        DateTime start = DateTime.Now;
+        using (Timer timer = new Timer { Interval = 50 })
+        {
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                {
+                    if (dialog == null)
+                    {
+                        dialog = modal;
+                        modal.BeginInvoke(new Action(() => answer(modal)));
+                    }
+                    else if (modal != dialog)
+                    {
+                        boxes++;
+                        modal.Close();
+                    }
+                    else if (DateTime.Now - start > TimeSpan.FromSeconds(10))
+                    {
+                        modal.Close();
+                    }
+                }
+            };
+            timer.Start();
+            action();
+        }
+        return boxes;
+    }
+
+    [Fact]
+    public void MainWindowBrowserOpensTheShortcutShapefileAndCreatesAndEditsAUserDataSourceSavedInItsFile()
+    {
+        AppControl appControl = CreateAppControl();
+        appControl.ShortCuts.Add(this.shortcut);
+        using (MainForm form = new MainForm(new string[0], appControl))
+        {
+            form.Show();
+            Application.DoEvents();
+            DataSourcesBrowser browser = ToolJobsTests.Descendants(form).OfType<DataSourcesBrowser>().Single();
+            browser.DoDefaultAction(ExpandShortcut(browser).Nodes[0]);
+            Assert.Equal("points", Assert.Single(form.MapView.SelectedMapTab.GetFeatureLayersByPriority()).Name);
+
+            // The menu of the user data sources makes one of the shapefile picked under the shortcut.
+            Answer(() => ClickMenuItem(browser, browser.TreeView.Nodes[0], Resources.strUserDataSource), dialog =>
+            {
+                DataSourcesBrowser picker = dialog.Controls.OfType<DataSourcesBrowser>().Single();
+                picker.TreeView.SelectedNode = ExpandShortcut(picker).Nodes[0];
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            UserDataSourceCollection saved = new UserDataSourceCollection();
+            saved.LoadFromFile(appControl.UserSettings.UserFolder, Constants.DataSourcesXmlFile);
+            Assert.Equal("points", Assert.Single(saved).Name);
+            Assert.Equal(new Manager().CreateConnection(Path.Combine(this.folder, "points.shp"), ConnectionMode.ReadWrite).ConnectionString, saved[0].ConnectionString);
+
+            // Its Modify item: a missing file is refused, another shapefile is taken and saved.
+            string roads = Path.Combine(this.folder, "roads.shp");
+            EsriShapefile.WriteAllFeatures(new[] { new Feature(new Point(5, 6), new AttributesTable { { "NAME", "c" } }) }, roads);
+            int refusals = Answer(() => ClickMenuItem(browser, browser.TreeView.Nodes[0].Nodes[0], Resources.strModify), dialog =>
+            {
+                DataGridViewCell file = FindGrid(dialog).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "File").Cells[1];
+                Button ok = dialog.Controls.OfType<Button>().Single(b => b.Name == "gmr");
+                file.Value = Path.Combine(this.folder, "gone.shp");
+                ok.PerformClick();
+                file.Value = roads;
+                ok.PerformClick();
+            });
+            Assert.Equal(1, refusals);
+            Assert.Equal(roads, ((FileConnection)Assert.Single(appControl.DataSources).Connection).ConnectionFileName);
+            saved.LoadFromFile(appControl.UserSettings.UserFolder, Constants.DataSourcesXmlFile);
+            Assert.Equal(new Manager().CreateConnection(roads, ConnectionMode.ReadWrite).ConnectionString, Assert.Single(saved).ConnectionString);
         }
     }
 
@@ -213,7 +293,7 @@ public class BrowserTests : IDisposable
             list.SelectedItem = missing;
             run.PerformClick();
             Assert.Equal("missing", ended.StepName);
-            Assert.Equal(Zalnonor.SpatialManager.WinApp.Properties.Resources.strCantConnectToTheDatasource, ended.Message);
+            Assert.Equal(Resources.strCantConnectToTheDatasource, ended.Message);
 
             list.SelectedItem = copy;
             run.PerformClick();
