@@ -626,9 +626,19 @@ internal sealed partial class MainForm
         }
         ConnectionReferenceTypes referenceType = node.Owner is Zalnonor.SpatialManager.DataSources.Shortcut ? ConnectionReferenceTypes.Shortcut : node.Owner is UserDataSource ? ConnectionReferenceTypes.UserDataSource : ConnectionReferenceTypes.FilePath;
         Guid ownerId = node.Owner == null ? Guid.Empty : node.Owner.Id;
+        // A file node's feature class is the one of its connection's first schema, as in DataSourceSelectionForm.
         FeatureClassNode featureClass = node as FeatureClassNode;
-        string schema = featureClass == null ? null : featureClass.Schema.Name;
-        string table = featureClass == null ? ((TreeNode)node).Text : featureClass.FeatureClass.Name;
+        bool closed = featureClass == null && node.Connection.State == ConnectionState.Closed;
+        if (closed)
+        {
+            node.Connection.Open();
+        }
+        string schema = featureClass == null ? node.Connection.Schemas[0].Name : featureClass.Schema.Name;
+        string table = featureClass == null ? node.Connection.Schemas[0].FeatureClasses[0].Name : featureClass.FeatureClass.Name;
+        if (closed)
+        {
+            node.Connection.Close();
+        }
         this.SetBusyState(true);
         try
         {
@@ -756,15 +766,31 @@ internal sealed partial class MainForm
         }
         using (ConnectionEditDialog dialog = new ConnectionEditDialog(node.DataSource.Connection, null, null))
         {
-            e.Cancel = dialog.ShowDialog(this) != DialogResult.OK;
+            // The dialog closes with no DialogResult: an edit applied by OK leaves HasConnectionChanged false.
+            dialog.ShowDialog(this);
+            e.Cancel = dialog.HasConnectionChanged();
+            if (!e.Cancel)
+            {
+                node.DataSource.ConnectionString = dialog.GetConnection().ConnectionString;
+            }
         }
     }
 
     /// <summary>A deletion goes on only when the user agrees.</summary>
     private void OnNodeDeleteRequested(object sender, NodeEventArgs e) => e.Cancel = OcMessageBox.Show(this, Resources.strDelete + " " + e.Node.Text, OcMessageBoxType.Question, OcMessageBoxButtons.YesNo) != OcDialogResult.Yes;
 
-    /// <summary>A new user data source: a feature class picked in the selection form opens as a layer.</summary>
-    private void OnUserDataSourceCreationRequest(object sender, EventArgs e) => this.OnOpenDataSourceClick(sender, e);
+    /// <summary>A new user data source, named as its feature class: the connection of the one picked in the selection form; it is listed and saved.</summary>
+    private void OnUserDataSourceCreationRequest(object sender, EventArgs e)
+    {
+        using (DataSourceSelectionForm form = new DataSourceSelectionForm(this.appControl.CnnManager, this.appControl.DataSources, this.appControl.ShortCuts, Resources.strCreateTaskSourceSelectionDescription))
+        {
+            if (form.ShowDialog(this) == DialogResult.OK && form.GetSelectedConnection() != null)
+            {
+                this.appControl.DataSources.Add(new UserDataSource { Name = form.GetFeatureClassName(), ConnectionString = form.GetSelectedConnection().ConnectionString });
+                this.SaveDataSources();
+            }
+        }
+    }
 
     #endregion
 
@@ -794,7 +820,15 @@ internal sealed partial class MainForm
         {
             if (form.ShowDialog(this) == DialogResult.OK && form.GetSelectedConnection() != null)
             {
-                this.MapView.AddConnectionTab(this.appControl, form.GetSelectedConnection(), form.GetReferenceType(), form.GetOwnerId(), form.GetSchemaName(), form.GetFeatureClassName(), true);
+                this.SetBusyState(true);
+                try
+                {
+                    this.MapView.AddConnectionTab(this.appControl, form.GetSelectedConnection(), form.GetReferenceType(), form.GetOwnerId(), form.GetSchemaName(), form.GetFeatureClassName(), true);
+                }
+                finally
+                {
+                    this.SetBusyState(false);
+                }
                 this.RefreshAll();
             }
         }
