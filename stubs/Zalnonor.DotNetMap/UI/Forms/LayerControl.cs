@@ -128,6 +128,8 @@ namespace Zalnonor.DotNetMap.UI.Forms
             this.BeginUpdate();
             try
             {
+                // Removing the selected node would select (and report) another layer of the old nodes.
+                this.SelectedNode = null;
                 this.Nodes.Clear();
                 if (this.mapControl != null)
                 {
