@@ -486,7 +486,17 @@ namespace DevComponents.DotNetBar
 
         protected override ToolStripItem CreateView()
         {
-            return this.control != null ? new ToolStripControlHost(this.control) : (ToolStripItem)new ToolStripLabel();
+            return this.control != null ? new Host(this.control) : (ToolStripItem)new ToolStripLabel();
+        }
+
+        /// <summary>Keeps the control's size: a strip lays its items out at their preferred size.</summary>
+        private sealed class Host : ToolStripControlHost
+        {
+            public Host(Control control) : base(control)
+            {
+            }
+
+            public override Size GetPreferredSize(Size constrainingSize) => this.Control.Size;
         }
     }
 
