@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.CS;
@@ -114,6 +115,13 @@ namespace Zalnonor.DotNetMap.Map.Layers
         private int priority;
         private CoordinateTransformation renderTransformation;
 
+        /// <summary>The layers of the map the layer was last added to.</summary>
+        internal LayerCollection Owner { get; set; }
+
+        /// <summary>
+        /// The place in the drawing order (lowest first). Set on a layer of a map, the layer moves
+        /// there: the map's render layers from that place to its old one shift by one.
+        /// </summary>
         public int Priority
         {
             get { return this.priority; }
@@ -121,8 +129,17 @@ namespace Zalnonor.DotNetMap.Map.Layers
             {
                 if (this.priority != value)
                 {
+                    LayerCollection map = this.Owner != null && this.Owner.Contains(this) ? this.Owner : new LayerCollection();
+                    foreach (RenderLayer other in map.OfType<RenderLayer>())
+                    {
+                        if (value < this.priority ? other.priority >= value && other.priority < this.priority : other.priority > this.priority && other.priority <= value)
+                        {
+                            other.priority += value < this.priority ? 1 : -1;
+                        }
+                    }
                     this.priority = value;
                     this.PriorityChanged?.Invoke(this, EventArgs.Empty);
+                    map.OnChanged();
                 }
             }
         }

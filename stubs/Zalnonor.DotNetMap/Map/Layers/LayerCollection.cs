@@ -25,9 +25,18 @@ namespace Zalnonor.DotNetMap.Map.Layers
             }
         }
 
+        internal void OnChanged()
+        {
+            this.Changed?.Invoke(this, EventArgs.Empty);
+        }
+
         protected override void InsertItem(int index, Layer item)
         {
             base.InsertItem(index, item);
+            if (item is RenderLayer layer)
+            {
+                layer.Owner = this;
+            }
             this.Changed?.Invoke(this, EventArgs.Empty);
         }
 
