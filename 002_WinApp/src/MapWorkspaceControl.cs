@@ -203,16 +203,37 @@ public sealed class MapWorkspaceControl : UserControl
     internal void SetFillColor(Color value)
     {
         this.fillColor = value;
+        this.ApplyColors();
     }
 
     internal void SetFillEnabled(bool value)
     {
         this.fillEnabled = value;
+        this.ApplyColors();
     }
 
     internal void SetLineColor(Color value)
     {
         this.lineColor = value;
+        this.ApplyColors();
+    }
+
+    /// <summary>
+    /// The tab's feature colours go to its vector layers: their line, and their fill when filling is on.
+    /// </summary>
+    private void ApplyColors()
+    {
+        foreach (Layer layer in this.map.Layers)
+        {
+            VectorLayer vector = layer as VectorLayer;
+            if (vector != null)
+            {
+                vector.Style.Line.Color = this.lineColor;
+                vector.Style.Fill.Visible = this.fillEnabled;
+                vector.Style.Fill.BackColor = this.fillColor;
+            }
+        }
+        this.map.Invalidate();
     }
 
     internal void SetSelectionMethod(MapControlSelectionMethods value)
@@ -443,19 +464,13 @@ public sealed class MapWorkspaceControl : UserControl
         {
             this.mapSrid = layer.FeatureTable.SourceSrid.Value;
         }
-        // A new vector layer takes the tab's feature colours: its line, and its fill when filling is on.
-        VectorLayer vector = layer as VectorLayer;
-        if (vector != null)
-        {
-            vector.Style.Line.Color = this.lineColor;
-            vector.Style.Fill.Visible = this.fillEnabled;
-            vector.Style.Fill.BackColor = this.fillColor;
-        }
         layer.Priority = this.map.RenderLayers.Count == 0 ? 0 : this.map.RenderLayers[this.map.RenderLayers.Count - 1].Priority + 1;
         layer.NameChanged += (s, e) => this.Raise("LayerMoved", e, s);
         layer.DescriptionChanged += (s, e) => this.Raise("LayerDescriptionChanged", e, s);
         this.sources.Add(layer.Id, source);
         this.map.Layers.Add(layer);
+        // A new vector layer takes the tab's feature colours too.
+        this.ApplyColors();
         this.layoutModified = true;
         if (this.sources.Count == 1)
         {
