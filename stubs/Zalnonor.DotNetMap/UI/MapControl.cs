@@ -21,7 +21,7 @@ namespace Zalnonor.DotNetMap.UI
     /// <summary>
     /// Shows the visible render layers, bottom (lowest priority) first, in the current extent:
     /// tiles layers as their images, vector layers' features with their style, the selection on
-    /// top. The mouse zooms, pans and selects (click or rectangle) by Mode.
+    /// top. The mouse zooms, pans, selects (click or rectangle) and identifies (a click) by Mode.
     /// </summary>
     public class MapControl : Control
     {
@@ -363,6 +363,13 @@ namespace Zalnonor.DotNetMap.UI
                         found.RemoveRange(1, found.Count - 1);
                     }
                     this.ChangeSelection(found, add ? SelectModes.Add : SelectModes.New, false);
+                    break;
+                case MapControlModes.Identify:
+                    // The top feature clicked becomes the selection, whose information the program shows.
+                    if (click)
+                    {
+                        this.ChangeSelection(this.FindFeatures(this.ScreenBox(e.Location, e.Location, ClickTolerance), true).Take(1).ToList(), SelectModes.New, false);
+                    }
                     break;
             }
             this.Invalidate();
