@@ -3,8 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using DevComponents.DotNetBar;
 using Xunit;
 using Zalnonor.DotNetMap.Map.Layers;
+using Zalnonor.DotNetMap.UI;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.WinApp.Base;
@@ -45,42 +47,91 @@ public class MainFormTests : UserFolderTest
         return null;
     }
 
+    /// <summary>A left click on the map at the map point.</summary>
+    private static void Click(MapControl map, double x, double y)
+    {
+        System.Drawing.PointF at = map.ToScreen(x, y);
+        foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+        {
+            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)at.X, (int)at.Y, 0) });
+        }
+    }
+
     [Fact]
-    public void TheFileGivenAsArgumentIsALayerOfTheMapAndOfTheLayersPanelAndARibbonButtonReachesItsCommand()
+    public void TheFileGivenAsArgumentIsAMapWhoseLayersTheLayersPanelListsOrdersAndShowsAndTheRibbonButtonsReachTheirCommands()
     {
         string path = Path.Combine(this.root, "parcels.shp");
         Nts.GeometryFactory factory = new Nts.GeometryFactory();
         NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[]
         {
-            new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1000, 1100, 2000, 2100)), new AttributesTable { { "NAME", "west" } })
+            new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1000, 1100, 2000, 2100)), new AttributesTable { { "NAME", "west" } }),
+            new NetTopologySuite.Features.Feature(factory.ToGeometry(new Nts.Envelope(1300, 1400, 2000, 2100)), new AttributesTable { { "NAME", "east" } })
         }, path);
-        AppControl appControl = CreateAppControl();
-        using (MainForm form = new MainForm(new[] { path }, appControl))
+        using (MainForm form = ToolJobsTests.Open(path))
         {
-            form.Show();
-            Application.DoEvents();
-
             FeatureLayer layer = Assert.Single(Assert.Single(form.MapView.MapTabs).GetFeatureLayersByPriority());
             Assert.Equal("parcels", layer.Name);
             LayerInfoPanel layers = Field<LayerInfoPanel>(form, "layerInfoPanel");
-            Assert.Same(form.MapView.SelectedMapTab.GetMapControl(), layers.CurrentMap);
+            MapControl map = form.MapView.SelectedMapTab.GetMapControl();
+            Assert.Same(map, layers.CurrentMap);
             TreeView tree = (TreeView)layers.Controls[0];
             Assert.Equal("parcels", Assert.Single(tree.Nodes.Cast<TreeNode>()).Text);
+            // The layers panel is on screen in the Layers ribbon tab (shown last).
+            Assert.True(layers.Visible && layers.Width > 100, layers.Width.ToString());
 
-            // The zoom in button (off until a map is open) puts the map in zoom in mode.
-            ToolStripItem zoomIn = FindItem(form, "buttonItem11");
-            Assert.True(zoomIn.Enabled);
-            zoomIn.PerformClick();
-            Assert.Equal(MapControlModes.ZoomIn, form.MapView.SelectedMapTab.GetMapControl().Mode);
+            // A left click selects the feature under it; its centroid is a new layer, the active one, listed on top.
+            Click(map, 1050, 2050);
+            Assert.Equal(new[] { layer.FeatureTable[0] }, map.SelectedFeatures);
+            ToolJobsTests.Run(form, "buttonItem39");
+            FeatureLayer centroids = form.MapView.SelectedMapTab.GetFeatureLayersByPriority()[1];
+            Func<string[]> listed = () => tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+            Assert.Equal(new[] { centroids.Name, "parcels" }, listed());
+            FindItem(form, "buttonItem15").PerformClick(); // the whole map
 
-            // The new map button adds an empty map tab and selects it.
+            // The outline and text colours and the fill button restyle the open map's layers.
+            Field<ColorPickerDropDown>(form, "colorPickerDropDown1").SelectedColor = System.Drawing.Color.Blue;
+            Field<ColorPickerDropDown>(form, "colorPickerDropDown2").SelectedColor = System.Drawing.Color.Red;
+            FindItem(form, "buttonItem59").PerformClick();
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((VectorLayer)layer).Style.Line.Color.ToColor(255).ToArgb());
+            using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(map.Width, map.Height))
+            {
+                map.DrawToBitmap(shot, new System.Drawing.Rectangle(0, 0, map.Width, map.Height));
+                System.Drawing.PointF inside = map.ToScreen(1350, 2050);
+                System.Drawing.Color fill = shot.GetPixel((int)inside.X, (int)inside.Y);
+                Assert.True(fill.B > fill.R + 60, fill.ToString());
+            }
+
+            // A click in Identify mode shows the feature's fields in the properties dock.
+            FindItem(form, "buttonItem14").PerformClick();
+            Assert.Equal(MapControlModes.Identify, map.Mode);
+            Click(map, 1350, 2050);
+            ListView properties = Field<Control>(form, "objectProperties").Controls.OfType<ListView>().Single();
+            Assert.Contains("east", properties.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+
+            // Move down and up move the active layer (the one identified) in the drawing order and in the panel.
+            FindItem(form, "buttonItem57").PerformClick();
+            Assert.Equal(new[] { "parcels", centroids.Name }, listed());
+            Assert.Same(layer, map.RenderLayers[1]);
+
+            // The new map button adds an empty map tab and selects it; the other tab shows its layers again.
             FindItem(form, "buttonItem55").PerformClick();
             Assert.Equal(2, form.MapView.MapTabs.Count);
             Assert.Empty(form.MapView.SelectedMapTab.GetFeatureLayersByPriority());
+            Assert.Empty(tree.Nodes);
+            Field<Bar>(form.MapView, "dockBar").SelectedDockContainerItem = ((PanelDockContainer)form.MapView.MapTabs[0].Parent).DockContainerItem;
+            Assert.Same(map, layers.CurrentMap);
+            Assert.Equal(new[] { "parcels", centroids.Name }, listed());
+            FindItem(form, "buttonItem56").PerformClick();
+            Assert.Equal(new[] { centroids.Name, "parcels" }, listed());
 
+            // Unchecking a layer in the panel hides it.
+            tree.Nodes[0].Checked = false;
+            Assert.False(centroids.Visible);
+
+            AppControl appControl = Field<AppControl>(form, "appControl");
             form.Close();
+            Assert.True(File.Exists(appControl.AppLayoutFile.FullName));
         }
-        Assert.True(File.Exists(appControl.AppLayoutFile.FullName));
     }
 
     [Fact]

@@ -59,7 +59,7 @@ public class ToolJobsTests : UserFolderTest
         return new MainForm(files, CreateAppControl());
     }
 
-    private static MainForm Open(params string[] files)
+    internal static MainForm Open(params string[] files)
     {
         MainForm form = Create(files);
         form.Show();
@@ -100,7 +100,7 @@ public class ToolJobsTests : UserFolderTest
     /// Clicks the ribbon button; each modal dialog it opens is handed in turn to the answers (the
     /// last answers the rest; none: OK).
     /// </summary>
-    private static void Run(MainForm form, string button, params Action<Form>[] answers)
+    internal static void Run(MainForm form, string button, params Action<Form>[] answers)
     {
         Run(form, () =>
         {
