@@ -663,7 +663,7 @@ internal sealed partial class MainForm
     {
         string schema = (string)((ButtonItem)sender).Tag;
         Connection connection = this.appControl.CnnManager.CreateConnection("Provider=DOTNETMAPOSMTILES;", Zalnonor.DotNetMap.Data.Providers.ConnectionMode.ReadOnly);
-        int bottom = this.ActiveMap == null || this.ActiveMap.GetRenderLayerCount() == 0 ? 0 : this.ActiveMap.GetRenderLayer(0).Priority;
+        int bottom = this.ActiveMap == null || this.ActiveMap.GetRenderLayerCount() == 0 ? 0 : this.ActiveMap.GetRenderLayer(this.ActiveMap.GetRenderLayerCount() - 1).Priority;
         this.SetBusyState(true);
         try
         {

@@ -597,15 +597,17 @@ public sealed class MapWorkspaceControl : UserControl
     /// <summary>
     /// The render layer at the index, bottom first; null outside the range.
     /// </summary>
+    /// <summary>The render layer at the index, from the front: 0 is the top layer (drawn last).</summary>
     internal RenderLayer GetRenderLayer(int index)
     {
         ReadOnlyCollection<RenderLayer> layers = this.map.RenderLayers;
-        return index >= 0 && index < layers.Count ? layers[index] : null;
+        return index >= 0 && index < layers.Count ? layers[layers.Count - 1 - index] : null;
     }
 
     internal int IndexOfRenderLayer(RenderLayer layer)
     {
-        return this.map.RenderLayers.IndexOf(layer);
+        int index = this.map.RenderLayers.IndexOf(layer);
+        return index < 0 ? -1 : this.map.RenderLayers.Count - 1 - index;
     }
 
     /// <summary>

@@ -108,8 +108,8 @@ public class MainFormTests : UserFolderTest
             ListView properties = Field<Control>(form, "objectProperties").Controls.OfType<ListView>().Single();
             Assert.Contains("east", properties.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 
-            // Move down and up move the active layer (the one identified) in the drawing order and in the panel.
-            FindItem(form, "buttonItem57").PerformClick();
+            // Move up and down move the active layer (the one identified) in the drawing order and in the panel.
+            FindItem(form, "buttonItem56").PerformClick();
             Assert.Equal(new[] { "parcels", centroids.Name }, listed());
             Assert.Same(layer, map.RenderLayers[1]);
 
@@ -121,7 +121,7 @@ public class MainFormTests : UserFolderTest
             Field<Bar>(form.MapView, "dockBar").SelectedDockContainerItem = ((PanelDockContainer)form.MapView.MapTabs[0].Parent).DockContainerItem;
             Assert.Same(map, layers.CurrentMap);
             Assert.Equal(new[] { "parcels", centroids.Name }, listed());
-            FindItem(form, "buttonItem56").PerformClick();
+            FindItem(form, "buttonItem57").PerformClick();
             Assert.Equal(new[] { centroids.Name, "parcels" }, listed());
 
             // Unchecking a layer in the panel hides it.

@@ -456,9 +456,9 @@ public class ToolJobsTests : UserFolderTest
                 Run(form, "buttonItem70");
                 MapWorkspaceControl map = Map(form);
                 Assert.Equal(19, map.GetRenderLayerCount());
-                Assert.Equal("parcels", map.GetRenderLayer(18).Name);
+                Assert.Equal("parcels", map.GetRenderLayer(0).Name);
                 Zalnonor.DotNetMap.UI.MapControl control = map.GetMapControl();
-                TilesLayer shown = (TilesLayer)Assert.Single(Enumerable.Range(0, 18).Select(map.GetRenderLayer), l => l.IsVisibleAtScale(control.Scale));
+                TilesLayer shown = (TilesLayer)Assert.Single(Enumerable.Range(1, 18).Select(map.GetRenderLayer), l => l.IsVisibleAtScale(control.Scale));
                 // The view is centred three quarters into a tile of the level shown, away from its label and border.
                 double half = 20037508.342789244, size = 2 * half / (1 << shown.Level);
                 int x = (int)Math.Floor((half + 2000000) / size), y = (int)Math.Floor((half - 2000000) / size);
