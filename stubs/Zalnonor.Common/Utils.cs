@@ -20,8 +20,9 @@ namespace Zalnonor.Common
 
         /// <summary>
         /// Number of running processes of this program, this one included (1 for a first instance).
-        /// Where a runtime host starts the program (Mono), a process counts when an argument of
-        /// its command line is the program's file; elsewhere, by process name.
+        /// Where a runtime host starts the program (Mono), a process counts when it runs the same
+        /// host as this one (the first word of its command line) and an argument of its command line
+        /// is the program's file, so wrappers such as xvfb-run don't count; elsewhere, by process name.
         /// </summary>
         public static int GetInstanceIndex()
         {
@@ -29,6 +30,7 @@ namespace Zalnonor.Common
             if (entry != null && Directory.Exists("/proc"))
             {
                 string program = Path.GetFileName(entry.Location);
+                string host = Path.GetFileName(File.ReadAllText("/proc/self/cmdline").Split('\0')[0]);
                 int running = 0;
                 foreach (string processFolder in Directory.GetDirectories("/proc"))
                 {
@@ -39,7 +41,12 @@ namespace Zalnonor.Common
                     }
                     try
                     {
-                        foreach (string argument in File.ReadAllText(Path.Combine(processFolder, "cmdline")).Split('\0'))
+                        string[] arguments = File.ReadAllText(Path.Combine(processFolder, "cmdline")).Split('\0');
+                        if (Path.GetFileName(arguments[0]) != host)
+                        {
+                            continue;
+                        }
+                        foreach (string argument in arguments)
                         {
                             if (argument.Length != 0 && Path.GetFileName(argument) == program)
                             {
