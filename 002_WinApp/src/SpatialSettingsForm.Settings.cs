@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
+using System.Linq;
+using Zalnonor.DotNetMap.Data.ApiKey;
 
 /// <summary>
 /// The dialog's exchange with the user settings: filled from them before it is shown, and on OK
@@ -35,8 +37,8 @@ internal sealed partial class SpatialSettingsForm
     }
 
     /// <summary>
-    /// Only after OK: the values go back to the settings, with the proxy the proxy button set, and
-    /// are saved. Returns whether they were.
+    /// Only after OK: the values go back to the settings, with the proxy and the API keys that their
+    /// buttons set, and are saved. Returns whether they were.
     /// </summary>
     internal bool WriteSettings(AppUserSettings settings)
     {
@@ -63,6 +65,7 @@ internal sealed partial class SpatialSettingsForm
         settings.SetProxyPassword(Zalnonor.Common.WebRequestProxy.ProxyPassword);
         settings.SetProxyDomain(Zalnonor.Common.WebRequestProxy.ProxyDomain);
         settings.SetProxyWindowsAuthentication(Zalnonor.Common.WebRequestProxy.ProxyWindowsAuthentication);
+        settings.SetApiKeys(ApiKeyManager.Providers.Select(p => new ApiKeyProviderSerializable { Name = p.Name, UserApiKey = p.ApiKey }).ToList());
         settings.Save();
         return true;
     }

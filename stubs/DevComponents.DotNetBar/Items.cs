@@ -505,7 +505,11 @@ namespace DevComponents.DotNetBar
             ItemStrip strip = new ItemStrip(this.SubItems, this.LayoutOrientation, this.MultiLine);
             strip.MinimumSize = this.MinimumSize;
             strip.Padding = new Padding(this.BackgroundStyle.MarginLeft, 0, this.BackgroundStyle.MarginRight, 0);
-            return new ToolStripControlHost(strip) { AutoSize = true };
+            ToolStripControlHost host = new ToolStripControlHost(strip) { AutoSize = true };
+            // Mono's host leaves its control undisposed once the handle is gone (a closed dialog),
+            // and its finalizer then disposes the strip's items at exit: the strip goes with its host.
+            host.Disposed += (s, e) => strip.Dispose();
+            return host;
         }
 
         protected override void OnSubItemsChanged()

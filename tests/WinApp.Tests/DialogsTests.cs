@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Zalnonor.DotNetMap.Data.ApiKey;
 using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.DataSources;
@@ -61,17 +62,30 @@ public class DialogsTests : UserFolderTest
     {
         AppUserSettings settings = LoadSettings();
         Assert.Equal(SmoothingMode.AntiAlias, settings.GetMapSmoothingMode());
+        ApiKeyManager.RegisterProvider(nameof(DialogsTests), ApiKeyCapabilityTypeEnum.Tiles);
+        List<ToolStrip> strips = new List<ToolStrip>();
         using (MainForm main = new MainForm(new string[0], new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection())))
         {
             main.Show();
             Application.DoEvents();
             // The language, unset in a new user folder, is set by the dialog: its message is closed.
+            // A key is set in the API keys dialog the settings dialog opens.
             WhileModal(() => MainFormTests.FindItem(main, "buttonItem62").PerformClick(), form =>
             {
                 if (form is SpatialSettingsForm)
                 {
+                    strips.AddRange(ToolJobsTests.Descendants(form).OfType<ToolStrip>());
                     Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
-                    form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+                    form.BeginInvoke(new Action(() =>
+                    {
+                        Field<DevComponents.DotNetBar.ButtonItem>(form, "licenseApiKeys").RaiseClick();
+                        form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
+                    }));
+                }
+                else if (form is Zalnonor.DotNetMap.UI.Forms.ProviderApiKeysSettings)
+                {
+                    ToolJobsTests.Descendants(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == nameof(DialogsTests)).Cells[1].Value = "key";
+                    form.AcceptButton.PerformClick();
                 }
                 else
                 {
@@ -80,6 +94,9 @@ public class DialogsTests : UserFolderTest
             });
         }
         Assert.Equal(SmoothingMode.None, LoadSettings().GetMapSmoothingMode());
+        Assert.Equal("key", LoadSettings().GetApiKeys().Single(k => k.Name == nameof(DialogsTests)).UserApiKey);
+        // The closed dialog disposed its item strips, else Mono finalizes them at exit and fails.
+        Assert.All(strips, s => Assert.True(s.IsDisposed));
     }
 
     [Fact]
