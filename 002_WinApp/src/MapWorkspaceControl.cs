@@ -927,11 +927,10 @@ public sealed class MapWorkspaceControl : UserControl
     /// </summary>
     internal void CopyMapToClipboard(bool firstOption, bool secondOption)
     {
-        using (Bitmap bitmap = new Bitmap(Math.Max(1, this.map.Width), Math.Max(1, this.map.Height)))
-        {
-            this.map.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
-            Clipboard.SetImage(bitmap);
-        }
+        // Mono's clipboard keeps the image and reads it only when asked, so it is not disposed here.
+        Bitmap bitmap = new Bitmap(Math.Max(1, this.map.Width), Math.Max(1, this.map.Height));
+        this.map.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+        Clipboard.SetImage(bitmap);
     }
 
     #endregion
