@@ -14,6 +14,12 @@ namespace Zalnonor.DotNetMap.UI.Forms
         private const string AllEntry = "*";
         private bool selectAllEnabled;
 
+        /// <summary>OnFormat, which shows a field by its name, runs only with formatting enabled.</summary>
+        public FieldSelector()
+        {
+            this.FormattingEnabled = true;
+        }
+
         public bool ShowTableName { get; set; }
 
         public bool HideContentWhenDisabled { get; set; }
