@@ -252,6 +252,8 @@ public class ToolJobsTests : UserFolderTest
             SelectAll(form, "parcels");
             Run(form, "buttonItem37", dialog =>
             {
+                // The parcels' one field, NAME, is text: no distance field is offered.
+                Assert.Empty(Descendants(dialog).OfType<FieldSelector>().Single().Items);
                 Descendants(dialog).OfType<BufferOptions>().Single().Distance = 1;
                 Ok(dialog);
             }, Ok);

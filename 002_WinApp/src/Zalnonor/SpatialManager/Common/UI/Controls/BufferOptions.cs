@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Zalnonor.DotNetMap.Data.Features;
 using Zalnonor.DotNetMap.Geometries;
@@ -20,6 +21,7 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
         private readonly ComboBox endCap = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
         private readonly ComboBox join = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
         private readonly CheckBox dissolve = new CheckBox { Dock = DockStyle.Top };
+        private static readonly DataType[] NumericTypes = { DataType.Byte, DataType.Int16, DataType.Int32, DataType.Int64, DataType.Single, DataType.Double, DataType.Decimal };
         private LengthUnitsEnum sourceUnits = LengthUnitsEnum.Meters;
 
         public BufferOptions()
@@ -81,9 +83,10 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
             get { return this.useField.Checked && this.field.SelectedField != null ? this.field.SelectedField.Name : null; }
         }
 
+        /// <summary>The fields of the source; the numeric ones are offered for the distance.</summary>
         public FieldList Fields
         {
-            set { this.field.SetFields(value, null); }
+            set { this.field.SetFields(new FieldList(value.Where(f => NumericTypes.Contains(f.DataType))), null); }
         }
 
         public bool Dissolve
