@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
-using Zalnonor.DotNetMap.Data.ApiKey;
 using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.DataSources;
@@ -62,8 +61,8 @@ public class DialogsTests : UserFolderTest
     {
         AppUserSettings settings = LoadSettings();
         Assert.Equal(SmoothingMode.AntiAlias, settings.GetMapSmoothingMode());
-        ApiKeyManager.RegisterProvider(nameof(DialogsTests), ApiKeyCapabilityTypeEnum.Tiles);
         List<ToolStrip> strips = new List<ToolStrip>();
+        string keyed = null;
         using (MainForm main = new MainForm(new string[0], new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection())))
         {
             main.Show();
@@ -84,7 +83,10 @@ public class DialogsTests : UserFolderTest
                 }
                 else if (form is Zalnonor.DotNetMap.UI.Forms.ProviderApiKeysSettings)
                 {
-                    ToolJobsTests.Descendants(form).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == nameof(DialogsTests)).Cells[1].Value = "key";
+                    // The library's keyed providers are listed from the start.
+                    DataGridViewRow provider = ToolJobsTests.Descendants(form).OfType<DataGridView>().Single().Rows[0];
+                    keyed = (string)provider.Cells[0].Value;
+                    provider.Cells[1].Value = "key";
                     form.AcceptButton.PerformClick();
                 }
                 else
@@ -94,7 +96,7 @@ public class DialogsTests : UserFolderTest
             });
         }
         Assert.Equal(SmoothingMode.None, LoadSettings().GetMapSmoothingMode());
-        Assert.Equal("key", LoadSettings().GetApiKeys().Single(k => k.Name == nameof(DialogsTests)).UserApiKey);
+        Assert.Equal("key", LoadSettings().GetApiKeys().Single(k => k.Name == keyed).UserApiKey);
         // The closed dialog disposed its item strips, else Mono finalizes them at exit and fails.
         Assert.All(strips, s => Assert.True(s.IsDisposed));
     }

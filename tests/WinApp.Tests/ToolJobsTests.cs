@@ -297,8 +297,8 @@ public class ToolJobsTests : UserFolderTest
             SelectAll(form, "parcels");
             Run(form, "buttonItem37", dialog =>
             {
-                // The parcels' one field, NAME, is text: no distance field is offered.
-                Assert.Empty(Descendants(dialog).OfType<FieldSelector>().Single().Items);
+                // Of the parcels' fields, NAME is text: only NUM is offered as distance field.
+                Assert.Equal(new[] { "NUM" }, Descendants(dialog).OfType<FieldSelector>().Single().Items.Cast<Field>().Select(f => f.Name));
                 Descendants(dialog).OfType<BufferOptions>().Single().Distance = 1;
                 Ok(dialog);
             }, Ok);

@@ -31,9 +31,14 @@ namespace Zalnonor.DotNetMap.Data.ApiKey
     {
         private static readonly Dictionary<string, ApiKeyProvider> providers = new Dictionary<string, ApiKeyProvider>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The registered providers, the library's keyed web services (geolocation) among them from the start.</summary>
         public static IEnumerable<ApiKeyProvider> Providers
         {
-            get { return providers.Values; }
+            get
+            {
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Geolocation.GeolocationProviderManager).TypeHandle);
+                return providers.Values;
+            }
         }
 
         /// <summary>Registers a provider; the capabilities given are usable only once it has a key.</summary>
