@@ -297,8 +297,9 @@ public class ToolJobsTests : UserFolderTest
             SelectAll(form, "parcels");
             Run(form, "buttonItem37", dialog =>
             {
-                // Of the parcels' fields, NAME is text: only NUM is offered as distance field.
-                Assert.Equal(new[] { "NUM" }, Descendants(dialog).OfType<FieldSelector>().Single().Items.Cast<Field>().Select(f => f.Name));
+                // Of the parcels' fields, NAME is text: only NUM is offered as distance field, shown by its name.
+                FieldSelector distanceFields = Descendants(dialog).OfType<FieldSelector>().Single();
+                Assert.Equal(new[] { "NUM" }, distanceFields.Items.Cast<object>().Select(distanceFields.GetItemText));
                 Descendants(dialog).OfType<BufferOptions>().Single().Distance = 1;
                 Ok(dialog);
             }, Ok);
