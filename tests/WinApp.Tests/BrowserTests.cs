@@ -111,43 +111,6 @@ public class BrowserTests : UserFolderTest
         browser.TreeView.ContextMenuStrip.Close();
     }
 
-    /// <summary>
-    /// Runs the action; the first modal dialog it opens gets the answer (closed if still open after
-    /// ten seconds), the boxes opened after it are closed and counted.
-    /// </summary>
-    private static int Answer(Action action, Action<Form> answer)
-    {
-        int boxes = 0;
-        Form dialog = null;
-        DateTime start = DateTime.Now;
-        using (Timer timer = new Timer { Interval = 50 })
-        {
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
-                {
-                    if (dialog == null)
-                    {
-                        dialog = modal;
-                        modal.BeginInvoke(new Action(() => answer(modal)));
-                    }
-                    else if (modal != dialog)
-                    {
-                        boxes++;
-                        modal.Close();
-                    }
-                    else if (DateTime.Now - start > TimeSpan.FromSeconds(10))
-                    {
-                        modal.Close();
-                    }
-                }
-            };
-            timer.Start();
-            action();
-        }
-        return boxes;
-    }
-
     [Fact]
     public void MainWindowBrowserOpensTheShortcutShapefileAndCreatesAndEditsAUserDataSourceSavedInItsFile()
     {
@@ -162,7 +125,7 @@ public class BrowserTests : UserFolderTest
             Assert.Equal("points", Assert.Single(form.MapView.SelectedMapTab.GetFeatureLayersByPriority()).Name);
 
             // The menu of the user data sources makes one of the shapefile picked under the shortcut.
-            Answer(() => ClickMenuItem(browser, browser.TreeView.Nodes[0], Resources.strUserDataSource), dialog =>
+            ToolJobsTests.Run(form, () => ClickMenuItem(browser, browser.TreeView.Nodes[0], Resources.strUserDataSource), dialog =>
             {
                 DataSourcesBrowser picker = dialog.Controls.OfType<DataSourcesBrowser>().Single();
                 picker.TreeView.SelectedNode = ExpandShortcut(picker).Nodes[0];
@@ -176,7 +139,8 @@ public class BrowserTests : UserFolderTest
             // Its Modify item: a missing file is refused, another shapefile is taken and saved.
             string roads = Path.Combine(this.folder, "roads.shp");
             EsriShapefile.WriteAllFeatures(new[] { new Feature(new Point(5, 6), new AttributesTable { { "NAME", "c" } }) }, roads);
-            int refusals = Answer(() => ClickMenuItem(browser, browser.TreeView.Nodes[0].Nodes[0], Resources.strModify), dialog =>
+            int refusals = 0;
+            ToolJobsTests.Run(form, () => ClickMenuItem(browser, browser.TreeView.Nodes[0].Nodes[0], Resources.strModify), dialog =>
             {
                 DataGridViewCell file = FindGrid(dialog).Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "File").Cells[1];
                 Button ok = dialog.Controls.OfType<Button>().Single(b => b.Name == "gmr");
@@ -184,6 +148,10 @@ public class BrowserTests : UserFolderTest
                 ok.PerformClick();
                 file.Value = roads;
                 ok.PerformClick();
+            }, box =>
+            {
+                refusals++;
+                box.Close();
             });
             Assert.Equal(1, refusals);
             Assert.Equal(roads, ((FileConnection)Assert.Single(appControl.DataSources).Connection).ConnectionFileName);

@@ -111,7 +111,7 @@ public class ToolJobsTests : UserFolderTest
     }
 
     /// <summary>Runs the action; each modal dialog it opens is handed in turn to the answers.</summary>
-    private static void Run(MainForm form, Action action, params Action<Form>[] answers)
+    internal static void Run(MainForm form, Action action, params Action<Form>[] answers)
     {
         Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
         List<string> stuck = new List<string>();

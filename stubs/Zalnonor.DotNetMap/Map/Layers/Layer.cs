@@ -129,8 +129,8 @@ namespace Zalnonor.DotNetMap.Map.Layers
             {
                 if (this.priority != value)
                 {
-                    LayerCollection map = this.Owner != null && this.Owner.Contains(this) ? this.Owner : new LayerCollection();
-                    foreach (RenderLayer other in map.OfType<RenderLayer>())
+                    LayerCollection map = this.Owner != null && this.Owner.Contains(this) ? this.Owner : null;
+                    foreach (RenderLayer other in map == null ? Enumerable.Empty<RenderLayer>() : map.OfType<RenderLayer>())
                     {
                         if (value < this.priority ? other.priority >= value && other.priority < this.priority : other.priority > this.priority && other.priority <= value)
                         {
@@ -139,7 +139,7 @@ namespace Zalnonor.DotNetMap.Map.Layers
                     }
                     this.priority = value;
                     this.PriorityChanged?.Invoke(this, EventArgs.Empty);
-                    map.OnChanged();
+                    map?.OnChanged();
                 }
             }
         }
