@@ -941,17 +941,17 @@ internal sealed partial class MainForm
 
     private void OnDataGridClick(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
 
-    /// <summary>Shows or hides a dock tab, and its bar with it.</summary>
+    /// <summary>Brings a dock tab to the front (showing its bar), or hides it when it is in front already.</summary>
     private void ToggleDock(Bar bar, DockContainerItem item)
     {
-        bool show = !(bar.Visible && item.Visible);
+        bool show = !(bar.Visible && item.Visible && bar.SelectedDockContainerItem == item);
         item.Visible = show;
         if (show)
         {
             bar.Visible = true;
             bar.SelectedDockContainerItem = item;
         }
-        else if (bar.SelectedDockContainerItem == item)
+        else
         {
             bar.CloseDockTab(item);
         }
@@ -1233,9 +1233,11 @@ internal sealed partial class MainForm
         using (SpatialSettingsForm form = new SpatialSettingsForm())
         {
             form.ReadSettings(this.appControl.UserSettings, this.MapView.TrackedGuids, this.MapView.LayersById);
+            // The language is changed when OK writes another than the one the dialog showed at first.
+            string language = null;
+            form.Load += (s, a) => language = form.GetShownLanguageCode();
             // The dialog's OK closes it with no dialog result: WriteSettings knows whether OK was pressed.
             form.ShowDialog(this);
-            string language = this.appControl.UserSettings.Language;
             if (form.WriteSettings(this.appControl.UserSettings))
             {
                 this.ApplySettings();

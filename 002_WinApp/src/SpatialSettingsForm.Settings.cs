@@ -69,4 +69,7 @@ internal sealed partial class SpatialSettingsForm
         settings.Save();
         return true;
     }
+
+    /// <summary>The code of the language the dialog shows: once loaded, the stored one or, with none, its pick.</summary>
+    internal string GetShownLanguageCode() => (this.comboBoxLanguage.SelectedItem as Zalnonor.SpatialManager.Common.Language)?.LanguageCode;
 }

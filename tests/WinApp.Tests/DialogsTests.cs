@@ -62,12 +62,13 @@ public class DialogsTests : UserFolderTest
         AppUserSettings settings = LoadSettings();
         Assert.Equal(SmoothingMode.AntiAlias, settings.GetMapSmoothingMode());
         List<ToolStrip> strips = new List<ToolStrip>();
+        List<string> others = new List<string>();
         string keyed = null;
         using (MainForm main = new MainForm(new string[0], new AppControl(settings, new UserDataSourceCollection(), new Manager(), new ShortcutCollection(), new TaskCollection())))
         {
             main.Show();
             Application.DoEvents();
-            // The language, unset in a new user folder, is set by the dialog: its message is closed.
+            // The language, unset in a new user folder, is set by the dialog unchanged: no restart message.
             // A key is set in the API keys dialog the settings dialog opens.
             WhileModal(() => MainFormTests.FindItem(main, "buttonItem62").PerformClick(), form =>
             {
@@ -91,10 +92,12 @@ public class DialogsTests : UserFolderTest
                 }
                 else
                 {
+                    others.Add(form.GetType().Name);
                     form.Close();
                 }
             });
         }
+        Assert.Empty(others);
         Assert.Equal(SmoothingMode.None, LoadSettings().GetMapSmoothingMode());
         Assert.Equal("key", LoadSettings().GetApiKeys().Single(k => k.Name == keyed).UserApiKey);
         // The closed dialog disposed its item strips, else Mono finalizes them at exit and fails.

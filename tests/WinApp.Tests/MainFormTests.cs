@@ -128,6 +128,12 @@ public class MainFormTests : UserFolderTest
             tree.Nodes[0].Checked = false;
             Assert.False(centroids.Visible);
 
+            // The tasks button brings the Tasks tab, behind the browser's at the start, to the front; again, it hides it.
+            FindItem(form, "buttonItem22").PerformClick();
+            Assert.Same(Field<DockContainerItem>(form, "dockContainerItem2"), Field<Bar>(form, "bar1").SelectedDockContainerItem);
+            FindItem(form, "buttonItem22").PerformClick();
+            Assert.False(Field<DockContainerItem>(form, "dockContainerItem2").Visible);
+
             AppControl appControl = Field<AppControl>(form, "appControl");
             form.Close();
             Assert.True(File.Exists(appControl.AppLayoutFile.FullName));

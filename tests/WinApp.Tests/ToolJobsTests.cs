@@ -355,7 +355,8 @@ public class ToolJobsTests : UserFolderTest
             Assert.All(geometries("envelopes"), g => Assert.Equal(100, g.Area, 6));
             tool("buttonItem49", outputs["triangles"], "union");
             Assert.Equal(100, Assert.Single(geometries("union")).Area, 6);
-            tool("buttonItem48", outputs["line"], "vertices");
+            // Each vertex of the polygon once, its ring's closing one not again.
+            tool("buttonItem48", outputs["edge"], "vertices");
             Assert.Equal("MULTIPOINT ((0 0), (10 0), (10 10), (0 10))", Factory.BuildGeometry(geometries("vertices")).AsText());
             tool("buttonItem51", outputs["line"], "segments");
             Assert.Equal(new[] { 10.0, 10.0, 10.0 }, geometries("segments").Select(g => g.Length));

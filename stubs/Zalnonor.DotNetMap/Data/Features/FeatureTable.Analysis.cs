@@ -85,10 +85,10 @@ namespace Zalnonor.DotNetMap.Data.Features
             return this.PerFeature(f => new[] { DouglasPeuckerSimplifier.Simplify(f.Geometry.ToNts(), tolerance) });
         }
 
-        /// <summary>Every vertex of each feature as a point with the feature's fields.</summary>
+        /// <summary>Each vertex of each feature once (not a ring's closing one again) as a point with the feature's fields.</summary>
         public FeatureTable VertexExtraction()
         {
-            return this.PerFeature(f => f.Geometry.ToNts().Coordinates.Select(c => (Nts.Geometry)Gf.CreatePoint(c)));
+            return this.PerFeature(f => f.Geometry.ToNts().Coordinates.Distinct().Select(c => (Nts.Geometry)Gf.CreatePoint(c)));
         }
 
         /// <summary>
