@@ -714,12 +714,14 @@ public sealed class MapWorkspaceControl : UserControl
 
     /// <summary>
     /// Shows the layer's table in the grid, editable for a layer kept in memory or in a file; a
-    /// value written in the grid marks the layer modified.
+    /// value written in the grid marks the layer modified, and so do rows deleted in it.
     /// </summary>
     internal void ShowLayerTable(LayerDataGrid grid, FeatureLayer layer)
     {
         grid.CellValuePushed -= this.OnGridValuePushed;
         grid.CellValuePushed += this.OnGridValuePushed;
+        grid.UserDeletedRow -= this.OnGridRowDeleted;
+        grid.UserDeletedRow += this.OnGridRowDeleted;
         grid.SetActiveTable(layer.Id, layer.Name, layer.FeatureTable, this.GetSelectionForLayer(layer.Id), TableDesignMode.Edit);
     }
 
@@ -729,6 +731,20 @@ public sealed class MapWorkspaceControl : UserControl
         if (this.sources.TryGetValue(((LayerDataGrid)sender).TableId, out source))
         {
             source.SetModified(true);
+        }
+    }
+
+    /// <summary>
+    /// The feature of a row deleted in the grid has left its layer: the layer is modified and
+    /// redrawn, and the selection keeps only features still in a layer.
+    /// </summary>
+    private void OnGridRowDeleted(object sender, DataGridViewRowEventArgs e)
+    {
+        ConnectedLayer source;
+        if (this.sources.TryGetValue(((LayerDataGrid)sender).TableId, out source))
+        {
+            this.OnFeaturesEdited(source);
+            this.SelectFeaturesMode(new List<Feature>(this.GetSelectedFeatures()).FindAll(f => this.FindLayerForFeature(f) != null).AsReadOnly(), SelectModes.New);
         }
     }
 

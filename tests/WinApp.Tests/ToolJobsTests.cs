@@ -234,7 +234,8 @@ public class ToolJobsTests : UserFolderTest
             Run(form, "buttonItem3");
             Assert.Equal(new object[] { "q", "b", "q" }, Names(path));
 
-            // In the grid, text in a number cell is refused and leaves its value; the names typed are saved.
+            // In the grid, text in an empty number cell is refused and leaves the layer unmodified; the names typed are saved.
+            parcels.FeatureTable[0].Properties["NUM"].Value = null;
             Run(form, "buttonItem20");
             LayerDataGrid grid = form.MapView.LayerGrid;
             Action<int, int, string> type = (column, row, text) =>
@@ -245,9 +246,10 @@ public class ToolJobsTests : UserFolderTest
                 grid.EndEdit();
             };
             type(1, 0, "x");
+            Assert.False(Map(form).CopySources()[parcels.Id].IsModified());
             type(0, 0, "g");
             type(0, 1, "h");
-            Assert.Equal(0L, parcels.FeatureTable[0].Properties["NUM"].Value);
+            Assert.Null(parcels.FeatureTable[0].Properties["NUM"].Value);
             Run(form, "buttonItem3");
             Assert.Equal(new object[] { "g", "h", "q" }, Names(path));
 
@@ -273,6 +275,18 @@ public class ToolJobsTests : UserFolderTest
                 ((Button)dialog.AcceptButton).PerformClick();
             });
             Assert.Equal(new object[] { "n", "n" }, Names(Path.Combine(this.root, "sel.shp")));
+
+            // Delete in the grid asks before the selected rows' features leave the layer: No keeps them, Yes removes them, and Save writes the rest.
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[0], parcels.FeatureTable[1] }.AsReadOnly(), SelectModes.New);
+            Map(form).SetActiveLayer(parcels);
+            Run(form, "buttonItem20");
+            Action<DialogResult> delete = answer => Run(form, () => typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { new KeyEventArgs(Keys.Delete) }), dialog => dialog.DialogResult = answer);
+            delete(DialogResult.No);
+            Assert.Equal(5, grid.RowCount);
+            delete(DialogResult.Yes);
+            Assert.Equal(3, grid.RowCount);
+            Run(form, "buttonItem3");
+            Assert.Equal(new object[] { "q", "h", "q" }, Names(path));
             Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
             Assert.True(form.IsDisposed || !form.Visible);
         }

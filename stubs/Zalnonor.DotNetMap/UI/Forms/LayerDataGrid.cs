@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Forms;
 using Zalnonor.DotNetMap.Data.Features;
 
@@ -110,9 +111,9 @@ namespace Zalnonor.DotNetMap.UI.Forms
             }
         }
 
+        /// <summary>An accepted value is written to the feature, and only then is CellValuePushed raised.</summary>
         protected override void OnCellValuePushed(DataGridViewCellValueEventArgs e)
         {
-            base.OnCellValuePushed(e);
             if (this.table != null && e.RowIndex < this.table.Count)
             {
                 // A value its field refuses is dropped; the cell shows the feature's value again.
@@ -127,6 +128,7 @@ namespace Zalnonor.DotNetMap.UI.Forms
                     }
                     feature.Properties[field.Name].Value = value;
                     this.table.ChangesCount++;
+                    base.OnCellValuePushed(e);
                 }
             }
         }
@@ -147,13 +149,45 @@ namespace Zalnonor.DotNetMap.UI.Forms
             }
         }
 
+        /// <summary>The row's feature is removed from the table, then UserDeletedRow is raised.</summary>
         protected override void OnUserDeletedRow(DataGridViewRowEventArgs e)
         {
-            base.OnUserDeletedRow(e);
             if (this.table != null && e.Row.Index < this.table.Count)
             {
                 this.table.Remove(this.table[e.Row.Index]);
             }
+            base.OnUserDeletedRow(e);
+        }
+
+        /// <summary>
+        /// Delete asks once before the selected rows are deleted, then removes their features, the
+        /// highest row first (Mono's grid only removes the rows, raising neither UserDeletingRow nor
+        /// UserDeletedRow).
+        /// </summary>
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+        {
+            if (e.KeyData != Keys.Delete || !this.AllowUserToDeleteRows || this.SelectedRows.Count == 0)
+            {
+                return base.ProcessDataGridViewKey(e);
+            }
+            DataGridViewRowCancelEventArgs deleting = new DataGridViewRowCancelEventArgs(this.SelectedRows[0]);
+            this.OnUserDeletingRow(deleting);
+            if (!deleting.Cancel)
+            {
+                List<DataGridViewRow> rows = new List<DataGridViewRow>(this.SelectedRows.Cast<DataGridViewRow>());
+                rows.Sort((a, b) => b.Index.CompareTo(a.Index));
+                rows.ForEach(row => this.OnUserDeletedRow(new DataGridViewRowEventArgs(row)));
+                this.ClearSelection();
+                this.Refresh();
+            }
+            return true;
+        }
+
+        /// <summary>A press on the grid (a row header too) gives it the keyboard focus, so Delete reaches it.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            this.Focus();
+            base.OnMouseDown(e);
         }
     }
 
