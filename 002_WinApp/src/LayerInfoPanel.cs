@@ -801,11 +801,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		this.RefreshFeatureLayerFonts();
 	}
 	/// <summary>
-	/// Focus on the panel is passed straight to the tree.
+	/// Focus on the panel is passed straight to the tree, once: Mono raises Enter again while the
+	/// tree is being made the active control.
 	/// </summary>
 	private void LayerInfoPanel_Enter(object sender, EventArgs e)
 	{
-		this.ActiveControl = this.layerCtrl;
+		if (this.ActiveControl != this.layerCtrl)
+		{
+			this.ActiveControl = this.layerCtrl;
+		}
 	}
 	protected override void Dispose(bool disposing)
 	{

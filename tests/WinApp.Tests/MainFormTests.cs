@@ -47,13 +47,16 @@ public class MainFormTests : UserFolderTest
         return null;
     }
 
-    /// <summary>A left click on the map at the map point.</summary>
-    private static void Click(MapControl map, double x, double y)
+    /// <summary>
+    /// A left click on the control, as its window gets it: pressed at the first point and released
+    /// at the last (a rectangle on the map).
+    /// </summary>
+    private static void Click(Control control, params System.Drawing.PointF[] at)
     {
-        System.Drawing.PointF at = map.ToScreen(x, y);
-        foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+        foreach (int message in new[] { 0x201, 0x202 }) // WM_LBUTTONDOWN, WM_LBUTTONUP
         {
-            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { new MouseEventArgs(MouseButtons.Left, 1, (int)at.X, (int)at.Y, 0) });
+            System.Drawing.PointF point = message == 0x201 ? at[0] : at[at.Length - 1];
+            typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { Message.Create(control.Handle, message, (IntPtr)(0x202 - message), (IntPtr)(((int)point.Y << 16) | (int)point.X)) });
         }
     }
 
@@ -80,7 +83,7 @@ public class MainFormTests : UserFolderTest
             Assert.True(layers.Visible && layers.Width > 100, layers.Width.ToString());
 
             // A left click selects the feature under it; its centroid is a new layer, the active one, listed on top.
-            Click(map, 1050, 2050);
+            Click(map, map.ToScreen(1050, 2050));
             Assert.Equal(new[] { layer.FeatureTable[0] }, map.SelectedFeatures);
             ToolJobsTests.Run(form, "buttonItem39");
             FeatureLayer centroids = form.MapView.SelectedMapTab.GetFeatureLayersByPriority()[1];
@@ -104,7 +107,7 @@ public class MainFormTests : UserFolderTest
             // A click in Identify mode shows the feature's fields in the properties dock.
             FindItem(form, "buttonItem14").PerformClick();
             Assert.Equal(MapControlModes.Identify, map.Mode);
-            Click(map, 1350, 2050);
+            Click(map, map.ToScreen(1350, 2050));
             ListView properties = Field<Control>(form, "objectProperties").Controls.OfType<ListView>().Single();
             Assert.Contains("east", properties.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
 
@@ -123,6 +126,20 @@ public class MainFormTests : UserFolderTest
             Assert.Equal(new[] { "parcels", centroids.Name }, listed());
             FindItem(form, "buttonItem57").PerformClick();
             Assert.Equal(new[] { centroids.Name, "parcels" }, listed());
+
+            // With the current-layer scope a rectangle selects the features of the layer picked in the
+            // panel only; clicks on the panel, the map and the panel again leave the program running.
+            Field<ComboBoxItem>(form, "comboBoxItem2").SelectedIndex = 1;
+            FindItem(form, "buttonItem24").PerformClick();
+            FindItem(form, "buttonItem15").PerformClick();
+            System.Drawing.PointF[] all = { new System.Drawing.PointF(1, 1), new System.Drawing.PointF(map.Width - 2, map.Height - 2) };
+            Action<int> pick = i => Click(tree, new System.Drawing.PointF(tree.Nodes[i].Bounds.X + 2, tree.Nodes[i].Bounds.Y + 2));
+            pick(1);
+            Click(map, all);
+            Assert.Equal(2, map.SelectedFeatures.Count);
+            pick(0);
+            Click(map, all);
+            Assert.Equal(new[] { centroids.FeatureTable[0] }, map.SelectedFeatures);
 
             // Unchecking a layer in the panel hides it.
             tree.Nodes[0].Checked = false;
