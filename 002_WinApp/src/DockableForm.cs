@@ -102,6 +102,8 @@ sealed class DockableForm : OcForm
             Hide();
             ownerPanel.Controls.Remove(this);
             TopLevel = true;
+            // Mono leaves the window in its old parent: a new handle makes it a top-level one.
+            RecreateHandle();
             Dock = DockStyle.None;
             // Floating height fits the nodes plus 4 pixels, capped at the workspace height plus
             // the current height.

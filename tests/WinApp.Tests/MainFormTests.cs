@@ -141,6 +141,34 @@ public class MainFormTests : UserFolderTest
             Click(map, all);
             Assert.Equal(new[] { centroids.FeatureTable[0] }, map.SelectedFeatures);
 
+            // Undocked, the panel shows on screen (the picked layer highlighted); losing the focus puts
+            // it back in the ribbon.
+            FindItem(form, "buttonItem58").PerformClick();
+            Form floating = layers.FindForm();
+            Assert.True(floating.TopLevel && layers.SelectedLayer == centroids);
+            Func<bool> highlighted = () =>
+            {
+                using (System.Drawing.Bitmap pixel = new System.Drawing.Bitmap(1, 1))
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pixel))
+                {
+                    for (int i = 0; i < 20; i++)
+                    {
+                        Application.DoEvents();
+                        g.CopyFromScreen(tree.PointToScreen(tree.Nodes[0].Bounds.Location + new System.Drawing.Size(3, 3)), System.Drawing.Point.Empty, pixel.Size);
+                        if (pixel.GetPixel(0, 0).ToArgb() == System.Drawing.SystemColors.Highlight.ToArgb())
+                        {
+                            return true;
+                        }
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    return false;
+                }
+            };
+            Assert.True(highlighted());
+            typeof(Form).GetMethod("OnDeactivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(floating, new object[] { EventArgs.Empty });
+            Assert.Same(Field<ControlContainerItem>(form, "controlContainerItem1").Control, floating.Parent);
+            Assert.True(highlighted());
+
             // Unchecking a layer in the panel hides it.
             tree.Nodes[0].Checked = false;
             Assert.False(centroids.Visible);

@@ -156,6 +156,16 @@ namespace Zalnonor.DotNetMap.UI.Forms
             this.TreeStructureChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// A new handle keeps the selected layer: Mono's TreeView would select again the node chosen
+        /// before its first handle (since rebuilt away, or another layer).
+        /// </summary>
+        protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
+        {
+            e.Cancel = this.RecreatingHandle;
+            base.OnBeforeSelect(e);
+        }
+
         protected override void OnAfterCheck(TreeViewEventArgs e)
         {
             base.OnAfterCheck(e);
