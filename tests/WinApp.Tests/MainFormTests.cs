@@ -128,10 +128,12 @@ public class MainFormTests : UserFolderTest
             Assert.Equal(new[] { centroids.Name, "parcels" }, listed());
 
             // With the current-layer scope a rectangle selects the features of the layer picked in the
-            // panel only; clicks on the panel, the map and the panel again leave the program running.
+            // panel only, and leaves the view where it was; clicks on the panel, the map and the panel
+            // again leave the program running.
             Field<ComboBoxItem>(form, "comboBoxItem2").SelectedIndex = 1;
             FindItem(form, "buttonItem24").PerformClick();
             FindItem(form, "buttonItem15").PerformClick();
+            System.Drawing.PointF corner = map.ToScreen(1000, 2000);
             System.Drawing.PointF[] all = { new System.Drawing.PointF(1, 1), new System.Drawing.PointF(map.Width - 2, map.Height - 2) };
             Action<int> pick = i => Click(tree, new System.Drawing.PointF(tree.Nodes[i].Bounds.X + 2, tree.Nodes[i].Bounds.Y + 2));
             pick(1);
@@ -140,6 +142,7 @@ public class MainFormTests : UserFolderTest
             pick(0);
             Click(map, all);
             Assert.Equal(new[] { centroids.FeatureTable[0] }, map.SelectedFeatures);
+            Assert.Equal(corner, map.ToScreen(1000, 2000));
 
             // Undocked, the panel shows on screen (the picked layer highlighted); losing the focus puts
             // it back in the ribbon.

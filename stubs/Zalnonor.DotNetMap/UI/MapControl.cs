@@ -271,7 +271,7 @@ namespace Zalnonor.DotNetMap.UI
                 }
             }
             this.Invalidate();
-            this.SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(features, byCode));
+            this.SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(features, !byCode));
         }
 
         private BoundingBox ScreenBox(System.Drawing.Point a, System.Drawing.Point b, int grow)

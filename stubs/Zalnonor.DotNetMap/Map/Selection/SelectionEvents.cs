@@ -17,7 +17,7 @@ namespace Zalnonor.DotNetMap.Map.Selection
         /// <summary>The features the user or the caller picked (not the whole selection).</summary>
         public ReadOnlyCollection<Feature> ExplicitlySelectedFeatures { get; private set; }
 
-        /// <summary>True when the selection was made by code rather than on the map control.</summary>
+        /// <summary>True when the selection was made on the map control rather than by code.</summary>
         public bool ControlSelection { get; private set; }
     }
 }
