@@ -1,4 +1,5 @@
 using DevComponents.DotNetBar;
+using Zalnonor.Common;
 using Zalnonor.Common.Procedures;
 using Zalnonor.Common.UI.Controls;
 using Zalnonor.DotNetMap.Data.Features;
@@ -238,6 +239,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         this.dataGrid.FieldsCalculatorRequested += this.HandleFieldsCalculatorRequested;
         this.dataGrid.TableDisconnectRequested += this.DisconnectTable;
         this.dataGrid.GridStatusBarStateRefreshing += this.UpdateStatusBar;
+        this.LayerGrid.SelectionChanged += (s, e) => this.SelectFeatures(this.LayerGrid.SelectedFeatures, SelectModes.New);
         this.InitializeSymbols();
     }
     /// <summary>

@@ -35,6 +35,7 @@ public sealed class MapWorkspaceControl : UserControl
     private FileAdapter currentFile;
     private RenderLayer activeLayer;
     private LayerInfoPanel layerHolder;
+    private LayerDataGrid grid;
     private Guid symbolId;
     private int mapSrid;
     private bool loaded;
@@ -52,7 +53,11 @@ public sealed class MapWorkspaceControl : UserControl
         }
         this.map.Dock = DockStyle.Fill;
         this.Controls.Add(this.map);
-        this.map.SelectionChanged += (s, e) => this.Raise("ConnectionAdded", e);
+        this.map.SelectionChanged += (s, e) =>
+        {
+            this.ShowSelectionInGrid();
+            this.Raise("ConnectionAdded", e);
+        };
         this.map.ExtentChanged += (s, e) => this.Raise("ExtentChanged", e);
         this.map.ModeChanged += (s, e) => this.Raise("ModeChanged", e);
     }
@@ -723,6 +728,23 @@ public sealed class MapWorkspaceControl : UserControl
         grid.UserDeletedRow -= this.OnGridRowDeleted;
         grid.UserDeletedRow += this.OnGridRowDeleted;
         grid.SetActiveTable(layer.Id, layer.Name, layer.FeatureTable, this.GetSelectionForLayer(layer.Id), TableDesignMode.Edit);
+        this.grid = grid;
+    }
+
+    /// <summary>
+    /// The grid showing a table of this map shows the map's selection of it, unless it is already
+    /// the grid's (made there by the user).
+    /// </summary>
+    private void ShowSelectionInGrid()
+    {
+        if (this.grid != null && this.sources.ContainsKey(this.grid.TableId))
+        {
+            ReadOnlyCollection<Feature> selection = this.GetSelectionForLayer(this.grid.TableId);
+            if (!new HashSet<Feature>(selection).SetEquals(this.grid.SelectedFeatures))
+            {
+                this.grid.SetSelectedFeatures(selection);
+            }
+        }
     }
 
     private void OnGridValuePushed(object sender, DataGridViewCellValueEventArgs e)

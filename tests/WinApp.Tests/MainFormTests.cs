@@ -51,7 +51,7 @@ public class MainFormTests : UserFolderTest
     /// A left click on the control, as its window gets it: pressed at the first point and released
     /// at the last (a rectangle on the map).
     /// </summary>
-    private static void Click(Control control, params System.Drawing.PointF[] at)
+    internal static void Click(Control control, params System.Drawing.PointF[] at)
     {
         foreach (int message in new[] { 0x201, 0x202 }) // WM_LBUTTONDOWN, WM_LBUTTONUP
         {

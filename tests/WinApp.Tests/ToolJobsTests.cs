@@ -234,10 +234,17 @@ public class ToolJobsTests : UserFolderTest
             Run(form, "buttonItem3");
             Assert.Equal(new object[] { "q", "b", "q" }, Names(path));
 
-            // In the grid, text in an empty number cell is refused and leaves the layer unmodified; the names typed are saved.
+            // The grid shows the map's selection as its rows, and a row picked in the grid is the map's selection.
             parcels.FeatureTable[0].Properties["NUM"].Value = null;
             Run(form, "buttonItem20");
             LayerDataGrid grid = form.MapView.LayerGrid;
+            Map(form).SelectFeaturesMode(new List<Feature> { parcels.FeatureTable[1] }.AsReadOnly(), SelectModes.New);
+            Assert.Equal(new[] { parcels.FeatureTable[1] }, grid.SelectedFeatures);
+            MainFormTests.Click(grid, new System.Drawing.PointF(5, grid.GetRowDisplayRectangle(2, true).Y + 5));
+            Assert.Equal(new[] { parcels.FeatureTable[2] }, Map(form).GetSelectedFeatures());
+            Assert.Equal(new[] { parcels.FeatureTable[2] }, grid.SelectedFeatures);
+
+            // In the grid, text in an empty number cell and a value left as it was leave the layer unmodified; the names typed are saved.
             Action<int, int, string> type = (column, row, text) =>
             {
                 grid.CurrentCell = grid[column, row];
@@ -246,6 +253,7 @@ public class ToolJobsTests : UserFolderTest
                 grid.EndEdit();
             };
             type(1, 0, "x");
+            type(0, 2, "q");
             Assert.False(Map(form).CopySources()[parcels.Id].IsModified());
             type(0, 0, "g");
             type(0, 1, "h");
@@ -287,7 +295,14 @@ public class ToolJobsTests : UserFolderTest
             Assert.Equal(3, grid.RowCount);
             Run(form, "buttonItem3");
             Assert.Equal(new object[] { "q", "h", "q" }, Names(path));
-            Run(form, () => form.Close(), dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+
+            // Closing the map while a cell holds text its field refuses closes it with no error.
+            grid.CurrentCell = grid[1, 1];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "abc";
+            Run(form, "buttonItem6", dialog => Find<Button>(dialog, "buttonNo").PerformClick());
+            Assert.Empty(form.MapView.MapTabs);
+            form.Close();
             Assert.True(form.IsDisposed || !form.Visible);
         }
     }

@@ -22,6 +22,9 @@ namespace Zalnonor.DotNetMap.UI.Forms
     {
         private FeatureTable table;
 
+        /// <summary>Set while the grid's own code changes its rows or selection, whose SelectionChanged is not raised.</summary>
+        private bool changingByCode;
+
         public FeatureDataGrid()
         {
             this.VirtualMode = true;
@@ -71,6 +74,14 @@ namespace Zalnonor.DotNetMap.UI.Forms
         /// <summary>Rebuilds the columns from the table's fields and the rows from its features.</summary>
         public void RefreshTableDesign()
         {
+            this.ChangeByCode(this.RebuildTable);
+        }
+
+        private void RebuildTable()
+        {
+            // An edit still open is dropped first, so no current cell is left among the rows and columns removed.
+            this.CancelEdit();
+            this.CurrentCell = null;
             this.Rows.Clear();
             this.Columns.Clear();
             bool editable = this.table != null && this.DesignMode2 == TableDesignMode.Edit && this.table.Editable.Value;
@@ -95,9 +106,31 @@ namespace Zalnonor.DotNetMap.UI.Forms
         {
             if (this.table != null && this.Columns.Count > 0 && this.RowCount != this.table.Count)
             {
-                this.RowCount = this.table.Count;
+                this.ChangeByCode(() => this.RowCount = this.table.Count);
             }
             base.Refresh();
+        }
+
+        /// <summary>SelectionChanged tells only of the selections the user makes.</summary>
+        protected override void OnSelectionChanged(EventArgs e)
+        {
+            if (!this.changingByCode)
+            {
+                base.OnSelectionChanged(e);
+            }
+        }
+
+        protected void ChangeByCode(Action change)
+        {
+            this.changingByCode = true;
+            try
+            {
+                change();
+            }
+            finally
+            {
+                this.changingByCode = false;
+            }
         }
 
         protected override void OnCellValueNeeded(DataGridViewCellValueEventArgs e)
@@ -111,7 +144,7 @@ namespace Zalnonor.DotNetMap.UI.Forms
             }
         }
 
-        /// <summary>An accepted value is written to the feature, and only then is CellValuePushed raised.</summary>
+        /// <summary>An accepted value that changes the feature is written to it, and only then is CellValuePushed raised.</summary>
         protected override void OnCellValuePushed(DataGridViewCellValueEventArgs e)
         {
             if (this.table != null && e.RowIndex < this.table.Count)
@@ -120,7 +153,7 @@ namespace Zalnonor.DotNetMap.UI.Forms
                 Field field = this.table.Fields.GetFieldByName(this.Columns[e.ColumnIndex].Name);
                 Feature feature = this.table[e.RowIndex];
                 object value;
-                if (field != null && field.Validate(e.Value, out value) == null)
+                if (field != null && field.Validate(e.Value, out value) == null && !Equals(value, feature.Properties.ContainsProperty(field.Name) ? feature.Properties[field.Name].Value : null))
                 {
                     if (!feature.Properties.ContainsProperty(field.Name))
                     {
@@ -177,7 +210,7 @@ namespace Zalnonor.DotNetMap.UI.Forms
                 List<DataGridViewRow> rows = new List<DataGridViewRow>(this.SelectedRows.Cast<DataGridViewRow>());
                 rows.Sort((a, b) => b.Index.CompareTo(a.Index));
                 rows.ForEach(row => this.OnUserDeletedRow(new DataGridViewRowEventArgs(row)));
-                this.ClearSelection();
+                this.ChangeByCode(this.ClearSelection);
                 this.Refresh();
             }
             return true;
@@ -211,6 +244,11 @@ namespace Zalnonor.DotNetMap.UI.Forms
         }
 
         public void SetSelectedFeatures(IList<Feature> features)
+        {
+            this.ChangeByCode(() => this.SelectRows(features));
+        }
+
+        private void SelectRows(IList<Feature> features)
         {
             this.ClearSelection();
             if (this.Table == null || features == null)
