@@ -99,7 +99,7 @@ namespace DevComponents.DotNetBar
             }
         }
 
-        /// <summary>Writes the sizes of the sites and the visibility and selected tab of each named bar.</summary>
+        /// <summary>Writes the sizes of the sites and the visibility and selected tab of each named bar that saves its layout changes.</summary>
         public void SaveLayout(string fileName)
         {
             XmlDocument doc = new XmlDocument();
@@ -117,7 +117,7 @@ namespace DevComponents.DotNetBar
             }
             foreach (Bar bar in this.Bars())
             {
-                if (string.IsNullOrEmpty(bar.Name))
+                if (string.IsNullOrEmpty(bar.Name) || !bar.SaveLayoutChanges)
                 {
                     continue;
                 }
@@ -159,7 +159,7 @@ namespace DevComponents.DotNetBar
             {
                 foreach (Bar bar in this.Bars())
                 {
-                    if (bar.Name != e.GetAttribute("name"))
+                    if (bar.Name != e.GetAttribute("name") || !bar.SaveLayoutChanges)
                     {
                         continue;
                     }
@@ -419,7 +419,7 @@ namespace DevComponents.DotNetBar
         public int PaddingLeft { get; set; }
         public int PaddingRight { get; set; }
         public int PaddingTop { get; set; }
-        public bool SaveLayoutChanges { get; set; }
+        public bool SaveLayoutChanges { get; set; } = true;
         public bool Stretch { get; set; }
         public eDotNetBarStyle Style { get; set; }
         public bool TabNavigation { get; set; }

@@ -150,8 +150,10 @@ public class WorkspaceTests : UserFolderTest
     }
 
     [Fact]
-    public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNone()
+    public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNoneWhichTheNextStartDoesNotKeepFromShowingItsMap()
     {
+        string layout = Path.Combine(this.root, "layout.sml");
+        this.panel.ExportFile = new FileInfo(layout);
         MapWorkspaceControl first = this.OpenSquares();
         MapWorkspaceControl second = this.OpenSquares();
         Assert.Equal(2, this.panel.MapTabs.Count);
@@ -169,6 +171,13 @@ public class WorkspaceTests : UserFolderTest
         Application.DoEvents();
         Assert.Empty(this.panel.MapTabs);
         Assert.Null(this.panel.SelectedMapTab);
+
+        // The layout saved now is restored by the next start's panel when it opens a file.
+        this.panel.SaveDockLayout();
+        FeatureGridPanel next = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, ExportFile = new FileInfo(layout) };
+        this.form.Controls.Add(next);
+        Assert.True(next.OpenMapFile(this.appControl, new FileAdapter(this.WriteSquares())));
+        Assert.True(next.SelectedMapTab.GetMapControl().Visible);
     }
 
     [Fact]
