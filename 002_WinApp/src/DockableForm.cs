@@ -58,8 +58,8 @@ sealed class DockableForm : OcForm
     }
 
     /// <summary>
-    /// Reverses Undock: re-parents into the saved panel and fills it; does nothing when already
-    /// docked.
+    /// Reverses Undock: re-parents into the saved panel and fills it, and measures the overflow
+    /// there again; does nothing when already docked.
     /// </summary>
     internal void ReturnToPanel()
     {
@@ -74,6 +74,7 @@ sealed class DockableForm : OcForm
             balloonWin.EnsureSelectedNodeVisible();
             Refresh();
             dock = true;
+            OnInfoRefreshed(this, EventArgs.Empty);
         }
     }
 
@@ -111,6 +112,7 @@ sealed class DockableForm : OcForm
             dock = false;
             Location = location;
             Show(Owner);
+            Activate();
         }
     }
 

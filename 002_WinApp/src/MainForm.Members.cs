@@ -172,6 +172,9 @@ internal sealed partial class MainForm
         }
     }
 
+    /// <summary>A dock bar shown or hidden (also by its own close button), or another tab brought to its front.</summary>
+    private void OnDockBarChanged(object sender, EventArgs e) => this.RefreshViewState();
+
     private void OnBarUndock(object sender, EventArgs e)
     {
         Bar bar = sender as Bar;
@@ -347,9 +350,9 @@ internal sealed partial class MainForm
     /// <summary>The checked state of the mode and option buttons and the combos follow the map view.</summary>
     private void RefreshViewState()
     {
-        this.buttonItem21.Checked = this.bar1.Visible && this.dockContainerItem1.Visible;
-        this.buttonItem22.Checked = this.bar1.Visible && this.dockContainerItem2.Visible;
-        this.buttonItem23.Checked = this.bar2.Visible && this.dockContainerItem4.Visible;
+        this.buttonItem21.Checked = this.bar1.Visible && this.dockContainerItem1.Visible && this.bar1.SelectedDockContainerItem == this.dockContainerItem1;
+        this.buttonItem22.Checked = this.bar1.Visible && this.dockContainerItem2.Visible && this.bar1.SelectedDockContainerItem == this.dockContainerItem2;
+        this.buttonItem23.Checked = this.bar2.Visible && this.dockContainerItem4.Visible && this.bar2.SelectedDockContainerItem == this.dockContainerItem4;
         this.buttonItem25.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Drag;
         this.buttonItem26.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Click;
         this.buttonItem59.Checked = this.MapView.TabsDetached;

@@ -569,6 +569,10 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		this.appControl = appControl;
 		Text = AssemblyAttributes.AssemblyProduct(Assembly.GetExecutingAssembly());
 		dotNetBarManager1.BarUndock += OnBarUndock;
+		bar1.VisibleChanged += OnDockBarChanged;
+		bar1.DockTabChange += OnDockBarChanged;
+		bar2.VisibleChanged += OnDockBarChanged;
+		bar2.DockTabChange += OnDockBarChanged;
 		// The browser uses the connection manager owned by appControl, so providers are shared
 		// with the rest of the application.
 		dataSourcesBrowser.ProviderManager = this.appControl.CnnManager;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
 using Xunit;
@@ -58,6 +59,42 @@ public class MainFormTests : UserFolderTest
             System.Drawing.PointF point = message == 0x201 ? at[0] : at[at.Length - 1];
             typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { Message.Create(control.Handle, message, (IntPtr)(0x202 - message), (IntPtr)(((int)point.Y << 16) | (int)point.X)) });
         }
+    }
+
+    [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
+    [DllImport("libX11")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+    [DllImport("libX11")] private static extern int XSelectInput(IntPtr display, IntPtr window, IntPtr mask);
+    [DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+    [DllImport("libX11")] private static extern int XSync(IntPtr display, bool discard);
+    [DllImport("libX11")] private static extern int XPending(IntPtr display);
+    [DllImport("libX11")] private static extern int XNextEvent(IntPtr display, long[] e);
+    [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr display);
+
+    /// <summary>
+    /// Whether the action asks the window manager to activate a window (CI runs none): a second
+    /// connection to the display watches the root window for the request.
+    /// </summary>
+    private static bool AsksActivation(Action action)
+    {
+        IntPtr display = XOpenDisplay(IntPtr.Zero);
+        XSelectInput(display, XDefaultRootWindow(display), (IntPtr)(1 << 19)); // SubstructureNotifyMask
+        XSync(display, false);
+        action();
+        long[] e = new long[24];
+        bool asked = false;
+        for (int i = 0; i < 20 && !asked; i++)
+        {
+            System.Threading.Thread.Sleep(10);
+            Application.DoEvents();
+            XSync(display, false);
+            while (XPending(display) > 0)
+            {
+                XNextEvent(display, e);
+                asked |= (int)e[0] == 33 && e[5] == (long)XInternAtom(display, "_NET_ACTIVE_WINDOW", false); // a ClientMessage
+            }
+        }
+        XCloseDisplay(display);
+        return asked;
     }
 
     [Fact]
@@ -144,9 +181,10 @@ public class MainFormTests : UserFolderTest
             Assert.Equal(new[] { centroids.FeatureTable[0] }, map.SelectedFeatures);
             Assert.Equal(corner, map.ToScreen(1000, 2000));
 
-            // Undocked, the panel shows on screen (the picked layer highlighted); losing the focus puts
-            // it back in the ribbon.
-            FindItem(form, "buttonItem58").PerformClick();
+            // Undocked, the panel shows on screen (the picked layer highlighted) and asks to be the
+            // active window; losing the focus puts it back in the ribbon, where a click on a layer
+            // leaves it, though a layer added while it floated overflowed the floating panel.
+            Assert.True(AsksActivation(() => FindItem(form, "buttonItem58").PerformClick()));
             Form floating = layers.FindForm();
             Assert.True(floating.TopLevel && layers.SelectedLayer == centroids);
             Func<bool> highlighted = () =>
@@ -168,19 +206,35 @@ public class MainFormTests : UserFolderTest
                 }
             };
             Assert.True(highlighted());
+            ToolJobsTests.Run(form, "buttonItem39");
             typeof(Form).GetMethod("OnDeactivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(floating, new object[] { EventArgs.Empty });
             Assert.Same(Field<ControlContainerItem>(form, "controlContainerItem1").Control, floating.Parent);
             Assert.True(highlighted());
+            pick(0);
+            Assert.Same(Field<ControlContainerItem>(form, "controlContainerItem1").Control, floating.Parent);
 
             // Unchecking a layer in the panel hides it.
-            tree.Nodes[0].Checked = false;
+            tree.Nodes[1].Checked = false;
             Assert.False(centroids.Visible);
 
-            // The tasks button brings the Tasks tab, behind the browser's at the start, to the front; again, it hides it.
+            // A dock button is checked when a press would hide its tab (in front and shown): the tasks
+            // button brings the Tasks tab, behind the browser's at the start, to the front; a click on
+            // the browser's tab brings that back; twice more, the tasks button hides the Tasks tab; the
+            // properties bar's own close button hides it.
+            Bar bar1 = Field<Bar>(form, "bar1");
+            Func<string> docks = () => string.Concat(new[] { 21, 22, 23 }.Select(i => Field<ButtonItem>(form, "buttonItem" + i).Checked ? "x" : "-"));
+            Assert.Equal("x-x", docks());
             FindItem(form, "buttonItem22").PerformClick();
-            Assert.Same(Field<DockContainerItem>(form, "dockContainerItem2"), Field<Bar>(form, "bar1").SelectedDockContainerItem);
+            Assert.Same(Field<DockContainerItem>(form, "dockContainerItem2"), bar1.SelectedDockContainerItem);
+            Assert.Equal("-xx", docks());
+            TabStrip tabs = bar1.Controls.OfType<TabStrip>().Single();
+            Click(tabs, tabs.Tabs[0].DisplayRectangle.Location + new System.Drawing.Size(3, 3));
+            Assert.Equal("x-x", docks());
+            FindItem(form, "buttonItem22").PerformClick();
             FindItem(form, "buttonItem22").PerformClick();
             Assert.False(Field<DockContainerItem>(form, "dockContainerItem2").Visible);
+            Field<Bar>(form, "bar2").Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripButton>().Single().PerformClick();
+            Assert.Equal("x--", docks());
 
             AppControl appControl = Field<AppControl>(form, "appControl");
             form.Close();
