@@ -350,9 +350,9 @@ internal sealed partial class MainForm
     /// <summary>The checked state of the mode and option buttons and the combos follow the map view.</summary>
     private void RefreshViewState()
     {
-        this.buttonItem21.Checked = this.bar1.Visible && this.dockContainerItem1.Visible && this.bar1.SelectedDockContainerItem == this.dockContainerItem1;
-        this.buttonItem22.Checked = this.bar1.Visible && this.dockContainerItem2.Visible && this.bar1.SelectedDockContainerItem == this.dockContainerItem2;
-        this.buttonItem23.Checked = this.bar2.Visible && this.dockContainerItem4.Visible && this.bar2.SelectedDockContainerItem == this.dockContainerItem4;
+        this.buttonItem21.Checked = IsInFront(this.bar1, this.dockContainerItem1);
+        this.buttonItem22.Checked = IsInFront(this.bar1, this.dockContainerItem2);
+        this.buttonItem23.Checked = IsInFront(this.bar2, this.dockContainerItem4);
         this.buttonItem25.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Drag;
         this.buttonItem26.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Click;
         this.buttonItem59.Checked = this.MapView.TabsDetached;
@@ -944,10 +944,13 @@ internal sealed partial class MainForm
 
     private void OnDataGridClick(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
 
+    /// <summary>Whether the dock tab is shown in front of its bar's tabs (a press on its button would hide it).</summary>
+    private static bool IsInFront(Bar bar, DockContainerItem item) => bar.Visible && item.Visible && bar.SelectedDockContainerItem == item;
+
     /// <summary>Brings a dock tab to the front (showing its bar), or hides it when it is in front already.</summary>
     private void ToggleDock(Bar bar, DockContainerItem item)
     {
-        bool show = !(bar.Visible && item.Visible && bar.SelectedDockContainerItem == item);
+        bool show = !IsInFront(bar, item);
         item.Visible = show;
         if (show)
         {

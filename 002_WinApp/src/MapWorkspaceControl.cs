@@ -599,10 +599,7 @@ public sealed class MapWorkspaceControl : UserControl
         return this.map.RenderLayers.Count;
     }
 
-    /// <summary>
-    /// The render layer at the index, bottom first; null outside the range.
-    /// </summary>
-    /// <summary>The render layer at the index, from the front: 0 is the top layer (drawn last).</summary>
+    /// <summary>The render layer at the index, from the front: 0 is the top layer (drawn last); null outside the range.</summary>
     internal RenderLayer GetRenderLayer(int index)
     {
         ReadOnlyCollection<RenderLayer> layers = this.map.RenderLayers;
