@@ -334,8 +334,9 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
       feature = new Feature(fields);
       feature.Properties["Name"].Value = schemaNames[schemaName];
       feature.Properties["Color"].Value = defaultTextColor[schemaName];
-      // The row's geometry spans the full double range, so it covers any extent.
-      feature.Geometry = CreateGeometry(double.MinValue, double.MinValue, double.MaxValue, double.MaxValue);
+      // The row's geometry spans the whole web-mercator world (latitudes up to 85.0511 degrees, the
+      // tiles' limit), so it covers any extent of the tiles.
+      feature.Geometry = CreateGeometry(-180.0, -85.05112878, 180.0, 85.05112878);
       list.Add(feature);
       return list;
     }

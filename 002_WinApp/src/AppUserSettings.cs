@@ -337,7 +337,7 @@ internal sealed class AppUserSettings : Zalnonor.SpatialManager.Common.UserSetti
         // the query string.
         string queryStr = string.Format(@"productName={0}&productVersion={1}&suppIndex={2}&debugMode={3}", LicenseGuard.ProductNameConst(), Application.ProductVersion, suppIndexVal, debugVal  );
 
-        this.UpdateUrl = "http" + @"://www.zalnonor.com/api/spm_auto_update.aspx?" + queryStr;
+        this.UpdateUrl = "https" + @"://www.zalnonor.com/api/spm_auto_update.aspx?" + queryStr;
     }
 
     /// <summary>

@@ -331,8 +331,7 @@ internal sealed class ConnectedLayer : IDisposable
             num = defaultSrid;
         }
         CoordinateReferenceSystem crs = CoordinateReferenceSystemCollection.GetCrs(num);
-        // The destination CRS is always 4326 here, whatever targetSrid is passed.
-        CoordinateReferenceSystem crs2 = CoordinateReferenceSystemCollection.GetCrs(4326);
+        CoordinateReferenceSystem crs2 = CoordinateReferenceSystemCollection.GetCrs(targetSrid);
         if (crs != null)
         {
             result = CoordinateTransformationCollection.GetAvailableTransformationsFor(crs, crs2).GetDefaultTransformation(crs, crs2);

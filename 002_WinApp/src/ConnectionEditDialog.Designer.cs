@@ -35,7 +35,7 @@ internal sealed class ConnectionEditDialog : Zalnonor.Common.UI.Forms.OcForm {
 
     void okButton_Click(object obj, EventArgs args) {
         if (connectionParameters.TestParameters(false)) {
-            connectionChanged = false;
+            connectionChanged = true;
             connectionParameters.SaveConnectionProperties();
             connection = connectionParameters.Connection;
             Close();
@@ -50,7 +50,7 @@ internal sealed class ConnectionEditDialog : Zalnonor.Common.UI.Forms.OcForm {
         connectionParameters.Connection = connection;
         connectionParameters.SchemaName = schemaName;
         connectionParameters.FeatureClassName = featureClassName;
-        connectionChanged = true;
+        connectionChanged = false;
     }
 
     protected override void Dispose(bool disposing) {

@@ -109,8 +109,10 @@ internal sealed partial class ExceptionDialog : Zalnonor.Common.UI.Forms.OcForm
             reportFile = LicenseGuard.GetExceptionReportFile();
         }
 
-        Zalnonor.SpatialManager.Common.UI.Forms.ExceptionReportForm form = new Zalnonor.SpatialManager.Common.UI.Forms.ExceptionReportForm(m_exception, reportFile);
-        form.ShowDialog(this);
+        using (Zalnonor.SpatialManager.Common.UI.Forms.ExceptionReportForm form = new Zalnonor.SpatialManager.Common.UI.Forms.ExceptionReportForm(m_exception, reportFile))
+        {
+            form.ShowDialog(this);
+        }
     }
 
 

@@ -65,9 +65,12 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
         }
         if (result == null)
         {
-            // A fresh instance is built from the stored inputs, so the bytes are taken from its
-            // initial state.
-            this.m_defaultPBKDF = new ManagedDeriveBytes(this.m_password, this.m_saltData, this.m_IteradationsCount);
+            // The managed instance is built from the stored inputs only when the framework one
+            // failed, and later calls go on with it, so they continue its stream.
+            if (!(this.m_defaultPBKDF is ManagedDeriveBytes))
+            {
+                this.m_defaultPBKDF = new ManagedDeriveBytes(this.m_password, this.m_saltData, this.m_IteradationsCount);
+            }
             result = this.m_defaultPBKDF.GetBytes(cb);
         }
         return result;

@@ -72,14 +72,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                         // The progress handler is attached only for the length of the analysis, so
                         // this panel reports progress only for this run.
                         features.AnalysisFeatureProcessed += OnFeatureProcessed;
-                        var voronoiTable = features.VoronoiDiagram();
-                        // Detaching here keeps later analyses on the same table from raising this
-                        // panel's progress.
-                        features.AnalysisFeatureProcessed -= OnFeatureProcessed;
+                        FeatureTable voronoiTable;
+                        try
+                        {
+                            voronoiTable = features.VoronoiDiagram();
+                        }
+                        finally
+                        {
+                            // Detaching here, even when the analysis fails, keeps later analyses on
+                            // the same table from raising this panel's progress.
+                            features.AnalysisFeatureProcessed -= OnFeatureProcessed;
 
-                        // Called once the analysis returns, so the progress display is closed
-                        // after the layer has been built.
-                        OnProgressChanged(this, null);
+                            // Called once the analysis returns or fails, so the progress display
+                            // is closed.
+                            OnProgressChanged(this, null);
+                        }
 
                         // Create a selectable table.
                         var selectTable = SelectableFeatureTable.GetAsSelectableFeatureTable(voronoiTable);
@@ -155,11 +162,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                         // The handler is attached only around Centroids, the same as in the
                         // Voronoi path.
                         features.AnalysisFeatureProcessed += OnFeatureProcessed;
-                        var centroids = features.Centroids();
-                        features.AnalysisFeatureProcessed -= OnFeatureProcessed;
+                        FeatureTable centroids;
+                        try
+                        {
+                            centroids = features.Centroids();
+                        }
+                        finally
+                        {
+                            features.AnalysisFeatureProcessed -= OnFeatureProcessed;
 
-                        // Establecer la visibilidad de la barra de proceso.
-                        OnProgressChanged(this, null);
+                            // Establecer la visibilidad de la barra de proceso.
+                            OnProgressChanged(this, null);
+                        }
 
                         SelectableFeatureTable selectTable = SelectableFeatureTable.GetAsSelectableFeatureTable(centroids);
 

@@ -128,13 +128,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 // are workspace sources, so it must be removed right after or later analyses on
                 // the same table would report here as well.
                 bufferTable.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                FeatureTable targetTable = bufferTable.Buffer(bufferForm.GetDistance(), bufferForm.GetFieldForDistance(), bufferForm.GetDissolve(), bufferForm.GetEndCapStyle(), bufferForm.GetJoinStyle(), bufferForm.GetDistanceFactor());
-                // Removal with a new delegate works because delegates compare equal by target and
-                // method.
-                bufferTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                // Progress listeners are told that the analysis has returned. No event arguments
-                // are passed.
-                this.OnProgressChanged(this, null);
+                FeatureTable targetTable;
+                try
+                {
+                    targetTable = bufferTable.Buffer(bufferForm.GetDistance(), bufferForm.GetFieldForDistance(), bufferForm.GetDissolve(), bufferForm.GetEndCapStyle(), bufferForm.GetJoinStyle(), bufferForm.GetDistanceFactor());
+                }
+                finally
+                {
+                    // Removal with a new delegate works because delegates compare equal by target
+                    // and method.
+                    bufferTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
+                    // Progress listeners are told that the analysis has returned or failed. No
+                    // event arguments are passed.
+                    this.OnProgressChanged(this, null);
+                }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable != null)
                 {
@@ -220,93 +227,99 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 sourceTable.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
                 FeatureTable targetTable = null;
-                switch (operation)
+                try
                 {
-                    case GisToolOperationEnum.SimplifyFeatures:
-                        GisToolsSimplifyOptions simplifyOptions = toolsForm.GetCustomOptions() as GisToolsSimplifyOptions;
-                        targetTable = sourceTable.Simplify(simplifyOptions.Tolerance);
-                        break;
-                    case GisToolOperationEnum.VertexExtraction:
-                        targetTable = sourceTable.VertexExtraction();
-                        break;
-                    case GisToolOperationEnum.PointsToLine:
-                    case GisToolOperationEnum.PointsToEdgePolygon:
-                        Options = toolsForm.GetCustomOptions() as GisToolsPointsToLineOptions;
-                        targetTable = new FeatureTable();
-                        // Without a group field, the whole source is added as a single group named
-                        // Untitled, so the loop below handles both cases the same way.
-                        SortedDictionary<string, FeatureTable> groupedTables = new SortedDictionary<string, FeatureTable>();
-                        if (Options.GroupByField != null)
-                        {
-                            groupedTables = sourceTable.SeparateByFieldValue(Options.GroupByField.Name, Options.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty);
-                        }
-                        else
-                        {
-                            groupedTables.Add(Resources.strUntitled, sourceTable);
-                        }
-                        if (groupedTables != null)
-                        {
-                            foreach (KeyValuePair<string, FeatureTable> kvp in groupedTables)
+                    switch (operation)
+                    {
+                        case GisToolOperationEnum.SimplifyFeatures:
+                            GisToolsSimplifyOptions simplifyOptions = toolsForm.GetCustomOptions() as GisToolsSimplifyOptions;
+                            targetTable = sourceTable.Simplify(simplifyOptions.Tolerance);
+                            break;
+                        case GisToolOperationEnum.VertexExtraction:
+                            targetTable = sourceTable.VertexExtraction();
+                            break;
+                        case GisToolOperationEnum.PointsToLine:
+                        case GisToolOperationEnum.PointsToEdgePolygon:
+                            Options = toolsForm.GetCustomOptions() as GisToolsPointsToLineOptions;
+                            targetTable = new FeatureTable();
+                            // Without a group field, the whole source is added as a single group named
+                            // Untitled, so the loop below handles both cases the same way.
+                            SortedDictionary<string, FeatureTable> groupedTables = new SortedDictionary<string, FeatureTable>();
+                            if (Options.GroupByField != null)
                             {
-                                FeatureTable tempTable = kvp.Value;
-                                FeatureTable lineTable;
-                                // In OrderBy mode the points are sorted ascending by the order
-                                // field, when one is set, before the lines are built. The ordered
-                                // flag is passed as true even without a field.
-                                if (Options.OrderMode == GisToolsPointsToLineOptions.PointsToLineOrderMode.OrderBy)
+                                groupedTables = sourceTable.SeparateByFieldValue(Options.GroupByField.Name, Options.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty);
+                            }
+                            else
+                            {
+                                groupedTables.Add(Resources.strUntitled, sourceTable);
+                            }
+                            if (groupedTables != null)
+                            {
+                                foreach (KeyValuePair<string, FeatureTable> kvp in groupedTables)
                                 {
-                                    if (Options.OrderByField != null)
+                                    FeatureTable tempTable = kvp.Value;
+                                    FeatureTable lineTable;
+                                    // In OrderBy mode the points are sorted ascending by the order
+                                    // field, when one is set, before the lines are built. The ordered
+                                    // flag is passed as true even without a field.
+                                    if (Options.OrderMode == GisToolsPointsToLineOptions.PointsToLineOrderMode.OrderBy)
                                     {
-                                        tempTable.Sort(Options.OrderByField.Id, Zalnonor.DotNetMap.Data.Features.SortOrder.Ascending);
+                                        if (Options.OrderByField != null)
+                                        {
+                                            tempTable.Sort(Options.OrderByField.Id, Zalnonor.DotNetMap.Data.Features.SortOrder.Ascending);
+                                        }
+                                        lineTable = tempTable.PointsToPolyline(null, true, Options.ClosePolylines);
                                     }
-                                    lineTable = tempTable.PointsToPolyline(null, true, Options.ClosePolylines);
-                                }
-                                else
-                                {
-                                    lineTable = tempTable.PointsToPolyline(null, false, Options.ClosePolylines);
-                                }
-                                if (lineTable != null)
-                                {
-                                    foreach (Feature item in lineTable)
+                                    else
                                     {
-                                        // Features are cloned because they belong to lineTable.
-                                        // Merge mode combines the field sets of all groups into
-                                        // one target table.
-                                        targetTable.Add(item.Clone(), FieldProccessingMode.Merge);
+                                        lineTable = tempTable.PointsToPolyline(null, false, Options.ClosePolylines);
+                                    }
+                                    if (lineTable != null)
+                                    {
+                                        foreach (Feature item in lineTable)
+                                        {
+                                            // Features are cloned because they belong to lineTable.
+                                            // Merge mode combines the field sets of all groups into
+                                            // one target table.
+                                            targetTable.Add(item.Clone(), FieldProccessingMode.Merge);
+                                        }
                                     }
                                 }
                             }
-                        }
-                        else
-                        {
-                            targetTable = null;
-                        }
-                        break;
-                    case GisToolOperationEnum.AggregateLines:
-                        GisToolsAggregateLineOptions aggregateToolsOptions = toolsForm.GetCustomOptions() as GisToolsAggregateLineOptions;
-                        targetTable = sourceTable.AggregateLine(aggregateToolsOptions.AddSegments);
-                        break;
-                    case GisToolOperationEnum.ConvexHull:
-                        targetTable = sourceTable.ConvexHull();
-                        break;
-                    case GisToolOperationEnum.Union:
-                        targetTable = sourceTable.Union();
-                        break;
-                    case GisToolOperationEnum.Triangulation:
-                        targetTable = sourceTable.Triangulate(false);
-                        break;
-                    case GisToolOperationEnum.Segmentation:
-                        targetTable = sourceTable.Segmentation();
-                        break;
-                    case GisToolOperationEnum.Polygonize:
-                        targetTable = sourceTable.Polygonize();
-                        break;
-                    case GisToolOperationEnum.Envelope:
-                        targetTable = sourceTable.Envelope();
-                        break;
+                            else
+                            {
+                                targetTable = null;
+                            }
+                            break;
+                        case GisToolOperationEnum.AggregateLines:
+                            GisToolsAggregateLineOptions aggregateToolsOptions = toolsForm.GetCustomOptions() as GisToolsAggregateLineOptions;
+                            targetTable = sourceTable.AggregateLine(aggregateToolsOptions.AddSegments);
+                            break;
+                        case GisToolOperationEnum.ConvexHull:
+                            targetTable = sourceTable.ConvexHull();
+                            break;
+                        case GisToolOperationEnum.Union:
+                            targetTable = sourceTable.Union();
+                            break;
+                        case GisToolOperationEnum.Triangulation:
+                            targetTable = sourceTable.Triangulate(false);
+                            break;
+                        case GisToolOperationEnum.Segmentation:
+                            targetTable = sourceTable.Segmentation();
+                            break;
+                        case GisToolOperationEnum.Polygonize:
+                            targetTable = sourceTable.Polygonize();
+                            break;
+                        case GisToolOperationEnum.Envelope:
+                            targetTable = sourceTable.Envelope();
+                            break;
+                    }
                 }
-                sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                this.OnProgressChanged(this, null);
+                finally
+                {
+                    sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
+                    this.OnProgressChanged(this, null);
+                }
                 // An operation without a case above leaves targetTable null, and then no layer is
                 // added and no message is shown.
                 if (targetTable != null)
@@ -407,9 +420,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 FeatureTable secondLayer = this.ResolveInputTable(overlayForm.GetSecondLayerKind(), overlayForm.GetSecondLayerName());
                 this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 firstLayer.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                FeatureTable targetTable = firstLayer.Overlay(secondLayer, overlayForm.GetOverlayMode());
-                firstLayer.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                this.OnProgressChanged(this, null);
+                FeatureTable targetTable;
+                try
+                {
+                    targetTable = firstLayer.Overlay(secondLayer, overlayForm.GetOverlayMode());
+                }
+                finally
+                {
+                    firstLayer.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
+                    this.OnProgressChanged(this, null);
+                }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable.Count > 0)
                 {
@@ -522,9 +542,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 }
                 this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 sourceTable.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                FeatureTable targetTable = sourceTable.Dissolve(dissolveForm.GetDissolveField(), string.Empty, dissolveForm.GetSummaryFields(), dissolveForm.GetMultipartMode());
-                sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                this.OnProgressChanged(this, null);
+                FeatureTable targetTable;
+                try
+                {
+                    targetTable = sourceTable.Dissolve(dissolveForm.GetDissolveField(), string.Empty, dissolveForm.GetSummaryFields(), dissolveForm.GetMultipartMode());
+                }
+                finally
+                {
+                    sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
+                    this.OnProgressChanged(this, null);
+                }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable.Count > 0)
                 {

@@ -745,6 +745,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
 
         MapWorkspaceControl _activeView = this.CreateMapView(_getText);
+        this.tabCounter++;
 
         // A new empty map tab is set to SRID 3857 before it is shown; the method returns false on
         // every path.

@@ -49,7 +49,7 @@ sealed class GeocodeForm : Form
         {
             _cmbGeoService.Items.Add(provider);
             // The last provider whose name matches becomes preselected; when none matches, nothing
-            // is selected and OK does nothing.
+            // is selected and OK and Options do nothing.
             if (provider.ProviderName == Zalnonor.DotNetMap.Properties.GeocodingProviders.strYahooJapan) _cmbGeoService.SelectedIndex = _cmbGeoService.Items.Count - 1;
         }
 
@@ -148,6 +148,8 @@ sealed class GeocodeForm : Form
     private void _cmdOptions_Click(object sender, EventArgs e)
     {
         GeolocationProviderManager gpm = GetSelectedProvider();
+        // With no provider chosen there are no options to offer, as OK then does nothing.
+        if (gpm == null) return;
         using (ProviderOptions _frmReverseGeocodingOptions = new ProviderOptions())
         {
             _frmReverseGeocodingOptions.AvailableTypes = gpm.ReverseOptions;

@@ -174,9 +174,6 @@ internal sealed class LayerFieldEditorForm : OcForm
         {
             _popEditValue.Enabled = _buttonPopuate.Enabled =
                 !_fieldSelectPopulate.SelectedField.ReadOnly && layer.FeatureTable.Editable.Value;
-            // This overrides the line above, so the button stays enabled whenever a field is
-            // chosen, even a read-only one.
-            _buttonPopuate.Enabled = true;
         }
         else
         {
@@ -346,9 +343,9 @@ internal sealed class LayerFieldEditorForm : OcForm
         else
         {
             Close();
+            // Raised only when the value was written.
+            OnApplied(this, new FeatureTableEventArgs(_featureTableToEdit));
         }
-        // Raised after both success and failure, so listeners must check the result themselves.
-        OnApplied(this, new FeatureTableEventArgs(_featureTableToEdit));
     }
 
     private void fieldSelectPoPulateEdit(object sender, EventArgs e)

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 /// <summary>
@@ -696,9 +697,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			if (featureLayer != null && featureLayer.Active && featureLayer.Id == this.SelectedLayer.Id)
 			{
 				global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer2 = null;
-				// No break: the last match in render order wins. Every render layer is treated as
-				// a FeatureLayer in this loop.
-				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer3 in this.CurrentMap.RenderLayers)
+				// No break: the last match in render order wins. Only the feature layers among the
+				// render layers are looked at.
+				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer3 in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
 				{
 					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer3).ShowInLegendLabel && featureLayer3.Id != featureLayer.Id && featureLayer3.Active)
 					{
@@ -743,11 +744,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		this.OnUpdateMyInfo();
 	}
 	/// <summary>
-	/// The cached connection layer is dropped because it belonged to the previous map. The next
-	/// Info read resolves it again.
+	/// The cached connection layer is dropped, and no longer listened to, because it belonged to
+	/// the previous map. The next Info read resolves it again.
 	/// </summary>
 	private void MapCtl_CurrentLayerChanged(object sender, EventArgs e)
 	{
+		if (this.currentConnLayer != null)
+		{
+			this.currentConnLayer.RemoveChangedHandler(new EventHandler(this.currentConnLayer_IsDirtyChanged));
+		}
 		this.currentConnLayer = null;
 		this.UpdateMapLayers(this.layerCtrl.SelectedLayer);
 		this.dc.LoadFeatureLayer(this.layerCtrl.SelectedLayer as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer);

@@ -205,9 +205,10 @@ internal sealed class LayerSelectionForm : OcForm
     private void ButtonCancel_Click(object sender, EventArgs e)
     {
         // While items are being processed, Cancel only requests a stop and does not close the
-        // form.
+        // form: the button has already set the form's Cancel result, which is taken back.
         if (this.processing)
         {
+            this.DialogResult = DialogResult.None;
             this.RequestCancel();
             return;
         }

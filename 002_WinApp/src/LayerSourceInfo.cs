@@ -571,6 +571,9 @@ internal sealed class LayerSourceInfo : ICloneable
 				continue;
 
 			string[] p = pair.Split('=');
+			// A piece with no '=' is no parameter.
+			if (p.Length < 2)
+				return false;
 			string kStr = p[0];
 			// Only the text between the first and second '=' becomes the value, so "K=a=b" gives
 			// "a".
@@ -661,12 +664,15 @@ internal sealed class LayerSourceInfo : ICloneable
 			// Both the schema and the feature class inside that schema must exist.
 			if (connection.Schemas.SchemaExists(schemaName) && connection.Schemas[schemaName].FeatureClasses.FeatureClassExists(dsTableName))
 				returnValue = true;
-
-			connection.Close();
 		}
 		catch
 		{
 			returnValue = false;
+		}
+		finally
+		{
+			if (connection != null)
+				connection.Close();
 		}
 
 		return returnValue;

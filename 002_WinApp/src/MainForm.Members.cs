@@ -769,9 +769,9 @@ internal sealed partial class MainForm
         }
         using (ConnectionEditDialog dialog = new ConnectionEditDialog(node.DataSource.Connection, null, null))
         {
-            // The dialog closes with no DialogResult: an edit applied by OK leaves HasConnectionChanged false.
+            // The dialog closes with no DialogResult: an edit applied by OK sets HasConnectionChanged.
             dialog.ShowDialog(this);
-            e.Cancel = dialog.HasConnectionChanged();
+            e.Cancel = !dialog.HasConnectionChanged();
             if (!e.Cancel)
             {
                 node.DataSource.ConnectionString = dialog.GetConnection().ConnectionString;

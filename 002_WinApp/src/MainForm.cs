@@ -712,6 +712,8 @@ internal sealed partial class MainForm : Office2007RibbonForm
 			NotifyFilter = (NotifyFilters.LastWrite | NotifyFilters.FileName)
 		};
 		fileSystemWatcher.Created += OnTempFileCreated;
+		// Disposed with the form's components, so it stops watching once the form is gone.
+		components.Add(fileSystemWatcher);
 		// The filter matches names such as "temp.xml" or "temp.dat", but not "temp" with no
 		// extension or "mytemp.xml".
 		fileSystemWatcher.Filter = "temp.*";

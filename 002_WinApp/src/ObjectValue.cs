@@ -83,7 +83,8 @@ internal sealed class ObjectValue : DataValue {
 	}
 
 	public override DataValue Clone() {
-		ObjectValue copy = new ObjectValue(value);
+		// A boxed struct is copied, since CopyFrom writes into the box in place.
+		ObjectValue copy = new ObjectValue(System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value));
 		copy.SetFlags(GetFlags());
 		return copy;
 	}

@@ -133,7 +133,7 @@ internal sealed class SplashForm : OcForm
     {
         // DoEvents lets the label repaint and handles the close click or Escape between steps, so
         // cancelRequested can change part-way through loading.
-        this.labelStatus.Text = Resources.strStarting + StringTable.ctw(-2106693140);
+        this.labelStatus.Text = message + StringTable.ctw(-2106693140);
         System.Windows.Forms.Application.DoEvents();
     }
 

@@ -109,12 +109,19 @@ internal static class TypeMatcher
                 return false;
             }
 
+            // An argument that is a generic parameter, as in a definition such as MultiType<T>,
+            // matches any type; other arguments must match.
             for (var index = 0; index < arguments1.Length; index++)
             {
                 var tmpCost = 0;
                 if (TryMatchType(arguments1[index], arguments2[index], out tmpCost))
                 {
                     cost += tmpCost;
+                }
+                else if (!arguments1[index].IsGenericParameter && !arguments2[index].IsGenericParameter)
+                {
+                    cost = 0;
+                    return false;
                 }
             }
         }

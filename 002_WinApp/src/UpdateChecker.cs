@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using Zalnonor.Common.UI.Dialogs;
+using Zalnonor.SpatialManager.WinApp.Properties;
 
 internal static partial class UpdateChecker
 {
@@ -58,6 +60,7 @@ internal static partial class UpdateChecker
             UpdateChecker.progressForm.Show(owner);
         }
         UpdateChecker.worker.DoWork += UpdateChecker.OnDoWork;
+        UpdateChecker.worker.RunWorkerCompleted += UpdateChecker.OnRunWorkerCompleted;
         UpdateChecker.worker.RunWorkerAsync(owner);
     }
 
@@ -130,6 +133,23 @@ internal static partial class UpdateChecker
         MainForm form = e.Argument as MainForm;
         AppUserSettings userSettings = UpdateChecker.settings;
         UpdateChecker.CheckForUpdate(form, userSettings);
+    }
+
+    /// <summary>
+    /// Runs on the window's thread. A check that failed (no answer from the update server) closes
+    /// the progress window, and an interactive one that was not cancelled tells the user to check
+    /// the connection and the proxy.
+    /// </summary>
+    private static void OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+    {
+        if (e.Error != null)
+        {
+            UpdateChecker.CachedInvokers.Instance.bcx();
+            if (UpdateChecker.interactive && !UpdateChecker.cancelled)
+            {
+                OcMessageBox.Show(null, Resources.strCheckInternetAndProxy, OcMessageBoxType.Warning, OcMessageBoxButtons.OK);
+            }
+        }
     }
 
     [Serializable]

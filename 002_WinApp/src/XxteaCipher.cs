@@ -70,21 +70,21 @@ internal static class XxteaCipher {
 
     /// <summary>
     /// Packs bytes little-endian, e.g. bytes 01 02 03 04 become 0x04030201; a count not divisible
-    /// by 4 still reads a full trailing word.
+    /// by 4 ends in a trailing word padded with zero bytes.
     /// </summary>
     static uint[] ToWords(byte[] array, int index, int count, uint[] data, int dataIndex) {
         if (index + count > array.Length) {
             throw new ArgumentException();
         }
 
-        int len = count / 4;
+        int len = (count + 3) / 4;
         if (dataIndex + len > data.Length) {
             throw new ArgumentException();
         }
 
         int end = index + count;
         for (int i = index; i < end; i += 4) {
-            data[dataIndex + (i - index) / 4] = (uint)(array[i + 0] | array[i + 1] << 8 | array[i + 2] << 16 | array[i + 3] << 24);
+            data[dataIndex + (i - index) / 4] = (uint)(array[i + 0] | (i + 1 < end ? array[i + 1] : 0) << 8 | (i + 2 < end ? array[i + 2] : 0) << 16 | (i + 3 < end ? array[i + 3] : 0) << 24);
         }
         return data;
     }

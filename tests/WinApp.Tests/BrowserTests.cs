@@ -222,6 +222,14 @@ public class BrowserTests : UserFolderTest
             ok.PerformClick();
             Assert.Equal(1, refusals);
             Assert.False(dialog.Visible);
+            Assert.True(dialog.HasConnectionChanged());
+        }
+        // Cancel leaves the connection as it was.
+        using (ConnectionEditDialog dialog = new ConnectionEditDialog(connection, "points", "points"))
+        {
+            dialog.Show();
+            Application.DoEvents();
+            dialog.Controls.OfType<Button>().Single(b => b.Name == "gmq").PerformClick();
             Assert.False(dialog.HasConnectionChanged());
         }
     }

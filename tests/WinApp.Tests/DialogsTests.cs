@@ -173,14 +173,20 @@ public class DialogsTests : UserFolderTest
 
     /// <summary>
     /// Runs an interactive update check of the settings against the local web server (set as the
-    /// proxy) answering the given version; returns the texts of the message boxes it shows.
+    /// proxy, its certificate trusted) answering the given version (none: the server is stopped);
+    /// returns the texts of the message boxes it shows, after which no progress window is left.
     /// </summary>
     private static List<string> CheckForUpdate(AppUserSettings settings, Version latest)
     {
         System.Net.Sockets.TcpListener server = LocalWebServer.Start(0);
-        LocalWebServer.LatestVersion = latest.ToString();
+        LocalWebServer.LatestVersion = latest?.ToString();
         Zalnonor.Common.WebRequestProxy.ProxyHost = "127.0.0.1";
         Zalnonor.Common.WebRequestProxy.ProxyPort = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+        System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == LocalWebServer.Certificate.GetCertHashString();
+        if (latest == null)
+        {
+            server.Stop();
+        }
         List<string> shown = new List<string>();
         try
         {
@@ -203,11 +209,13 @@ public class DialogsTests : UserFolderTest
                     modal.BeginInvoke(new Action(modal.Close));
                 });
                 Application.DoEvents();
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), open => open is ProgressForm && open.Visible);
             }
         }
         finally
         {
             server.Stop();
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = null;
             LocalWebServer.LatestVersion = null;
             Zalnonor.Common.WebRequestProxy.ProxyHost = null;
             Zalnonor.Common.WebRequestProxy.ProxyPort = 0;
@@ -216,7 +224,7 @@ public class DialogsTests : UserFolderTest
     }
 
     [Fact]
-    public void UpdateCheckOffersANewerVersionAndNotAnEqualOne()
+    public void UpdateCheckOffersANewerVersionAndNotAnEqualOneAndTellsOfNoAnswer()
     {
         AppUserSettings settings = LoadSettings();
         Version current = typeof(MainForm).Assembly.GetName().Version;
@@ -227,6 +235,11 @@ public class DialogsTests : UserFolderTest
 
         string none = Assert.Single(CheckForUpdate(settings, new Version(current.Major, current.Minor, current.Build)));
         Assert.Contains(Zalnonor.SpatialManager.WinApp.Properties.Resources.strThereAreNoUpdates, none);
+        Assert.StartsWith("https://", settings.UpdateUrl);
+
+        // With no answer, the user is told to check the connection and its proxy.
+        string failed = Assert.Single(CheckForUpdate(settings, null));
+        Assert.Contains(Zalnonor.SpatialManager.WinApp.Properties.Resources.strCheckInternetAndProxy, failed);
     }
 
     [Fact]

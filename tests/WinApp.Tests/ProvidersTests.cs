@@ -33,6 +33,10 @@ public class ProvidersTests
         Assert.Equal(0.0, levels[17].MinDisplayScale);
         Assert.Equal(3857, levels[17].FeatureClassSrid.Value);
         Assert.Equal(OsmConnection.OpenCycleMapSchemaName, ((ImageryFeatureClass)levels[5]).TermsTable[0].Properties["Name"].Value);
+        // The credits cover the web-mercator world: a valid square of it.
+        NetTopologySuite.Geometries.Geometry covered = ((ImageryFeatureClass)levels[5]).TermsTable[0].Geometry.ToNts();
+        Assert.True(covered.IsValid);
+        Assert.Equal(20037508.34, covered.EnvelopeInternal.MaxY, 2);
 
         Field height = levels[4].Fields.Single(f => f.Name == "TileHeight");
         Assert.Equal(TileSystem.GroundResolution(0, 6) * 256.0, (double)height.DefaultValue);

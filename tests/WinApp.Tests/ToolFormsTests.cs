@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using Zalnonor.DotNetMap.Data.Features;
+using Zalnonor.DotNetMap.Data.Providers;
 using Zalnonor.DotNetMap.Data.Filters.SpatialOperators;
 using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
@@ -14,6 +15,7 @@ using Zalnonor.SpatialManager.Common.UI.Controls;
 using Zalnonor.SpatialManager.Common.Utils;
 using Zalnonor.SpatialManager.Common.UI.Forms;
 using Zalnonor.SpatialManager.Common.UI.Forms.Geocoding.Reverse;
+using Zalnonor.SpatialManager.WinApp.Base;
 using Zalnonor.SpatialManager.WinApp.Base.UI.Forms;
 using Point = Zalnonor.DotNetMap.Geometries.Point;
 
@@ -46,6 +48,41 @@ public class ToolFormsTests : UserFolderTest
             table.Add(feature);
         }
         return new VectorLayer(name, table) { Srid = 25830 };
+    }
+
+    [Fact]
+    public void CancelWhileTheCheckedLayersAreHandedOnStopsAfterTheLayerInHandAndKeepsTheQuestionOpen()
+    {
+        AppControl appControl = CreateAppControl();
+        Connection connection = new Manager().CreateConnection(System.IO.Path.Combine(this.root, "a.shp"), ConnectionMode.ReadWrite);
+        List<string> handed = new List<string>();
+        DialogResult afterYes = DialogResult.OK;
+        DialogResult result = DialogResult.None;
+        using (LayerSelectionForm form = new LayerSelectionForm(true))
+        {
+            Guid map = Guid.NewGuid();
+            form.AddGroup(map, "map");
+            foreach (string name in new[] { "a", "b" })
+            {
+                form.AddItem(map, new ConnectedLayer(appControl, name, Zalnonor.SpatialManager.Common.ConnectionReferenceTypes.FilePath, Guid.Empty, connection, "a", "a", Guid.Empty));
+            }
+            Button cancel = Find<Button>(form, "buttonCancel");
+            // The user presses Cancel while the first layer is handed on.
+            form.AddItemCheckedHandler((s, e) =>
+            {
+                handed.Add(e.GetLayer().GetLayerName());
+                cancel.PerformClick();
+            });
+            DialogsTests.WhileModal(() => result = form.ShowDialog(), shown =>
+            {
+                Find<Button>(shown, "buttonYes").PerformClick();
+                afterYes = shown.DialogResult;
+                cancel.PerformClick();
+            });
+        }
+        Assert.Equal(new[] { "a" }, handed);
+        Assert.Equal(DialogResult.None, afterYes);
+        Assert.Equal(DialogResult.Cancel, result);
     }
 
     [Fact]

@@ -181,6 +181,30 @@ public class WorkspaceTests : UserFolderTest
     }
 
     [Fact]
+    public void CloseOthersShowsTheClickedTabFirstAndLeavesItSelected()
+    {
+        ContextMenuStrip menu = (ContextMenuStrip)typeof(FeatureGridPanel).GetField("gridContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
+        ToolStripItem closeOthers = (ToolStripItem)typeof(FeatureGridPanel).GetField("closeOthersMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
+        DevComponents.DotNetBar.Bar bar = (DevComponents.DotNetBar.Bar)typeof(FeatureGridPanel).GetField("dockBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
+        List<MapWorkspaceControl> shown = new List<MapWorkspaceControl>();
+        bar.DockTabChange += (s, e) => shown.Add(this.panel.SelectedMapTab);
+        foreach (int clicked in new[] { 0, 2 })
+        {
+            MapWorkspaceControl[] tabs = { this.OpenSquares(), this.OpenSquares(), this.OpenSquares() };
+            // The middle tab is in front when the menu of another is opened.
+            this.panel.SelectedMapTab = tabs[1];
+            shown.Clear();
+            menu.Tag = tabs[clicked];
+            closeOthers.PerformClick();
+            Application.DoEvents();
+            Assert.Same(tabs[clicked], Assert.Single(this.panel.MapTabs));
+            Assert.Same(tabs[clicked], this.panel.SelectedMapTab);
+            Assert.Same(tabs[clicked], shown[0]);
+            this.panel.CloseActiveTab();
+        }
+    }
+
+    [Fact]
     public void BufferingTheSelectedFeaturesAddsALayerOfTheBuffers()
     {
         MapWorkspaceControl tab = this.OpenSquares();

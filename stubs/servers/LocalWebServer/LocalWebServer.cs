@@ -1,6 +1,6 @@
 // Stand-in for the web services the program asks over the internet (map tiles, the update check,
 // reverse geocoding): a small HTTP server on 127.0.0.1, set as the program's web proxy, that answers
-// them from this machine.
+// them from this machine, https requests over TLS with a certificate of its own.
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
@@ -10,7 +10,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -46,41 +49,95 @@ public static class LocalWebServer
         return listener;
     }
 
+    static X509Certificate2 certificate;
+
+    /// <summary>
+    /// The certificate of the https answers, self-signed, made at first use (Mono.Security); a client
+    /// takes the answers only when it trusts this certificate.
+    /// </summary>
+    public static X509Certificate2 Certificate
+    {
+        get
+        {
+            lock (TilePath)
+            {
+                if (certificate == null)
+                {
+                    RSA key = new RSACryptoServiceProvider(2048);
+                    Mono.Security.X509.X509CertificateBuilder builder = new Mono.Security.X509.X509CertificateBuilder(3);
+                    builder.SerialNumber = Guid.NewGuid().ToByteArray();
+                    builder.IssuerName = builder.SubjectName = "CN=LocalWebServer";
+                    builder.NotBefore = DateTime.UtcNow.AddDays(-1);
+                    builder.NotAfter = DateTime.UtcNow.AddYears(1);
+                    builder.SubjectPublicKey = key;
+                    builder.Hash = "SHA256";
+                    // Mono reads the key from a password-protected PKCS#12 file only.
+                    const string password = "LocalWebServer";
+                    Mono.Security.X509.PKCS12 file = new Mono.Security.X509.PKCS12 { Password = password };
+                    file.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(key)));
+                    file.AddPkcs8ShroudedKeyBag(key);
+                    certificate = new X509Certificate2(file.GetBytes(), password);
+                }
+                return certificate;
+            }
+        }
+    }
+
     static void Serve(TcpClient client)
     {
         using (client)
         using (NetworkStream stream = client.GetStream())
         {
-            StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-            string[] requestLine = (reader.ReadLine() ?? string.Empty).Split(' ');
-            string host = null;
-            string line;
-            while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+            Serve(stream, "http://");
+        }
+    }
+
+    /// <summary>
+    /// Answers one request. An https request through the proxy (CONNECT) is answered inside the
+    /// tunnel, over TLS.
+    /// </summary>
+    static void Serve(Stream stream, string scheme)
+    {
+        StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+        string[] requestLine = (reader.ReadLine() ?? string.Empty).Split(' ');
+        string host = null;
+        string line;
+        while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+        {
+            if (line.StartsWith("Host:", StringComparison.OrdinalIgnoreCase))
             {
-                if (line.StartsWith("Host:", StringComparison.OrdinalIgnoreCase))
-                {
-                    host = line.Substring(5).Trim();
-                }
+                host = line.Substring(5).Trim();
             }
-            if (requestLine.Length < 2)
+        }
+        if (requestLine.Length < 2)
+        {
+            return;
+        }
+        if (requestLine[0] == "CONNECT")
+        {
+            byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+            stream.Write(established, 0, established.Length);
+            using (SslStream tls = new SslStream(stream))
             {
-                return;
+                tls.AuthenticateAsServer(Certificate);
+                Serve(tls, "https://");
             }
-            // A proxy request carries the absolute URL; a direct one, the path and the Host header.
-            Uri url = requestLine[1].StartsWith("http", StringComparison.OrdinalIgnoreCase)
-                ? new Uri(requestLine[1])
-                : new Uri("http://" + (host ?? "localhost") + requestLine[1]);
-            string contentType;
-            byte[] body = Answer(url, out contentType);
-            string head = body == null
-                ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
-                : "HTTP/1.1 200 OK\r\nContent-Type: " + contentType + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
-            byte[] headBytes = Encoding.ASCII.GetBytes(head);
-            stream.Write(headBytes, 0, headBytes.Length);
-            if (body != null)
-            {
-                stream.Write(body, 0, body.Length);
-            }
+            return;
+        }
+        // A proxy request carries the absolute URL; a direct one, the path and the Host header.
+        Uri url = requestLine[1].StartsWith("http", StringComparison.OrdinalIgnoreCase)
+            ? new Uri(requestLine[1])
+            : new Uri(scheme + (host ?? "localhost") + requestLine[1]);
+        string contentType;
+        byte[] body = Answer(url, out contentType);
+        string head = body == null
+            ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
+            : "HTTP/1.1 200 OK\r\nContent-Type: " + contentType + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+        byte[] headBytes = Encoding.ASCII.GetBytes(head);
+        stream.Write(headBytes, 0, headBytes.Length);
+        if (body != null)
+        {
+            stream.Write(body, 0, body.Length);
         }
     }
 

@@ -208,6 +208,8 @@ namespace Zalnonor.SpatialManager.WinApp.Base
                     // Stored in a field because the step handlers receive only TaskStepEventArgs
                     // and read the task name from here.
                     this.currentTaskName = foundTasks[i - 1].Name;
+                    // A task with no processing step reports no message of an earlier one.
+                    this.processedMessage = string.Empty;
 
                     // Indica que se ha comenzado a ejecutar una tarea.
                     this.OnTaskBegingExecuting(
