@@ -49,7 +49,7 @@ public static class LocalWebServer
         return listener;
     }
 
-    static X509Certificate2 certificate;
+    static readonly Lazy<X509Certificate2> certificate = new Lazy<X509Certificate2>(MakeCertificate);
 
     /// <summary>
     /// The certificate of the https answers, self-signed, made at first use (Mono.Security); a client
@@ -57,30 +57,25 @@ public static class LocalWebServer
     /// </summary>
     public static X509Certificate2 Certificate
     {
-        get
-        {
-            lock (TilePath)
-            {
-                if (certificate == null)
-                {
-                    RSA key = new RSACryptoServiceProvider(2048);
-                    Mono.Security.X509.X509CertificateBuilder builder = new Mono.Security.X509.X509CertificateBuilder(3);
-                    builder.SerialNumber = Guid.NewGuid().ToByteArray();
-                    builder.IssuerName = builder.SubjectName = "CN=LocalWebServer";
-                    builder.NotBefore = DateTime.UtcNow.AddDays(-1);
-                    builder.NotAfter = DateTime.UtcNow.AddYears(1);
-                    builder.SubjectPublicKey = key;
-                    builder.Hash = "SHA256";
-                    // Mono reads the key from a password-protected PKCS#12 file only.
-                    const string password = "LocalWebServer";
-                    Mono.Security.X509.PKCS12 file = new Mono.Security.X509.PKCS12 { Password = password };
-                    file.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(key)));
-                    file.AddPkcs8ShroudedKeyBag(key);
-                    certificate = new X509Certificate2(file.GetBytes(), password);
-                }
-                return certificate;
-            }
-        }
+        get { return certificate.Value; }
+    }
+
+    static X509Certificate2 MakeCertificate()
+    {
+        RSA key = new RSACryptoServiceProvider(2048);
+        Mono.Security.X509.X509CertificateBuilder builder = new Mono.Security.X509.X509CertificateBuilder(3);
+        builder.SerialNumber = Guid.NewGuid().ToByteArray();
+        builder.IssuerName = builder.SubjectName = "CN=LocalWebServer";
+        builder.NotBefore = DateTime.UtcNow.AddDays(-1);
+        builder.NotAfter = DateTime.UtcNow.AddYears(1);
+        builder.SubjectPublicKey = key;
+        builder.Hash = "SHA256";
+        // Mono reads the key from a password-protected PKCS#12 file only.
+        const string password = "LocalWebServer";
+        Mono.Security.X509.PKCS12 file = new Mono.Security.X509.PKCS12 { Password = password };
+        file.AddCertificate(new Mono.Security.X509.X509Certificate(builder.Sign(key)));
+        file.AddPkcs8ShroudedKeyBag(key);
+        return new X509Certificate2(file.GetBytes(), password);
     }
 
     static void Serve(TcpClient client)
