@@ -37,20 +37,20 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
     /// Maps a schema to the Name written into its single credits row. Several schemas share one
     /// collection name.
     /// </summary>
-    Dictionary<string, string> schemaNames = new Dictionary<string, string>()
+    Dictionary<string, string> collectionNames = new Dictionary<string, string>()
                                             {
                                                 {MapQuestSchemaName,MapQuestCollectionName},
-                                                {MapQuestAerialSchemaName,MapQuestCollectionNameAerial},
+                                                {MapQuestAerialSchemaName,MapQuestAerialCollectionName},
                                                 {OpenCycleMapSchemaName,OpenCycleMapCollectionName},
                                                 {TransportSchemaName,OpenCycleMapCollectionName},
                                                 {LandScapeSchemaName,OpenCycleMapCollectionName},
                                                 {OutdoorsSchemaName,OpenCycleMapCollectionName},
-                                                {TonerSchemaName,TonerCollctionName},
-                                                {TonerLiteSchemaName,TonerCollctionName},
-                                                {TonerBackgroundSchemaName,TonerCollctionName},
-                                                {TerrainSchemaName,TerrainCollctionName},
-                                                {TerrainBackgroundSchemaName,TerrainCollctionName},
-                                                {WatercolorSchemaName,TerrainCollctionName},
+                                                {TonerSchemaName,TonerCollectionName},
+                                                {TonerLiteSchemaName,TonerCollectionName},
+                                                {TonerBackgroundSchemaName,TonerCollectionName},
+                                                {TerrainSchemaName,TerrainCollectionName},
+                                                {TerrainBackgroundSchemaName,TerrainCollectionName},
+                                                {WatercolorSchemaName,TerrainCollectionName},
                                             };
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
     /// because static initialization finishes before any instance is constructed.
     /// </summary>
     private static string MapQuestCollectionName = "Map Quest";
-    private static string MapQuestCollectionNameAerial = "Map Quest Aerial";
+    private static string MapQuestAerialCollectionName = "Map Quest Aerial";
     private static string OpenCycleMapCollectionName = "OpenCycleMap";
     
     /// <summary>
@@ -126,14 +126,14 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
     /// such as {TileLevel}. This pattern and the other mqcdn and opencyclemap ones contain a
     /// {CacheSelector} segment. The stamen.com patterns do not.
     /// </summary>
-    private const string MapQuestCollectionNameFormat = "http://otile{0}.mqcdn.com/tiles/1.0.0/osm/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string MapQuestAerialCollectionNameFormat = "http://otile{0}.mqcdn.com/tiles/1.0.0/sat/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string OpenCycleMapCollectionNameFormat = "http://{0}.tile.opencyclemap.org/cycle/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string TransportCollectionNameFormat = "http://{0}.tile2.opencyclemap.org/transport/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string LandScapeCollectionNameFormat = "http://{0}.tile3.opencyclemap.org/landscape/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string MapQuestUrlFormat = "http://otile{0}.mqcdn.com/tiles/1.0.0/osm/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string MapQuestAerialUrlFormat = "http://otile{0}.mqcdn.com/tiles/1.0.0/sat/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string OpenCycleMapUrlFormat = "http://{0}.tile.opencyclemap.org/cycle/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string TransportUrlFormat = "http://{0}.tile2.opencyclemap.org/transport/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string LandScapeUrlFormat = "http://{0}.tile3.opencyclemap.org/landscape/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
     
-    private static string TonerCollctionName = "Toner";
-    private static string TerrainCollctionName = "Terrain";
+    private static string TonerCollectionName = "Toner";
+    private static string TerrainCollectionName = "Terrain";
     
     /// <summary>
     /// Used directly as each imagery class's ImageryUriPattern, so each value must be a pattern,
@@ -141,27 +141,27 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
     /// </summary>
     Dictionary<string, string> imageUrls   = new Dictionary<string, string>()
                                       {
-                                         {MapQuestSchemaName, MapQuestCollectionNameFormat},
-                                         {MapQuestAerialSchemaName, MapQuestAerialCollectionNameFormat},
-                                         {OpenCycleMapSchemaName, OpenCycleMapCollectionNameFormat},
-                                         {TransportSchemaName, TransportCollectionNameFormat},
-                                         {LandScapeSchemaName,LandScapeCollectionNameFormat},
-                                               {OutdoorsSchemaName,OutdoorsCollectionNameFormat},
-                                         {TonerSchemaName,TonerCollectionNameFormat},
-                                         {TonerLiteSchemaName,TonerLiteCollectionNameFormat},
-                                         {TonerBackgroundSchemaName,TonerBackgroundCollectionNameFormat},
-                                         {TerrainSchemaName,TerrainCollectionNameFormat},
-                                         {TerrainBackgroundSchemaName,TerrainBackgroundCollectionNameFormat},
-                                         {WatercolorSchemaName,WatercolorCollectionNameFormat},
+                                         {MapQuestSchemaName, MapQuestUrlFormat},
+                                         {MapQuestAerialSchemaName, MapQuestAerialUrlFormat},
+                                         {OpenCycleMapSchemaName, OpenCycleMapUrlFormat},
+                                         {TransportSchemaName, TransportUrlFormat},
+                                         {LandScapeSchemaName,LandScapeUrlFormat},
+                                               {OutdoorsSchemaName,OutdoorsUrlFormat},
+                                         {TonerSchemaName,TonerUrlFormat},
+                                         {TonerLiteSchemaName,TonerLiteUrlFormat},
+                                         {TonerBackgroundSchemaName,TonerBackgroundUrlFormat},
+                                         {TerrainSchemaName,TerrainUrlFormat},
+                                         {TerrainBackgroundSchemaName,TerrainBackgroundUrlFormat},
+                                         {WatercolorSchemaName,WatercolorUrlFormat},
                                        };
     
-    private const string OutdoorsCollectionNameFormat = "http://{0}.tile3.opencyclemap.org/outdoors/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string TonerCollectionNameFormat = "http://{0}.tile.stamen.com/toner/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string TonerLiteCollectionNameFormat = "http://{0}.tile.stamen.com/toner-lite/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string TonerBackgroundCollectionNameFormat = "<toner-background-url-format>";
-    private const string TerrainCollectionNameFormat = "http://{0}.tile.stamen.com/terrain/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string TerrainBackgroundCollectionNameFormat = "http://{0}.tile.stamen.com/terrain-background/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
-    private const string WatercolorCollectionNameFormat = "http://{0}.tile.stamen.com/watercolor/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string OutdoorsUrlFormat = "http://{0}.tile3.opencyclemap.org/outdoors/{{CacheSelector}}/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string TonerUrlFormat = "http://{0}.tile.stamen.com/toner/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string TonerLiteUrlFormat = "http://{0}.tile.stamen.com/toner-lite/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string TonerBackgroundUrlFormat = "<toner-background-url-format>";
+    private const string TerrainUrlFormat = "http://{0}.tile.stamen.com/terrain/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string TerrainBackgroundUrlFormat = "http://{0}.tile.stamen.com/terrain-background/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
+    private const string WatercolorUrlFormat = "http://{0}.tile.stamen.com/watercolor/{{TileLevel}}/{{TileX}}/{{TileY}}.png";
     
     private static readonly string[] MapQuestSubDomains = new string[] { "<map-quest-subdomain-1>", "<map-quest-subdomain-2>", "<map-quest-subdomain-3>", "<map-quest-subdomain-4>" };
     private static readonly string[] TileSubDomains = new string[] { "<tile-subdomain-1>", "<tile-subdomain-2>", "<tile-subdomain-3>" };
@@ -332,7 +332,7 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
       Feature feature = null;
 
       feature = new Feature(fields);
-      feature.Properties["Name"].Value = schemaNames[schemaName];
+      feature.Properties["Name"].Value = collectionNames[schemaName];
       feature.Properties["Color"].Value = defaultTextColor[schemaName];
       // The row's geometry spans the whole web-mercator world (latitudes up to 85.0511 degrees, the
       // tiles' limit), so it covers any extent of the tiles.
