@@ -258,59 +258,56 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
       } 
       
      
-      FeatureTable credit = null;
       System.Drawing.Image logo = null;
-      string imageUrl = string.Empty;
       int minTileLevel = 1;
       int maxTileLevel = 19;
       
 
       List<FeatureClass> list = new List<FeatureClass>();
 
-      imageUrl = imageUrls[schemaName];
-      credit = this.GetCreditTable(schemaName);
+      string imageUrl = imageUrls[schemaName];
+      FeatureTable credit = this.GetCreditTable(schemaName);
       
 
-      ImageryFeatureClass command;
-      // Runs TileLevel from minTileLevel up to maxTileLevel - 1, i.e. 1 to 18, producing 18
+      // Runs tileLevel from minTileLevel up to maxTileLevel - 1, i.e. 1 to 18, producing 18
       // classes.
-      for (int TileLevel = minTileLevel; TileLevel < maxTileLevel; TileLevel++)
+      for (int tileLevel = minTileLevel; tileLevel < maxTileLevel; tileLevel++)
       {
-        // Names are offset by one and padded to two digits. For example, TileLevel 5 gives
+        // Names are offset by one and padded to two digits. For example, tileLevel 5 gives
         // "Level06". GetFeatureClassFields parses this number back out of the name.
-        command = new ImageryFeatureClass("Level" + (TileLevel + 1).ToString().PadLeft(2, '0'), string.Empty);
-        command.ImageryUriPattern = imageUrl;
-        command.ImageryHeightField = "TileHeight";
-        command.ImageryWidthField = "TileHeight";
-        command.ImageryCacheSelectorField = urlVariants[schemaName] + "TileCacheSelector";
-        command.TermsLogo = logo;
-        command.TermsTable = credit;
+        ImageryFeatureClass featureClass = new ImageryFeatureClass("Level" + (tileLevel + 1).ToString().PadLeft(2, '0'), string.Empty);
+        featureClass.ImageryUriPattern = imageUrl;
+        featureClass.ImageryHeightField = "TileHeight";
+        featureClass.ImageryWidthField = "TileHeight";
+        featureClass.ImageryCacheSelectorField = urlVariants[schemaName] + "TileCacheSelector";
+        featureClass.TermsLogo = logo;
+        featureClass.TermsTable = credit;
         
         // The most detailed class has no lower scale bound, so it keeps drawing at any zoom-in.
-        if (TileLevel == (maxTileLevel - 1))
+        if (tileLevel == (maxTileLevel - 1))
         {
-          command.MinDisplayScale = 0.0;
+          featureClass.MinDisplayScale = 0.0;
         }
         else
         {
           // The lower bound is the 96-dpi scale at latitude 0 of the next level. It therefore
           // equals the next class's MaxDisplayScale, and the scale ranges of neighbouring classes
           // meet without gaps.
-          command.MinDisplayScale = TileSystem.MapScale(0.0, TileLevel + 1, 96);
+          featureClass.MinDisplayScale = TileSystem.MapScale(0.0, tileLevel + 1, 96);
         }
         
-        if (TileLevel == minTileLevel)
+        if (tileLevel == minTileLevel)
         {
           // The coarsest class has no upper scale bound, so it still draws when zoomed out past
           // level 1.
-          command.MaxDisplayScale = double.MaxValue;
+          featureClass.MaxDisplayScale = double.MaxValue;
         }
         else
         {
-          command.MaxDisplayScale = TileSystem.MapScale(0.0, TileLevel, 96);
+          featureClass.MaxDisplayScale = TileSystem.MapScale(0.0, tileLevel, 96);
         }
           
-        list.Add(command);
+        list.Add(featureClass);
       }
 
       return list.AsReadOnly();
@@ -329,9 +326,7 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
     private List<Feature> GetCredits(string schemaName, FieldList fields)
     {
       List<Feature> list = new List<Feature>();
-      Feature feature = null;
-
-      feature = new Feature(fields);
+      Feature feature = new Feature(fields);
       feature.Properties["Name"].Value = collectionNames[schemaName];
       feature.Properties["Color"].Value = defaultTextColor[schemaName];
       // The row's geometry spans the whole web-mercator world (latitudes up to 85.0511 degrees, the
@@ -363,9 +358,7 @@ namespace Zalnonor.DotNetMap.Data.Providers.OsmTiles
       points[5] = xform.ApplyTransformationGeometry(new Point(xmin, ymin), sourceCS, targetCS) as Point;
 
       LinearRing extRing = new LinearRing(points);
-      Polygon polygon = new Polygon(extRing);
-
-      return polygon;
+      return new Polygon(extRing);
     }
     
     /// <summary>
