@@ -12,7 +12,7 @@ internal static class TaskConsole
     internal static int Main(string[] args)
     {
         ConsoleTaskRunner runner = new ConsoleTaskRunner();
-        runner.TaskBegingExecuting += (sender, e) => Console.WriteLine(e.TaskName + " " + e.TaskNumber + "/" + e.TotalTasks);
+        runner.TaskBeginExecuting += (sender, e) => Console.WriteLine(e.TaskName + " " + e.TaskNumber + "/" + e.TotalTasks);
         runner.TaskEndExecuting += (sender, e) => Console.WriteLine(e.TaskName + ": " + e.Message);
         runner.TaskWarningThrown += (sender, e) => Console.WriteLine(e.TaskName + ": " + e.Message);
         runner.TaskExecutionFailed += (sender, e) => Console.Error.WriteLine(e.TaskName + ": " + (e.Exception != null ? e.Exception.Message : e.Message));

@@ -70,7 +70,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base
         /// <summary>
         /// Representa el evento que se lanza cuando se inicia la ejecución de una tarea.
         /// </summary>
-        public event EventHandler<ConsoleTaskRunnerEventArgs> TaskBegingExecuting;
+        public event EventHandler<ConsoleTaskRunnerEventArgs> TaskBeginExecuting;
 
         /// <summary>
         /// Representa el evento que se lanza cuando se termina con éxito la ejecución de una tarea.
@@ -212,7 +212,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base
                     this.processedMessage = string.Empty;
 
                     // Indica que se ha comenzado a ejecutar una tarea.
-                    this.OnTaskBegingExecuting(
+                    this.OnTaskBeginExecuting(
                         this,
                         new ConsoleTaskRunnerEventArgs(this.currentTaskName, i, foundTasks.Count, null));
 
@@ -335,16 +335,16 @@ namespace Zalnonor.SpatialManager.WinApp.Base
         }
 
         /// <summary>
-        /// Método privado que se ejecuta cada vez que se comienza a ejecutar una tarea, y lanza el evento TaskBegingExecuting
+        /// Método privado que se ejecuta cada vez que se comienza a ejecutar una tarea, y lanza el evento TaskBeginExecuting
         /// si este tiene seleccionado algún método.
         /// </summary>
         /// <param name="sender">Referencia al objeto que envía el evento.</param>
         /// <param name="e">Parámetro con información sobre el evento.</param>
-        private void OnTaskBegingExecuting(object sender, ConsoleTaskRunnerEventArgs e)
+        private void OnTaskBeginExecuting(object sender, ConsoleTaskRunnerEventArgs e)
         {
-            if (this.TaskBegingExecuting != null)
+            if (this.TaskBeginExecuting != null)
             {
-                this.TaskBegingExecuting(sender, e);
+                this.TaskBeginExecuting(sender, e);
             }
         }
 
