@@ -531,7 +531,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             }
         }
     }
-    private void HandleFieldsCalculatorRequested(object e, DataGridWithNavigation.FieldsCalcultatorRequestedEventArgs args)
+    private void HandleFieldsCalculatorRequested(object e, DataGridWithNavigation.FieldsCalculatorRequestedEventArgs args)
     {
         RunFieldCalculator(args.FieldName);
     }

@@ -59,7 +59,7 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
 
         public event EventHandler<ViewChangeArgs> ViewChangeRequested;
 
-        public event EventHandler<FieldsCalcultatorRequestedEventArgs> FieldsCalculatorRequested;
+        public event EventHandler<FieldsCalculatorRequestedEventArgs> FieldsCalculatorRequested;
 
         public event EventHandler<TableDisconnectRequestedEventArgs> TableDisconnectRequested;
 
@@ -125,7 +125,7 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
             DataGridViewColumn column = this.DataGrid.CurrentCell == null ? null : this.DataGrid.Columns[this.DataGrid.CurrentCell.ColumnIndex];
             if (this.FieldsCalculatorRequested != null)
             {
-                this.FieldsCalculatorRequested(this, new FieldsCalcultatorRequestedEventArgs(column == null ? null : column.Name));
+                this.FieldsCalculatorRequested(this, new FieldsCalculatorRequestedEventArgs(column == null ? null : column.Name));
             }
         }
 
@@ -234,9 +234,9 @@ namespace Zalnonor.SpatialManager.Common.UI.Controls
             public int Index { get; private set; }
         }
 
-        public class FieldsCalcultatorRequestedEventArgs : EventArgs
+        public class FieldsCalculatorRequestedEventArgs : EventArgs
         {
-            public FieldsCalcultatorRequestedEventArgs(string fieldName)
+            public FieldsCalculatorRequestedEventArgs(string fieldName)
             {
                 this.FieldName = fieldName;
             }
