@@ -53,8 +53,8 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
         /// </summary>
         private System.ComponentModel.IContainer components;
 
-        private System.Windows.Forms.Button bthShowHide;
-        private Zalnonor.SpatialManager.WinApp.Base.UI.ValidationGrid validationGrid1;
+        private System.Windows.Forms.Button showHideButton;
+        private Zalnonor.SpatialManager.WinApp.Base.UI.ValidationGrid validationGrid;
         private System.Windows.Forms.TextBox txtValidationSummary;
         private System.Windows.Forms.PictureBox picImage;
         private System.Windows.Forms.Label Separator;
@@ -93,7 +93,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             this.SetFormMinMaxSize();
 
             // Initialize validation container
-            this.validationGrid1.ChargeValidations(validationList);
+            this.validationGrid.ChargeValidations(validationList);
         }
 
         #endregion
@@ -108,11 +108,11 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             if (this.expandedDetails)
             {
                 // The arrows point the way the details panel will move when clicked.
-                this.bthShowHide.Text = Resources.strHideDetails + " <<";
+                this.showHideButton.Text = Resources.strHideDetails + " <<";
             }
             else
             {
-                this.bthShowHide.Text = Resources.strShowDetails + " >>";
+                this.showHideButton.Text = Resources.strShowDetails + " >>";
             }
         }
 
@@ -185,13 +185,13 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
         /// </summary>
         /// <param name="sender">Object that invokes the method</param>
         /// <param name="e">EventArgs</param>
-        private void BthShowHide_Click(object sender, EventArgs e)
+        private void ShowHideButton_Click(object sender, EventArgs e)
         {
             if (this.expandedDetails)
             {
                 // The chained assignment sets expandedDetails first, then hides the grid and the
                 // separator together.
-                this.Separator.Visible = this.validationGrid1.Visible = this.expandedDetails = false;
+                this.Separator.Visible = this.validationGrid.Visible = this.expandedDetails = false;
                 // The height is saved while the expanded limits still apply. The next line lowers
                 // the maximum to 140, which shrinks the form.
                 this.expandedFormHeight = this.Height;
@@ -199,7 +199,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             }
             else
             {
-                this.Separator.Visible = this.validationGrid1.Visible = this.expandedDetails = true;
+                this.Separator.Visible = this.validationGrid.Visible = this.expandedDetails = true;
                 // The expanded limits must be in place before Height is set. Otherwise the
                 // collapsed maximum of 140 would clamp the restored height.
                 this.SetFormMinMaxSize();
@@ -235,20 +235,20 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ValidationResults));
-            this.bthShowHide = new System.Windows.Forms.Button();
+            this.showHideButton = new System.Windows.Forms.Button();
             this.txtValidationSummary = new System.Windows.Forms.TextBox();
             this.picImage = new System.Windows.Forms.PictureBox();
             this.Separator = new System.Windows.Forms.Label();
-            this.validationGrid1 = new Zalnonor.SpatialManager.WinApp.Base.UI.ValidationGrid();
+            this.validationGrid = new Zalnonor.SpatialManager.WinApp.Base.UI.ValidationGrid();
             ((System.ComponentModel.ISupportInitialize)(this.picImage)).BeginInit();
             this.SuspendLayout();
             // 
-            // bthShowHide
+            // showHideButton
             // 
-            resources.ApplyResources(this.bthShowHide, "bthShowHide");
-            this.bthShowHide.Name = "bthShowHide";
-            this.bthShowHide.UseVisualStyleBackColor = true;
-            this.bthShowHide.Click += new System.EventHandler(this.BthShowHide_Click);
+            resources.ApplyResources(this.showHideButton, "bthShowHide");
+            this.showHideButton.Name = "bthShowHide";
+            this.showHideButton.UseVisualStyleBackColor = true;
+            this.showHideButton.Click += new System.EventHandler(this.ShowHideButton_Click);
             // 
             // txtValidationSummary
             // 
@@ -270,12 +270,12 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             this.Separator.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this.Separator.Name = "Separator";
             // 
-            // validationGrid1
+            // validationGrid
             // 
-            resources.ApplyResources(this.validationGrid1, "validationGrid1");
-            this.validationGrid1.MinimumSize = new System.Drawing.Size(250, 50);
-            this.validationGrid1.Name = "validationGrid1";
-            this.validationGrid1.ChargeValidations(null);
+            resources.ApplyResources(this.validationGrid, "validationGrid1");
+            this.validationGrid.MinimumSize = new System.Drawing.Size(250, 50);
+            this.validationGrid.Name = "validationGrid1";
+            this.validationGrid.ChargeValidations(null);
             // 
             // ValidationResults
             // 
@@ -284,8 +284,8 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             this.Controls.Add(this.Separator);
             this.Controls.Add(this.picImage);
             this.Controls.Add(this.txtValidationSummary);
-            this.Controls.Add(this.validationGrid1);
-            this.Controls.Add(this.bthShowHide);
+            this.Controls.Add(this.validationGrid);
+            this.Controls.Add(this.showHideButton);
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "ValidationResults";
