@@ -20,14 +20,14 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
         /// While collapsed the minimum and maximum heights are both 140, so the user can change
         /// only the width.
         /// </summary>
-        private const int CollapsedMaximunHeight = 140;
-        private const int CollapsedMaximunWidth = 1000;
-        private const int CollapsedMinimunHeight = 140;
-        private const int CollapsedMinimunWidth = 450;
-        private const int ExpandedMaximunHeight = 800;
-        private const int ExpandedMaximunWidth = 1000;
-        private const int ExpandedMinimunHeight = 300;
-        private const int ExpandedMinimunWidth = 450;
+        private const int CollapsedMaximumHeight = 140;
+        private const int CollapsedMaximumWidth = 1000;
+        private const int CollapsedMinimumHeight = 140;
+        private const int CollapsedMinimumWidth = 450;
+        private const int ExpandedMaximumHeight = 800;
+        private const int ExpandedMaximumWidth = 1000;
+        private const int ExpandedMinimumHeight = 300;
+        private const int ExpandedMinimumWidth = 450;
 
         #endregion
 
@@ -125,13 +125,13 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             {
                 // The width limits are 450..1000 in both states, so the Collapsed width constants
                 // also fit here. Only the height range changes, to 300..800.
-                this.MinimumSize = new System.Drawing.Size(CollapsedMinimunWidth, ExpandedMinimunHeight);
-                this.MaximumSize = new System.Drawing.Size(CollapsedMaximunWidth, ExpandedMaximunHeight);
+                this.MinimumSize = new System.Drawing.Size(CollapsedMinimumWidth, ExpandedMinimumHeight);
+                this.MaximumSize = new System.Drawing.Size(CollapsedMaximumWidth, ExpandedMaximumHeight);
             }
             else
             {
-                this.MinimumSize = new System.Drawing.Size(CollapsedMinimunWidth, CollapsedMinimunHeight);
-                this.MaximumSize = new System.Drawing.Size(CollapsedMaximunWidth, CollapsedMaximunHeight);
+                this.MinimumSize = new System.Drawing.Size(CollapsedMinimumWidth, CollapsedMinimumHeight);
+                this.MaximumSize = new System.Drawing.Size(CollapsedMaximumWidth, CollapsedMaximumHeight);
             }
         }
 
@@ -204,7 +204,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
                 // collapsed maximum of 140 would clamp the restored height.
                 this.SetFormMinMaxSize();
                 // On the first expand expandedFormHeight is still 0. The limits were just set
-                // above, so the 0 is clamped to ExpandedMinimunHeight (300). Later expands restore
+                // above, so the 0 is clamped to ExpandedMinimumHeight (300). Later expands restore
                 // the last expanded height, kept within 300..800.
                 this.Height = this.expandedFormHeight;
             }
