@@ -20,7 +20,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI
             this.ColumnCount = 6;
         }
 
-        internal void ChargeValidations(FeatureTablePropertyValidationCol validations)
+        internal void LoadValidations(FeatureTablePropertyValidationCol validations)
         {
             this.Rows.Clear();
             if (validations == null)

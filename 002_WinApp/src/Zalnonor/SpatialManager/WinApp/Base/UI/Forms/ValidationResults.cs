@@ -93,7 +93,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             this.SetFormMinMaxSize();
 
             // Initialize validation container
-            this.validationGrid.ChargeValidations(validationList);
+            this.validationGrid.LoadValidations(validationList);
         }
 
         #endregion
@@ -275,7 +275,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base.UI.Forms
             resources.ApplyResources(this.validationGrid, "validationGrid1");
             this.validationGrid.MinimumSize = new System.Drawing.Size(250, 50);
             this.validationGrid.Name = "validationGrid1";
-            this.validationGrid.ChargeValidations(null);
+            this.validationGrid.LoadValidations(null);
             // 
             // ValidationResults
             // 
