@@ -349,11 +349,11 @@ internal sealed class AppUserSettings : Zalnonor.SpatialManager.Common.UserSetti
         return System.Reflection.Assembly.GetExecutingAssembly();
     }
 
-    protected override void InitializeSerializableStep1()
+    protected override void InitializeSerializable()
     {
         // The object is replaced before the base step runs, so the base initialisation always
         // works on a fresh instance. Swapping the order would let the base work on the old object.
         SerializedUserSettings = new UserSettingsSerializable();
-        base.InitializeSerializableStep1();
+        base.InitializeSerializable();
     }
 }

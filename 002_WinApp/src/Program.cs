@@ -41,8 +41,8 @@ internal static class Program
         AppUserSettings settings = new AppUserSettings();
         // The two load steps run in this order, and the language below is read only after both
         // have finished.
-        settings.LoadStep1();
-        settings.LoadStep2();
+        settings.Initialize();
+        settings.Load();
         string text = settings.Language;
         // A missing language setting is passed on as an empty string, never null.
         if (text == null)

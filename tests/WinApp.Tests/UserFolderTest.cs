@@ -26,8 +26,8 @@ public abstract class UserFolderTest : IDisposable
     private protected static AppUserSettings LoadSettings()
     {
         AppUserSettings settings = new AppUserSettings();
-        settings.LoadStep1();
-        settings.LoadStep2();
+        settings.Initialize();
+        settings.Load();
         return settings;
     }
 

@@ -5,8 +5,8 @@ namespace Zalnonor.SpatialManager.Common
     using System.Reflection;
 
     /// <summary>
-    /// The settings of a program, kept in its user folder: LoadStep1 finds the folder and sets up
-    /// the serializable object, LoadStep2 reads the saved file, Save writes it.
+    /// The settings of a program, kept in its user folder: Initialize finds the folder and sets up
+    /// the serializable object, Load reads the saved file, Save writes it.
     /// </summary>
     public abstract class UserSettings<T> where T : UserSettingsSerializable<T>
     {
@@ -59,12 +59,12 @@ namespace Zalnonor.SpatialManager.Common
             set { this.SerializedUserSettings.LastCheckedUpdateVersion = value; }
         }
 
-        public void LoadStep1()
+        public void Initialize()
         {
-            this.InitializeSerializableStep1();
+            this.InitializeSerializable();
         }
 
-        public void LoadStep2()
+        public void Load()
         {
             this.SerializedUserSettings.Load();
         }
@@ -79,7 +79,7 @@ namespace Zalnonor.SpatialManager.Common
             return Assembly.GetExecutingAssembly();
         }
 
-        protected virtual void InitializeSerializableStep1()
+        protected virtual void InitializeSerializable()
         {
             this.SerializedUserSettings.Initialize(Path.Combine(this.UserFolder, SettingsFileName));
         }

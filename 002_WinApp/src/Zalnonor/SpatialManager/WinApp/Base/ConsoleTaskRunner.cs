@@ -45,8 +45,8 @@ namespace Zalnonor.SpatialManager.WinApp.Base
             // stored language rather than a default; reversing this order would leave the UI
             // culture unset.
             this.settings = new AppUserSettings();
-            this.settings.LoadStep1();
-            this.settings.LoadStep2();
+            this.settings.Initialize();
+            this.settings.Load();
             // Runs in the constructor, so the UI culture of the calling thread is fixed before
             // LoadApp raises any event or reads any resource text.
             this.SetAppLanguage();
