@@ -41,7 +41,7 @@ namespace Zalnonor.SpatialManager.WinApp.Base {
 			TaskCollection tasks)
 			: base(userDataSources, cnnManager, shortcuts, tasks) {
 
-			// The null check on tasks must come before the event subscriptions below, which cast
+			// The null check on tasks must come before the event subscriptions below, which use
 			// base.Tasks and would otherwise fail with a null reference instead of this message.
 			if (tasks == null) {
 				throw new Zalnonor.Common.AppException(
@@ -55,19 +55,19 @@ namespace Zalnonor.SpatialManager.WinApp.Base {
 			}
 			this.userFolder = settings.UserFolder;
 
-			((ElementCollection<Task>)base.Tasks).ItemAdded += new EventHandler<ItemEventArgs>
+			base.Tasks.ItemAdded += new EventHandler<ItemEventArgs>
 				(_tasks_SaveRequired);
 
-			((ElementCollection<Task>)base.Tasks).ItemRemoved += new EventHandler<ItemEventArgs>
+			base.Tasks.ItemRemoved += new EventHandler<ItemEventArgs>
 				(_tasks_SaveRequired);
 
-			((ElementCollection<Task>)base.Tasks).ItemRenamed += new EventHandler<ItemRenamedEventArgs>
+			base.Tasks.ItemRenamed += new EventHandler<ItemRenamedEventArgs>
 				(_tasks_SaveRequired);
 
-			((ElementCollection<Task>)base.Tasks).ItemReplaced += new EventHandler<ItemReplacedEventArgs<Task>>
+			base.Tasks.ItemReplaced += new EventHandler<ItemReplacedEventArgs<Task>>
 				(_tasks_SaveRequired);
 
-			((ElementCollection<Task>)base.Tasks).ItemEdited += new EventHandler<EventArgs>
+			base.Tasks.ItemEdited += new EventHandler<EventArgs>
 				(_tasks_SaveRequired);
 
 			appLayoutFile = new FileInfo(userFolder + Path.DirectorySeparatorChar + Constants.AppLayoutXmlFile);
