@@ -137,11 +137,9 @@ namespace Zalnonor.SpatialManager.WinApp.Base {
 		/// Samples are looked up next to the executing assembly, not in the user folder.
 		/// </summary>
 		internal string GetSamplesPath() {
-			string path = Path.Combine(
+			return Path.Combine(
 				Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
 				Constants.DefaultSamplesDir);
-
-			return path;
 		}
 
 		internal string GetGeocodingSamplesPath() {
@@ -182,11 +180,9 @@ namespace Zalnonor.SpatialManager.WinApp.Base {
 
 		internal void LoadApiKeyConfiguration() {
 			foreach (ApiKeyProviderSerializable apiKeySerial in userSettings.GetApiKeys()) {
-				string name = apiKeySerial.Name;
 				// The cleaned key is the one handed to the key manager for the provider with this
 				// name.
-				string apiKey = apiKeySerial.CleanUserApiKey;
-				ApiKeyManager.SetProviderApiKey(name, apiKey);
+				ApiKeyManager.SetProviderApiKey(apiKeySerial.Name, apiKeySerial.CleanUserApiKey);
 			}
 		}
 
