@@ -104,12 +104,12 @@ internal sealed class ConnectedLayer : IDisposable
         }
     }
 
-    internal LayerSourceInfo GetConnection()
+    internal LayerSourceInfo GetSource()
     {
         return this.source;
     }
 
-    internal void SetConnection(LayerSourceInfo value)
+    internal void SetSource(LayerSourceInfo value)
     {
         this.source = value;
     }
@@ -121,7 +121,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     internal bool HasConnection()
     {
-        return this.GetConnection().GetConnection() != null;
+        return this.GetSource().GetConnection() != null;
     }
 
     internal Guid GetLayerId()
@@ -307,10 +307,10 @@ internal sealed class ConnectedLayer : IDisposable
     /// </summary>
     internal void DetachFromDatabase()
     {
-        if (this.GetConnection().GetReferenceType() != EmbeddedReference)
+        if (this.GetSource().GetReferenceType() != EmbeddedReference)
         {
-            this.GetConnection().SetReferenceType(EmbeddedReference);
-            this.GetConnection().SetConnectionString(string.Empty);
+            this.GetSource().SetReferenceType(EmbeddedReference);
+            this.GetSource().SetConnectionString(string.Empty);
             ((FeatureTable)this.GetLayer().FeatureTable).Editable.Value = true;
             ((RenderLayer)this.GetLayer()).ConnectionString = string.Empty;
             // This raises Changed, because the layer must now be saved with its data.
@@ -382,7 +382,7 @@ internal sealed class ConnectedLayer : IDisposable
         VectorLayer vectorLayer = null;
         TilesLayer tilesLayer = null;
         this.appControl = appControl;
-        this.GetConnection().SetAppControl(appControl);
+        this.GetSource().SetAppControl(appControl);
         // A layer built on a memory table skips all connection work and is never cancelled, so
         // this path always returns true.
         if (this.memoryTable != null)
@@ -391,9 +391,9 @@ internal sealed class ConnectedLayer : IDisposable
         }
         else
         {
-            if (this.GetConnection().GetConnection() == null)
+            if (this.GetSource().GetConnection() == null)
             {
-                this.GetConnection().SetConnection(this.BuildConnection());
+                this.GetSource().SetConnection(this.BuildConnection());
             }
             // A placeholder layer is made, or an existing layer gets an empty table, so this.layer
             // is never null when the SRID codes are copied below.
@@ -407,14 +407,14 @@ internal sealed class ConnectedLayer : IDisposable
             }
             // The state is captured before Open so that the matching Close below can tell whether
             // this method opened the connection.
-            ConnectionState state = this.GetConnection().GetConnection().State;
+            ConnectionState state = this.GetSource().GetConnection().State;
             if (state == ClosedState)
             {
-                this.GetConnection().GetConnection().Open();
+                this.GetSource().GetConnection().Open();
             }
             // The schema and feature class are looked up by name on the open connection. The
             // feature class type decides between a tiles layer and a vector layer.
-            featureClass = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()];
+            featureClass = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()];
             if (featureClass is ImageryFeatureClass)
             {
                 tilesLayer = new TilesLayer(this.layerName, this.source.GetConnection(), this.source.GetSchemaName(), this.source.GetFeatureClassName(), false, Guid.NewGuid(), string.Empty);
@@ -439,7 +439,7 @@ internal sealed class ConnectedLayer : IDisposable
             ((RenderLayer)this.layer).MinDisplayScale = featureClass.MinDisplayScale;
             ((RenderLayer)this.layer).MaxDisplayScale = featureClass.MaxDisplayScale;
             this.layer.UpdateByView = this.source.GetConnection() is IConnectionReadByView;
-            ((RenderLayer)this.layer).ConnectionString = this.GetConnection().GetConnection().ConnectionString;
+            ((RenderLayer)this.layer).ConnectionString = this.GetSource().GetConnection().ConnectionString;
             if (tilesLayer != null)
             {
                 tilesLayer.Srid = featureClass.FeatureClassSrid;
@@ -476,7 +476,7 @@ internal sealed class ConnectedLayer : IDisposable
             // already open stays open for its other users.
             if (state == ClosedState)
             {
-                this.GetConnection().GetConnection().Close();
+                this.GetSource().GetConnection().Close();
             }
             // A cancelled load returns false before the embedded, symbol and restore steps and
             // before ApplyLayer. The cached active, name, priority and style fields then keep
@@ -488,7 +488,7 @@ internal sealed class ConnectedLayer : IDisposable
         }
         // An embedded layer keeps no connection string on the layer, even right after loading from
         // a connection.
-        if (this.GetConnection().GetReferenceType() == EmbeddedReference)
+        if (this.GetSource().GetReferenceType() == EmbeddedReference)
         {
             ((RenderLayer)this.layer).ConnectionString = string.Empty;
         }
@@ -523,30 +523,30 @@ internal sealed class ConnectedLayer : IDisposable
         VectorLayer vectorLayer = this.layer as VectorLayer;
         TilesLayer tilesLayer = this.layer as TilesLayer;
         this.appControl = appControl;
-        this.GetConnection().SetAppControl(appControl);
-        ConnectionState state = this.GetConnection().GetConnection().State;
+        this.GetSource().SetAppControl(appControl);
+        ConnectionState state = this.GetSource().GetConnection().State;
         if (state == ClosedState)
         {
-            this.GetConnection().GetConnection().Open();
+            this.GetSource().GetConnection().Open();
         }
         if (vectorLayer != null)
         {
-            vectorLayer.Srid = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()].FeatureClassSrid;
+            vectorLayer.Srid = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()].FeatureClassSrid;
         }
         else
         {
             if (tilesLayer != null)
             {
-                tilesLayer.Srid = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()].FeatureClassSrid;
+                tilesLayer.Srid = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()].FeatureClassSrid;
             }
         }
         // The connection is closed again before the adapter is created, whenever it was closed on
         // entry. Filling therefore relies on the adapter handling the connection itself.
         if (state == ClosedState)
         {
-            this.GetConnection().GetConnection().Close();
+            this.GetSource().GetConnection().Close();
         }
-        FeatureTableAdapter featureTableAdapter = this.GetConnection().GetConnection().CreateFeatureTableAdapter(this.GetConnection().GetSchemaName(), this.GetConnection().GetFeatureClassName());
+        FeatureTableAdapter featureTableAdapter = this.GetSource().GetConnection().CreateFeatureTableAdapter(this.GetSource().GetSchemaName(), this.GetSource().GetFeatureClassName());
         featureTableAdapter.BeginFilling += this.OnBeginLoading;
         featureTableAdapter.FillFeatureProcessed += this.OnFeatureLoaded;
         featureTableAdapter.EndFilling += this.OnEndLoading;
@@ -582,9 +582,9 @@ internal sealed class ConnectedLayer : IDisposable
 
     internal bool UpdateTable()
     {
-        Connection connection = this.GetConnection().GetConnection();
-        string schemaName = this.GetConnection().GetSchemaName();
-        FeatureTableAdapter featureTableAdapter = connection.CreateFeatureTableAdapter(schemaName, this.GetConnection().GetFeatureClassName());
+        Connection connection = this.GetSource().GetConnection();
+        string schemaName = this.GetSource().GetSchemaName();
+        FeatureTableAdapter featureTableAdapter = connection.CreateFeatureTableAdapter(schemaName, this.GetSource().GetFeatureClassName());
         featureTableAdapter.BeginUpdating += this.OnBeginUpdating;
         featureTableAdapter.EndUpdating += this.OnEndUpdating;
         featureTableAdapter.UpdateFeatureProcessed += this.OnFeatureUpdated;
@@ -607,10 +607,10 @@ internal sealed class ConnectedLayer : IDisposable
         Connection result = null;
         // The file adapter is created, which needs the config file, even when the connection
         // string path is taken.
-        FileAdapter fileAdapter = new FileAdapter(this.GetConnection().GetConfigFile().FullName);
-        if (!string.IsNullOrEmpty(this.GetConnection().GetConnectionString()))
+        FileAdapter fileAdapter = new FileAdapter(this.GetSource().GetConfigFile().FullName);
+        if (!string.IsNullOrEmpty(this.GetSource().GetConnectionString()))
         {
-            result = this.appControl.CnnManager.CreateConnection(this.GetConnection().GetConnectionString(), DefaultConnectionMode);
+            result = this.appControl.CnnManager.CreateConnection(this.GetSource().GetConnectionString(), DefaultConnectionMode);
         }
         else
         {
@@ -626,7 +626,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     private string GetParametersText()
     {
-        return this.GetConnection().GetParametersText();
+        return this.GetSource().GetParametersText();
     }
 
     /// <summary>

@@ -268,7 +268,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				// Anything other than the current connection or a temporary one counts as an
 				// external reference. A missing connection also falls through to "embedded".
-				if (connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetReferenceType() != ConnectionReferenceTypes.None)
+				if (connectionLayer.GetSource() != null && connectionLayer.GetSource().GetReferenceType() != ConnectionReferenceTypes.None)
 				{
 					dictionary.Add(string.Concat(new string[]
 					{
@@ -401,13 +401,13 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			}
 			// Only shortcut, file and user-file references get data-source rows. Shortcut and file
 			// add a name row only when their source object resolves; user-file adds just the type.
-			if (connectionLayer != null && connectionLayer.GetConnection() != null)
+			if (connectionLayer != null && connectionLayer.GetSource() != null)
 			{
-				switch (connectionLayer.GetConnection().GetReferenceType())
+				switch (connectionLayer.GetSource().GetReferenceType())
 				{
 				case ConnectionReferenceTypes.Shortcut:
 				{
-					var shortcut = connectionLayer.GetConnection().FindShortcut();
+					var shortcut = connectionLayer.GetSource().FindShortcut();
 					if (shortcut != null)
 					{
 						dictionary.Add(string.Concat(new string[]
@@ -427,7 +427,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				case ConnectionReferenceTypes.UserDataSource:
 				{
-					UserDataSource userDataSource = connectionLayer.GetConnection().FindDataSource();
+					UserDataSource userDataSource = connectionLayer.GetSource().FindDataSource();
 					if (userDataSource != null)
 					{
 						dictionary.Add(string.Concat(new string[]
@@ -455,9 +455,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					break;
 				}
 			}
-			if (connectionLayer != null && connectionLayer.GetConnection() != null && connectionLayer.GetConnection().GetConnection() != null)
+			if (connectionLayer != null && connectionLayer.GetSource() != null && connectionLayer.GetSource().GetConnection() != null)
 			{
-				foreach (KeyValuePair<string, string> current in connectionLayer.GetConnection().GetConnection().Info())
+				foreach (KeyValuePair<string, string> current in connectionLayer.GetSource().GetConnection().Info())
 				{
 					// Only properties in the General or connection-properties groups are copied.
 					// Other groups the connection reports are left out of the panel.
@@ -473,23 +473,23 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				// Schema and feature-class rows depend on provider capabilities, so providers
 				// without them never show those keys.
-				if (connectionLayer.GetConnection().GetConnection().Provider.Capabilites.SupportsSchemas)
+				if (connectionLayer.GetSource().GetConnection().Provider.Capabilites.SupportsSchemas)
 				{
 					dictionary.Add(string.Concat(new string[]
 					{
 						Resources.strConnection,
 						PropertyElement.PropertyDelimiter,
 						Resources.strSchemaName
-					}), new PropertyElement(connectionLayer.GetConnection().GetSchemaName()));
+					}), new PropertyElement(connectionLayer.GetSource().GetSchemaName()));
 				}
-				if (connectionLayer.GetConnection().GetConnection().Provider.Capabilites.SupportsFeatureClasses)
+				if (connectionLayer.GetSource().GetConnection().Provider.Capabilites.SupportsFeatureClasses)
 				{
 					dictionary.Add(string.Concat(new string[]
 					{
 						Resources.strConnection,
 						PropertyElement.PropertyDelimiter,
 						Resources.strFeatureClassName
-					}), new PropertyElement(connectionLayer.GetConnection().GetFeatureClassName()));
+					}), new PropertyElement(connectionLayer.GetSource().GetFeatureClassName()));
 				}
 			}
 			return dictionary;
@@ -540,7 +540,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				continue;
 			}
 			ConnectedLayer connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
-			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
+			if (connectionLayer.GetSource() == null || connectionLayer.GetSource().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
 				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
 			}

@@ -464,7 +464,7 @@ public sealed class MapWorkspaceControl : UserControl
             return false;
         }
         FeatureLayer layer = source.GetLayer();
-        source.GetConnection().SetLayerName(layer.Name);
+        source.GetSource().SetLayerName(layer.Name);
         if (this.mapSrid == 0 && this.sources.Count == 0 && layer.FeatureTable.SourceSrid.Value > 0)
         {
             this.mapSrid = layer.FeatureTable.SourceSrid.Value;
@@ -482,7 +482,7 @@ public sealed class MapWorkspaceControl : UserControl
             this.map.ZoomAll();
         }
         this.SetActiveLayer(layer);
-        this.Raise("ConnectionAdded", new OperationEventArgs(true, source.GetConnection().DescribeSource(), layer.Name, string.Empty, string.Empty));
+        this.Raise("ConnectionAdded", new OperationEventArgs(true, source.GetSource().DescribeSource(), layer.Name, string.Empty, string.Empty));
         this.Raise("LayerAdded", EventArgs.Empty);
         this.Raise("MapChanged", EventArgs.Empty);
         return true;
@@ -513,7 +513,7 @@ public sealed class MapWorkspaceControl : UserControl
             this.SetActiveLayer(layers.Count > 0 ? layers[layers.Count - 1] : null);
         }
         this.layoutModified = true;
-        this.Raise("ConnectionRemoved", new OperationEventArgs(true, source.GetConnection().DescribeSource(), source.GetLayerName(), string.Empty, string.Empty));
+        this.Raise("ConnectionRemoved", new OperationEventArgs(true, source.GetSource().DescribeSource(), source.GetLayerName(), string.Empty, string.Empty));
         this.Raise("ConnectionRemoved", EventArgs.Empty);
         this.Raise("LayerRemoved", EventArgs.Empty);
         this.Raise("MapChanged", EventArgs.Empty);
@@ -582,7 +582,7 @@ public sealed class MapWorkspaceControl : UserControl
         List<ConnectionSettings> items = new List<ConnectionSettings>();
         foreach (ConnectedLayer source in this.sources.Values)
         {
-            items.Add(source.GetConnection().PrepareLayerSource(false));
+            items.Add(source.GetSource().PrepareLayerSource(false));
         }
         using (ItemListForm form = new ItemListForm(items.AsReadOnly()))
         {
