@@ -267,37 +267,37 @@ internal sealed class ConnectedLayer : IDisposable
     /// </summary>
     internal void AddStyleProperties(Feature feature, string nameField, string fillColorField, string lineColorField, string opacityField, string thicknessField)
     {
-        FeatureProperty featureProperty = new FeatureProperty(new Field(nameField, TextDataType, 0, this.GetLayerName(), false, false));
-        FeatureProperty featureProperty2 = new FeatureProperty(new Field(fillColorField, TextDataType, 0, string.Empty, false, false));
-        FeatureProperty featureProperty3 = new FeatureProperty(new Field(lineColorField, TextDataType, 0, string.Empty, false, false));
-        FeatureProperty featureProperty4 = new FeatureProperty(new Field(opacityField, IntegerDataType, 0, 70, false, false));
-        FeatureProperty featureProperty5 = new FeatureProperty(new Field(thicknessField, DoubleDataType, 0, 1.0, false, false));
+        FeatureProperty nameProperty = new FeatureProperty(new Field(nameField, TextDataType, 0, this.GetLayerName(), false, false));
+        FeatureProperty fillColorProperty = new FeatureProperty(new Field(fillColorField, TextDataType, 0, string.Empty, false, false));
+        FeatureProperty lineColorProperty = new FeatureProperty(new Field(lineColorField, TextDataType, 0, string.Empty, false, false));
+        FeatureProperty opacityProperty = new FeatureProperty(new Field(opacityField, IntegerDataType, 0, 70, false, false));
+        FeatureProperty thicknessProperty = new FeatureProperty(new Field(thicknessField, DoubleDataType, 0, 1.0, false, false));
         // Each channel is formatted with the same format string and concatenated, red then green
         // then blue, into one colour text.
-        string str = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
-        string str2 = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
-        string str3 = str + str2 + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
-        featureProperty2.Value = str3;
-        string str4 = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
-        string str5 = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
-        string str6 = str4 + str5 + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
-        featureProperty3.Value = str6;
-        featureProperty4.Value = this.GetStyleCopy().Fill.Opacity;
+        string fillRed = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
+        string fillGreen = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
+        string fillColor = fillRed + fillGreen + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
+        fillColorProperty.Value = fillColor;
+        string lineRed = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
+        string lineGreen = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
+        string lineColor = lineRed + lineGreen + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
+        lineColorProperty.Value = lineColor;
+        opacityProperty.Value = this.GetStyleCopy().Fill.Opacity;
         // When the edge is hidden the thickness column holds -1, so consumers can tell "no
         // outline" apart from a real width.
         if (this.GetStyleCopy().Edge.Visible)
         {
-            featureProperty5.Value = this.GetStyleCopy().Line.Thickness;
+            thicknessProperty.Value = this.GetStyleCopy().Line.Thickness;
         }
         else
         {
-            featureProperty5.Value = -1;
+            thicknessProperty.Value = -1;
         }
-        feature.Properties.Add(featureProperty);
-        feature.Properties.Add(featureProperty2);
-        feature.Properties.Add(featureProperty3);
-        feature.Properties.Add(featureProperty4);
-        feature.Properties.Add(featureProperty5);
+        feature.Properties.Add(nameProperty);
+        feature.Properties.Add(fillColorProperty);
+        feature.Properties.Add(lineColorProperty);
+        feature.Properties.Add(opacityProperty);
+        feature.Properties.Add(thicknessProperty);
     }
 
     /// <summary>
@@ -325,16 +325,16 @@ internal sealed class ConnectedLayer : IDisposable
     internal CoordinateTransformation GetTransformation(int defaultSrid, int targetSrid)
     {
         CoordinateTransformation result = null;
-        int num = this.GetSrid().Value;
-        if (num <= 0)
+        int sourceSrid = this.GetSrid().Value;
+        if (sourceSrid <= 0)
         {
-            num = defaultSrid;
+            sourceSrid = defaultSrid;
         }
-        CoordinateReferenceSystem crs = CoordinateReferenceSystemCollection.GetCrs(num);
-        CoordinateReferenceSystem crs2 = CoordinateReferenceSystemCollection.GetCrs(targetSrid);
-        if (crs != null)
+        CoordinateReferenceSystem sourceCrs = CoordinateReferenceSystemCollection.GetCrs(sourceSrid);
+        CoordinateReferenceSystem targetCrs = CoordinateReferenceSystemCollection.GetCrs(targetSrid);
+        if (sourceCrs != null)
         {
-            result = CoordinateTransformationCollection.GetAvailableTransformationsFor(crs, crs2).GetDefaultTransformation(crs, crs2);
+            result = CoordinateTransformationCollection.GetAvailableTransformationsFor(sourceCrs, targetCrs).GetDefaultTransformation(sourceCrs, targetCrs);
         }
         return result;
     }
@@ -347,17 +347,17 @@ internal sealed class ConnectedLayer : IDisposable
     {
         FeatureTable featureTable = new FeatureTable();
         FeatureReader featureReader = ((FeatureTable)this.GetLayer().FeatureTable).CreateFeatureReader();
-        CoordinateReferenceSystemCollection crss = new CoordinateReferenceSystemCollection(true);
+        CoordinateReferenceSystemCollection crsCollection = new CoordinateReferenceSystemCollection(true);
         SpatialReferenceId srid = this.GetSrid();
-        int num = srid.Value;
+        int sourceSrid = srid.Value;
         // A missing SRID (0 or less) falls back to defaultSrid, matching the rule in
         // GetTransformation.
-        if (num <= 0)
+        if (sourceSrid <= 0)
         {
-            num = defaultSrid;
+            sourceSrid = defaultSrid;
         }
-        CoordinateReferenceSystem sourceCrs = crss[num];
-        CoordinateReferenceSystem destinationCrs = crss[targetSrid];
+        CoordinateReferenceSystem sourceCrs = crsCollection[sourceSrid];
+        CoordinateReferenceSystem destinationCrs = crsCollection[targetSrid];
         CoordinateTransformation coordinateTransformation = this.GetTransformation(defaultSrid, targetSrid);
         featureReader.SetCRStransformation(coordinateTransformation, sourceCrs, destinationCrs);
         while (featureReader.ReadNext())
@@ -988,19 +988,19 @@ internal sealed class ConnectedLayer : IDisposable
         {
             if (this.modified)
             {
-                string str = e.Message;
+                string message = e.Message;
                 // The explanatory note naming the layer is added to the first wrapped warning
                 // only. Later warnings pass on their own message, since warningNoteAdded is never
                 // reset in this class.
                 if (!this.warningNoteAdded)
                 {
-                    str = str + Environment.NewLine + Environment.NewLine + string.Format(CultureInfo.CurrentCulture, Resources.strLayerDoesNotIncludeSameDataAsDataSource, this.GetLayerName());
+                    message = message + Environment.NewLine + Environment.NewLine + string.Format(CultureInfo.CurrentCulture, Resources.strLayerDoesNotIncludeSameDataAsDataSource, this.GetLayerName());
                     this.warningNoteAdded = true;
                 }
                 // A modified layer re-raises the warning as a new DataWarningException carrying
                 // the extended text. An unmodified layer passes the original arguments through
                 // unchanged.
-                this.warningExceptionThrown(sender, new WarningExceptionThrownEventArgs(new DataWarningException(str)));
+                this.warningExceptionThrown(sender, new WarningExceptionThrownEventArgs(new DataWarningException(message)));
                 return;
             }
             this.warningExceptionThrown(sender, e);
