@@ -276,12 +276,10 @@ internal sealed class ConnectedLayer : IDisposable
         // then blue, into one colour text.
         string fillRed = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
         string fillGreen = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
-        string fillColor = fillRed + fillGreen + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
-        fillColorProperty.Value = fillColor;
+        fillColorProperty.Value = fillRed + fillGreen + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
         string lineRed = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
         string lineGreen = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
-        string lineColor = lineRed + lineGreen + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
-        lineColorProperty.Value = lineColor;
+        lineColorProperty.Value = lineRed + lineGreen + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
         opacityProperty.Value = this.GetStyleCopy().Fill.Opacity;
         // When the edge is hidden the thickness column holds -1, so consumers can tell "no
         // outline" apart from a real width.
@@ -348,8 +346,7 @@ internal sealed class ConnectedLayer : IDisposable
         FeatureTable featureTable = new FeatureTable();
         FeatureReader featureReader = ((FeatureTable)this.GetLayer().FeatureTable).CreateFeatureReader();
         CoordinateReferenceSystemCollection crsCollection = new CoordinateReferenceSystemCollection(true);
-        SpatialReferenceId srid = this.GetSrid();
-        int sourceSrid = srid.Value;
+        int sourceSrid = this.GetSrid().Value;
         // A missing SRID (0 or less) falls back to defaultSrid, matching the rule in
         // GetTransformation.
         if (sourceSrid <= 0)
@@ -358,8 +355,7 @@ internal sealed class ConnectedLayer : IDisposable
         }
         CoordinateReferenceSystem sourceCrs = crsCollection[sourceSrid];
         CoordinateReferenceSystem destinationCrs = crsCollection[targetSrid];
-        CoordinateTransformation coordinateTransformation = this.GetTransformation(defaultSrid, targetSrid);
-        featureReader.SetCRStransformation(coordinateTransformation, sourceCrs, destinationCrs);
+        featureReader.SetCRStransformation(this.GetTransformation(defaultSrid, targetSrid), sourceCrs, destinationCrs);
         while (featureReader.ReadNext())
         {
             // Cancelling returns null rather than a reader over the features read so far, so
@@ -582,9 +578,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     internal bool UpdateTable()
     {
-        Connection connection = this.GetSource().GetConnection();
-        string schemaName = this.GetSource().GetSchemaName();
-        FeatureTableAdapter featureTableAdapter = connection.CreateFeatureTableAdapter(schemaName, this.GetSource().GetFeatureClassName());
+        FeatureTableAdapter featureTableAdapter = this.GetSource().GetConnection().CreateFeatureTableAdapter(this.GetSource().GetSchemaName(), this.GetSource().GetFeatureClassName());
         featureTableAdapter.BeginUpdating += this.OnBeginUpdating;
         featureTableAdapter.EndUpdating += this.OnEndUpdating;
         featureTableAdapter.UpdateFeatureProcessed += this.OnFeatureUpdated;
