@@ -53,7 +53,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <summary>Id of the UserDataSource in the AppControl.</summary>
 	private Guid dsUserId;
 	/// <summary>The text of the Connection's parameters.</summary>
-	private string infoView = null;
+	private string parametersText = null;
 	/// <summary>Invoked when the connection could not be found.</summary>
 	private EventHandler<ProgressEventArgs> connectionValidating;
 	/// <summary>Invoked when a new location for the data has to be selected.</summary>
@@ -154,7 +154,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <returns>The parameters' text.</returns>
 	internal string GetParametersText()
 	{
-		return infoView;
+		return parametersText;
 	}
 
 	/// <summary>
@@ -163,7 +163,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <param name="value">The parameters' text.</param>
 	internal void SetParametersText(string value)
 	{
-		infoView = value;
+		parametersText = value;
 	}
 
 	/// <summary>
@@ -194,11 +194,11 @@ internal sealed class LayerSourceInfo : ICloneable
 			switch (GetReferenceType())
 			{
 				case ConnectionReferenceTypes.FilePath:
-					FileConnection conn = dsConnection as FileConnection;
-					if (conn != null)
+					FileConnection fileConnection = dsConnection as FileConnection;
+					if (fileConnection != null)
 					{
-						datafile = Path.GetFileName(((FileSystemConnection)conn).ConnectionFileName);
-						path = Path.GetDirectoryName(((FileSystemConnection)conn).ConnectionFileName);
+						datafile = Path.GetFileName(((FileSystemConnection)fileConnection).ConnectionFileName);
+						path = Path.GetDirectoryName(((FileSystemConnection)fileConnection).ConnectionFileName);
 					}
 
 					break;
@@ -223,7 +223,7 @@ internal sealed class LayerSourceInfo : ICloneable
 
 			// A null connection leaves every derived field, including provider key and this text,
 			// unchanged.
-			infoView = dsConnection.Parameters.ToString();
+			parametersText = dsConnection.Parameters.ToString();
 		}
 	}
 
@@ -270,22 +270,22 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <returns>System.String.</returns>
 	internal string DescribeSource()
 	{
-		string infoViewString;
+		string description;
 
 		switch (GetReferenceType())
 		{
 			// appControl must be set. Schema and table lines are added only when the provider
 			// supports them, and an unknown provider key leaves just the name line.
 			case ConnectionReferenceTypes.UserDataSource:
-				infoViewString = Resources.strUserDataSource+ ": " + GetDataSourceName();
+				description = Resources.strUserDataSource+ ": " + GetDataSourceName();
 				Provider provider = appControl.CnnManager.Providers[GetProviderKey()];
 				if (provider != null)
 				{
 					if (provider.Capabilites.SupportsSchemas)
-						infoViewString = infoViewString + Environment.NewLine + "Schema: " + schemaName;
+						description = description + Environment.NewLine + "Schema: " + schemaName;
 
 					if (provider.Capabilites.SupportsFeatureClasses)
-						infoViewString = infoViewString + Environment.NewLine + "Table: " + dsTableName;
+						description = description + Environment.NewLine + "Table: " + dsTableName;
 				}
 
 				break;
@@ -293,16 +293,16 @@ internal sealed class LayerSourceInfo : ICloneable
 			case ConnectionReferenceTypes.Shortcut:
 				// Uses the shortcut's name, not its path. For example, "Data" and "roads.shp" give
 				// the shortcut label followed by Data\roads.shp.
-				infoViewString = Resources.strShorcut+ ": " + GetShortcutName() + Path.DirectorySeparatorChar + GetFileName();
+				description = Resources.strShorcut+ ": " + GetShortcutName() + Path.DirectorySeparatorChar + GetFileName();
 				break;
 
 			default:
 				// FilePath and None both describe the full file path.
-				infoViewString = GetConfigFile().ToString();
+				description = GetConfigFile().ToString();
 				break;
 		}
 
-		return infoViewString;
+		return description;
 	}
 
 	/// <summary>
@@ -564,24 +564,24 @@ internal sealed class LayerSourceInfo : ICloneable
 		// Expects key=value pairs separated by ';'. For example, "Host=a;Port=5;" sets two
 		// parameters, and the empty piece after the trailing ';' is skipped. A connection must be
 		// set.
-		string[] userParams = userParameters.Split(';');
-		foreach (string pair in userParams)
+		string[] pairs = userParameters.Split(';');
+		foreach (string pair in pairs)
 		{
 			if (string.IsNullOrEmpty(pair))
 				continue;
 
-			string[] p = pair.Split('=');
+			string[] parts = pair.Split('=');
 			// A piece with no '=' is no parameter.
-			if (p.Length < 2)
+			if (parts.Length < 2)
 				return false;
-			string kStr = p[0];
+			string key = parts[0];
 			// Only the text between the first and second '=' becomes the value, so "K=a=b" gives
 			// "a".
-			string vStr = p[1];
+			string value = parts[1];
 
 			// The first unknown key returns false at once, and the pairs before it stay applied.
-			if (dsConnection.Parameters.ContainsKey(kStr))
-				((ConnectionConfigItem)GetConnection().Parameters[kStr]).Value = vStr;
+			if (dsConnection.Parameters.ContainsKey(key))
+				((ConnectionConfigItem)GetConnection().Parameters[key]).Value = value;
 			else
 				return false;
 		}
@@ -596,7 +596,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <returns>The settings of the connection.</returns>
 	internal ConnectionSettings PrepareLayerSource(bool connect)
 	{
-		ValidatingDataSourceConnection(string.Format(CultureInfo.CurrentCulture, Resources.strCheckingLayerDataSource, name));
+		RaiseDataSourceValidating(string.Format(CultureInfo.CurrentCulture, Resources.strCheckingLayerDataSource, name));
 
 		ConnectionSettings results = InitializeConnection();
 		RaiseConnectionEstablished();
@@ -734,17 +734,17 @@ internal sealed class LayerSourceInfo : ICloneable
 				break;
 		}
 
-		ProgressEventArgs cValidEvent = new ProgressEventArgs(locationPrompt);
-		cValidEvent.GetContext().SetDescription(GetLayerName());
-		RaiseConnectionValidating(this, cValidEvent);
+		ProgressEventArgs validatingArgs = new ProgressEventArgs(locationPrompt);
+		validatingArgs.GetContext().SetDescription(GetLayerName());
+		RaiseConnectionValidating(this, validatingArgs);
 		// Handlers decide the outcome through the context's mode. While it is Invalid, the
 		// ConnectionEstablishing handlers are asked for a new location, with the read-only flag
 		// the validating handlers left in the context.
-		if (cValidEvent.GetContext().GetMode() == ConnectionMode.Invalid)
+		if (validatingArgs.GetContext().GetMode() == ConnectionMode.Invalid)
 		{
-			ItemEventArgs2 rcVal = new ItemEventArgs2(this, selectPrompt, cValidEvent.GetContext().GetIsReadOnly());
-			RaiseConnectionEstablishing(this, rcVal);
-			if (rcVal.IsModified())
+			ItemEventArgs2 establishingArgs = new ItemEventArgs2(this, selectPrompt, validatingArgs.GetContext().GetIsReadOnly());
+			RaiseConnectionEstablishing(this, establishingArgs);
+			if (establishingArgs.IsModified())
 			{
 				// The ConnectionEstablishing handler reported a changed location, so the prompts
 				// are rebuilt from the new fields and the handlers are asked again. This repeats
@@ -755,31 +755,31 @@ internal sealed class LayerSourceInfo : ICloneable
 
 			// Even after a location is taken over from the handler, the result keeps mode and
 			// options Invalid.
-			results.SetPath(rcVal.Item().DescribeSource());
-			results.SetReferenceType(rcVal.Item().GetReferenceType());
-			results.SetTitle(rcVal.Parent().DescribeSource());
+			results.SetPath(establishingArgs.Item().DescribeSource());
+			results.SetReferenceType(establishingArgs.Item().GetReferenceType());
+			results.SetTitle(establishingArgs.Parent().DescribeSource());
 			results.SetMode(ConnectionMode.Invalid);
 			results.SetOptions(ParameterSet.Invalid);
 			// The reference type is taken over first because SetConnection below picks the fields
 			// it derives by the current type. The setters after it then overwrite those fields
 			// with the Parent's stored values. Provider key and parameter text come only from
 			// SetConnection, and only when the Parent's connection is not null.
-			SetReferenceType(rcVal.Parent().GetReferenceType());
-			SetFeatureClassName(rcVal.Parent().GetFeatureClassName());
-			SetConnection(rcVal.Parent().dsConnection);
-			SetDirectoryPath(rcVal.Parent().path);
-			SetFileName(rcVal.Parent().datafile);
-			SetConnectionString(rcVal.Parent().GetConnectionString());
-			SetShortcutId(rcVal.Parent().GetShortcutId());
-			SetShortcutName(rcVal.Parent().shortCutName);
-			SetDataSourceId(rcVal.Parent().GetDataSourceId());
-			SetDataSourceName(rcVal.Parent().GetDataSourceName());
-			SetSchemaName(rcVal.Parent().GetSchemaName());
+			SetReferenceType(establishingArgs.Parent().GetReferenceType());
+			SetFeatureClassName(establishingArgs.Parent().GetFeatureClassName());
+			SetConnection(establishingArgs.Parent().dsConnection);
+			SetDirectoryPath(establishingArgs.Parent().path);
+			SetFileName(establishingArgs.Parent().datafile);
+			SetConnectionString(establishingArgs.Parent().GetConnectionString());
+			SetShortcutId(establishingArgs.Parent().GetShortcutId());
+			SetShortcutName(establishingArgs.Parent().shortCutName);
+			SetDataSourceId(establishingArgs.Parent().GetDataSourceId());
+			SetDataSourceName(establishingArgs.Parent().GetDataSourceName());
+			SetSchemaName(establishingArgs.Parent().GetSchemaName());
 		}
 		else
 		{
 			// Any other mode is returned as the handlers set it.
-			results = cValidEvent.GetContext();
+			results = validatingArgs.GetContext();
 		}
 
 		return results;
@@ -897,7 +897,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <summary>
 	/// Raises the DataSourceValidating event.
 	/// </summary>
-	private void ValidatingDataSourceConnection(string message)
+	private void RaiseDataSourceValidating(string message)
 	{
 		if (this.dataSourceValidating != null)
 		{
@@ -974,7 +974,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <summary>
 	/// Removes a handler for [ConnectionEstablishing].
 	/// </summary>
-	internal void RemoveConnectionEstablishinEventHandler(EventHandler<ItemEventArgs2> value)
+	internal void RemoveConnectionEstablishingEventHandler(EventHandler<ItemEventArgs2> value)
 	{
 		EventHandler<ItemEventArgs2> handler = connectionEstablishing;
 		EventHandler<ItemEventArgs2> assumed;
@@ -990,7 +990,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <summary>
 	/// Adds a handler that is invoked after the connection has been initialized.
 	/// </summary>
-	internal void AddChangedHandler(EventHandler value)
+	internal void AddConnectionEstablishedHandler(EventHandler value)
 	{
 		EventHandler handler = connectionEstablished;
 		EventHandler assumed;
@@ -1006,7 +1006,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	/// <summary>
 	/// Removes a handler that is invoked after the connection has been initialized.
 	/// </summary>
-	internal void RemoveChangedHandler(EventHandler value)
+	internal void RemoveConnectionEstablishedHandler(EventHandler value)
 	{
 		EventHandler handler = connectionEstablished;
 		EventHandler assumed;
@@ -1020,7 +1020,7 @@ internal sealed class LayerSourceInfo : ICloneable
 	}
 
 	/// <summary>
-	/// Invokes the handlers added by AddChangedHandler.
+	/// Invokes the handlers added by AddConnectionEstablishedHandler.
 	/// </summary>
 	private void RaiseConnectionEstablished()
 	{
