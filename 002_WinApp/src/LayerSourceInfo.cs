@@ -97,15 +97,15 @@ internal sealed class LayerSourceInfo : ICloneable
 		{
 			// Assigned before the lookup because GetDataSourceId reads this field.
 			dsUserId = UserDataSourceId;
-			dsUserName = ((UserDataSource)AppControl.DataSources[GetDataSourceId()]).Name;
+			dsUserName = AppControl.DataSources[GetDataSourceId()].Name;
 		}
 		else if (connectionReferenceType == ConnectionReferenceTypes.Shortcut)
 		{
 			// Assigned before the lookups because GetShortcutId reads this field. The directory
 			// path comes from the shortcut, but the file name is left unset.
 			shortCutId = UserDataSourceId;
-			shortCutName = ((Shortcut)AppControl.ShortCuts[GetShortcutId()]).Name;
-			path = ((Shortcut)AppControl.ShortCuts[GetShortcutId()]).Path;
+			shortCutName = AppControl.ShortCuts[GetShortcutId()].Name;
+			path = AppControl.ShortCuts[GetShortcutId()].Path;
 		}
 
 		schemaName = SchemaName;
@@ -581,7 +581,7 @@ internal sealed class LayerSourceInfo : ICloneable
 
 			// The first unknown key returns false at once, and the pairs before it stay applied.
 			if (dsConnection.Parameters.ContainsKey(key))
-				((ConnectionConfigItem)GetConnection().Parameters[key]).Value = value;
+				GetConnection().Parameters[key].Value = value;
 			else
 				return false;
 		}
