@@ -58,21 +58,21 @@ internal sealed class LayerSelectionForm : OcForm
     /// Each group Guid may be added only once, because the dictionary Add throws on a duplicate
     /// key.
     /// </summary>
-    internal void AddGroup(Guid e, string s)
+    internal void AddGroup(Guid groupId, string groupName)
     {
-        this.groupNames.Add(e, s);
-        this.groupLayers.Add(e, new List<ConnectedLayer>());
+        this.groupNames.Add(groupId, groupName);
+        this.groupLayers.Add(groupId, new List<ConnectedLayer>());
     }
 
     /// <summary>
     /// The group must already have been added through AddGroup, otherwise this throws.
     /// </summary>
-    internal void AddItem(Guid e, ConnectedLayer s)
+    internal void AddItem(Guid groupId, ConnectedLayer layer)
     {
-        if (!this.groupNames.ContainsKey(e))
+        if (!this.groupNames.ContainsKey(groupId))
             throw new Zalnonor.Common.AppException(StringTable.ctw(-2106691874), new Zalnonor.Common.KeyNotFoundException().Message);
 
-        this.groupLayers[e].Add(s);
+        this.groupLayers[groupId].Add(layer);
     }
 
     /// <summary>
@@ -250,14 +250,14 @@ internal sealed class LayerSelectionForm : OcForm
         
         List<string> messages = new List<string>();
         
-        int num = 0;
+        int checkedCount = 0;
 
         // Groups and items are created when the form is shown, so AddGroup and AddItem must be
         // called before showing it.
         foreach (var pair in this.groupLayers)
         {
-            var gp = this.listView.Groups.Add(pair.Key.ToString(), this.groupNames[pair.Key]);
-            gp.Tag = pair.Key;
+            var group = this.listView.Groups.Add(pair.Key.ToString(), this.groupNames[pair.Key]);
+            group.Tag = pair.Key;
 
             foreach (var feature in pair.Value)
             {
@@ -270,7 +270,7 @@ internal sealed class LayerSelectionForm : OcForm
                 }
 
                 item = this.listView.Items.Add(feature.GetLayerName());
-                item.Group = gp;
+                item.Group = group;
                 item.Tag = feature;
 
                 // Only layers with a connection start checked and are counted. Layers without one
@@ -278,7 +278,7 @@ internal sealed class LayerSelectionForm : OcForm
                 if (feature.HasConnection())
                 {
                     item.Checked = true;
-                    num++;
+                    checkedCount++;
                 }
                 else
                 {
@@ -294,12 +294,12 @@ internal sealed class LayerSelectionForm : OcForm
         {
             var message = string.Empty;
             var layers = string.Empty;
-            foreach (var item1 in messages)
+            foreach (var layerName in messages)
             {
                 // Joins the refused layer names one per line, with no trailing newline.
                 if (!string.IsNullOrEmpty(layers))
                     layers += "\n";
-                layers += item1;
+                layers += layerName;
             }
             message = string.Format(
                 CultureInfo.CurrentUICulture, 
@@ -316,7 +316,7 @@ internal sealed class LayerSelectionForm : OcForm
         }
 
         // For demo version - if there are not allowed layers for editing
-        if (num == 0)
+        if (checkedCount == 0)
         {
             this.DialogResult = DialogResult.No;
             this.Close();
