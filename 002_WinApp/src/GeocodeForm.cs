@@ -63,10 +63,10 @@ sealed class GeocodeForm : Form
     {
         FeatureLayer layer = null;
         string selectedLayerName = _layerNameSelector.Text;
-        foreach (FeatureLayer l in _layers)
+        foreach (FeatureLayer candidate in _layers)
         {
-            if (!l.Name.Equals(selectedLayerName)) continue;
-            layer = l;
+            if (!candidate.Name.Equals(selectedLayerName)) continue;
+            layer = candidate;
             break;
         }
         return layer;
@@ -108,9 +108,9 @@ sealed class GeocodeForm : Form
                 // Features with a null geometry are skipped, so a layer of only null geometries
                 // raises no accuracy warning. The loop keeps scanning after the first non-point
                 // shape is found.
-                foreach (Zalnonor.DotNetMap.Data.Features.Feature ft in FindLayerByName().FeatureTable)
+                foreach (Zalnonor.DotNetMap.Data.Features.Feature feature in FindLayerByName().FeatureTable)
                 {
-                    if (ft.Geometry != null && ft.Geometry.GeometryType != Zalnonor.DotNetMap.Geometries.GeometryTypeEnum.Point) hasNonPointFeatures = true;
+                    if (feature.Geometry != null && feature.Geometry.GeometryType != Zalnonor.DotNetMap.Geometries.GeometryTypeEnum.Point) hasNonPointFeatures = true;
                 }
                 if (hasNonPointFeatures)
                 {
@@ -147,16 +147,16 @@ sealed class GeocodeForm : Form
 
     private void _cmdOptions_Click(object sender, EventArgs e)
     {
-        GeolocationProviderManager gpm = GetSelectedProvider();
+        GeolocationProviderManager provider = GetSelectedProvider();
         // With no provider chosen there are no options to offer, as OK then does nothing.
-        if (gpm == null) return;
-        using (ProviderOptions _frmReverseGeocodingOptions = new ProviderOptions())
+        if (provider == null) return;
+        using (ProviderOptions optionsForm = new ProviderOptions())
         {
-            _frmReverseGeocodingOptions.AvailableTypes = gpm.ReverseOptions;
-            _frmReverseGeocodingOptions.PreselectedTypes = GetSelectedTypes();
+            optionsForm.AvailableTypes = provider.ReverseOptions;
+            optionsForm.PreselectedTypes = GetSelectedTypes();
             // Types are replaced only when the options dialog returns OK, so cancelling keeps the
             // earlier list.
-            if(_frmReverseGeocodingOptions.ShowDialog(this) == DialogResult.OK) SetSelectedTypes(_frmReverseGeocodingOptions.SelectedTypes);
+            if(optionsForm.ShowDialog(this) == DialogResult.OK) SetSelectedTypes(optionsForm.SelectedTypes);
         }
     }
 
