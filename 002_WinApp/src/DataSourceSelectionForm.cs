@@ -14,7 +14,7 @@ using Shortcut = Zalnonor.SpatialManager.DataSources.Shortcut;
 internal sealed class DataSourceSelectionForm : OcForm {
 	private Connection _connection;
 	private string _featureName;
-	private Guid _id;
+	private Guid _ownerId;
 	private ConnectionReferenceTypes _referenceType;
 	private string _schema;
 	private IFeatureClassNode _selectedFeatureClass;
@@ -22,7 +22,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 
 	private IContainer components;
 
-	private DataSourcesBrowser dataSourcesBrowser1;
+	private DataSourcesBrowser dataSourcesBrowser;
 	private Button m_btnCancel;
 	private Button m_btnOk;
 	private Label m_lblInstructions;
@@ -35,12 +35,12 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		}
 		m_lblInstructions.Text = instructions;
 		m_btnOk.Enabled = false;
-		this.dataSourcesBrowser1.CanHasContextMenu = false;
-		this.dataSourcesBrowser1.ProviderManager = providerManager;
-		this.dataSourcesBrowser1.ShowMyComputer = true;
-		this.dataSourcesBrowser1.ShortCuts = shortcuts;
-		this.dataSourcesBrowser1.UserDataSources = userDataSources;
-		this.dataSourcesBrowser1.TreeView.AfterSelect += OnAfterSelect;
+		this.dataSourcesBrowser.CanHasContextMenu = false;
+		this.dataSourcesBrowser.ProviderManager = providerManager;
+		this.dataSourcesBrowser.ShowMyComputer = true;
+		this.dataSourcesBrowser.ShortCuts = shortcuts;
+		this.dataSourcesBrowser.UserDataSources = userDataSources;
+		this.dataSourcesBrowser.TreeView.AfterSelect += OnAfterSelect;
 	}
 
 	internal Connection GetSelectedConnection() {
@@ -52,7 +52,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 	}
 
 	internal Guid GetOwnerId() {
-		return _id;
+		return _ownerId;
 	}
 
 	internal ConnectionReferenceTypes GetReferenceType() {
@@ -123,45 +123,45 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		return _selectedShortcut;
 	}
 
-	private void SetCallInfo() {
+	private void ReadSelectedFeatureClass() {
 		this._referenceType = ConnectionReferenceTypes.FilePath;
-		this._id = Guid.Empty;
-		FeatureClassFileNode f = this._selectedFeatureClass as FeatureClassFileNode;
+		this._ownerId = Guid.Empty;
+		FeatureClassFileNode fileNode = this._selectedFeatureClass as FeatureClassFileNode;
 		if (this._selectedFeatureClass.Owner != null) {
 			if (this._selectedFeatureClass.Owner is Shortcut) {
 				this._referenceType = ConnectionReferenceTypes.Shortcut;
 			} else if (this._selectedFeatureClass.Owner is UserDataSource) {
 				this._referenceType = ConnectionReferenceTypes.UserDataSource;
 			}
-			this._id = this._selectedFeatureClass.Owner.Id;
+			this._ownerId = this._selectedFeatureClass.Owner.Id;
 		}
-		if (f != null) {
-			ConnectionState state = f.Connection.State;
+		if (fileNode != null) {
+			ConnectionState state = fileNode.Connection.State;
 			if (state == ConnectionState.Closed) {
-				f.Connection.Open();
+				fileNode.Connection.Open();
 			}
-			this._connection = f.Connection;
-			this._schema = f.Connection.Schemas[0].Name;
-			this._featureName = f.Connection.Schemas[0].FeatureClasses[0].Name;
+			this._connection = fileNode.Connection;
+			this._schema = fileNode.Connection.Schemas[0].Name;
+			this._featureName = fileNode.Connection.Schemas[0].FeatureClasses[0].Name;
 			if (state == ConnectionState.Closed) {
-				f.Connection.Close();
+				fileNode.Connection.Close();
 			}
 		}
-		FeatureClassNode fcOther = this._selectedFeatureClass as FeatureClassNode;
-		if (fcOther != null) {
-			this._connection = fcOther.Connection;
-			this._schema = fcOther.Schema.Name;
-			this._featureName = fcOther.FeatureClass.Name;
+		FeatureClassNode featureClassNode = this._selectedFeatureClass as FeatureClassNode;
+		if (featureClassNode != null) {
+			this._connection = featureClassNode.Connection;
+			this._schema = featureClassNode.Schema.Name;
+			this._featureName = featureClassNode.FeatureClass.Name;
 		}
 	}
 
-	private void Button1Click(object sender, EventArgs e) {
+	private void OnCancelClick(object sender, EventArgs e) {
 		this._selectedFeatureClass = null;
 		this._selectedShortcut = null;
 		this.Close();
 	}
 
-	private void Button2Click(object sender, EventArgs e) {
+	private void OnOkClick(object sender, EventArgs e) {
 		this.DialogResult = DialogResult.OK;
 		this.Close();
 	}
@@ -174,13 +174,13 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		} else {
 			this._selectedFeatureClass = e.Node as IFeatureClassNode;
 		}
-		FileNode owner = e.Node as FileNode;
-		if ((owner != null) && owner.Connection.Provider.Capabilites.SupportsFeatureClasses) {
+		FileNode fileNode = e.Node as FileNode;
+		if ((fileNode != null) && fileNode.Connection.Provider.Capabilites.SupportsFeatureClasses) {
 			this._selectedFeatureClass = null;
 		}
 		if (this._selectedFeatureClass != null) {
 			m_btnOk.Enabled = true;
-			this.SetCallInfo();
+			this.ReadSelectedFeatureClass();
 		} else {
 			m_btnOk.Enabled = false;
 		}
@@ -197,7 +197,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		ComponentResourceManager resources = new ComponentResourceManager(typeof(DataSourceSelectionForm));
 		this.m_btnCancel = new Button();
 		this.m_btnOk = new Button();
-		this.dataSourcesBrowser1 = new DataSourcesBrowser();
+		this.dataSourcesBrowser = new DataSourcesBrowser();
 		this.m_lblInstructions = new Label();
 		this.SuspendLayout();
 
@@ -205,25 +205,25 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		this.m_btnCancel.DialogResult = DialogResult.Cancel;
 		this.m_btnCancel.Name = "m_btnCancel";
 		this.m_btnCancel.UseVisualStyleBackColor = true;
-		this.m_btnCancel.Click += new EventHandler(this.Button1Click);
+		this.m_btnCancel.Click += new EventHandler(this.OnCancelClick);
 
 		resources.ApplyResources(this.m_btnOk, "m_btnOk");
 		this.m_btnOk.Name = "m_btnOk";
 		this.m_btnOk.UseVisualStyleBackColor = true;
-		this.m_btnOk.Click += new EventHandler(this.Button2Click);
+		this.m_btnOk.Click += new EventHandler(this.OnOkClick);
 
-		resources.ApplyResources(this.dataSourcesBrowser1, "dataSourcesBrowser1");
-		this.dataSourcesBrowser1.ShowDirectImportExportActions = true;
-		this.dataSourcesBrowser1.CanHasContextMenu = true;
-		this.dataSourcesBrowser1.DefaultOpenMode = DefaultOpenModeEnum.Normal;
-		this.dataSourcesBrowser1.FeatureViewerOpened = false;
-		this.dataSourcesBrowser1.LoadMode = LoadModeEnum.Normal;
-		this.dataSourcesBrowser1.Name = "dataSourcesBrowser1";
-		this.dataSourcesBrowser1.ProviderManager = null;
-		this.dataSourcesBrowser1.ShortCuts = null;
-		this.dataSourcesBrowser1.ShowMyComputer = true;
-		this.dataSourcesBrowser1.SourcesToShowByAccess = SourcesCapabilitiesAccess.Nothing;
-		this.dataSourcesBrowser1.UserDataSources = null;
+		resources.ApplyResources(this.dataSourcesBrowser, "dataSourcesBrowser1");
+		this.dataSourcesBrowser.ShowDirectImportExportActions = true;
+		this.dataSourcesBrowser.CanHasContextMenu = true;
+		this.dataSourcesBrowser.DefaultOpenMode = DefaultOpenModeEnum.Normal;
+		this.dataSourcesBrowser.FeatureViewerOpened = false;
+		this.dataSourcesBrowser.LoadMode = LoadModeEnum.Normal;
+		this.dataSourcesBrowser.Name = "dataSourcesBrowser1";
+		this.dataSourcesBrowser.ProviderManager = null;
+		this.dataSourcesBrowser.ShortCuts = null;
+		this.dataSourcesBrowser.ShowMyComputer = true;
+		this.dataSourcesBrowser.SourcesToShowByAccess = SourcesCapabilitiesAccess.Nothing;
+		this.dataSourcesBrowser.UserDataSources = null;
 
 		resources.ApplyResources(this.m_lblInstructions, "m_lblInstructions");
 		this.m_lblInstructions.AutoEllipsis = true;
@@ -236,7 +236,7 @@ internal sealed class DataSourceSelectionForm : OcForm {
 		this.Controls.Add(this.m_lblInstructions);
 		this.Controls.Add(this.m_btnOk);
 		this.Controls.Add(this.m_btnCancel);
-		this.Controls.Add(this.dataSourcesBrowser1);
+		this.Controls.Add(this.dataSourcesBrowser);
 		this.MaximizeBox = false;
 		this.MinimizeBox = false;
 		this.Name = "BrowseForFeatureClassForm";
