@@ -34,10 +34,10 @@ sealed class LayerGridView : System.Windows.Forms.DataGridView
         if (GetLayers() != null)
         {
             base.Columns.Clear();
-            System.Windows.Forms.DataGridViewImageColumn item = new System.Windows.Forms.DataGridViewImageColumn();
-            item.Image = Resources.Success_small.ToBitmap();
-            item.Resizable = System.Windows.Forms.DataGridViewTriState.False;
-            base.Columns.Add(item);
+            System.Windows.Forms.DataGridViewImageColumn iconColumn = new System.Windows.Forms.DataGridViewImageColumn();
+            iconColumn.Image = Resources.Success_small.ToBitmap();
+            iconColumn.Resizable = System.Windows.Forms.DataGridViewTriState.False;
+            base.Columns.Add(iconColumn);
             base.Columns.Add(Resources.strLayer, Resources.strLayer);
             base.Columns.Add(Resources.strAction, Resources.strAction);
             base.Columns.Add(Resources.strOriginalDataSource, Resources.strOriginalDataSource);
@@ -47,37 +47,37 @@ sealed class LayerGridView : System.Windows.Forms.DataGridView
                 System.Windows.Forms.DataGridViewRow dataGridViewRow = new System.Windows.Forms.DataGridViewRow();
                 dataGridViewRow.CreateCells(this);
                 System.Drawing.Icon icon = Resources.Success_small;
-                string str;
+                string action;
                 if (settings.GetOptions() != ParameterSet.Auto)
                 {
-                    str = Resources.strUser;
+                    action = Resources.strUser;
                 }
                 else
                 {
-                    str = Resources.strAuto;
+                    action = Resources.strAuto;
                 }
                 switch (settings.GetMode())
                 {
                     case ConnectionMode.eLayerNotLoaded:
                         icon = Resources.Error_small;
-                        str = str + StringTable.ctw(-2106713370) + Resources.strDoNotLoadThisLayer;
+                        action = action + StringTable.ctw(-2106713370) + Resources.strDoNotLoadThisLayer;
                         break;
                     case ConnectionMode.eReferenceDataSourceChanged:
                         icon = Resources.Success_small;
-                        str = str + StringTable.ctw(-2106713370) + Resources.strDataSourceChanged;
+                        action = action + StringTable.ctw(-2106713370) + Resources.strDataSourceChanged;
                         break;
                     case ConnectionMode.eReferenceAndProvider:
                         icon = Resources.Success_small;
-                        str = str + StringTable.ctw(-2106713370) + Resources.strDataSourceChanged;
+                        action = action + StringTable.ctw(-2106713370) + Resources.strDataSourceChanged;
                         break;
                     case ConnectionMode.eReferenceOriginalNotFound:
                         switch (settings.GetReferenceType())
                         {
                             case ConnectionReferenceTypes.MissingReferenceNotFound:
-                                str = str + StringTable.ctw(-2106713370) + Resources.strMissingReferencedDatasource;
+                                action = action + StringTable.ctw(-2106713370) + Resources.strMissingReferencedDatasource;
                                 break;
                             case ConnectionReferenceTypes.MissingReferenceLostShortcut:
-                                str = str + StringTable.ctw(-2106713370) + Resources.strShortCutMissing;
+                                action = action + StringTable.ctw(-2106713370) + Resources.strShortCutMissing;
                                 break;
                         }
                         break;
@@ -86,7 +86,7 @@ sealed class LayerGridView : System.Windows.Forms.DataGridView
                 }
                 ((System.Windows.Forms.DataGridViewImageCell)dataGridViewRow.Cells[0]).Value = icon.ToBitmap();
                 dataGridViewRow.Cells[1].Value = settings.GetDescription();
-                dataGridViewRow.Cells[2].Value = str;
+                dataGridViewRow.Cells[2].Value = action;
                 dataGridViewRow.Cells[3].Value = settings.GetPath();
                 if (settings.GetMode() == ConnectionMode.eLayerNotLoaded)
                 {
