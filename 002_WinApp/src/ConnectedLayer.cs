@@ -104,12 +104,12 @@ internal sealed class ConnectedLayer : IDisposable
         }
     }
 
-    internal LayerSourceInfo GetConnection()
+    internal LayerSourceInfo GetSource()
     {
         return this.source;
     }
 
-    internal void SetConnection(LayerSourceInfo value)
+    internal void SetSource(LayerSourceInfo value)
     {
         this.source = value;
     }
@@ -121,7 +121,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     internal bool HasConnection()
     {
-        return this.GetConnection().GetConnection() != null;
+        return this.GetSource().GetConnection() != null;
     }
 
     internal Guid GetLayerId()
@@ -267,37 +267,35 @@ internal sealed class ConnectedLayer : IDisposable
     /// </summary>
     internal void AddStyleProperties(Feature feature, string nameField, string fillColorField, string lineColorField, string opacityField, string thicknessField)
     {
-        FeatureProperty featureProperty = new FeatureProperty(new Field(nameField, TextDataType, 0, this.GetLayerName(), false, false));
-        FeatureProperty featureProperty2 = new FeatureProperty(new Field(fillColorField, TextDataType, 0, string.Empty, false, false));
-        FeatureProperty featureProperty3 = new FeatureProperty(new Field(lineColorField, TextDataType, 0, string.Empty, false, false));
-        FeatureProperty featureProperty4 = new FeatureProperty(new Field(opacityField, IntegerDataType, 0, 70, false, false));
-        FeatureProperty featureProperty5 = new FeatureProperty(new Field(thicknessField, DoubleDataType, 0, 1.0, false, false));
+        FeatureProperty nameProperty = new FeatureProperty(new Field(nameField, TextDataType, 0, this.GetLayerName(), false, false));
+        FeatureProperty fillColorProperty = new FeatureProperty(new Field(fillColorField, TextDataType, 0, string.Empty, false, false));
+        FeatureProperty lineColorProperty = new FeatureProperty(new Field(lineColorField, TextDataType, 0, string.Empty, false, false));
+        FeatureProperty opacityProperty = new FeatureProperty(new Field(opacityField, IntegerDataType, 0, 70, false, false));
+        FeatureProperty thicknessProperty = new FeatureProperty(new Field(thicknessField, DoubleDataType, 0, 1.0, false, false));
         // Each channel is formatted with the same format string and concatenated, red then green
         // then blue, into one colour text.
-        string str = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
-        string str2 = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
-        string str3 = str + str2 + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
-        featureProperty2.Value = str3;
-        string str4 = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
-        string str5 = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
-        string str6 = str4 + str5 + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
-        featureProperty3.Value = str6;
-        featureProperty4.Value = this.GetStyleCopy().Fill.Opacity;
+        string fillRed = this.GetStyleCopy().Fill.BackColor.Red.ToString(StringTable.ctw(-2106714580));
+        string fillGreen = this.GetStyleCopy().Fill.BackColor.Green.ToString(StringTable.ctw(-2106714580));
+        fillColorProperty.Value = fillRed + fillGreen + this.GetStyleCopy().Fill.BackColor.Blue.ToString(StringTable.ctw(-2106714580));
+        string lineRed = this.GetStyleCopy().Line.Color.Red.ToString(StringTable.ctw(-2106714580));
+        string lineGreen = this.GetStyleCopy().Line.Color.Green.ToString(StringTable.ctw(-2106714580));
+        lineColorProperty.Value = lineRed + lineGreen + this.GetStyleCopy().Line.Color.Blue.ToString(StringTable.ctw(-2106714580));
+        opacityProperty.Value = this.GetStyleCopy().Fill.Opacity;
         // When the edge is hidden the thickness column holds -1, so consumers can tell "no
         // outline" apart from a real width.
         if (this.GetStyleCopy().Edge.Visible)
         {
-            featureProperty5.Value = this.GetStyleCopy().Line.Thickness;
+            thicknessProperty.Value = this.GetStyleCopy().Line.Thickness;
         }
         else
         {
-            featureProperty5.Value = -1;
+            thicknessProperty.Value = -1;
         }
-        feature.Properties.Add(featureProperty);
-        feature.Properties.Add(featureProperty2);
-        feature.Properties.Add(featureProperty3);
-        feature.Properties.Add(featureProperty4);
-        feature.Properties.Add(featureProperty5);
+        feature.Properties.Add(nameProperty);
+        feature.Properties.Add(fillColorProperty);
+        feature.Properties.Add(lineColorProperty);
+        feature.Properties.Add(opacityProperty);
+        feature.Properties.Add(thicknessProperty);
     }
 
     /// <summary>
@@ -307,10 +305,10 @@ internal sealed class ConnectedLayer : IDisposable
     /// </summary>
     internal void DetachFromDatabase()
     {
-        if (this.GetConnection().GetReferenceType() != EmbeddedReference)
+        if (this.GetSource().GetReferenceType() != EmbeddedReference)
         {
-            this.GetConnection().SetReferenceType(EmbeddedReference);
-            this.GetConnection().SetConnectionString(string.Empty);
+            this.GetSource().SetReferenceType(EmbeddedReference);
+            this.GetSource().SetConnectionString(string.Empty);
             ((FeatureTable)this.GetLayer().FeatureTable).Editable.Value = true;
             ((RenderLayer)this.GetLayer()).ConnectionString = string.Empty;
             // This raises Changed, because the layer must now be saved with its data.
@@ -325,16 +323,16 @@ internal sealed class ConnectedLayer : IDisposable
     internal CoordinateTransformation GetTransformation(int defaultSrid, int targetSrid)
     {
         CoordinateTransformation result = null;
-        int num = this.GetSrid().Value;
-        if (num <= 0)
+        int sourceSrid = this.GetSrid().Value;
+        if (sourceSrid <= 0)
         {
-            num = defaultSrid;
+            sourceSrid = defaultSrid;
         }
-        CoordinateReferenceSystem crs = CoordinateReferenceSystemCollection.GetCrs(num);
-        CoordinateReferenceSystem crs2 = CoordinateReferenceSystemCollection.GetCrs(targetSrid);
-        if (crs != null)
+        CoordinateReferenceSystem sourceCrs = CoordinateReferenceSystemCollection.GetCrs(sourceSrid);
+        CoordinateReferenceSystem targetCrs = CoordinateReferenceSystemCollection.GetCrs(targetSrid);
+        if (sourceCrs != null)
         {
-            result = CoordinateTransformationCollection.GetAvailableTransformationsFor(crs, crs2).GetDefaultTransformation(crs, crs2);
+            result = CoordinateTransformationCollection.GetAvailableTransformationsFor(sourceCrs, targetCrs).GetDefaultTransformation(sourceCrs, targetCrs);
         }
         return result;
     }
@@ -347,19 +345,17 @@ internal sealed class ConnectedLayer : IDisposable
     {
         FeatureTable featureTable = new FeatureTable();
         FeatureReader featureReader = ((FeatureTable)this.GetLayer().FeatureTable).CreateFeatureReader();
-        CoordinateReferenceSystemCollection crss = new CoordinateReferenceSystemCollection(true);
-        SpatialReferenceId srid = this.GetSrid();
-        int num = srid.Value;
+        CoordinateReferenceSystemCollection crsCollection = new CoordinateReferenceSystemCollection(true);
+        int sourceSrid = this.GetSrid().Value;
         // A missing SRID (0 or less) falls back to defaultSrid, matching the rule in
         // GetTransformation.
-        if (num <= 0)
+        if (sourceSrid <= 0)
         {
-            num = defaultSrid;
+            sourceSrid = defaultSrid;
         }
-        CoordinateReferenceSystem sourceCrs = crss[num];
-        CoordinateReferenceSystem destinationCrs = crss[targetSrid];
-        CoordinateTransformation coordinateTransformation = this.GetTransformation(defaultSrid, targetSrid);
-        featureReader.SetCRStransformation(coordinateTransformation, sourceCrs, destinationCrs);
+        CoordinateReferenceSystem sourceCrs = crsCollection[sourceSrid];
+        CoordinateReferenceSystem destinationCrs = crsCollection[targetSrid];
+        featureReader.SetCRStransformation(this.GetTransformation(defaultSrid, targetSrid), sourceCrs, destinationCrs);
         while (featureReader.ReadNext())
         {
             // Cancelling returns null rather than a reader over the features read so far, so
@@ -382,7 +378,7 @@ internal sealed class ConnectedLayer : IDisposable
         VectorLayer vectorLayer = null;
         TilesLayer tilesLayer = null;
         this.appControl = appControl;
-        this.GetConnection().SetAppControl(appControl);
+        this.GetSource().SetAppControl(appControl);
         // A layer built on a memory table skips all connection work and is never cancelled, so
         // this path always returns true.
         if (this.memoryTable != null)
@@ -391,9 +387,9 @@ internal sealed class ConnectedLayer : IDisposable
         }
         else
         {
-            if (this.GetConnection().GetConnection() == null)
+            if (this.GetSource().GetConnection() == null)
             {
-                this.GetConnection().SetConnection(this.BuildConnection());
+                this.GetSource().SetConnection(this.BuildConnection());
             }
             // A placeholder layer is made, or an existing layer gets an empty table, so this.layer
             // is never null when the SRID codes are copied below.
@@ -407,14 +403,14 @@ internal sealed class ConnectedLayer : IDisposable
             }
             // The state is captured before Open so that the matching Close below can tell whether
             // this method opened the connection.
-            ConnectionState state = this.GetConnection().GetConnection().State;
+            ConnectionState state = this.GetSource().GetConnection().State;
             if (state == ClosedState)
             {
-                this.GetConnection().GetConnection().Open();
+                this.GetSource().GetConnection().Open();
             }
             // The schema and feature class are looked up by name on the open connection. The
             // feature class type decides between a tiles layer and a vector layer.
-            featureClass = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()];
+            featureClass = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()];
             if (featureClass is ImageryFeatureClass)
             {
                 tilesLayer = new TilesLayer(this.layerName, this.source.GetConnection(), this.source.GetSchemaName(), this.source.GetFeatureClassName(), false, Guid.NewGuid(), string.Empty);
@@ -439,7 +435,7 @@ internal sealed class ConnectedLayer : IDisposable
             ((RenderLayer)this.layer).MinDisplayScale = featureClass.MinDisplayScale;
             ((RenderLayer)this.layer).MaxDisplayScale = featureClass.MaxDisplayScale;
             this.layer.UpdateByView = this.source.GetConnection() is IConnectionReadByView;
-            ((RenderLayer)this.layer).ConnectionString = this.GetConnection().GetConnection().ConnectionString;
+            ((RenderLayer)this.layer).ConnectionString = this.GetSource().GetConnection().ConnectionString;
             if (tilesLayer != null)
             {
                 tilesLayer.Srid = featureClass.FeatureClassSrid;
@@ -476,7 +472,7 @@ internal sealed class ConnectedLayer : IDisposable
             // already open stays open for its other users.
             if (state == ClosedState)
             {
-                this.GetConnection().GetConnection().Close();
+                this.GetSource().GetConnection().Close();
             }
             // A cancelled load returns false before the embedded, symbol and restore steps and
             // before ApplyLayer. The cached active, name, priority and style fields then keep
@@ -488,7 +484,7 @@ internal sealed class ConnectedLayer : IDisposable
         }
         // An embedded layer keeps no connection string on the layer, even right after loading from
         // a connection.
-        if (this.GetConnection().GetReferenceType() == EmbeddedReference)
+        if (this.GetSource().GetReferenceType() == EmbeddedReference)
         {
             ((RenderLayer)this.layer).ConnectionString = string.Empty;
         }
@@ -523,30 +519,30 @@ internal sealed class ConnectedLayer : IDisposable
         VectorLayer vectorLayer = this.layer as VectorLayer;
         TilesLayer tilesLayer = this.layer as TilesLayer;
         this.appControl = appControl;
-        this.GetConnection().SetAppControl(appControl);
-        ConnectionState state = this.GetConnection().GetConnection().State;
+        this.GetSource().SetAppControl(appControl);
+        ConnectionState state = this.GetSource().GetConnection().State;
         if (state == ClosedState)
         {
-            this.GetConnection().GetConnection().Open();
+            this.GetSource().GetConnection().Open();
         }
         if (vectorLayer != null)
         {
-            vectorLayer.Srid = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()].FeatureClassSrid;
+            vectorLayer.Srid = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()].FeatureClassSrid;
         }
         else
         {
             if (tilesLayer != null)
             {
-                tilesLayer.Srid = this.GetConnection().GetConnection().Schemas[this.GetConnection().GetSchemaName()].FeatureClasses[this.GetConnection().GetFeatureClassName()].FeatureClassSrid;
+                tilesLayer.Srid = this.GetSource().GetConnection().Schemas[this.GetSource().GetSchemaName()].FeatureClasses[this.GetSource().GetFeatureClassName()].FeatureClassSrid;
             }
         }
         // The connection is closed again before the adapter is created, whenever it was closed on
         // entry. Filling therefore relies on the adapter handling the connection itself.
         if (state == ClosedState)
         {
-            this.GetConnection().GetConnection().Close();
+            this.GetSource().GetConnection().Close();
         }
-        FeatureTableAdapter featureTableAdapter = this.GetConnection().GetConnection().CreateFeatureTableAdapter(this.GetConnection().GetSchemaName(), this.GetConnection().GetFeatureClassName());
+        FeatureTableAdapter featureTableAdapter = this.GetSource().GetConnection().CreateFeatureTableAdapter(this.GetSource().GetSchemaName(), this.GetSource().GetFeatureClassName());
         featureTableAdapter.BeginFilling += this.OnBeginLoading;
         featureTableAdapter.FillFeatureProcessed += this.OnFeatureLoaded;
         featureTableAdapter.EndFilling += this.OnEndLoading;
@@ -582,9 +578,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     internal bool UpdateTable()
     {
-        Connection connection = this.GetConnection().GetConnection();
-        string schemaName = this.GetConnection().GetSchemaName();
-        FeatureTableAdapter featureTableAdapter = connection.CreateFeatureTableAdapter(schemaName, this.GetConnection().GetFeatureClassName());
+        FeatureTableAdapter featureTableAdapter = this.GetSource().GetConnection().CreateFeatureTableAdapter(this.GetSource().GetSchemaName(), this.GetSource().GetFeatureClassName());
         featureTableAdapter.BeginUpdating += this.OnBeginUpdating;
         featureTableAdapter.EndUpdating += this.OnEndUpdating;
         featureTableAdapter.UpdateFeatureProcessed += this.OnFeatureUpdated;
@@ -607,10 +601,10 @@ internal sealed class ConnectedLayer : IDisposable
         Connection result = null;
         // The file adapter is created, which needs the config file, even when the connection
         // string path is taken.
-        FileAdapter fileAdapter = new FileAdapter(this.GetConnection().GetConfigFile().FullName);
-        if (!string.IsNullOrEmpty(this.GetConnection().GetConnectionString()))
+        FileAdapter fileAdapter = new FileAdapter(this.GetSource().GetConfigFile().FullName);
+        if (!string.IsNullOrEmpty(this.GetSource().GetConnectionString()))
         {
-            result = this.appControl.CnnManager.CreateConnection(this.GetConnection().GetConnectionString(), DefaultConnectionMode);
+            result = this.appControl.CnnManager.CreateConnection(this.GetSource().GetConnectionString(), DefaultConnectionMode);
         }
         else
         {
@@ -626,7 +620,7 @@ internal sealed class ConnectedLayer : IDisposable
 
     private string GetParametersText()
     {
-        return this.GetConnection().GetParametersText();
+        return this.GetSource().GetParametersText();
     }
 
     /// <summary>
@@ -988,19 +982,19 @@ internal sealed class ConnectedLayer : IDisposable
         {
             if (this.modified)
             {
-                string str = e.Message;
+                string message = e.Message;
                 // The explanatory note naming the layer is added to the first wrapped warning
                 // only. Later warnings pass on their own message, since warningNoteAdded is never
                 // reset in this class.
                 if (!this.warningNoteAdded)
                 {
-                    str = str + Environment.NewLine + Environment.NewLine + string.Format(CultureInfo.CurrentCulture, Resources.strLayerDoesNotIncludeSameDataAsDataSource, this.GetLayerName());
+                    message = message + Environment.NewLine + Environment.NewLine + string.Format(CultureInfo.CurrentCulture, Resources.strLayerDoesNotIncludeSameDataAsDataSource, this.GetLayerName());
                     this.warningNoteAdded = true;
                 }
                 // A modified layer re-raises the warning as a new DataWarningException carrying
                 // the extended text. An unmodified layer passes the original arguments through
                 // unchanged.
-                this.warningExceptionThrown(sender, new WarningExceptionThrownEventArgs(new DataWarningException(str)));
+                this.warningExceptionThrown(sender, new WarningExceptionThrownEventArgs(new DataWarningException(message)));
                 return;
             }
             this.warningExceptionThrown(sender, e);
