@@ -1253,7 +1253,7 @@ internal sealed partial class MainForm
                 }
             }
             // Its update button closes it asking for the update check.
-            if (form.GetRestartRequested())
+            if (form.GetUpdateCheckRequested())
             {
                 UpdateChecker.StartUpdateCheck(this, this.appControl.UserSettings, true);
             }

@@ -18,22 +18,22 @@ internal sealed partial class SpatialSettingsForm
     internal void ReadSettings(AppUserSettings settings, ReadOnlyCollection<Guid> symbolIds, Dictionary<Guid, SymbolData> symbols)
     {
         this.SetUiLanguageCode(settings.Language);
-        this.SetShowIcons(settings.CheckForUpdates);
-        this.SetShowGridLines(settings.GetRibbonVisible());
-        this.SetUseAnyLayer(settings.GetAutoScrollLayerDataGrid());
+        this.SetCheckForUpdates(settings.CheckForUpdates);
+        this.SetRibbonVisible(settings.GetRibbonVisible());
+        this.SetAutoScrollLayerDataGrid(settings.GetAutoScrollLayerDataGrid());
         this.SetDefaultOpenMode(settings.GetDatasourcesDefaultOpenMode());
         this.SetGridToMapBehaviour(settings.GetGridToMapSelectionBehaviour());
         this.SetMapSelectionMethod(settings.GetMapAreaSelectionMethod());
         this.SetSelectionLayerScope(settings.GetMapSelectionLayerScope());
         this.SetSmoothingMode(settings.GetMapSmoothingMode());
-        this.SetSelectionColor(Color.FromArgb(settings.GetMapBackgroundColor()));
+        this.SetMapBackgroundColor(Color.FromArgb(settings.GetMapBackgroundColor()));
         this.SetLineColor(Color.FromArgb(settings.GetMapFeatureLineColor()));
         Color custom = Color.FromArgb(settings.GetMapFeatureBackgroundColor());
         this.SetUseCustomColor(custom.A != 0);
-        this.SetCustomSelectionColor(custom);
-        this.SetSelectedProviderId(settings.GetMapFeatureSymbolId());
-        this.SetAvailableProviderIds(symbolIds);
-        this.SetProviderImages(symbols);
+        this.SetFeatureBackgroundColor(custom);
+        this.SetSelectedSymbolId(settings.GetMapFeatureSymbolId());
+        this.SetAvailableSymbolIds(symbolIds);
+        this.SetSymbols(symbols);
     }
 
     /// <summary>
@@ -47,18 +47,18 @@ internal sealed partial class SpatialSettingsForm
             return false;
         }
         settings.Language = this.GetUiLanguageCode();
-        settings.CheckForUpdates = this.GetShowIcons();
-        settings.SetRibbonVisible(this.GetShowGridLines());
-        settings.SetAutoScrollLayerDataGrid(this.GetUseAnyLayer());
+        settings.CheckForUpdates = this.GetCheckForUpdates();
+        settings.SetRibbonVisible(this.GetRibbonVisible());
+        settings.SetAutoScrollLayerDataGrid(this.GetAutoScrollLayerDataGrid());
         settings.SetDatasourcesDefaultOpenMode(this.GetDefaultOpenMode());
         settings.SetGridToMapSelectionBehaviour(this.GetGridToMapBehaviour());
         settings.SetMapAreaSelectionMethod(this.GetMapSelectionMethod());
         settings.SetMapSelectionLayerScope(this.GetSelectionLayerScope());
         settings.SetMapSmoothingMode(this.GetSmoothingMode());
-        settings.SetMapBackgroundColor(this.GetSelectionColor().ToArgb());
+        settings.SetMapBackgroundColor(this.GetMapBackgroundColor().ToArgb());
         settings.SetMapFeatureLineColor(this.GetLineColor().ToArgb());
-        settings.SetMapFeatureBackgroundColor(this.GetUseCustomColor() ? this.GetCustomSelectionColor().ToArgb() : 0);
-        settings.SetMapFeatureSymbolId(this.GetSelectedProviderId());
+        settings.SetMapFeatureBackgroundColor(this.GetUseCustomColor() ? this.GetFeatureBackgroundColor().ToArgb() : 0);
+        settings.SetMapFeatureSymbolId(this.GetSelectedSymbolId());
         settings.SetProxyHost(Zalnonor.Common.WebRequestProxy.ProxyHost);
         settings.SetProxyPort(Zalnonor.Common.WebRequestProxy.ProxyPort);
         settings.SetProxyUser(Zalnonor.Common.WebRequestProxy.ProxyUser);

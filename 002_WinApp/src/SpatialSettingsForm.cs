@@ -26,24 +26,24 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
 {
     #region Private Members
 
-    private bool restartRequested;
-    private bool showIcons;
-    private bool showGridLines;
+    private bool updateCheckRequested;
+    private bool checkForUpdates;
+    private bool ribbonVisible;
     private DefaultOpenModeEnum defaultOpenMode;
     private string uiLanguageCode;
     private bool changesApplied;
     private GridToMapSelectionBehaviourEnum gridToMapBehaviour;
 
     private MapControlSelectionMethods mapSelectionMethod;
-    private System.Drawing.Color selectionColor;
-    private System.Guid selectedProviderId;
-    private System.Drawing.Color customSelectionColor;
+    private System.Drawing.Color mapBackgroundColor;
+    private System.Guid selectedSymbolId;
+    private System.Drawing.Color featureBackgroundColor;
     private bool useCustomColor;
     private System.Drawing.Color lineColor;
-    private System.Collections.ObjectModel.ReadOnlyCollection<System.Guid> availableProviderIds;
+    private System.Collections.ObjectModel.ReadOnlyCollection<System.Guid> availableSymbolIds;
     private SelectionLayerScopeEnum selectionLayerScope;
-    private Dictionary<Guid, SymbolData> providerImages;
-    private bool useAnyLayer;
+    private Dictionary<Guid, SymbolData> symbols;
+    private bool autoScrollLayerDataGrid;
     private System.Drawing.Drawing2D.SmoothingMode smoothingMode;
 
     #endregion
@@ -234,34 +234,34 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     /// <summary>
     /// Set by the update button. The form then closes without copying any control values back.
     /// </summary>
-    internal bool GetRestartRequested()
+    internal bool GetUpdateCheckRequested()
     {
-        return restartRequested;
+        return updateCheckRequested;
     }
 
-    internal void SetRestartRequested(bool value)
+    internal void SetUpdateCheckRequested(bool value)
     {
-        restartRequested = value;
+        updateCheckRequested = value;
     }
 
-    internal bool GetShowIcons()
+    internal bool GetCheckForUpdates()
     {
-        return showIcons;
+        return checkForUpdates;
     }
 
-    internal void SetShowIcons(bool value)
+    internal void SetCheckForUpdates(bool value)
     {
-        showIcons = value;
+        checkForUpdates = value;
     }
 
-    internal bool GetShowGridLines()
+    internal bool GetRibbonVisible()
     {
-        return showGridLines;
+        return ribbonVisible;
     }
 
-    internal void SetShowGridLines(bool value)
+    internal void SetRibbonVisible(bool value)
     {
-        showGridLines = value;
+        ribbonVisible = value;
     }
 
     internal DefaultOpenModeEnum GetDefaultOpenMode()
@@ -313,34 +313,34 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         mapSelectionMethod = value;
     }
 
-    internal System.Drawing.Color GetSelectionColor()
+    internal System.Drawing.Color GetMapBackgroundColor()
     {
-        return selectionColor;
+        return mapBackgroundColor;
     }
 
-    internal void SetSelectionColor(System.Drawing.Color value)
+    internal void SetMapBackgroundColor(System.Drawing.Color value)
     {
-        selectionColor = value;
+        mapBackgroundColor = value;
     }
 
-    internal System.Guid GetSelectedProviderId()
+    internal System.Guid GetSelectedSymbolId()
     {
-        return selectedProviderId;
+        return selectedSymbolId;
     }
 
-    internal void SetSelectedProviderId(System.Guid value)
+    internal void SetSelectedSymbolId(System.Guid value)
     {
-        selectedProviderId = value;
+        selectedSymbolId = value;
     }
 
-    internal System.Drawing.Color GetCustomSelectionColor()
+    internal System.Drawing.Color GetFeatureBackgroundColor()
     {
-        return customSelectionColor;
+        return featureBackgroundColor;
     }
 
-    internal void SetCustomSelectionColor(System.Drawing.Color value)
+    internal void SetFeatureBackgroundColor(System.Drawing.Color value)
     {
-        customSelectionColor = value;
+        featureBackgroundColor = value;
     }
 
     internal bool GetUseCustomColor()
@@ -383,32 +383,32 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         smoothingMode = value;
     }
 
-    internal bool GetUseAnyLayer()
+    internal bool GetAutoScrollLayerDataGrid()
     {
-        return useAnyLayer;
+        return autoScrollLayerDataGrid;
     }
 
-    internal void SetUseAnyLayer(bool value)
+    internal void SetAutoScrollLayerDataGrid(bool value)
     {
-        useAnyLayer = value;
+        autoScrollLayerDataGrid = value;
     }
 
     /// <summary>
     /// Must be called before the form loads, because UpdateGallery enumerates this collection on
     /// Load.
     /// </summary>
-    internal void SetAvailableProviderIds(System.Collections.ObjectModel.ReadOnlyCollection<System.Guid> availableProviderIds)
+    internal void SetAvailableSymbolIds(System.Collections.ObjectModel.ReadOnlyCollection<System.Guid> availableSymbolIds)
     {
-        this.availableProviderIds = availableProviderIds;
+        this.availableSymbolIds = availableSymbolIds;
     }
 
     /// <summary>
-    /// Must hold an entry for every id passed to SetAvailableProviderIds. UpdateGallery indexes it
+    /// Must hold an entry for every id passed to SetAvailableSymbolIds. UpdateGallery indexes it
     /// directly, so a missing id throws KeyNotFoundException.
     /// </summary>
-    internal void SetProviderImages(Dictionary<Guid, SymbolData> providerImages)
+    internal void SetSymbols(Dictionary<Guid, SymbolData> symbols)
     {
-        this.providerImages = providerImages;
+        this.symbols = symbols;
     }
 
     #endregion
@@ -417,9 +417,9 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
 
     private void updateButton_Click(object sender, EventArgs e)
     {
-        // The caller checks GetRestartRequested after the dialog closes. Changes made in the other
-        // tabs are not kept on this path.
-        restartRequested = true;
+        // The caller checks GetUpdateCheckRequested after the dialog closes. Changes made in the
+        // other tabs are not kept on this path.
+        updateCheckRequested = true;
         this.Close();
     }
 
@@ -441,7 +441,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     }
 
     /// <summary>
-    /// Copies the stored settings into the controls, builds the provider gallery, then fills and
+    /// Copies the stored settings into the controls, builds the symbol gallery, then fills and
     /// wires the licence control.
     /// </summary>
     private void PreferencesForm_Load(object sender, EventArgs e)
@@ -470,8 +470,8 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
             comboBoxLanguage.SelectedIndex = 0;
         }
 
-        this.keepOpen.Checked = this.showIcons;
-        this.quickDrop.Checked = this.showGridLines;
+        this.keepOpen.Checked = this.checkForUpdates;
+        this.quickDrop.Checked = this.ribbonVisible;
         // The enum value is used as the item index, so the enum order must match the order of the
         // combo items. applyButton_Click casts the index back the same way.
         this.cursorPosCombo.SelectedIndex = (int)this.mapSelectionMethod;
@@ -489,8 +489,8 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
             this.behaviorComboBox.SelectedItem = this.behaviorZoom;
         }
 
-        // useAnyLayer is represented by the outline style combo: true selects the smooth item.
-        this.outlineStyleCombo.SelectedItem = (this.useAnyLayer ? this.outlineStyleSmooth : this.outlineStyleNormal);
+        // autoScrollLayerDataGrid is represented by the outline style combo: true selects the smooth item.
+        this.outlineStyleCombo.SelectedItem = (this.autoScrollLayerDataGrid ? this.outlineStyleSmooth : this.outlineStyleNormal);
 
         // Both HighQuality and AntiAlias map to the second item, and applyButton_Click writes that
         // item back as AntiAlias. A stored HighQuality therefore comes back as AntiAlias after OK.
@@ -505,7 +505,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
                 break;
         }
 
-        this.buttonSelectColor.SelectedColor = this.selectionColor;
+        this.buttonSelectColor.SelectedColor = this.mapBackgroundColor;
 
         // The two radio items are kept opposite each other by hand, and the border picker is
         // enabled only while the custom option is checked.
@@ -514,7 +514,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.buttonBorderColor.Enabled = this.useCustomColor;
         // Black is only a placeholder while no custom colour is in use. applyButton_Click does not
         // read it back unless the custom option is checked.
-        this.buttonBorderColor.SelectedColor = (this.useCustomColor ? this.customSelectionColor : System.Drawing.Color.Black);
+        this.buttonBorderColor.SelectedColor = (this.useCustomColor ? this.featureBackgroundColor : System.Drawing.Color.Black);
 
         this.buttonInfoRectangleColor.SelectedColor = this.lineColor;
 
@@ -522,7 +522,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         // cbOption items.
         this.cbOption.SelectedIndex = (int)this.defaultOpenMode;
 
-        // Must run after selectedProviderId, availableProviderIds and providerImages are set,
+        // Must run after selectedSymbolId, availableSymbolIds and symbols are set,
         // because it selects the matching gallery item.
         UpdateGallery();
 
@@ -603,25 +603,25 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         {
             this.uiLanguageCode = (comboBoxLanguage.SelectedItem as Zalnonor.SpatialManager.Common.Language).LanguageCode;
         }
-        this.selectionColor = buttonSelectColor.SelectedColor;
+        this.mapBackgroundColor = buttonSelectColor.SelectedColor;
         this.useCustomColor = checkBoxInheritColor.Checked;
         // When the custom option is off, the previous custom colour is left untouched rather than
         // cleared, so it reappears if the option is turned on again later.
         if (this.useCustomColor)
         {
-            this.customSelectionColor = buttonBorderColor.SelectedColor;
+            this.featureBackgroundColor = buttonBorderColor.SelectedColor;
         }
         // Only UpdateGallery or a gallery click puts a Guid in the Tag, which happens when
-        // selectedProviderId matches an available id or the user picks a provider; a stored symbol
+        // selectedSymbolId matches an available id or the user picks a symbol; a stored symbol
         // the gallery doesn't offer (the default one) leaves it empty and is kept.
-        this.selectedProviderId = (gallery_SelectedBorderStyle.Tag as Guid?) ?? this.selectedProviderId;
+        this.selectedSymbolId = (gallery_SelectedBorderStyle.Tag as Guid?) ?? this.selectedSymbolId;
         // Index 0 means no smoothing. Every other index stores AntiAlias.
         this.smoothingMode = (this.qualityModeComboBox.SelectedIndex == 0 ? SmoothingMode.None : SmoothingMode.AntiAlias);
         this.mapSelectionMethod = (MapControlSelectionMethods)cursorPosCombo.SelectedIndex;
         this.selectionLayerScope = (SelectionLayerScopeEnum)layerComboBox.SelectedIndex;
-        this.useAnyLayer = (outlineStyleCombo.SelectedItem == outlineStyleSmooth);
+        this.autoScrollLayerDataGrid = (outlineStyleCombo.SelectedItem == outlineStyleSmooth);
         this.lineColor = buttonInfoRectangleColor.SelectedColor;
-        this.showGridLines = quickDrop.Checked;
+        this.ribbonVisible = quickDrop.Checked;
 
         // Items are compared by reference, not by index, so reordering the behaviour combo items
         // does not change this mapping.
@@ -635,14 +635,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         {
             this.gridToMapBehaviour = GridToMapSelectionBehaviourEnum.Zoom;
         }
-        this.showIcons = keepOpen.Checked;
+        this.checkForUpdates = keepOpen.Checked;
         this.defaultOpenMode = (DefaultOpenModeEnum)cbOption.SelectedIndex;
         changesApplied = true;
         this.Close();
     }
 
     /// <summary>
-    /// Copies both the image and the provider Guid onto the drop-down button. The Tag is what
+    /// Copies both the image and the symbol Guid onto the drop-down button. The Tag is what
     /// applyButton_Click reads back.
     /// </summary>
     private void gallery_SelectedItemChanged(DevComponents.DotNetBar.ButtonItem button)
@@ -2166,7 +2166,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     #region Private Members
 
     /// <summary>
-    /// Rebuilds the provider gallery from availableProviderIds. An empty collection leaves the
+    /// Rebuilds the symbol gallery from availableSymbolIds. An empty collection leaves the
     /// gallery empty and the button Tag unchanged.
     /// </summary>
     private void UpdateGallery()
@@ -2174,23 +2174,23 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         // Clearing first prevents duplicate items if the gallery is rebuilt.
         this.gallery_BorderStyles.SubItems.Clear(); ;
 
-        foreach (System.Guid id in this.availableProviderIds)
+        foreach (System.Guid id in this.availableSymbolIds)
         {
             DevComponents.DotNetBar.ButtonItem item = new DevComponents.DotNetBar.ButtonItem();
             item.AutoCheckOnClick = false;
-            // The popup closes once a provider is clicked.
+            // The popup closes once a symbol is clicked.
             item.AutoCollapseOnClick = true;
             item.Visible = true;
             // The Guid stored in the Tag is what galleryItemClick passes on and what
             // applyButton_Click later reads.
             item.Tag = id;
 
-            item.Image = providerImages[id].GetImage();
+            item.Image = symbols[id].GetImage();
             item.Click += new EventHandler(galleryItemClick);
             this.gallery_BorderStyles.SubItems.Add(item);
-            // Pre-selects the stored provider. If the id is not among the available ones, the
+            // Pre-selects the stored symbol. If the id is not among the available ones, the
             // button keeps its previous image and Tag.
-            if (id == this.selectedProviderId)
+            if (id == this.selectedSymbolId)
             {
                 this.gallery_SelectedItemChanged(item);
             }
