@@ -204,7 +204,7 @@ sealed class DockableForm : OcForm
         balloonWin.Name = "balloonWindow";
         balloonWin.Size = new Size(235, 254);
         balloonWin.TabIndex = 1;
-        balloonWin.AddInfoRefreshedHandler(OnInfoRefreshed);
+        balloonWin.AddTreeStructureChangedHandler(OnInfoRefreshed);
         balloonWin.Click += OnClick;
         AutoScaleDimensions = new SizeF(6F, 13F);
         AutoScaleMode = AutoScaleMode.Font;

@@ -23,11 +23,11 @@ using System.Windows.Forms;
 public sealed class LayerInfoPanel : UserControl, IObjectInformation
 {
 	private Layer layer;
-	private FeatureGridPanel dc;
+	private FeatureGridPanel workspace;
 	private ConnectedLayer currentConnLayer;
 	private SelectionLayerScopeEnum selectionScope;
 	private EventHandler selectedLayerChanged;
-	private EventHandler infoRefreshed;
+	private EventHandler treeStructureChanged;
 	private System.ComponentModel.IContainer components;
 	private LayerControl layerCtrl;
 
@@ -90,7 +90,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return this.dc.SelectedMapTab.CopySources()[this.layer.Id].IsModified();
+			return this.workspace.SelectedMapTab.CopySources()[this.layer.Id].IsModified();
 		}
 	}
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -107,21 +107,21 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return this.dc;
+			return this.workspace;
 		}
 		// Unhook from the old workspace before switching, so cell-update requests from a workspace
 		// that is no longer shown do not reach this panel. The handler is removed by method and
 		// target, so the new delegate instance still matches.
 		set
 		{
-			if (this.dc != null)
+			if (this.workspace != null)
 			{
-				this.dc.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.workspace.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
-			this.dc = value;
-			if (this.dc != null)
+			this.workspace = value;
+			if (this.workspace != null)
 			{
-				this.dc.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.workspace.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
 		}
 	}
@@ -187,7 +187,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// tree.
 	/// </summary>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	internal bool IsLastNodeVisible
+	internal bool AreFirstAndLastNodesVisible
 	{
 		get
 		{
@@ -229,9 +229,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				this.currentConnLayer.RemoveChangedHandler(new EventHandler(this.currentConnLayer_IsDirtyChanged));
 			}
-			if (this.dc != null)
+			if (this.workspace != null)
 			{
-				connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+				connectionLayer = this.workspace.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
 			}
 			string text = string.Empty;
 			// Every key is "group + delimiter + name", and Dictionary.Add throws on a duplicate
@@ -539,7 +539,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				continue;
 			}
-			ConnectedLayer connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+			ConnectedLayer connectionLayer = this.workspace.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
 			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
 				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
@@ -620,22 +620,22 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			this.selectedLayerChanged(this, System.EventArgs.Empty);
 		}
 	}
-	public void AddInfoRefreshedHandler(EventHandler handler)
+	public void AddTreeStructureChangedHandler(EventHandler handler)
 	{
-		this.infoRefreshed = (EventHandler)Delegate.Combine(this.infoRefreshed, handler);
+		this.treeStructureChanged = (EventHandler)Delegate.Combine(this.treeStructureChanged, handler);
 	}
-	public void RemoveInfoRefreshedHandler(EventHandler handler)
+	public void RemoveTreeStructureChangedHandler(EventHandler handler)
 	{
-		this.infoRefreshed = (EventHandler)Delegate.Remove(this.infoRefreshed, handler);
+		this.treeStructureChanged = (EventHandler)Delegate.Remove(this.treeStructureChanged, handler);
 	}
 	/// <summary>
 	/// Forwarded with the tree's own sender and arguments, not this panel's.
 	/// </summary>
 	private void layerCtrl_TreeStructureChanged(object sender, EventArgs e)
 	{
-		if (this.infoRefreshed != null)
+		if (this.treeStructureChanged != null)
 		{
-			this.infoRefreshed(sender, e);
+			this.treeStructureChanged(sender, e);
 		}
 	}
 	/// <summary>
@@ -643,7 +643,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// only when they all come from one layer. Mixed layers, or an empty list (0 layers), leave the
 	/// selection as it is.
 	/// </summary>
-	private void Controller_SelectionChanged(object sender, SelectionChangedEventArgs e)
+	private void mapTab_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	{
 		if (e.ExplicitlySelectedFeatures != null)
 		{
@@ -696,17 +696,17 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer = sender as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer;
 			if (featureLayer != null && featureLayer.Active && featureLayer.Id == this.SelectedLayer.Id)
 			{
-				global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer2 = null;
+				global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer replacement = null;
 				// No break: the last match in render order wins. Only the feature layers among the
 				// render layers are looked at.
-				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer3 in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
+				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer candidate in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
 				{
-					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer3).ShowInLegendLabel && featureLayer3.Id != featureLayer.Id && featureLayer3.Active)
+					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)candidate).ShowInLegendLabel && candidate.Id != featureLayer.Id && candidate.Active)
 					{
-						featureLayer2 = featureLayer3;
+						replacement = candidate;
 					}
 				}
-				if (featureLayer2 == null)
+				if (replacement == null)
 				{
 					cancelEventArgs.Cancel = true;
 				}
@@ -714,7 +714,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				{
 					// Moving the selection here goes through the tree, which raises AfterSelect
 					// and rebinds layer events before the visibility change finishes.
-					this.SelectedLayer = featureLayer2;
+					this.SelectedLayer = replacement;
 				}
 			}
 		}
@@ -724,15 +724,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// followed only on the current one. The active-layer holder is set only when the target is
 	/// already loaded.
 	/// </summary>
-	private void controller_OnConnectionLayersChanged(object sender, ItemPairEventArgs e)
+	private void workspace_MapTabChanged(object sender, ItemPairEventArgs e)
 	{
 		if (e.Source() != null)
 		{
-			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 		}
 		if (e.Target() != null)
 		{
-			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 			if (e.Target().IsLoaded())
 			{
 				e.Target().SetActiveLayerHolder(this);
@@ -747,7 +747,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// The cached connection layer is dropped, and no longer listened to, because it belonged to
 	/// the previous map. The next Info read resolves it again.
 	/// </summary>
-	private void MapCtl_CurrentLayerChanged(object sender, EventArgs e)
+	private void layerCtrl_MapControlChanged(object sender, EventArgs e)
 	{
 		if (this.currentConnLayer != null)
 		{
@@ -755,7 +755,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		}
 		this.currentConnLayer = null;
 		this.UpdateMapLayers(this.layerCtrl.SelectedLayer);
-		this.dc.LoadFeatureLayer(this.layerCtrl.SelectedLayer as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer);
+		this.workspace.LoadFeatureLayer(this.layerCtrl.SelectedLayer as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer);
 		this.OnCurrentLayerChanged();
 	}
 	private void layerCtrl_SelectionChanged(object sender, TreeViewEventArgs e)
@@ -771,12 +771,12 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				{
 					featureLayer.Active = true;
 				}
-				if (this.dc != null)
+				if (this.workspace != null)
 				{
 					// The feature grid is reloaded here only for maps embedded in the project.
-					if (this.dc.SelectedMapTab.IsEmbeddedInProject())
+					if (this.workspace.SelectedMapTab.IsEmbeddedInProject())
 					{
-						this.dc.LoadFeatureLayer(featureLayer);
+						this.workspace.LoadFeatureLayer(featureLayer);
 					}
 					// Under the all-layers scope selectability does not depend on the current
 					// layer, so it is recomputed only for the current-layer scope.
@@ -842,7 +842,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		this.layerCtrl.ShowMapNode = false;
 		this.layerCtrl.ShowPlusMinus = false;
 		this.layerCtrl.ShowRootLines = false;
-		this.layerCtrl.MapControlChanged += new EventHandler(this.MapCtl_CurrentLayerChanged);
+		this.layerCtrl.MapControlChanged += new EventHandler(this.layerCtrl_MapControlChanged);
 		this.layerCtrl.TreeStructureChanged += new EventHandler(this.layerCtrl_TreeStructureChanged);
 		this.layerCtrl.AfterSelect += new TreeViewEventHandler(this.layerCtrl_SelectionChanged);
 		this.layerCtrl.Click += new EventHandler(this.layerCtrl_Click);
