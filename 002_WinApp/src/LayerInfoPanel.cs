@@ -79,7 +79,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return ((global::Zalnonor.DotNetMap.Map.Layers.Layer)this.CurrentMap.RenderLayers[0]).Id == this.SelectedLayer.Id;
+			return this.CurrentMap.RenderLayers[0].Id == this.SelectedLayer.Id;
 		}
 	}
 	/// <summary>
@@ -99,7 +99,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		get
 		{
 			global::Zalnonor.DotNetMap.Map.Layers.RenderLayer renderLayer = this.GetTopRenderLayer();
-			return ((global::Zalnonor.DotNetMap.Map.Layers.Layer)renderLayer).Id == this.SelectedLayer.Id;
+			return renderLayer.Id == this.SelectedLayer.Id;
 		}
 	}
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -173,7 +173,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				for (int i = this.CurrentMap.RenderLayers.Count - 1; i >= 0; i--)
 				{
-					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)this.CurrentMap.RenderLayers[i]).Visible)
+					if (this.CurrentMap.RenderLayers[i].Visible)
 					{
 						return this.CurrentMap.RenderLayers[i];
 					}
@@ -231,7 +231,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			}
 			if (this.workspace != null)
 			{
-				connectionLayer = this.workspace.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+				connectionLayer = this.workspace.SelectedMapTab.CopySources()[featureLayer.Id];
 			}
 			string text = string.Empty;
 			// Every key is "group + delimiter + name", and Dictionary.Add throws on a duplicate
@@ -241,7 +241,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				Resources.strGeneral,
 				PropertyElement.PropertyDelimiter,
 				Resources.strName
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Name));
+			}), new PropertyElement(featureLayer.Name));
 			// Save state and reference type are reported only when the workspace has a connection
 			// layer for this layer id. The name row above is always present for a feature layer.
 			if (connectionLayer != null)
@@ -291,7 +291,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			// is still added, with the initial text.
 			if (connectionLayer != null)
 			{
-				global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+				global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid = featureLayer.FeatureTable.Srid;
 				// A defined SRID takes its readable name from the connection layer; any other kind
 				// uses the name the SRID carries itself.
 				if (srid.SridType == global::Zalnonor.DotNetMap.Geometries.SpatialReferenceIdType.Defined)
@@ -300,11 +300,11 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				else
 				{
-					srid = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+					srid = featureLayer.FeatureTable.Srid;
 					text = srid.NonDefinedName;
 				}
 			}
-			global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+			global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid2 = featureLayer.FeatureTable.Srid;
 			if (srid2.SridType == global::Zalnonor.DotNetMap.Geometries.SpatialReferenceIdType.Various)
 			{
 				dictionary.Add(string.Concat(new string[]
@@ -316,7 +316,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			}
 			else
 			{
-				srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+				srid2 = featureLayer.FeatureTable.Srid;
 				// A negative SRID value is shown as unknown CRS rather than as the number.
 				if (srid2.Value >= 0)
 				{
@@ -327,7 +327,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 						PropertyElement.PropertyDelimiter,
 						Resources.strSRIDCode
 					});
-					srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+					srid2 = featureLayer.FeatureTable.Srid;
 					dictionary2.Add(key, new PropertyElement(srid2.Value.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				}
 				else
@@ -351,16 +351,16 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				Resources.strFeatureTable,
 				PropertyElement.PropertyDelimiter,
 				Resources.strFeatures
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+			}), new PropertyElement(featureLayer.FeatureTable.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			dictionary.Add(string.Concat(new string[]
 			{
 				Resources.strFeatureTable,
 				PropertyElement.PropertyDelimiter,
 				Resources.strFields
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Fields.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+			}), new PropertyElement(featureLayer.FeatureTable.Fields.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			// The four extent rows are emitted only when the table has a bounding box, so the row
 			// count of this group varies.
-			if (((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox != null)
+			if (featureLayer.FeatureTable.BBox != null)
 			{
 				Dictionary<string, PropertyElement> dictionary3 = dictionary;
 				string key2 = string.Concat(new string[]
@@ -369,7 +369,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMin
 				});
-				double xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.XMin;
+				double xMin = featureLayer.FeatureTable.BBox.XMin;
 				dictionary3.Add(key2, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				Dictionary<string, PropertyElement> dictionary4 = dictionary;
 				string key3 = string.Concat(new string[]
@@ -378,7 +378,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMin
 				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.YMin;
+				xMin = featureLayer.FeatureTable.BBox.YMin;
 				dictionary4.Add(key3, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				Dictionary<string, PropertyElement> dictionary5 = dictionary;
 				string key4 = string.Concat(new string[]
@@ -387,7 +387,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMax
 				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.XMax;
+				xMin = featureLayer.FeatureTable.BBox.XMax;
 				dictionary5.Add(key4, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				Dictionary<string, PropertyElement> dictionary6 = dictionary;
 				string key5 = string.Concat(new string[]
@@ -396,7 +396,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMax
 				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.YMax;
+				xMin = featureLayer.FeatureTable.BBox.YMax;
 				dictionary6.Add(key5, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			}
 			// Only shortcut, file and user-file references get data-source rows. Shortcut and file
@@ -539,10 +539,10 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				continue;
 			}
-			ConnectedLayer connectionLayer = this.workspace.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+			ConnectedLayer connectionLayer = this.workspace.SelectedMapTab.CopySources()[featureLayer.Id];
 			if (connectionLayer.GetConnection() == null || connectionLayer.GetConnection().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
-				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
+				layerNode.FontStyle = 1;
 			}
 		}
 	}
@@ -701,7 +701,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				// render layers are looked at.
 				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer candidate in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
 				{
-					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)candidate).ShowInLegendLabel && candidate.Id != featureLayer.Id && candidate.Active)
+					if (candidate.ShowInLegendLabel && candidate.Id != featureLayer.Id && candidate.Active)
 					{
 						replacement = candidate;
 					}
