@@ -98,8 +98,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			global::Zalnonor.DotNetMap.Map.Layers.RenderLayer renderLayer = this.GetTopRenderLayer();
-			return renderLayer.Id == this.SelectedLayer.Id;
+			return this.GetTopRenderLayer().Id == this.SelectedLayer.Id;
 		}
 	}
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -136,11 +135,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		{
 			if (this.layerCtrl.Nodes.Count > 0)
 			{
-				Rectangle rectangle = this.layerCtrl.Nodes[this.layerCtrl.Nodes.Count - 1].Bounds;
-				int bottom = rectangle.Bottom;
-				Rectangle bounds = this.layerCtrl.Nodes[0].Bounds;
-				rectangle = bounds;
-				return bottom - rectangle.Top;
+				return this.layerCtrl.Nodes[this.layerCtrl.Nodes.Count - 1].Bounds.Bottom - this.layerCtrl.Nodes[0].Bounds.Top;
 			}
 			return 0;
 		}
@@ -320,15 +315,13 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				// A negative SRID value is shown as unknown CRS rather than as the number.
 				if (srid2.Value >= 0)
 				{
-					Dictionary<string, PropertyElement> dictionary2 = dictionary;
-					string key = string.Concat(new string[]
+					srid2 = featureLayer.FeatureTable.Srid;
+					dictionary.Add(string.Concat(new string[]
 					{
 						Resources.strFeatureTable,
 						PropertyElement.PropertyDelimiter,
 						Resources.strSRIDCode
-					});
-					srid2 = featureLayer.FeatureTable.Srid;
-					dictionary2.Add(key, new PropertyElement(srid2.Value.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+					}), new PropertyElement(srid2.Value.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				}
 				else
 				{
@@ -362,42 +355,30 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			// count of this group varies.
 			if (featureLayer.FeatureTable.BBox != null)
 			{
-				Dictionary<string, PropertyElement> dictionary3 = dictionary;
-				string key2 = string.Concat(new string[]
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMin
-				});
-				double xMin = featureLayer.FeatureTable.BBox.XMin;
-				dictionary3.Add(key2, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary4 = dictionary;
-				string key3 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.XMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMin
-				});
-				xMin = featureLayer.FeatureTable.BBox.YMin;
-				dictionary4.Add(key3, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary5 = dictionary;
-				string key4 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.YMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMax
-				});
-				xMin = featureLayer.FeatureTable.BBox.XMax;
-				dictionary5.Add(key4, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary6 = dictionary;
-				string key5 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.XMax.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMax
-				});
-				xMin = featureLayer.FeatureTable.BBox.YMax;
-				dictionary6.Add(key5, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.YMax.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			}
 			// Only shortcut, file and user-file references get data-source rows. Shortcut and file
 			// add a name row only when their source object resolves; user-file adds just the type.
@@ -665,17 +646,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// </summary>
 	private static int HowManyLayers(global::System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Data.Features.Feature> features)
 	{
-		Guid empty = Guid.Empty;
 		List<Guid> list = new List<Guid>();
 		foreach (global::Zalnonor.DotNetMap.Data.Features.Feature feature in features)
 		{
 			Guid featureLayerId = UIEngine.GetFeatureLayerId(feature);
-			empty = featureLayerId;
-			if (list.Contains(empty))
+			if (list.Contains(featureLayerId))
 			{
 				continue;
 			}
-			list.Add(empty);
+			list.Add(featureLayerId);
 		}
 		return list.Count;
 	}
