@@ -4,9 +4,9 @@ internal sealed class ConnectionSettings
 {
     private bool isReadOnly;
     private ParameterSet options;
-    private string title;
+    private string loadedFrom;
     private ConnectionReferenceTypes referenceType;
-    private string path;
+    private string originalSource;
     private string description;
     private ConnectionMode mode;
 
@@ -39,14 +39,14 @@ internal sealed class ConnectionSettings
         this.options = value;
     }
 
-    internal string GetTitle()
+    internal string GetLoadedFrom()
     {
-        return this.title;
+        return this.loadedFrom;
     }
 
-    internal void SetTitle(string value)
+    internal void SetLoadedFrom(string value)
     {
-        this.title = value;
+        this.loadedFrom = value;
     }
 
     internal ConnectionReferenceTypes GetReferenceType()
@@ -59,14 +59,14 @@ internal sealed class ConnectionSettings
         this.referenceType = value;
     }
 
-    internal string GetPath()
+    internal string GetOriginalSource()
     {
-        return this.path;
+        return this.originalSource;
     }
 
-    internal void SetPath(string value)
+    internal void SetOriginalSource(string value)
     {
-        this.path = value;
+        this.originalSource = value;
     }
 
     internal string GetDescription()

@@ -87,14 +87,14 @@ sealed class LayerGridView : System.Windows.Forms.DataGridView
                 ((System.Windows.Forms.DataGridViewImageCell)dataGridViewRow.Cells[0]).Value = icon.ToBitmap();
                 dataGridViewRow.Cells[1].Value = settings.GetDescription();
                 dataGridViewRow.Cells[2].Value = str;
-                dataGridViewRow.Cells[3].Value = settings.GetPath();
+                dataGridViewRow.Cells[3].Value = settings.GetOriginalSource();
                 if (settings.GetMode() == ConnectionMode.eLayerNotLoaded)
                 {
                     dataGridViewRow.Cells[4].Value = Resources.strNotLoaded;
                 }
                 else
                 {
-                    dataGridViewRow.Cells[4].Value = settings.GetTitle();
+                    dataGridViewRow.Cells[4].Value = settings.GetLoadedFrom();
                 }
                 base.Rows.Add(dataGridViewRow);
             }

@@ -755,9 +755,9 @@ internal sealed class LayerSourceInfo : ICloneable
 
 			// Even after a location is taken over from the handler, the result keeps mode and
 			// options Invalid.
-			results.SetPath(rcVal.Item().DescribeSource());
+			results.SetOriginalSource(rcVal.Item().DescribeSource());
 			results.SetReferenceType(rcVal.Item().GetReferenceType());
-			results.SetTitle(rcVal.Parent().DescribeSource());
+			results.SetLoadedFrom(rcVal.Parent().DescribeSource());
 			results.SetMode(ConnectionMode.Invalid);
 			results.SetOptions(ParameterSet.Invalid);
 			// The reference type is taken over first because SetConnection below picks the fields
@@ -814,8 +814,8 @@ internal sealed class LayerSourceInfo : ICloneable
 					{
 						results.SetMode(ConnectionMode.SetConnection);
 						results.SetReferenceType(GetReferenceType());
-						results.SetPath(DescribeSource());
-						results.SetTitle(GetConfigFile().ToString());
+						results.SetOriginalSource(DescribeSource());
+						results.SetLoadedFrom(GetConfigFile().ToString());
 					}
 				}
 				else if (GetConfigFile().Exists)
@@ -827,16 +827,16 @@ internal sealed class LayerSourceInfo : ICloneable
 
 			case ConnectionReferenceTypes.UserDataSource:
 				// Same rule as for shortcuts: an unregistered data source whose layer is still
-				// reachable through the stored connection string gives SetConnection, titled with
-				// that string.
+				// reachable through the stored connection string gives SetConnection, loaded
+				// from that string.
 				if (FindDataSource() == null)
 				{
 					if (LayerExists())
 					{
 						results.SetMode(ConnectionMode.SetConnection);
-						results.SetPath(DescribeSource());
+						results.SetOriginalSource(DescribeSource());
 						results.SetReferenceType(GetReferenceType());
-						results.SetTitle(GetConnectionString());
+						results.SetLoadedFrom(GetConnectionString());
 					}
 				}
 				else if (LayerExists())
