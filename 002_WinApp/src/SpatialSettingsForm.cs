@@ -75,12 +75,12 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private DevComponents.DotNetBar.ItemContainer itemContainerMouseCoord;
     private DevComponents.DotNetBar.LabelItem labelItem6;
     private DevComponents.DotNetBar.ItemContainer itemContainerScaleBar;
-    private DevComponents.DotNetBar.CheckBoxItem keepOpen;
+    private DevComponents.DotNetBar.CheckBoxItem checkForUpdatesCheckBox;
     private DevComponents.DotNetBar.ItemContainer itemContainer3;
     private DevComponents.DotNetBar.ItemContainer itemContainer19;
     private DevComponents.DotNetBar.LabelItem labelItem5;
     private DevComponents.DotNetBar.ItemContainer itemContainer18;
-    private DevComponents.DotNetBar.CheckBoxItem quickDrop;
+    private DevComponents.DotNetBar.CheckBoxItem ribbonVisibleCheckBox;
     private DevComponents.DotNetBar.ItemContainer labelItemMap;
     private DevComponents.DotNetBar.LabelItem labelItem3;
     private DevComponents.DotNetBar.ItemContainer itemContainer7;
@@ -92,14 +92,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private DevComponents.DotNetBar.ItemContainer itemContainer22;
     private DevComponents.DotNetBar.LabelItem labelItem9;
     private DevComponents.DotNetBar.ItemContainer itemContainer23;
-    private DevComponents.DotNetBar.ColorPickerDropDown buttonInfoRectangleColor;
+    private DevComponents.DotNetBar.ColorPickerDropDown lineColorPicker;
     private DevComponents.DotNetBar.ItemContainer labelItemSelectMap;
     private DevComponents.DotNetBar.LabelItem labelItemSelectMapTitle;
     private DevComponents.DotNetBar.ItemContainer itemContainer36;
     private DevComponents.DotNetBar.ItemContainer itemContainer37;
     private DevComponents.DotNetBar.LabelItem labelItem16;
     private DevComponents.DotNetBar.ItemContainer itemContainer46;
-    private DevComponents.DotNetBar.ComboBoxItem cursorPosCombo;
+    private DevComponents.DotNetBar.ComboBoxItem selectionMethodComboBox;
     private DevComponents.Editors.ComboItem comboItem13;
     private DevComponents.Editors.ComboItem comboItem5;
     private DevComponents.DotNetBar.ItemContainer itemContainerSelectLinesColor;
@@ -107,20 +107,20 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private DevComponents.DotNetBar.LabelItem labelItem8;
     private DevComponents.DotNetBar.ItemContainer itemContainer26;
     private DevComponents.DotNetBar.ItemContainer itemContainerCustomLineColor;
-    private DevComponents.DotNetBar.CheckBoxItem noRegularColor;
+    private DevComponents.DotNetBar.CheckBoxItem noCustomColorOption;
     private DevComponents.DotNetBar.ItemContainer itemContainerSelectLinesColor2;
     private DevComponents.DotNetBar.ItemContainer itemContainer30;
     private DevComponents.DotNetBar.ItemContainer itemContainer25;
-    private DevComponents.DotNetBar.CheckBoxItem checkBoxInheritColor;
+    private DevComponents.DotNetBar.CheckBoxItem customColorOption;
     private DevComponents.DotNetBar.ItemContainer itemContainer5;
     private DevComponents.DotNetBar.ColorPickerDropDown buttonBorderColor;
     private DevComponents.DotNetBar.ItemContainer itemContainerBorderStyle;
     private DevComponents.DotNetBar.ItemContainer itemContainer40;
     private DevComponents.DotNetBar.LabelItem labelItem24;
     private DevComponents.DotNetBar.ItemContainer itemContainerStyle;
-    private DevComponents.DotNetBar.ButtonItem gallery_SelectedBorderStyle;
+    private DevComponents.DotNetBar.ButtonItem symbolButton;
     private DevComponents.DotNetBar.LabelItem labelItem7;
-    private DevComponents.DotNetBar.GalleryContainer gallery_BorderStyles;
+    private DevComponents.DotNetBar.GalleryContainer symbolGallery;
     private DevComponents.DotNetBar.ItemContainer itemContainer33;
     private DevComponents.DotNetBar.ItemContainer itemContainer34;
     private DevComponents.DotNetBar.LabelItem labelItem15;
@@ -142,9 +142,9 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private DevComponents.Editors.ComboItem behaviorZoom;
     private DevComponents.Editors.ComboItem comboItem18;
     private DevComponents.Editors.ComboItem comboItem19;
-    private DevComponents.DotNetBar.ComboBoxItem outlineStyleCombo;
-    private DevComponents.Editors.ComboItem outlineStyleNormal;
-    private DevComponents.Editors.ComboItem outlineStyleSmooth;
+    private DevComponents.DotNetBar.ComboBoxItem autoScrollComboBox;
+    private DevComponents.Editors.ComboItem autoScrollOffItem;
+    private DevComponents.Editors.ComboItem autoScrollOnItem;
     private DevComponents.DotNetBar.LabelItem labelItem22;
     private DevComponents.DotNetBar.ItemContainer itemContainerLanguage;
     private DevComponents.DotNetBar.ItemContainer itemContainerLanguageLabel;
@@ -199,8 +199,8 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private DevComponents.DotNetBar.LabelItem labelItem26;
     private DevComponents.DotNetBar.ItemContainer itemContainerProxy;
     private DevComponents.DotNetBar.ItemContainer itemContainerApiKeys;
-    private DevComponents.DotNetBar.ButtonItem licenseProxy;
-    private DevComponents.DotNetBar.ButtonItem licenseApiKeys;
+    private DevComponents.DotNetBar.ButtonItem proxyButton;
+    private DevComponents.DotNetBar.ButtonItem apiKeysButton;
     private DevComponents.DotNetBar.ItemContainer itemContainer2;
     private Zalnonor.SpatialManager.Common.UI.Controls.LicenseOptions licenseOptions;
     private DevComponents.DotNetBar.ControlContainerItem itemContainerSpacer;
@@ -224,7 +224,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         // colour pickers start from the same image.
         buttonSelectColor.Image = Resources.NoColor;
         buttonBorderColor.Image = Resources.NoColor;
-        buttonInfoRectangleColor.Image = Resources.NoColor;
+        lineColorPicker.Image = Resources.NoColor;
     }
 
     #endregion
@@ -470,11 +470,11 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
             comboBoxLanguage.SelectedIndex = 0;
         }
 
-        this.keepOpen.Checked = this.checkForUpdates;
-        this.quickDrop.Checked = this.ribbonVisible;
+        this.checkForUpdatesCheckBox.Checked = this.checkForUpdates;
+        this.ribbonVisibleCheckBox.Checked = this.ribbonVisible;
         // The enum value is used as the item index, so the enum order must match the order of the
         // combo items. applyButton_Click casts the index back the same way.
-        this.cursorPosCombo.SelectedIndex = (int)this.mapSelectionMethod;
+        this.selectionMethodComboBox.SelectedIndex = (int)this.mapSelectionMethod;
         this.layerComboBox.SelectedIndex = (int)this.selectionLayerScope;
 
         // Any value other than None and Center is shown as Zoom.
@@ -489,8 +489,9 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
             this.behaviorComboBox.SelectedItem = this.behaviorZoom;
         }
 
-        // autoScrollLayerDataGrid is represented by the outline style combo: true selects the smooth item.
-        this.outlineStyleCombo.SelectedItem = (this.autoScrollLayerDataGrid ? this.outlineStyleSmooth : this.outlineStyleNormal);
+        // autoScrollLayerDataGrid is represented by the auto-scroll combo: true selects its "on"
+        // item.
+        this.autoScrollComboBox.SelectedItem = (this.autoScrollLayerDataGrid ? this.autoScrollOnItem : this.autoScrollOffItem);
 
         // Both HighQuality and AntiAlias map to the second item, and applyButton_Click writes that
         // item back as AntiAlias. A stored HighQuality therefore comes back as AntiAlias after OK.
@@ -509,14 +510,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
 
         // The two radio items are kept opposite each other by hand, and the border picker is
         // enabled only while the custom option is checked.
-        this.checkBoxInheritColor.Checked = this.useCustomColor;
-        this.noRegularColor.Checked = !this.useCustomColor;
+        this.customColorOption.Checked = this.useCustomColor;
+        this.noCustomColorOption.Checked = !this.useCustomColor;
         this.buttonBorderColor.Enabled = this.useCustomColor;
         // Black is only a placeholder while no custom colour is in use. applyButton_Click does not
         // read it back unless the custom option is checked.
         this.buttonBorderColor.SelectedColor = (this.useCustomColor ? this.featureBackgroundColor : System.Drawing.Color.Black);
 
-        this.buttonInfoRectangleColor.SelectedColor = this.lineColor;
+        this.lineColorPicker.SelectedColor = this.lineColor;
 
         // Same rule as above: DefaultOpenModeEnum values must line up with the order of the
         // cbOption items.
@@ -604,7 +605,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
             this.uiLanguageCode = (comboBoxLanguage.SelectedItem as Zalnonor.SpatialManager.Common.Language).LanguageCode;
         }
         this.mapBackgroundColor = buttonSelectColor.SelectedColor;
-        this.useCustomColor = checkBoxInheritColor.Checked;
+        this.useCustomColor = customColorOption.Checked;
         // When the custom option is off, the previous custom colour is left untouched rather than
         // cleared, so it reappears if the option is turned on again later.
         if (this.useCustomColor)
@@ -614,14 +615,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         // Only UpdateGallery or a gallery click puts a Guid in the Tag, which happens when
         // selectedSymbolId matches an available id or the user picks a symbol; a stored symbol
         // the gallery doesn't offer (the default one) leaves it empty and is kept.
-        this.selectedSymbolId = (gallery_SelectedBorderStyle.Tag as Guid?) ?? this.selectedSymbolId;
+        this.selectedSymbolId = (symbolButton.Tag as Guid?) ?? this.selectedSymbolId;
         // Index 0 means no smoothing. Every other index stores AntiAlias.
         this.smoothingMode = (this.qualityModeComboBox.SelectedIndex == 0 ? SmoothingMode.None : SmoothingMode.AntiAlias);
-        this.mapSelectionMethod = (MapControlSelectionMethods)cursorPosCombo.SelectedIndex;
+        this.mapSelectionMethod = (MapControlSelectionMethods)selectionMethodComboBox.SelectedIndex;
         this.selectionLayerScope = (SelectionLayerScopeEnum)layerComboBox.SelectedIndex;
-        this.autoScrollLayerDataGrid = (outlineStyleCombo.SelectedItem == outlineStyleSmooth);
-        this.lineColor = buttonInfoRectangleColor.SelectedColor;
-        this.ribbonVisible = quickDrop.Checked;
+        this.autoScrollLayerDataGrid = (autoScrollComboBox.SelectedItem == autoScrollOnItem);
+        this.lineColor = lineColorPicker.SelectedColor;
+        this.ribbonVisible = ribbonVisibleCheckBox.Checked;
 
         // Items are compared by reference, not by index, so reordering the behaviour combo items
         // does not change this mapping.
@@ -635,7 +636,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         {
             this.gridToMapBehaviour = GridToMapSelectionBehaviourEnum.Zoom;
         }
-        this.checkForUpdates = keepOpen.Checked;
+        this.checkForUpdates = checkForUpdatesCheckBox.Checked;
         this.defaultOpenMode = (DefaultOpenModeEnum)cbOption.SelectedIndex;
         changesApplied = true;
         this.Close();
@@ -647,26 +648,27 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     /// </summary>
     private void gallery_SelectedItemChanged(DevComponents.DotNetBar.ButtonItem button)
     {
-        this.gallery_SelectedBorderStyle.Image = button.Image;
-        this.gallery_SelectedBorderStyle.Tag = button.Tag;
+        this.symbolButton.Image = button.Image;
+        this.symbolButton.Tag = button.Tag;
     }
 
     /// <summary>
-    /// Mirrors noRegularColor_Click. The two handlers together keep exactly one radio item checked.
+    /// Mirrors noCustomColorOption_Click. The two handlers together keep exactly one radio item
+    /// checked.
     /// </summary>
-    private void checkBoxInheritColor_Click(object sender, EventArgs e)
+    private void customColorOption_Click(object sender, EventArgs e)
     {
-        this.noRegularColor.Checked = !this.checkBoxInheritColor.Checked;
-        this.buttonBorderColor.Enabled = this.checkBoxInheritColor.Checked;
+        this.noCustomColorOption.Checked = !this.customColorOption.Checked;
+        this.buttonBorderColor.Enabled = this.customColorOption.Checked;
     }
 
-    private void noRegularColor_Click(object sender, EventArgs e)
+    private void noCustomColorOption_Click(object sender, EventArgs e)
     {
-        this.checkBoxInheritColor.Checked = !this.noRegularColor.Checked;
-        this.buttonBorderColor.Enabled = this.checkBoxInheritColor.Checked;
+        this.customColorOption.Checked = !this.noCustomColorOption.Checked;
+        this.buttonBorderColor.Enabled = this.customColorOption.Checked;
     }
 
-    private void licenseProxy_Click(object sender, EventArgs e)
+    private void proxyButton_Click(object sender, EventArgs e)
     {
         // Both setting dialogs are modal, are disposed on return, and do not touch any values held
         // by this form.
@@ -676,7 +678,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         }
     }
 
-    private void licenseApiKeys_Click(object sender, EventArgs e)
+    private void apiKeysButton_Click(object sender, EventArgs e)
     {
         using (Zalnonor.DotNetMap.UI.Forms.ProviderApiKeysSettings apiKeys = new Zalnonor.DotNetMap.UI.Forms.ProviderApiKeysSettings())
         {
@@ -721,19 +723,19 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.comboItem2 = new DevComponents.Editors.ComboItem();
         this.itemContainer2 = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainerProxy = new DevComponents.DotNetBar.ItemContainer();
-        this.licenseProxy = new DevComponents.DotNetBar.ButtonItem();
+        this.proxyButton = new DevComponents.DotNetBar.ButtonItem();
         this.itemContainerApiKeys = new DevComponents.DotNetBar.ItemContainer();
-        this.licenseApiKeys = new DevComponents.DotNetBar.ButtonItem();
+        this.apiKeysButton = new DevComponents.DotNetBar.ButtonItem();
         this.labelItemMisc = new DevComponents.DotNetBar.ItemContainer();
         this.labelItemMiscTitle = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer17 = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainerScaleBar = new DevComponents.DotNetBar.ItemContainer();
-        this.keepOpen = new DevComponents.DotNetBar.CheckBoxItem();
+        this.checkForUpdatesCheckBox = new DevComponents.DotNetBar.CheckBoxItem();
         this.itemContainerMouseCoord = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem6 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer3 = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainer18 = new DevComponents.DotNetBar.ItemContainer();
-        this.quickDrop = new DevComponents.DotNetBar.CheckBoxItem();
+        this.ribbonVisibleCheckBox = new DevComponents.DotNetBar.CheckBoxItem();
         this.itemContainer19 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem5 = new DevComponents.DotNetBar.LabelItem();
         this.labelItemMouseCoord = new DevComponents.DotNetBar.ItemContainer();
@@ -761,27 +763,27 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer22 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem9 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer23 = new DevComponents.DotNetBar.ItemContainer();
-        this.buttonInfoRectangleColor = new DevComponents.DotNetBar.ColorPickerDropDown();
+        this.lineColorPicker = new DevComponents.DotNetBar.ColorPickerDropDown();
         this.itemContainerSelectLinesColor = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainerSelectLinesStyle = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem8 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer26 = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainerCustomLineColor = new DevComponents.DotNetBar.ItemContainer();
-        this.noRegularColor = new DevComponents.DotNetBar.CheckBoxItem();
+        this.noCustomColorOption = new DevComponents.DotNetBar.CheckBoxItem();
         this.itemContainerSelectLinesColor2 = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainer30 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem22 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer25 = new DevComponents.DotNetBar.ItemContainer();
-        this.checkBoxInheritColor = new DevComponents.DotNetBar.CheckBoxItem();
+        this.customColorOption = new DevComponents.DotNetBar.CheckBoxItem();
         this.itemContainer5 = new DevComponents.DotNetBar.ItemContainer();
         this.buttonBorderColor = new DevComponents.DotNetBar.ColorPickerDropDown();
         this.itemContainerBorderStyle = new DevComponents.DotNetBar.ItemContainer();
         this.itemContainer40 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem24 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainerStyle = new DevComponents.DotNetBar.ItemContainer();
-        this.gallery_SelectedBorderStyle = new DevComponents.DotNetBar.ButtonItem();
+        this.symbolButton = new DevComponents.DotNetBar.ButtonItem();
         this.labelItem7 = new DevComponents.DotNetBar.LabelItem();
-        this.gallery_BorderStyles = new DevComponents.DotNetBar.GalleryContainer();
+        this.symbolGallery = new DevComponents.DotNetBar.GalleryContainer();
         this.itemContainer47 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem25 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer48 = new DevComponents.DotNetBar.ItemContainer();
@@ -799,7 +801,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer37 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem16 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainer46 = new DevComponents.DotNetBar.ItemContainer();
-        this.cursorPosCombo = new DevComponents.DotNetBar.ComboBoxItem();
+        this.selectionMethodComboBox = new DevComponents.DotNetBar.ComboBoxItem();
         this.comboItem13 = new DevComponents.Editors.ComboItem();
         this.comboItem5 = new DevComponents.Editors.ComboItem();
         this.itemContainer50 = new DevComponents.DotNetBar.ItemContainer();
@@ -814,9 +816,9 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer45 = new DevComponents.DotNetBar.ItemContainer();
         this.labelItem18 = new DevComponents.DotNetBar.LabelItem();
         this.itemContainerPoints = new DevComponents.DotNetBar.ItemContainer();
-        this.outlineStyleCombo = new DevComponents.DotNetBar.ComboBoxItem();
-        this.outlineStyleNormal = new DevComponents.Editors.ComboItem();
-        this.outlineStyleSmooth = new DevComponents.Editors.ComboItem();
+        this.autoScrollComboBox = new DevComponents.DotNetBar.ComboBoxItem();
+        this.autoScrollOffItem = new DevComponents.Editors.ComboItem();
+        this.autoScrollOnItem = new DevComponents.Editors.ComboItem();
         this.tabItemMap = new DevComponents.DotNetBar.SuperTabItem();
         this.tabControlPanel3 = new DevComponents.DotNetBar.SuperTabControlPanel();
         this.itemPanel4 = new DevComponents.DotNetBar.ItemPanel();
@@ -1071,15 +1073,15 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerProxy.MinimumSize = new System.Drawing.Size(170, 0);
         this.itemContainerProxy.Name = "itemContainerProxy";
         this.itemContainerProxy.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.licenseProxy});
+        this.proxyButton});
         // 
-        // licenseProxy
+        // proxyButton
         // 
-        this.licenseProxy.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
-        this.licenseProxy.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.proxy16;
-        this.licenseProxy.Name = "licenseProxy";
-        resources.ApplyResources(this.licenseProxy, "licenseProxy");
-        this.licenseProxy.Click += new System.EventHandler(this.licenseProxy_Click);
+        this.proxyButton.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
+        this.proxyButton.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.proxy16;
+        this.proxyButton.Name = "licenseProxy";
+        resources.ApplyResources(this.proxyButton, "licenseProxy");
+        this.proxyButton.Click += new System.EventHandler(this.proxyButton_Click);
         // 
         // itemContainerApiKeys
         // 
@@ -1087,15 +1089,15 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerApiKeys.BackgroundStyle.CornerType = DevComponents.DotNetBar.eCornerType.Square;
         this.itemContainerApiKeys.Name = "itemContainerApiKeys";
         this.itemContainerApiKeys.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.licenseApiKeys});
+        this.apiKeysButton});
         // 
-        // licenseApiKeys
+        // apiKeysButton
         // 
-        this.licenseApiKeys.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
-        this.licenseApiKeys.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.apikey;
-        this.licenseApiKeys.Name = "licenseApiKeys";
-        resources.ApplyResources(this.licenseApiKeys, "licenseApiKeys");
-        this.licenseApiKeys.Click += new System.EventHandler(this.licenseApiKeys_Click);
+        this.apiKeysButton.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
+        this.apiKeysButton.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.apikey;
+        this.apiKeysButton.Name = "licenseApiKeys";
+        resources.ApplyResources(this.apiKeysButton, "licenseApiKeys");
+        this.apiKeysButton.Click += new System.EventHandler(this.apiKeysButton_Click);
         // 
         // labelItemMisc
         // 
@@ -1141,12 +1143,12 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerScaleBar.MinimumSize = new System.Drawing.Size(0, 26);
         this.itemContainerScaleBar.Name = "itemContainerScaleBar";
         this.itemContainerScaleBar.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.keepOpen});
+        this.checkForUpdatesCheckBox});
         this.itemContainerScaleBar.VerticalItemAlignment = DevComponents.DotNetBar.eVerticalItemsAlignment.Middle;
         // 
-        // keepOpen
+        // checkForUpdatesCheckBox
         // 
-        this.keepOpen.Name = "keepOpen";
+        this.checkForUpdatesCheckBox.Name = "keepOpen";
         // 
         // itemContainerMouseCoord
         // 
@@ -1190,12 +1192,12 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer18.Name = "itemContainer18";
         this.itemContainer18.ResizeItemsToFit = false;
         this.itemContainer18.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.quickDrop});
+        this.ribbonVisibleCheckBox});
         this.itemContainer18.VerticalItemAlignment = DevComponents.DotNetBar.eVerticalItemsAlignment.Middle;
         // 
-        // quickDrop
+        // ribbonVisibleCheckBox
         // 
-        this.quickDrop.Name = "quickDrop";
+        this.ribbonVisibleCheckBox.Name = "quickDrop";
         // 
         // itemContainer19
         // 
@@ -1456,18 +1458,18 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer23.LayoutOrientation = DevComponents.DotNetBar.eOrientation.Vertical;
         this.itemContainer23.Name = "itemContainer23";
         this.itemContainer23.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.buttonInfoRectangleColor});
+        this.lineColorPicker});
         // 
-        // buttonInfoRectangleColor
+        // lineColorPicker
         // 
-        this.buttonInfoRectangleColor.AutoExpandOnClick = true;
-        this.buttonInfoRectangleColor.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
-        this.buttonInfoRectangleColor.FixedSize = new System.Drawing.Size(115, 22);
-        this.buttonInfoRectangleColor.Image = ((System.Drawing.Image)(resources.GetObject("buttonInfoRectangleColor.Image")));
-        this.buttonInfoRectangleColor.Name = "buttonInfoRectangleColor";
-        this.buttonInfoRectangleColor.SelectedColorImageRectangle = new System.Drawing.Rectangle(1, 1, 14, 14);
-        resources.ApplyResources(this.buttonInfoRectangleColor, "buttonInfoRectangleColor");
-        this.buttonInfoRectangleColor.SelectedColorChanged += new System.EventHandler(this.buttonColorPicker_SelectedColorChanged);
+        this.lineColorPicker.AutoExpandOnClick = true;
+        this.lineColorPicker.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
+        this.lineColorPicker.FixedSize = new System.Drawing.Size(115, 22);
+        this.lineColorPicker.Image = ((System.Drawing.Image)(resources.GetObject("buttonInfoRectangleColor.Image")));
+        this.lineColorPicker.Name = "buttonInfoRectangleColor";
+        this.lineColorPicker.SelectedColorImageRectangle = new System.Drawing.Rectangle(1, 1, 14, 14);
+        resources.ApplyResources(this.lineColorPicker, "buttonInfoRectangleColor");
+        this.lineColorPicker.SelectedColorChanged += new System.EventHandler(this.buttonColorPicker_SelectedColorChanged);
         // 
         // itemContainerSelectLinesColor
         // 
@@ -1512,14 +1514,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerCustomLineColor.MinimumSize = new System.Drawing.Size(115, 22);
         this.itemContainerCustomLineColor.Name = "itemContainerCustomLineColor";
         this.itemContainerCustomLineColor.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.noRegularColor});
+        this.noCustomColorOption});
         // 
-        // noRegularColor
+        // noCustomColorOption
         // 
-        this.noRegularColor.CheckBoxStyle = DevComponents.DotNetBar.eCheckBoxStyle.RadioButton;
-        this.noRegularColor.Name = "noRegularColor";
-        resources.ApplyResources(this.noRegularColor, "noRegularColor");
-        this.noRegularColor.Click += new System.EventHandler(this.noRegularColor_Click);
+        this.noCustomColorOption.CheckBoxStyle = DevComponents.DotNetBar.eCheckBoxStyle.RadioButton;
+        this.noCustomColorOption.Name = "noRegularColor";
+        resources.ApplyResources(this.noCustomColorOption, "noRegularColor");
+        this.noCustomColorOption.Click += new System.EventHandler(this.noCustomColorOption_Click);
         // 
         // itemContainerSelectLinesColor2
         // 
@@ -1555,14 +1557,14 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer25.MinimumSize = new System.Drawing.Size(115, 22);
         this.itemContainer25.Name = "itemContainer25";
         this.itemContainer25.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.checkBoxInheritColor});
+        this.customColorOption});
         // 
-        // checkBoxInheritColor
+        // customColorOption
         // 
-        this.checkBoxInheritColor.CheckBoxStyle = DevComponents.DotNetBar.eCheckBoxStyle.RadioButton;
-        this.checkBoxInheritColor.Name = "checkBoxInheritColor";
-        resources.ApplyResources(this.checkBoxInheritColor, "checkBoxInheritColor");
-        this.checkBoxInheritColor.Click += new System.EventHandler(this.checkBoxInheritColor_Click);
+        this.customColorOption.CheckBoxStyle = DevComponents.DotNetBar.eCheckBoxStyle.RadioButton;
+        this.customColorOption.Name = "checkBoxInheritColor";
+        resources.ApplyResources(this.customColorOption, "checkBoxInheritColor");
+        this.customColorOption.Click += new System.EventHandler(this.customColorOption_Click);
         // 
         // itemContainer5
         // 
@@ -1618,20 +1620,20 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerStyle.LayoutOrientation = DevComponents.DotNetBar.eOrientation.Vertical;
         this.itemContainerStyle.Name = "itemContainerStyle";
         this.itemContainerStyle.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.gallery_SelectedBorderStyle});
+        this.symbolButton});
         // 
-        // gallery_SelectedBorderStyle
+        // symbolButton
         // 
-        this.gallery_SelectedBorderStyle.AutoExpandOnClick = true;
-        this.gallery_SelectedBorderStyle.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
-        this.gallery_SelectedBorderStyle.FixedSize = new System.Drawing.Size(115, 22);
-        this.gallery_SelectedBorderStyle.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.Cruz;
-        this.gallery_SelectedBorderStyle.Name = "gallery_SelectedBorderStyle";
-        this.gallery_SelectedBorderStyle.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
+        this.symbolButton.AutoExpandOnClick = true;
+        this.symbolButton.ButtonStyle = DevComponents.DotNetBar.eButtonStyle.ImageAndText;
+        this.symbolButton.FixedSize = new System.Drawing.Size(115, 22);
+        this.symbolButton.Image = global::Zalnonor.SpatialManager.WinApp.Properties.Resources.Cruz;
+        this.symbolButton.Name = "gallery_SelectedBorderStyle";
+        this.symbolButton.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
         this.labelItem7,
-        this.gallery_BorderStyles});
-        resources.ApplyResources(this.gallery_SelectedBorderStyle, "gallery_SelectedBorderStyle");
-        this.gallery_SelectedBorderStyle.Click += new System.EventHandler(this.galleryItemClick);
+        this.symbolGallery});
+        resources.ApplyResources(this.symbolButton, "gallery_SelectedBorderStyle");
+        this.symbolButton.Click += new System.EventHandler(this.galleryItemClick);
         // 
         // labelItem7
         // 
@@ -1646,13 +1648,13 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.labelItem7.SingleLineColor = System.Drawing.Color.FromArgb(((int)(((byte)(197)))), ((int)(((byte)(197)))), ((int)(((byte)(197)))));
         resources.ApplyResources(this.labelItem7, "labelItem7");
         // 
-        // gallery_BorderStyles
+        // symbolGallery
         // 
-        this.gallery_BorderStyles.BackgroundStyle.Class = "";
-        this.gallery_BorderStyles.BackgroundStyle.CornerType = DevComponents.DotNetBar.eCornerType.Square;
-        this.gallery_BorderStyles.EnableGalleryPopup = false;
-        this.gallery_BorderStyles.MinimumSize = new System.Drawing.Size(150, 72);
-        this.gallery_BorderStyles.Name = "gallery_BorderStyles";
+        this.symbolGallery.BackgroundStyle.Class = "";
+        this.symbolGallery.BackgroundStyle.CornerType = DevComponents.DotNetBar.eCornerType.Square;
+        this.symbolGallery.EnableGalleryPopup = false;
+        this.symbolGallery.MinimumSize = new System.Drawing.Size(150, 72);
+        this.symbolGallery.Name = "gallery_BorderStyles";
         // 
         // itemContainer47
         // 
@@ -1792,17 +1794,17 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainer46.LayoutOrientation = DevComponents.DotNetBar.eOrientation.Vertical;
         this.itemContainer46.Name = "itemContainer46";
         this.itemContainer46.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.cursorPosCombo});
+        this.selectionMethodComboBox});
         // 
-        // cursorPosCombo
+        // selectionMethodComboBox
         // 
-        this.cursorPosCombo.ComboWidth = 150;
-        this.cursorPosCombo.DropDownHeight = 106;
-        this.cursorPosCombo.DropDownWidth = 150;
-        this.cursorPosCombo.Items.AddRange(new object[] {
+        this.selectionMethodComboBox.ComboWidth = 150;
+        this.selectionMethodComboBox.DropDownHeight = 106;
+        this.selectionMethodComboBox.DropDownWidth = 150;
+        this.selectionMethodComboBox.Items.AddRange(new object[] {
         this.comboItem13,
         this.comboItem5});
-        this.cursorPosCombo.Name = "cursorPosCombo";
+        this.selectionMethodComboBox.Name = "cursorPosCombo";
         // 
         // comboItem13
         // 
@@ -1905,25 +1907,25 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
         this.itemContainerPoints.LayoutOrientation = DevComponents.DotNetBar.eOrientation.Vertical;
         this.itemContainerPoints.Name = "itemContainerPoints";
         this.itemContainerPoints.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] {
-        this.outlineStyleCombo});
+        this.autoScrollComboBox});
         // 
-        // outlineStyleCombo
+        // autoScrollComboBox
         // 
-        this.outlineStyleCombo.ComboWidth = 150;
-        this.outlineStyleCombo.DropDownHeight = 106;
-        this.outlineStyleCombo.DropDownWidth = 150;
-        this.outlineStyleCombo.Items.AddRange(new object[] {
-        this.outlineStyleNormal,
-        this.outlineStyleSmooth});
-        this.outlineStyleCombo.Name = "outlineStyleCombo";
+        this.autoScrollComboBox.ComboWidth = 150;
+        this.autoScrollComboBox.DropDownHeight = 106;
+        this.autoScrollComboBox.DropDownWidth = 150;
+        this.autoScrollComboBox.Items.AddRange(new object[] {
+        this.autoScrollOffItem,
+        this.autoScrollOnItem});
+        this.autoScrollComboBox.Name = "outlineStyleCombo";
         // 
-        // outlineStyleNormal
+        // autoScrollOffItem
         // 
-        resources.ApplyResources(this.outlineStyleNormal, "outlineStyleNormal");
+        resources.ApplyResources(this.autoScrollOffItem, "outlineStyleNormal");
         // 
-        // outlineStyleSmooth
+        // autoScrollOnItem
         // 
-        resources.ApplyResources(this.outlineStyleSmooth, "outlineStyleSmooth");
+        resources.ApplyResources(this.autoScrollOnItem, "outlineStyleSmooth");
         // 
         // tabItemMap
         // 
@@ -2172,7 +2174,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     private void UpdateGallery()
     {
         // Clearing first prevents duplicate items if the gallery is rebuilt.
-        this.gallery_BorderStyles.SubItems.Clear(); ;
+        this.symbolGallery.SubItems.Clear(); ;
 
         foreach (System.Guid id in this.availableSymbolIds)
         {
@@ -2187,7 +2189,7 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
 
             item.Image = symbols[id].GetImage();
             item.Click += new EventHandler(galleryItemClick);
-            this.gallery_BorderStyles.SubItems.Add(item);
+            this.symbolGallery.SubItems.Add(item);
             // Pre-selects the stored symbol. If the id is not among the available ones, the
             // button keeps its previous image and Tag.
             if (id == this.selectedSymbolId)

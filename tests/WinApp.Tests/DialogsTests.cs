@@ -78,7 +78,7 @@ public class DialogsTests : UserFolderTest
                     Field<DevComponents.DotNetBar.ComboBoxItem>(form, "qualityModeComboBox").SelectedIndex = 0;
                     form.BeginInvoke(new Action(() =>
                     {
-                        Field<DevComponents.DotNetBar.ButtonItem>(form, "licenseApiKeys").RaiseClick();
+                        Field<DevComponents.DotNetBar.ButtonItem>(form, "apiKeysButton").RaiseClick();
                         form.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick();
                     }));
                 }
@@ -123,7 +123,7 @@ public class DialogsTests : UserFolderTest
         using (SpatialSettingsForm form = ShowSettings(settings))
         {
             List<Type> shown = new List<Type>();
-            foreach (string button in new[] { "licenseProxy", "licenseApiKeys" })
+            foreach (string button in new[] { "proxyButton", "apiKeysButton" })
             {
                 WhileModal(() => Field<DevComponents.DotNetBar.ButtonItem>(form, button).RaiseClick(), modal =>
                 {
