@@ -672,9 +672,9 @@ internal sealed partial class SpatialSettingsForm : Zalnonor.Common.UI.Forms.OcF
     {
         // Both setting dialogs are modal, are disposed on return, and do not touch any values held
         // by this form.
-        using (Zalnonor.Common.UI.Forms.ProxySettings connect = new Zalnonor.Common.UI.Forms.ProxySettings())
+        using (Zalnonor.Common.UI.Forms.ProxySettings proxySettings = new Zalnonor.Common.UI.Forms.ProxySettings())
         {
-            connect.ShowDialog(this);
+            proxySettings.ShowDialog(this);
         }
     }
 
