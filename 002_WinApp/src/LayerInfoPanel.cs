@@ -23,11 +23,11 @@ using System.Windows.Forms;
 public sealed class LayerInfoPanel : UserControl, IObjectInformation
 {
 	private Layer layer;
-	private FeatureGridPanel dc;
+	private FeatureGridPanel workspace;
 	private ConnectedLayer currentConnLayer;
 	private SelectionLayerScopeEnum selectionScope;
 	private EventHandler selectedLayerChanged;
-	private EventHandler infoRefreshed;
+	private EventHandler treeStructureChanged;
 	private System.ComponentModel.IContainer components;
 	private LayerControl layerCtrl;
 
@@ -79,7 +79,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return ((global::Zalnonor.DotNetMap.Map.Layers.Layer)this.CurrentMap.RenderLayers[0]).Id == this.SelectedLayer.Id;
+			return this.CurrentMap.RenderLayers[0].Id == this.SelectedLayer.Id;
 		}
 	}
 	/// <summary>
@@ -90,7 +90,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return this.dc.SelectedMapTab.CopySources()[this.layer.Id].IsModified();
+			return this.workspace.SelectedMapTab.CopySources()[this.layer.Id].IsModified();
 		}
 	}
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -98,8 +98,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			global::Zalnonor.DotNetMap.Map.Layers.RenderLayer renderLayer = this.GetTopRenderLayer();
-			return ((global::Zalnonor.DotNetMap.Map.Layers.Layer)renderLayer).Id == this.SelectedLayer.Id;
+			return this.GetTopRenderLayer().Id == this.SelectedLayer.Id;
 		}
 	}
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -107,21 +106,21 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		get
 		{
-			return this.dc;
+			return this.workspace;
 		}
 		// Unhook from the old workspace before switching, so cell-update requests from a workspace
 		// that is no longer shown do not reach this panel. The handler is removed by method and
 		// target, so the new delegate instance still matches.
 		set
 		{
-			if (this.dc != null)
+			if (this.workspace != null)
 			{
-				this.dc.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.workspace.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
-			this.dc = value;
-			if (this.dc != null)
+			this.workspace = value;
+			if (this.workspace != null)
 			{
-				this.dc.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.workspace.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
 		}
 	}
@@ -136,11 +135,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		{
 			if (this.layerCtrl.Nodes.Count > 0)
 			{
-				Rectangle rectangle = this.layerCtrl.Nodes[this.layerCtrl.Nodes.Count - 1].Bounds;
-				int bottom = rectangle.Bottom;
-				Rectangle bounds = this.layerCtrl.Nodes[0].Bounds;
-				rectangle = bounds;
-				return bottom - rectangle.Top;
+				return this.layerCtrl.Nodes[this.layerCtrl.Nodes.Count - 1].Bounds.Bottom - this.layerCtrl.Nodes[0].Bounds.Top;
 			}
 			return 0;
 		}
@@ -173,7 +168,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				for (int i = this.CurrentMap.RenderLayers.Count - 1; i >= 0; i--)
 				{
-					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)this.CurrentMap.RenderLayers[i]).Visible)
+					if (this.CurrentMap.RenderLayers[i].Visible)
 					{
 						return this.CurrentMap.RenderLayers[i];
 					}
@@ -187,7 +182,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// tree.
 	/// </summary>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	internal bool IsLastNodeVisible
+	internal bool AreFirstAndLastNodesVisible
 	{
 		get
 		{
@@ -229,9 +224,9 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				this.currentConnLayer.RemoveChangedHandler(new EventHandler(this.currentConnLayer_IsDirtyChanged));
 			}
-			if (this.dc != null)
+			if (this.workspace != null)
 			{
-				connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+				connectionLayer = this.workspace.SelectedMapTab.CopySources()[featureLayer.Id];
 			}
 			string text = string.Empty;
 			// Every key is "group + delimiter + name", and Dictionary.Add throws on a duplicate
@@ -241,7 +236,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				Resources.strGeneral,
 				PropertyElement.PropertyDelimiter,
 				Resources.strName
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Name));
+			}), new PropertyElement(featureLayer.Name));
 			// Save state and reference type are reported only when the workspace has a connection
 			// layer for this layer id. The name row above is always present for a feature layer.
 			if (connectionLayer != null)
@@ -291,7 +286,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			// is still added, with the initial text.
 			if (connectionLayer != null)
 			{
-				global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+				global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid = featureLayer.FeatureTable.Srid;
 				// A defined SRID takes its readable name from the connection layer; any other kind
 				// uses the name the SRID carries itself.
 				if (srid.SridType == global::Zalnonor.DotNetMap.Geometries.SpatialReferenceIdType.Defined)
@@ -300,11 +295,11 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				}
 				else
 				{
-					srid = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+					srid = featureLayer.FeatureTable.Srid;
 					text = srid.NonDefinedName;
 				}
 			}
-			global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+			global::Zalnonor.DotNetMap.Geometries.SpatialReferenceId srid2 = featureLayer.FeatureTable.Srid;
 			if (srid2.SridType == global::Zalnonor.DotNetMap.Geometries.SpatialReferenceIdType.Various)
 			{
 				dictionary.Add(string.Concat(new string[]
@@ -316,19 +311,17 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			}
 			else
 			{
-				srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
+				srid2 = featureLayer.FeatureTable.Srid;
 				// A negative SRID value is shown as unknown CRS rather than as the number.
 				if (srid2.Value >= 0)
 				{
-					Dictionary<string, PropertyElement> dictionary2 = dictionary;
-					string key = string.Concat(new string[]
+					srid2 = featureLayer.FeatureTable.Srid;
+					dictionary.Add(string.Concat(new string[]
 					{
 						Resources.strFeatureTable,
 						PropertyElement.PropertyDelimiter,
 						Resources.strSRIDCode
-					});
-					srid2 = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Srid;
-					dictionary2.Add(key, new PropertyElement(srid2.Value.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+					}), new PropertyElement(srid2.Value.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 				}
 				else
 				{
@@ -351,53 +344,41 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				Resources.strFeatureTable,
 				PropertyElement.PropertyDelimiter,
 				Resources.strFeatures
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+			}), new PropertyElement(featureLayer.FeatureTable.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			dictionary.Add(string.Concat(new string[]
 			{
 				Resources.strFeatureTable,
 				PropertyElement.PropertyDelimiter,
 				Resources.strFields
-			}), new PropertyElement(((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).Fields.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+			}), new PropertyElement(featureLayer.FeatureTable.Fields.Count.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			// The four extent rows are emitted only when the table has a bounding box, so the row
 			// count of this group varies.
-			if (((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox != null)
+			if (featureLayer.FeatureTable.BBox != null)
 			{
-				Dictionary<string, PropertyElement> dictionary3 = dictionary;
-				string key2 = string.Concat(new string[]
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMin
-				});
-				double xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.XMin;
-				dictionary3.Add(key2, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary4 = dictionary;
-				string key3 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.XMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMin
-				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.YMin;
-				dictionary4.Add(key3, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary5 = dictionary;
-				string key4 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.YMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxXMax
-				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.XMax;
-				dictionary5.Add(key4, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
-				Dictionary<string, PropertyElement> dictionary6 = dictionary;
-				string key5 = string.Concat(new string[]
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.XMax.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				dictionary.Add(string.Concat(new string[]
 				{
 					Resources.strFeatureTable,
 					PropertyElement.PropertyDelimiter,
 					Resources.strBoundingBoxYMax
-				});
-				xMin = ((global::Zalnonor.DotNetMap.Data.Features.FeatureTable)featureLayer.FeatureTable).BBox.YMax;
-				dictionary6.Add(key5, new PropertyElement(xMin.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
+				}), new PropertyElement(featureLayer.FeatureTable.BBox.YMax.ToString(global::System.Globalization.CultureInfo.CurrentCulture)));
 			}
 			// Only shortcut, file and user-file references get data-source rows. Shortcut and file
 			// add a name row only when their source object resolves; user-file adds just the type.
@@ -539,10 +520,10 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			{
 				continue;
 			}
-			ConnectedLayer connectionLayer = this.dc.SelectedMapTab.CopySources()[((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer).Id];
+			ConnectedLayer connectionLayer = this.workspace.SelectedMapTab.CopySources()[featureLayer.Id];
 			if (connectionLayer.GetSource() == null || connectionLayer.GetSource().GetReferenceType() == ConnectionReferenceTypes.None)
 			{
-				((Zalnonor.Common.UI.Controls.OcTreeNode)layerNode).FontStyle = 1;
+				layerNode.FontStyle = 1;
 			}
 		}
 	}
@@ -620,22 +601,22 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			this.selectedLayerChanged(this, System.EventArgs.Empty);
 		}
 	}
-	public void AddInfoRefreshedHandler(EventHandler handler)
+	public void AddTreeStructureChangedHandler(EventHandler handler)
 	{
-		this.infoRefreshed = (EventHandler)Delegate.Combine(this.infoRefreshed, handler);
+		this.treeStructureChanged = (EventHandler)Delegate.Combine(this.treeStructureChanged, handler);
 	}
-	public void RemoveInfoRefreshedHandler(EventHandler handler)
+	public void RemoveTreeStructureChangedHandler(EventHandler handler)
 	{
-		this.infoRefreshed = (EventHandler)Delegate.Remove(this.infoRefreshed, handler);
+		this.treeStructureChanged = (EventHandler)Delegate.Remove(this.treeStructureChanged, handler);
 	}
 	/// <summary>
 	/// Forwarded with the tree's own sender and arguments, not this panel's.
 	/// </summary>
 	private void layerCtrl_TreeStructureChanged(object sender, EventArgs e)
 	{
-		if (this.infoRefreshed != null)
+		if (this.treeStructureChanged != null)
 		{
-			this.infoRefreshed(sender, e);
+			this.treeStructureChanged(sender, e);
 		}
 	}
 	/// <summary>
@@ -643,7 +624,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// only when they all come from one layer. Mixed layers, or an empty list (0 layers), leave the
 	/// selection as it is.
 	/// </summary>
-	private void Controller_SelectionChanged(object sender, SelectionChangedEventArgs e)
+	private void mapTab_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	{
 		if (e.ExplicitlySelectedFeatures != null)
 		{
@@ -665,17 +646,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// </summary>
 	private static int HowManyLayers(global::System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Data.Features.Feature> features)
 	{
-		Guid empty = Guid.Empty;
 		List<Guid> list = new List<Guid>();
 		foreach (global::Zalnonor.DotNetMap.Data.Features.Feature feature in features)
 		{
 			Guid featureLayerId = UIEngine.GetFeatureLayerId(feature);
-			empty = featureLayerId;
-			if (list.Contains(empty))
+			if (list.Contains(featureLayerId))
 			{
 				continue;
 			}
-			list.Add(empty);
+			list.Add(featureLayerId);
 		}
 		return list.Count;
 	}
@@ -696,17 +675,17 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 			global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer = sender as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer;
 			if (featureLayer != null && featureLayer.Active && featureLayer.Id == this.SelectedLayer.Id)
 			{
-				global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer2 = null;
+				global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer replacement = null;
 				// No break: the last match in render order wins. Only the feature layers among the
 				// render layers are looked at.
-				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer featureLayer3 in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
+				foreach (global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer candidate in this.CurrentMap.RenderLayers.OfType<global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer>())
 				{
-					if (((global::Zalnonor.DotNetMap.Map.Layers.Layer)featureLayer3).ShowInLegendLabel && featureLayer3.Id != featureLayer.Id && featureLayer3.Active)
+					if (candidate.ShowInLegendLabel && candidate.Id != featureLayer.Id && candidate.Active)
 					{
-						featureLayer2 = featureLayer3;
+						replacement = candidate;
 					}
 				}
-				if (featureLayer2 == null)
+				if (replacement == null)
 				{
 					cancelEventArgs.Cancel = true;
 				}
@@ -714,7 +693,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				{
 					// Moving the selection here goes through the tree, which raises AfterSelect
 					// and rebinds layer events before the visibility change finishes.
-					this.SelectedLayer = featureLayer2;
+					this.SelectedLayer = replacement;
 				}
 			}
 		}
@@ -724,15 +703,15 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// followed only on the current one. The active-layer holder is set only when the target is
 	/// already loaded.
 	/// </summary>
-	private void controller_OnConnectionLayersChanged(object sender, ItemPairEventArgs e)
+	private void workspace_MapTabChanged(object sender, ItemPairEventArgs e)
 	{
 		if (e.Source() != null)
 		{
-			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 		}
 		if (e.Target() != null)
 		{
-			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 			if (e.Target().IsLoaded())
 			{
 				e.Target().SetActiveLayerHolder(this);
@@ -747,7 +726,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	/// The cached connection layer is dropped, and no longer listened to, because it belonged to
 	/// the previous map. The next Info read resolves it again.
 	/// </summary>
-	private void MapCtl_CurrentLayerChanged(object sender, EventArgs e)
+	private void layerCtrl_MapControlChanged(object sender, EventArgs e)
 	{
 		if (this.currentConnLayer != null)
 		{
@@ -755,7 +734,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		}
 		this.currentConnLayer = null;
 		this.UpdateMapLayers(this.layerCtrl.SelectedLayer);
-		this.dc.LoadFeatureLayer(this.layerCtrl.SelectedLayer as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer);
+		this.workspace.LoadFeatureLayer(this.layerCtrl.SelectedLayer as global::Zalnonor.DotNetMap.Map.Layers.FeatureLayer);
 		this.OnCurrentLayerChanged();
 	}
 	private void layerCtrl_SelectionChanged(object sender, TreeViewEventArgs e)
@@ -771,12 +750,12 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 				{
 					featureLayer.Active = true;
 				}
-				if (this.dc != null)
+				if (this.workspace != null)
 				{
 					// The feature grid is reloaded here only for maps embedded in the project.
-					if (this.dc.SelectedMapTab.IsEmbeddedInProject())
+					if (this.workspace.SelectedMapTab.IsEmbeddedInProject())
 					{
-						this.dc.LoadFeatureLayer(featureLayer);
+						this.workspace.LoadFeatureLayer(featureLayer);
 					}
 					// Under the all-layers scope selectability does not depend on the current
 					// layer, so it is recomputed only for the current-layer scope.
@@ -842,7 +821,7 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		this.layerCtrl.ShowMapNode = false;
 		this.layerCtrl.ShowPlusMinus = false;
 		this.layerCtrl.ShowRootLines = false;
-		this.layerCtrl.MapControlChanged += new EventHandler(this.MapCtl_CurrentLayerChanged);
+		this.layerCtrl.MapControlChanged += new EventHandler(this.layerCtrl_MapControlChanged);
 		this.layerCtrl.TreeStructureChanged += new EventHandler(this.layerCtrl_TreeStructureChanged);
 		this.layerCtrl.AfterSelect += new TreeViewEventHandler(this.layerCtrl_SelectionChanged);
 		this.layerCtrl.Click += new EventHandler(this.layerCtrl_Click);
