@@ -24,10 +24,10 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// </summary>
    /// <param name="workspace">The <see cref="MapWorkspaceControl"/> instance 
    /// that describes the feature source context.</param>
-   /// <param name="Name">The tool operation.</param>
+   /// <param name="operation">The tool operation.</param>
    public GisToolsDialog(
        MapWorkspaceControl workspace,
-       Zalnonor.DotNetMap.UI.Forms.GisToolOperationEnum Name)
+       Zalnonor.DotNetMap.UI.Forms.GisToolOperationEnum operation)
    {
       InitializeComponent();
 
@@ -42,7 +42,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
 
       // The preview is bound to the requested operation once, at construction. Later calls do not
       // change it.
-      this.m_Preview.SetOperation(Name);
+      this.m_Preview.SetOperation(operation);
 
 
    }
@@ -165,10 +165,10 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
                // An empty source name leaves the previously set fields unchanged.
                if (!string.IsNullOrEmpty(sourceName))
                {
-                   ConnectedLayer fsl = m_workspace.FindSourceByName(sourceName);
+                   ConnectedLayer source = m_workspace.FindSourceByName(sourceName);
                    // The layer's FeatureTable is cast to the concrete FeatureTable type to reach
                    // its Fields.
-                   this.m_featureToolOptionsControl.SetFields = ((Zalnonor.DotNetMap.Data.Features.FeatureTable)fsl.GetLayer().FeatureTable).Fields;
+                   this.m_featureToolOptionsControl.SetFields = ((Zalnonor.DotNetMap.Data.Features.FeatureTable)source.GetLayer().FeatureTable).Fields;
                }
            }
        }
@@ -203,25 +203,25 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
    private void OnFormLoad(object sender, System.EventArgs e)
    {
-       int newHeight = 0;
+       int heightChange = 0;
        if (this.m_featureToolOptionsControl == null)
        {
            // With no options control, the group's full height is removed from the form and the
            // group is hidden.
-           newHeight = -m_featuresGroup.Height;
+           heightChange = -m_featuresGroup.Height;
            this.m_featuresGroup.Visible = false;
        }
        else
        {
 
-           newHeight = m_featuresGroup.Height;
+           heightChange = m_featuresGroup.Height;
            // The group is scaled by multiplier/3 and only the difference is added. For example, a
            // height of 90 with multiplier 3 gives 90-90 = 0, and with multiplier 6 gives 180-90 =
            // +90 pixels.
-           newHeight = (int)(m_featuresGroup.Height / 3d * m_resizeMultiplier) - newHeight;
+           heightChange = (int)(m_featuresGroup.Height / 3d * m_resizeMultiplier) - heightChange;
        }
        // The form grows or shrinks by the computed delta while the group keeps its own height.
-       this.Height = this.Height + newHeight;
+       this.Height = this.Height + heightChange;
    }
 
    #endregion
