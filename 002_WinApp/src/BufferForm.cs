@@ -78,9 +78,9 @@ public sealed class BufferForm : Form
         this.bufferOptionsCtrl1.SourceUnits = unit;
     }
 
-    public void SetAutoRefresh(bool enable)
+    public void SetSelectionAvailable(bool available)
     {
-        this.sourceLayerCtrl1.EnableDistanceSelectionOption(enable);
+        this.sourceLayerCtrl1.EnableSelectionOption(available);
     }
 
     // When the source is changed, update the fields in buffer options form. in order to be able to buffer using a field distance.

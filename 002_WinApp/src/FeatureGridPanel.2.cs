@@ -41,7 +41,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newTable.SetLayers(SelectedMapTab.GetFeatureLayersByName());
             // The dialog offers the option to work on the selection only when at least one feature
             // is selected.
-            newTable.SetAutoRefresh(selected.Count > 0);
+            newTable.SetSelectionAvailable(selected.Count > 0);
 
             if (newTable.ShowDialog(this) == DialogResult.OK)
             {

@@ -86,8 +86,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         using (BufferForm bufferForm = new BufferForm(this.SelectedMapTab))
         {
             bufferForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
-            // Auto refresh is turned on only when something is already selected on the map.
-            bufferForm.SetAutoRefresh(features.Count > 0);
+            // The selection is made available only when something is already selected on the map.
+            bufferForm.SetSelectionAvailable(features.Count > 0);
             int srid = this.SelectedMapTab.GetMapSrid();
             // Source units are set only for a known projected reference system. A zero or negative
             // srid, or a geographic system, leaves the form's default units.
@@ -204,7 +204,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     break;
             }
             toolsForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
-            toolsForm.SetAutoSelect(features.Count > 0);
+            toolsForm.SetSelectionAvailable(features.Count > 0);
             toolsForm.SetPreviewRatio(triggerRecalcNatural);
             if (toolsForm.ShowDialog(this) != DialogResult.OK)
             {

@@ -53,7 +53,7 @@ public class FieldSelector2 : UserControl
     }
 
     /// <summary>Offers the selection as source only when enabled (something is selected), and then takes it.</summary>
-    public void EnableDistanceSelectionOption(bool enable)
+    public void EnableSelectionOption(bool enable)
     {
         this.selectionOption.Enabled = enable;
         this.selectionOption.Checked = enable;

@@ -127,12 +127,12 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    }
 
    /// <summary>
-   /// Sets the isDatasource controls
+   /// Sets whether the selection is available
    /// </summary>
-   /// <param name="isDatasource">The isDatasource.</param>
-   public void SetAutoSelect(bool isDatasource)
+   /// <param name="available">Whether the selection is available.</param>
+   public void SetSelectionAvailable(bool available)
    {
-       this.m_sourcePickerControl.EnableDistanceSelectionOption(isDatasource);
+       this.m_sourcePickerControl.EnableSelectionOption(available);
    }
 
    #endregion

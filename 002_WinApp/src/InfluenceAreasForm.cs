@@ -43,11 +43,11 @@ public sealed class InfluenceAreasForm : Form
     }
 
     /// <summary>
-    /// The flag only turns the source selector's distance-selection option on or off.
+    /// The flag only turns the source selector's selection option on or off.
     /// </summary>
-    public void SetAutoRefresh(bool enable)
+    public void SetSelectionAvailable(bool available)
     {
-        this.sourceLayerCtrl1.EnableDistanceSelectionOption(enable);
+        this.sourceLayerCtrl1.EnableSelectionOption(available);
     }
 
     protected override void Dispose(bool disposing)

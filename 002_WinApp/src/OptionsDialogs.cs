@@ -54,7 +54,7 @@ internal sealed class CentroidOptionsDialog : OptionsDialogBase
 
     internal void SetSelectionAvailable(bool available)
     {
-        this.source.EnableDistanceSelectionOption(available);
+        this.source.EnableSelectionOption(available);
     }
 
     internal FieldSelector2.FeatureSource GetLayerKind()
@@ -90,7 +90,7 @@ internal sealed class OverlayOptionsDialog : OptionsDialogBase
 
     internal void SetAutoSelect(bool selectionAvailable)
     {
-        this.first.EnableDistanceSelectionOption(selectionAvailable);
+        this.first.EnableSelectionOption(selectionAvailable);
     }
 
     internal FieldSelector2.FeatureSource GetFirstLayerKind()

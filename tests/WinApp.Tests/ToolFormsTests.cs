@@ -158,7 +158,7 @@ public class ToolFormsTests : UserFolderTest
             GisToolsPointsToLineOptions options = new GisToolsPointsToLineOptions { ClosePolylines = false, ShowClosePolylines = false };
             form.SetCustomOptions(options);
             form.SetLayers(workspace.GetFeatureLayersByName());
-            form.SetAutoSelect(false);
+            form.SetSelectionAvailable(false);
             form.Show();
             Application.DoEvents();
             FieldSelector groupBy = options.Controls.OfType<FieldSelector>().Last();
