@@ -163,8 +163,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         double triggerRecalcNatural;
         ReadOnlyCollection<Feature> features;
         features = this.SelectedMapTab.GetSelectedFeatures();
-        // The default preview ratio of 3 applies to the operations without their own options. The
-        // cases below override it before it is passed to SetPreviewRatio.
+        // The default resize multiplier of 3 applies to the operations without their own options.
+        // The cases below override it before it is passed to SetResizeMultiplier.
         triggerRecalcNatural = 3;
         using (GisToolsDialog toolsForm = new GisToolsDialog(this.SelectedMapTab, operation))
         {
@@ -205,7 +205,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             }
             toolsForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
             toolsForm.SetSelectionAvailable(features.Count > 0);
-            toolsForm.SetPreviewRatio(triggerRecalcNatural);
+            toolsForm.SetResizeMultiplier(triggerRecalcNatural);
             if (toolsForm.ShowDialog(this) != DialogResult.OK)
             {
                 return;
@@ -219,7 +219,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     return;
                 }
-                FeatureTable sourceTable = this.ResolveInputTable(toolsForm.GetSelectionMode(), toolsForm.GetSelectedFieldName());
+                FeatureTable sourceTable = this.ResolveInputTable(toolsForm.GetSelectionMode(), toolsForm.GetSelectedLayerName());
                 if (!this.ValidateSelection(sourceTable))
                 {
                     return;

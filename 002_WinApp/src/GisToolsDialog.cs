@@ -82,7 +82,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Returns the ResizeMultiplier
    /// </summary>
    /// <returns>Returns the ResizeMultiplier.</returns>
-   public double GetPreviewRatio()
+   public double GetResizeMultiplier()
    {
         // Multiplier 3 is the neutral value. OnFormLoad divides the group height by 3 before
         // applying it.
@@ -92,7 +92,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Sets the ResizeMultiplier
    /// </summary>
    /// <param name="multiplier">The ResizeMultiplier.</param>
-   public void SetPreviewRatio(double multiplier)
+   public void SetResizeMultiplier(double multiplier)
    {
       // This takes effect only if it is called before the form loads, because the height is
       // computed once in OnFormLoad.
@@ -121,7 +121,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Returns the Feature Source Name
    /// </summary>
    /// <returns>Returns the Feature Source Name</returns>
-   public string GetSelectedFieldName()
+   public string GetSelectedLayerName()
    {
        return m_sourcePickerControl.SelectedLayerName;
    }

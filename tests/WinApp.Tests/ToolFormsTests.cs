@@ -167,10 +167,10 @@ public class ToolFormsTests : UserFolderTest
 
             Assert.Equal(DialogResult.OK, form.DialogResult);
             Assert.Equal(FieldSelector2.FeatureSource.Layer, form.GetSelectionMode());
-            Assert.Equal("points", form.GetSelectedFieldName());
+            Assert.Equal("points", form.GetSelectedLayerName());
             GisToolsPointsToLineOptions chosen = Assert.IsType<GisToolsPointsToLineOptions>(form.GetCustomOptions());
             Assert.Equal("Name", chosen.GroupByField.Name);
-            FeatureTable source = workspace.FindSourceByName(form.GetSelectedFieldName()).GetLayer().FeatureTable;
+            FeatureTable source = workspace.FindSourceByName(form.GetSelectedLayerName()).GetLayer().FeatureTable;
             Assert.Equal(new[] { "a", "b" }, source.SeparateByFieldValue(chosen.GroupByField.Name, chosen.GroupByField.TableName, new List<string>().AsReadOnly(), string.Empty, string.Empty).Keys);
         }
     }
