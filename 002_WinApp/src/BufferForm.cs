@@ -10,98 +10,98 @@ using Zalnonor.DotNetMap.UI.Forms;
 
 public sealed class BufferForm : Form
 {
-    private MapWorkspaceControl ownerMapForm;
+    private MapWorkspaceControl workspace;
     private IContainer components;
-    private BufferOptions bufferOptionsCtrl1;
+    private BufferOptions bufferOptions;
     private Button cancelButton;
     private Button okButton;
-    private AppHeader appHeader1;
-    private FieldSelector2 sourceLayerCtrl1;
-    private GroupBox groupBox1;
+    private AppHeader appHeader;
+    private FieldSelector2 sourceSelector;
+    private GroupBox optionsGroup;
 
     /// <summary>
-    /// mapForm is used later to look up layers and the current selection; it must not be null when
+    /// workspace is used later to look up layers and the current selection; it must not be null when
     /// the source changes.
     /// </summary>
-    public BufferForm(MapWorkspaceControl mapForm)
+    public BufferForm(MapWorkspaceControl workspace)
     {
         this.InitializeComponent();
-        this.appHeader1.AppName = ApplicationNames.Spm;
-        this.appHeader1.SectionImage = AppHeader.SectionImageType.Buffer;
-        this.ownerMapForm = mapForm;
+        this.appHeader.AppName = ApplicationNames.Spm;
+        this.appHeader.SectionImage = AppHeader.SectionImageType.Buffer;
+        this.workspace = workspace;
     }
 
     public bool GetDissolve()
     {
-        return this.bufferOptionsCtrl1.Dissolve;
+        return this.bufferOptions.Dissolve;
     }
 
     public double GetDistance()
     {
-        return this.bufferOptionsCtrl1.Distance;
+        return this.bufferOptions.Distance;
     }
 
     public double GetDistanceFactor()
     {
-        return this.bufferOptionsCtrl1.DistanceFactor;
+        return this.bufferOptions.DistanceFactor;
     }
 
     public Zalnonor.DotNetMap.Geometries.Geometry.BufferEndCapStyle GetEndCapStyle()
     {
-        return this.bufferOptionsCtrl1.EndCapStyle;
+        return this.bufferOptions.EndCapStyle;
     }
     public Zalnonor.DotNetMap.Geometries.Geometry.BufferJoinStyle GetJoinStyle()
     {
-        return this.bufferOptionsCtrl1.JoinStyle;
+        return this.bufferOptions.JoinStyle;
     }
     public string GetFieldForDistance()
     {
-        return this.bufferOptionsCtrl1.FieldForDistance;
+        return this.bufferOptions.FieldForDistance;
     }
     public void SetLayers(ReadOnlyCollection<FeatureLayer> layers)
     {
-        this.sourceLayerCtrl1.SetSourceLayers(layers);
+        this.sourceSelector.SetSourceLayers(layers);
     }
 
     public FieldSelector2.FeatureSource GetLayerKind()
     {
-        return this.sourceLayerCtrl1.SourceLayerOption;
+        return this.sourceSelector.SourceLayerOption;
     }
 
     public string GetLayerName()
     {
-        return this.sourceLayerCtrl1.SelectedLayerName;
+        return this.sourceSelector.SelectedLayerName;
     }
 
     public void SetSourceUnits(Zalnonor.DotNetMap.Geometries.Measurement.LengthUnitsEnum unit)
     {
-        this.bufferOptionsCtrl1.SourceUnits = unit;
+        this.bufferOptions.SourceUnits = unit;
     }
 
     public void SetSelectionAvailable(bool available)
     {
-        this.sourceLayerCtrl1.EnableSelectionOption(available);
+        this.sourceSelector.EnableSelectionOption(available);
     }
 
     // When the source is changed, update the fields in buffer options form. in order to be able to buffer using a field distance.
-    private void sourceLayerCtrl1_QueryChanged(object sender, EventArgs e)
+    private void sourceSelector_QueryChanged(object sender, EventArgs e)
     {
         FeatureTable ft;
         // For the current-selection source, fields come from a table built from the selection, not
         // from a named layer.
-        if (this.sourceLayerCtrl1.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
+        if (this.sourceSelector.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
         {
-            ft = this.ownerMapForm.CreateSelectedTable();
-            this.bufferOptionsCtrl1.Fields = ft.Fields;
+            ft = this.workspace.CreateSelectedTable();
+            this.bufferOptions.Fields = ft.Fields;
             return;
         }
-        string layerName = this.sourceLayerCtrl1.SelectedLayerName;
+        string layerName = this.sourceSelector.SelectedLayerName;
         // If no layer is selected, the field list is left as it was.
         if (!string.IsNullOrEmpty(layerName))
         {
             // Assumes the name resolves to a layer whose FeatureTable is a FeatureTable.
-            ConnectedLayer source = this.ownerMapForm.FindSourceByName(layerName);
-            this.bufferOptionsCtrl1.Fields = ((FeatureTable)source.GetLayer().FeatureTable).Fields;
+            ConnectedLayer source = this.workspace.FindSourceByName(layerName);
+            this.bufferOptions.Fields = ((FeatureTable)source.GetLayer().FeatureTable).Fields;
         }
     }
 
@@ -117,16 +117,16 @@ public sealed class BufferForm : Form
     private void InitializeComponent()
     {
         ComponentResourceManager resources = new ComponentResourceManager(typeof(BufferForm));
-        this.bufferOptionsCtrl1 = new BufferOptions();
+        this.bufferOptions = new BufferOptions();
         this.cancelButton = new Button();
         this.okButton = new Button();
-        this.appHeader1 = new AppHeader();
-        this.sourceLayerCtrl1 = new FieldSelector2();
-        this.groupBox1 = new GroupBox();
-        this.groupBox1.SuspendLayout();
+        this.appHeader = new AppHeader();
+        this.sourceSelector = new FieldSelector2();
+        this.optionsGroup = new GroupBox();
+        this.optionsGroup.SuspendLayout();
         this.SuspendLayout();
-        resources.ApplyResources(this.bufferOptionsCtrl1, StringTable.ctw(-2106692856));
-        this.bufferOptionsCtrl1.Name = StringTable.ctw(-2106692856);
+        resources.ApplyResources(this.bufferOptions, StringTable.ctw(-2106692856));
+        this.bufferOptions.Name = StringTable.ctw(-2106692856);
         resources.ApplyResources(this.cancelButton, StringTable.ctw(-2106692812));
         this.cancelButton.DialogResult = DialogResult.Cancel;
         this.cancelButton.Name = StringTable.ctw(-2106692812);
@@ -135,20 +135,20 @@ public sealed class BufferForm : Form
         this.okButton.DialogResult = DialogResult.OK;
         this.okButton.Name = StringTable.ctw(-2106692828);
         this.okButton.UseVisualStyleBackColor = true;
-        resources.ApplyResources(this.appHeader1, StringTable.ctw(-2106692776));
-        this.appHeader1.Name = StringTable.ctw(-2106692776);
-        resources.ApplyResources(this.sourceLayerCtrl1, StringTable.ctw(-2106692792));
-        this.sourceLayerCtrl1.Name = StringTable.ctw(-2106692792);
-        this.sourceLayerCtrl1.QueryChanged += new EventHandler<EventArgs>(this.sourceLayerCtrl1_QueryChanged);
-        resources.ApplyResources(this.groupBox1, StringTable.ctw(-2106692758));
-        this.groupBox1.Controls.Add(this.bufferOptionsCtrl1);
-        this.groupBox1.Name = StringTable.ctw(-2106692758);
-        this.groupBox1.TabStop = false;
+        resources.ApplyResources(this.appHeader, StringTable.ctw(-2106692776));
+        this.appHeader.Name = StringTable.ctw(-2106692776);
+        resources.ApplyResources(this.sourceSelector, StringTable.ctw(-2106692792));
+        this.sourceSelector.Name = StringTable.ctw(-2106692792);
+        this.sourceSelector.QueryChanged += new EventHandler<EventArgs>(this.sourceSelector_QueryChanged);
+        resources.ApplyResources(this.optionsGroup, StringTable.ctw(-2106692758));
+        this.optionsGroup.Controls.Add(this.bufferOptions);
+        this.optionsGroup.Name = StringTable.ctw(-2106692758);
+        this.optionsGroup.TabStop = false;
         resources.ApplyResources(this, StringTable.ctw(-2106698904));
         this.AutoScaleMode = AutoScaleMode.Font;
-        this.Controls.Add(this.groupBox1);
-        this.Controls.Add(this.sourceLayerCtrl1);
-        this.Controls.Add(this.appHeader1);
+        this.Controls.Add(this.optionsGroup);
+        this.Controls.Add(this.sourceSelector);
+        this.Controls.Add(this.appHeader);
         this.Controls.Add(this.okButton);
         this.Controls.Add(this.cancelButton);
         this.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -157,7 +157,7 @@ public sealed class BufferForm : Form
         this.Name = StringTable.ctw(-2106692710);
         this.ShowIcon = false;
         this.ShowInTaskbar = false;
-        this.groupBox1.ResumeLayout(false);
+        this.optionsGroup.ResumeLayout(false);
         this.ResumeLayout(false);
     }
 }

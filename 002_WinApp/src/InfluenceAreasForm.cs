@@ -12,9 +12,9 @@ public sealed class InfluenceAreasForm : Form
     private IContainer components;
     private Button cancelButton;
     private Button okButton;
-    private AppHeader appHeader1;
-    private FieldSelector2 sourceLayerCtrl1;
-    private InfluenceAreasOptions influenceAreasOptionsCtrl1;
+    private AppHeader appHeader;
+    private FieldSelector2 sourceSelector;
+    private InfluenceAreasOptions influenceAreasOptions;
 
     /// <summary>
     /// Dialog for setting up influence areas; callers read the chosen source kind and layer name
@@ -23,23 +23,23 @@ public sealed class InfluenceAreasForm : Form
     public InfluenceAreasForm()
     {
         InitializeComponent();
-        this.appHeader1.AppName = ApplicationNames.Spm;
-        this.appHeader1.SectionImage = AppHeader.SectionImageType.InfluenceAreas;
+        this.appHeader.AppName = ApplicationNames.Spm;
+        this.appHeader.SectionImage = AppHeader.SectionImageType.InfluenceAreas;
     }
 
     public void SetLayers(ReadOnlyCollection<FeatureLayer> layers)
     {
-        this.sourceLayerCtrl1.SetSourceLayers(layers);
+        this.sourceSelector.SetSourceLayers(layers);
     }
 
     public FieldSelector2.FeatureSource GetLayerKind()
     {
-        return this.sourceLayerCtrl1.SourceLayerOption;
+        return this.sourceSelector.SourceLayerOption;
     }
 
     public string GetLayerName()
     {
-        return this.sourceLayerCtrl1.SelectedLayerName;
+        return this.sourceSelector.SelectedLayerName;
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ public sealed class InfluenceAreasForm : Form
     /// </summary>
     public void SetSelectionAvailable(bool available)
     {
-        this.sourceLayerCtrl1.EnableSelectionOption(available);
+        this.sourceSelector.EnableSelectionOption(available);
     }
 
     protected override void Dispose(bool disposing)
@@ -65,9 +65,9 @@ public sealed class InfluenceAreasForm : Form
         ComponentResourceManager resources = new ComponentResourceManager(typeof(InfluenceAreasForm));
         this.cancelButton = new Button();
         this.okButton = new Button();
-        this.appHeader1 = new AppHeader();
-        this.sourceLayerCtrl1 = new FieldSelector2();
-        this.influenceAreasOptionsCtrl1 = new InfluenceAreasOptions();
+        this.appHeader = new AppHeader();
+        this.sourceSelector = new FieldSelector2();
+        this.influenceAreasOptions = new InfluenceAreasOptions();
         this.SuspendLayout();
         resources.ApplyResources(this.cancelButton, StringTable.ctw(-2106692812));
         this.cancelButton.DialogResult = DialogResult.Cancel;
@@ -77,17 +77,17 @@ public sealed class InfluenceAreasForm : Form
         this.okButton.DialogResult = DialogResult.OK;
         this.okButton.Name = StringTable.ctw(-2106692828);
         this.okButton.UseVisualStyleBackColor = true;
-        resources.ApplyResources(this.appHeader1, StringTable.ctw(-2106692776));
-        this.appHeader1.Name = StringTable.ctw(-2106692776);
-        resources.ApplyResources(this.sourceLayerCtrl1, StringTable.ctw(-2106692792));
-        this.sourceLayerCtrl1.Name = StringTable.ctw(-2106692792);
-        resources.ApplyResources(this.influenceAreasOptionsCtrl1, StringTable.ctw(-2106690195));
-        this.influenceAreasOptionsCtrl1.Name = StringTable.ctw(-2106690195);
+        resources.ApplyResources(this.appHeader, StringTable.ctw(-2106692776));
+        this.appHeader.Name = StringTable.ctw(-2106692776);
+        resources.ApplyResources(this.sourceSelector, StringTable.ctw(-2106692792));
+        this.sourceSelector.Name = StringTable.ctw(-2106692792);
+        resources.ApplyResources(this.influenceAreasOptions, StringTable.ctw(-2106690195));
+        this.influenceAreasOptions.Name = StringTable.ctw(-2106690195);
         resources.ApplyResources(this, StringTable.ctw(-2106698904));
         this.AutoScaleMode = AutoScaleMode.Font;
-        this.Controls.Add(this.influenceAreasOptionsCtrl1);
-        this.Controls.Add(this.sourceLayerCtrl1);
-        this.Controls.Add(this.appHeader1);
+        this.Controls.Add(this.influenceAreasOptions);
+        this.Controls.Add(this.sourceSelector);
+        this.Controls.Add(this.appHeader);
         this.Controls.Add(this.okButton);
         this.Controls.Add(this.cancelButton);
         this.FormBorderStyle = FormBorderStyle.FixedSingle;

@@ -221,7 +221,7 @@ public class WorkspaceTests : UserFolderTest
                 if (open is BufferForm && open.Visible && !pressed.Contains("buffer"))
                 {
                     pressed.Add("buffer");
-                    BufferOptions options = (BufferOptions)typeof(BufferForm).GetField("bufferOptionsCtrl1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open);
+                    BufferOptions options = (BufferOptions)typeof(BufferForm).GetField("bufferOptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open);
                     options.Distance = 10;
                     ((Button)typeof(BufferForm).GetField("okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open)).PerformClick();
                     return;
