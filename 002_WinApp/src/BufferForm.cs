@@ -86,13 +86,11 @@ public sealed class BufferForm : Form
     // When the source is changed, update the fields in buffer options form. in order to be able to buffer using a field distance.
     private void sourceSelector_QueryChanged(object sender, EventArgs e)
     {
-        FeatureTable ft;
         // For the current-selection source, fields come from a table built from the selection, not
         // from a named layer.
         if (this.sourceSelector.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
         {
-            ft = this.workspace.CreateSelectedTable();
-            this.bufferOptions.Fields = ft.Fields;
+            this.bufferOptions.Fields = this.workspace.CreateSelectedTable().Fields;
             return;
         }
         string layerName = this.sourceSelector.SelectedLayerName;

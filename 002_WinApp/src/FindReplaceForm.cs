@@ -716,13 +716,11 @@ internal sealed class FindReplaceForm : OcForm
                     FeaturePropertyValidation fieldValidation = feature.ReplacePropertyValue(valueName, txtOldValue.Text, txtNewValue.Text, GetFindOptions());
                     if (fieldValidation.ValidationResult == ValidationResultEnum.ValidationFailed)
                     {
-                        string text = Resources.strNoReplacementWasSuccessful + Environment.NewLine + fieldValidation.Reason;
-                        OcMessageBox.Show(this, text, Resources.strError, OcMessageBoxButtons.OK, OcMessageBoxIcon.Hand);
+                        OcMessageBox.Show(this, Resources.strNoReplacementWasSuccessful + Environment.NewLine + fieldValidation.Reason, Resources.strError, OcMessageBoxButtons.OK, OcMessageBoxIcon.Hand);
                     }
                     else if (fieldValidation.ValidationResult == ValidationResultEnum.WarningAdviced)
                     {
-                        string text2 = Resources.strNoReplacementWasSuccessful + Environment.NewLine + fieldValidation.Reason;
-                        OcMessageBox.Show(this, text2, Resources.strWarning, OcMessageBoxButtons.OK, OcMessageBoxIcon.Exclamation);
+                        OcMessageBox.Show(this, Resources.strNoReplacementWasSuccessful + Environment.NewLine + fieldValidation.Reason, Resources.strWarning, OcMessageBoxButtons.OK, OcMessageBoxIcon.Exclamation);
                     }
                 }
             }

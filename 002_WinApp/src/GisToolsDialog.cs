@@ -151,13 +151,11 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
        // are ignored.
        if (m_featureToolOptionsControl != null)
        {
-           Zalnonor.DotNetMap.Data.Features.FeatureTable ft;
            // For the active layer, the fields come from a table built from the workspace's current
            // selection.
            if (this.m_sourcePickerControl.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
            {
-               ft = m_workspace.CreateSelectedTable();
-               this.m_featureToolOptionsControl.SetFields = ft.Fields;
+               this.m_featureToolOptionsControl.SetFields = m_workspace.CreateSelectedTable().Fields;
            }
            else
            {

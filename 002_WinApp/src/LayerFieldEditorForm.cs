@@ -70,15 +70,12 @@ internal sealed class LayerFieldEditorForm : OcForm
 
     FeatureLayer GetFeatureLayer()
     {
-        Layer layer = null;
         var selected = (KeyValuePair<string, FieldList>)_fieldGroupsByLayer.SelectedItem;
-        foreach (var item in _layers)
+        foreach (var layer in _layers)
         {
-            layer = item;
-
             if (layer.Name.Equals(selected.Key))
             {
-                return layer as FeatureLayer;
+                return layer;
             }
         }
         return null;
