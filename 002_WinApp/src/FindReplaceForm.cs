@@ -86,16 +86,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region PropertyValueFound Event
 
-    /// <summary>
-    /// The Add/Remove overloads share names across events and are told apart only by the argument
-    /// type, so the type of the handler passed decides which event it joins.
-    /// </summary>
-    internal void AddFieldsRequestedHandler(EventHandler<PropertyValueFoundEventArgs> value)
+    internal void AddPropertyValueFoundHandler(EventHandler<PropertyValueFoundEventArgs> value)
     {
         AddHandler(ref _propertyValueFound, value);
     }
 
-    internal void RemoveFieldsRequestedHandler(EventHandler<PropertyValueFoundEventArgs> value)
+    internal void RemovePropertyValueFoundHandler(EventHandler<PropertyValueFoundEventArgs> value)
     {
         RemoveHandler(ref _propertyValueFound, value);
     }
@@ -115,12 +111,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region LayerVisibilityRequested Event
 
-    internal void AddFieldsRequestedHandler(EventHandler<LayerVisibilityEventArgs> value)
+    internal void AddLayerVisibilityRequestedHandler(EventHandler<LayerVisibilityEventArgs> value)
     {
         AddHandler(ref _layerVisibilityRequested, value);
     }
 
-    internal void RemoveFieldsRequestedHandler(EventHandler<LayerVisibilityEventArgs> value)
+    internal void RemoveLayerVisibilityRequestedHandler(EventHandler<LayerVisibilityEventArgs> value)
     {
         RemoveHandler(ref _layerVisibilityRequested, value);
     }
@@ -143,12 +139,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region ItemProcessed Event
 
-    internal void AddFieldsRequestedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
+    internal void AddItemProcessedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
     {
         AddHandler(ref _itemProcessed, value);
     }
 
-    internal void RemoveFieldsRequestedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
+    internal void RemoveItemProcessedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
     {
         RemoveHandler(ref _itemProcessed, value);
     }
@@ -165,12 +161,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region ItemValidated Event
 
-    internal void AddProcessStartedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
+    internal void AddItemValidatedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
     {
         AddHandler(ref _itemValidated, value);
     }
 
-    internal void RemoveProcessStartedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
+    internal void RemoveItemValidatedHandler(EventHandler<ReplaceAllPropertyValuesEventArgs> value)
     {
         RemoveHandler(ref _itemValidated, value);
     }
@@ -187,12 +183,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region ProcessEnded Event
 
-    internal void AddFieldsRequestedHandler(EventHandler<EventArgs> value)
+    internal void AddProcessEndedHandler(EventHandler<EventArgs> value)
     {
         AddHandler(ref _processEnded, value);
     }
 
-    internal void RemoveFieldsRequestedHandler(EventHandler<EventArgs> value)
+    internal void RemoveProcessEndedHandler(EventHandler<EventArgs> value)
     {
         RemoveHandler(ref _processEnded, value);
     }
@@ -231,12 +227,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region ValidationEnded Event
 
-    internal void AddProcessEndedHandler(EventHandler<EventArgs> value)
+    internal void AddValidationEndedHandler(EventHandler<EventArgs> value)
     {
         AddHandler(ref _validationEnded, value);
     }
 
-    internal void RemoveProcessEndedHandler(EventHandler<EventArgs> value)
+    internal void RemoveValidationEndedHandler(EventHandler<EventArgs> value)
     {
         RemoveHandler(ref _validationEnded, value);
     }
@@ -253,12 +249,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region ValidationStarted Event
 
-    internal void AddValidationEndedHandler(EventHandler<EventArgs> value)
+    internal void AddValidationStartedHandler(EventHandler<EventArgs> value)
     {
         AddHandler(ref _validationStarted, value);
     }
 
-    internal void RemoveValidationEndedHandler(EventHandler<EventArgs> value)
+    internal void RemoveValidationStartedHandler(EventHandler<EventArgs> value)
     {
         RemoveHandler(ref _validationStarted, value);
     }
@@ -275,12 +271,12 @@ internal sealed class FindReplaceForm : OcForm
 
     #region PairRequested Event
 
-    internal void AddFieldsRequestedHandler(EventHandler<KeyValueEventArgs> value)
+    internal void AddPairRequestedHandler(EventHandler<KeyValueEventArgs> value)
     {
         AddHandler(ref _pairRequested, value);
     }
 
-    internal void RemoveFieldsRequestedHandler(EventHandler<KeyValueEventArgs> value)
+    internal void RemovePairRequestedHandler(EventHandler<KeyValueEventArgs> value)
     {
         RemoveHandler(ref _pairRequested, value);
     }

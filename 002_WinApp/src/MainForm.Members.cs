@@ -1168,13 +1168,13 @@ internal sealed partial class MainForm
                 }
                 args.SetFields(names.AsReadOnly());
             });
-            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs args) => args.IsVisible(args.Layer.Visible));
-            form.AddFieldsRequestedHandler((object s, PropertyValueFoundEventArgs args) =>
+            form.AddLayerVisibilityRequestedHandler((object s, LayerVisibilityEventArgs args) => args.IsVisible(args.Layer.Visible));
+            form.AddPropertyValueFoundHandler((object s, PropertyValueFoundEventArgs args) =>
             {
                 found = new KeyValuePair<int, string>(args.Index, args.FieldName);
                 map.SelectFeaturesMode(new List<Zalnonor.DotNetMap.Data.Features.Feature> { args.Layer.FeatureTable[args.Index] }.AsReadOnly(), SelectModes.New);
             });
-            form.AddFieldsRequestedHandler((object s, KeyValueEventArgs args) => args.SetPair(found));
+            form.AddPairRequestedHandler((object s, KeyValueEventArgs args) => args.SetPair(found));
             Dictionary<ConnectedLayer, int> counts = CountChanges(map);
             form.ShowDialog(this);
             MarkChanged(counts, null);
