@@ -22,7 +22,7 @@ internal sealed class FindReplaceForm : OcForm
     /// means no search has started yet.
     /// </summary>
     private KeyValuePair<int, string> _next;
-    private bool _succeedOnce;
+    private bool _layerVisible;
     /// <summary>
     /// The feature and field the host reports as current; Replace Next writes only when this equals
     /// _next, so only the match the dialog itself found gets replaced.
@@ -50,12 +50,12 @@ internal sealed class FindReplaceForm : OcForm
     private CheckBox chbMatchCase;
     private CheckBox chbContains;
     private Button btnReplaceNext;
-    private Button btnReplace;
+    private Button btnFindNext;
     private Button btnReplaceAll;
     private CheckBox chbExactMatch;
     private GroupBox grpLayers;
-    private Label lblField2;
-    private Label lblVisibleInScele1;
+    private Label lblLayerField;
+    private Label lblLayer;
     private FieldsGroupsByNameSelector layersCombobox;
     private FieldSelector fieldsCombobox;
     private Label lblReadOnlyCtrl;
@@ -129,9 +129,9 @@ internal sealed class FindReplaceForm : OcForm
         if (_layerVisibilityRequested != null)
         {
             _layerVisibilityRequested(sender, e);
-            // _succeedOnce changes only when a handler is attached; with no subscriber it keeps
+            // _layerVisible changes only when a handler is attached; with no subscriber it keeps
             // its previous value, which starts as false.
-            _succeedOnce = e.IsVisible();
+            _layerVisible = e.IsVisible();
         }
     }
 
@@ -400,14 +400,14 @@ internal sealed class FindReplaceForm : OcForm
         this.chbMatchCase = new System.Windows.Forms.CheckBox();
         this.chbContains = new System.Windows.Forms.CheckBox();
         this.btnReplaceNext = new System.Windows.Forms.Button();
-        this.btnReplace = new System.Windows.Forms.Button();
+        this.btnFindNext = new System.Windows.Forms.Button();
         this.btnReplaceAll = new System.Windows.Forms.Button();
         this.grpLayers = new System.Windows.Forms.GroupBox();
         this.lblReadOnly = new System.Windows.Forms.Label();
         this.lblReadOnlyCtrl = new System.Windows.Forms.Label();
         this.fieldsCombobox = new Zalnonor.DotNetMap.UI.Forms.FieldSelector();
-        this.lblField2 = new System.Windows.Forms.Label();
-        this.lblVisibleInScele1 = new System.Windows.Forms.Label();
+        this.lblLayerField = new System.Windows.Forms.Label();
+        this.lblLayer = new System.Windows.Forms.Label();
         this.layersCombobox = new Zalnonor.DotNetMap.UI.Forms.FieldsGroupsByNameSelector();
         this.btnClose = new System.Windows.Forms.Button();
         this.grpOptions.SuspendLayout();
@@ -471,10 +471,10 @@ internal sealed class FindReplaceForm : OcForm
         // 
         // btnReplace
         // 
-        resources.ApplyResources(this.btnReplace, "btnReplace");
-        this.btnReplace.Name = "btnReplace";
-        this.btnReplace.UseVisualStyleBackColor = true;
-        this.btnReplace.Click += new System.EventHandler(this.btnReplace_Click);
+        resources.ApplyResources(this.btnFindNext, "btnReplace");
+        this.btnFindNext.Name = "btnReplace";
+        this.btnFindNext.UseVisualStyleBackColor = true;
+        this.btnFindNext.Click += new System.EventHandler(this.btnFindNext_Click);
         // 
         // btnReplaceAll
         // 
@@ -489,8 +489,8 @@ internal sealed class FindReplaceForm : OcForm
         this.grpLayers.Controls.Add(this.lblReadOnly);
         this.grpLayers.Controls.Add(this.lblReadOnlyCtrl);
         this.grpLayers.Controls.Add(this.fieldsCombobox);
-        this.grpLayers.Controls.Add(this.lblField2);
-        this.grpLayers.Controls.Add(this.lblVisibleInScele1);
+        this.grpLayers.Controls.Add(this.lblLayerField);
+        this.grpLayers.Controls.Add(this.lblLayer);
         this.grpLayers.Controls.Add(this.layersCombobox);
         this.grpLayers.Name = "grpLayers";
         this.grpLayers.TabStop = false;
@@ -518,13 +518,13 @@ internal sealed class FindReplaceForm : OcForm
         // 
         // lblField2
         // 
-        resources.ApplyResources(this.lblField2, "lblField2");
-        this.lblField2.Name = "lblField2";
+        resources.ApplyResources(this.lblLayerField, "lblField2");
+        this.lblLayerField.Name = "lblField2";
         // 
         // lblVisibleInScele1
         // 
-        resources.ApplyResources(this.lblVisibleInScele1, "lblVisibleInScele1");
-        this.lblVisibleInScele1.Name = "lblVisibleInScele1";
+        resources.ApplyResources(this.lblLayer, "lblVisibleInScele1");
+        this.lblLayer.Name = "lblVisibleInScele1";
         // 
         // layersCombobox
         // 
@@ -543,13 +543,13 @@ internal sealed class FindReplaceForm : OcForm
         // 
         // FindReplaceForm
         // 
-        this.AcceptButton = this.btnReplace;
+        this.AcceptButton = this.btnFindNext;
         resources.ApplyResources(this, "$this");
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.CancelButton = this.btnClose;
         this.Controls.Add(this.grpLayers);
         this.Controls.Add(this.btnReplaceAll);
-        this.Controls.Add(this.btnReplace);
+        this.Controls.Add(this.btnFindNext);
         this.Controls.Add(this.btnClose);
         this.Controls.Add(this.btnReplaceNext);
         this.Controls.Add(this.grpOptions);
@@ -630,7 +630,7 @@ internal sealed class FindReplaceForm : OcForm
         OnFieldsRequested(this, new FieldsRequestEventArgs(LayerFromSelectedLayerName()));
     }
 
-    private void btnReplace_Click(object sender, EventArgs e)
+    private void btnFindNext_Click(object sender, EventArgs e)
     {
         FindNext();
     }
@@ -656,7 +656,7 @@ internal sealed class FindReplaceForm : OcForm
 
             // Same field-narrowing rule as FindNext: host fields apply only when the layer is
             // visible and exact match is off.
-            if (!chbExactMatch.Checked && _succeedOnce)
+            if (!chbExactMatch.Checked && _layerVisible)
             {
                 RequestFields();
                 result = _featureTable.ReplaceAllPropertyValues(_validatingProperties, txtOldValue.Text, txtNewValue.Text, GetFindOptions(), true);
@@ -702,14 +702,14 @@ internal sealed class FindReplaceForm : OcForm
         if (_validating.Key != -1)
         {
             Feature feature = _featureTable[_validating.Key];
-            string valueName = _validating.Value;
-            if (feature.Properties.ContainsProperty(valueName, true))
+            string fieldName = _validating.Value;
+            if (feature.Properties.ContainsProperty(fieldName, true))
             {
                 // The -1 test repeats the outer check. The equality with _next makes sure that a
                 // selection changed elsewhere is never overwritten.
-                if (!feature.Properties[valueName].ReadOnly && _validating.Key != -1 && _validating.Key == _next.Key && _validating.Value == _next.Value)
+                if (!feature.Properties[fieldName].ReadOnly && _validating.Key != -1 && _validating.Key == _next.Key && _validating.Value == _next.Value)
                 {
-                    FeaturePropertyValidation fieldValidation = feature.ReplacePropertyValue(valueName, txtOldValue.Text, txtNewValue.Text, GetFindOptions());
+                    FeaturePropertyValidation fieldValidation = feature.ReplacePropertyValue(fieldName, txtOldValue.Text, txtNewValue.Text, GetFindOptions());
                     if (fieldValidation.ValidationResult == ValidationResultEnum.ValidationFailed)
                     {
                         OcMessageBox.Show(this, Resources.strNoReplacementWasSuccessful + Environment.NewLine + fieldValidation.Reason, Resources.strError, OcMessageBoxButtons.OK, OcMessageBoxIcon.Hand);
@@ -743,11 +743,11 @@ internal sealed class FindReplaceForm : OcForm
     {
         btnReplaceAll.Enabled = false;
         btnReplaceNext.Enabled = false;
-        btnReplace.Enabled = false;
+        btnFindNext.Enabled = false;
         _next = new KeyValuePair<int, string>(-1, null);
         LoadFeatureTable();
         RequestLayerVisibility();
-        chbExactMatch.Enabled = _succeedOnce;
+        chbExactMatch.Enabled = _layerVisible;
         UpdateControls();
     }
 
@@ -789,15 +789,15 @@ internal sealed class FindReplaceForm : OcForm
     }
 
     /// <summary>
-    /// btnReplace (find) needs only search text, while the replace buttons also need a writable
+    /// btnFindNext needs only search text, while the replace buttons also need a writable
     /// target. UpdateControls then applies the table's editable state on top.
     /// </summary>
     private void txtOldValue_TextChanged(object sender, EventArgs e)
     {
-        btnReplace.Enabled = (txtOldValue.Text.Length != 0);
-        bool flag = txtOldValue.Text.Length != 0 && (fieldsCombobox.AllSelected || !fieldsCombobox.SelectedField.ReadOnly);
-        btnReplaceAll.Enabled = flag;
-        btnReplaceNext.Enabled = flag;
+        btnFindNext.Enabled = (txtOldValue.Text.Length != 0);
+        bool canReplace = txtOldValue.Text.Length != 0 && (fieldsCombobox.AllSelected || !fieldsCombobox.SelectedField.ReadOnly);
+        btnReplaceAll.Enabled = canReplace;
+        btnReplaceNext.Enabled = canReplace;
         UpdateControls();
     }
 
@@ -839,7 +839,7 @@ internal sealed class FindReplaceForm : OcForm
             RequestLayerVisibility();
             // The host-supplied field list narrows an all-fields search only when the layer was
             // reported visible and the exact-match box is unchecked.
-            if (!chbExactMatch.Checked && _succeedOnce)
+            if (!chbExactMatch.Checked && _layerVisible)
             {
                 RequestFields();
                 _next = _featureTable.FindNextPropertyValue(_validatingProperties, text, _next.Key, _next.Value, GetFindOptions(), forReplace);
@@ -890,9 +890,9 @@ internal sealed class FindReplaceForm : OcForm
         // The read-only hint is shown when any field of the table is read-only, whichever field is
         // selected.
         lblReadOnlyCtrl.Visible = false;
-        foreach (Field field2 in _featureTable.Fields)
+        foreach (Field field in _featureTable.Fields)
         {
-            if (field2.ReadOnly)
+            if (field.ReadOnly)
             {
                 lblReadOnlyCtrl.Visible = true;
                 break;
@@ -904,7 +904,7 @@ internal sealed class FindReplaceForm : OcForm
         if (fieldsCombobox.AllSelected)
         {
             RequestLayerVisibility();
-            chbExactMatch.Enabled = _succeedOnce;
+            chbExactMatch.Enabled = _layerVisible;
             chbExactMatch.Checked = false;
         }
         else
