@@ -25,7 +25,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     private ReadOnlyCollection<FeatureLayer> _layers;
     private EventHandler<FeatureTableEventArgs> _applied;
     private EventHandler<FeatureTableEventArgs> _applying;
-    private EventHandler<FeaturesLoadedEventArgs> _featuresLoaded;
+    private EventHandler<FeaturesLoadedEventArgs> _featuresRequested;
     private System.ComponentModel.IContainer components;
     private GroupBox _groupOptions;
     private RadioButton _radioSelected;
@@ -114,7 +114,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         var layer = GetFeatureLayer();
         // Listeners fill in the current selection through the event data; with no listener the
         // previous selection stays in place.
-        OnFeaturesLoaded(
+        OnFeaturesRequested(
             this, new FeaturesLoadedEventArgs(layer.Id));
         // Any selection switches the dialog to editing only the selected features; an empty one
         // forces all features and disables the choice.
@@ -153,7 +153,7 @@ internal sealed class LayerFieldEditorForm : OcForm
             _featureTableToEdit = new FeatureTable();
 
             _featureTableToEdit.AddFieldList(layer.FeatureTable.Fields);
-            OnFeaturesLoaded(this, new FeaturesLoadedEventArgs(layer.Id));
+            OnFeaturesRequested(this, new FeaturesLoadedEventArgs(layer.Id));
             _featureTableToEdit.Load(
                 _itemsSelected, FieldProccessingMode.LoadedByReference);
         }
@@ -259,14 +259,10 @@ internal sealed class LayerFieldEditorForm : OcForm
         }
     }
 
-    /// <summary>
-    /// Same name as the other AddApplied, but this overload registers listeners for the
-    /// features-loaded event.
-    /// </summary>
-    internal void AddApplied(
+    internal void AddFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresLoaded;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
         EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
@@ -274,22 +270,22 @@ internal sealed class LayerFieldEditorForm : OcForm
 
             EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(action, value);
 
-            d = Interlocked.CompareExchange(ref _featuresLoaded, combined, action);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
         while (!ReferenceEquals(d, action));
     }
 
-    internal void RemoveApplied(
+    internal void RemoveFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresLoaded;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
         EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
             action = d;
             EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(action, value);
 
-            d = Interlocked.CompareExchange(ref _featuresLoaded, combined, action);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
         while (!ReferenceEquals(d, action));
     }
@@ -298,11 +294,11 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// Only when a listener exists is the selection replaced; a null selection becomes an empty
     /// list, so later Count calls never see null.
     /// </summary>
-    void OnFeaturesLoaded(object sender, FeaturesLoadedEventArgs e)
+    void OnFeaturesRequested(object sender, FeaturesLoadedEventArgs e)
     {
-        if (_featuresLoaded != null)
+        if (_featuresRequested != null)
         {
-            _featuresLoaded(this, e);
+            _featuresRequested(this, e);
             if (e.Selected() == null)
             {
                 _itemsSelected = new List<Feature>().AsReadOnly();

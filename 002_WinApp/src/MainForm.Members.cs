@@ -1188,7 +1188,7 @@ internal sealed partial class MainForm
         MapWorkspaceControl map = this.ActiveMap;
         using (LayerFieldEditorForm form = new LayerFieldEditorForm(this.ActiveFeatureLayer, map.GetFeatureLayersByName()))
         {
-            form.AddApplied((object s, Zalnonor.DotNetMap.Data.Features.FeaturesLoadedEventArgs args) => args.SetSelected(map.GetSelectionForLayer(args.LayerId)));
+            form.AddFeaturesRequested((object s, Zalnonor.DotNetMap.Data.Features.FeaturesLoadedEventArgs args) => args.SetSelected(map.GetSelectionForLayer(args.LayerId)));
             form.AddApplied((object s, FeatureTableEventArgs args) =>
             {
                 MarkChanged(CountChanges(map), args.Table());
