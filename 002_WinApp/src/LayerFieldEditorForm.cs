@@ -31,7 +31,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     private RadioButton _radioSelected;
     private RadioButton _radioAll;
     private GroupBox _groupData;
-    private Button _buttonPopuate;
+    private Button _buttonPopulate;
     private Button _buttonCancel;
     private Label _labelValue;
     private Label _labelEditField;
@@ -95,14 +95,14 @@ internal sealed class LayerFieldEditorForm : OcForm
         _fieldSelectPopulate.SetFields(_featureTableToEdit.Fields, null);
     }
 
-    void LayerAndSelectionChanged(object sender, EventArgs e)
+    void LayerFieldEditorForm_Load(object sender, EventArgs e)
     {
         // These handlers are attached only after the form has loaded, so the combo boxes filling
         // during construction do not run the rebuild before a selection exists.
         _fieldGroupsByLayer.SelectedValueChanged +=
             new EventHandler(PopulateFieldSelector);
         _fieldSelectPopulate.SelectedValueChanged +=
-            new EventHandler(fieldSelectPoPulateEdit);
+            new EventHandler(fieldSelectPopulate_SelectedValueChanged);
 
         LayerAndSelectionChanged();
     }
@@ -118,14 +118,14 @@ internal sealed class LayerFieldEditorForm : OcForm
             this, new FeaturesLoadedEventArgs(layer.Id));
         // Any selection switches the dialog to editing only the selected features; an empty one
         // forces all features and disables the choice.
-        long val = _itemsSelected.Count;
+        long selectedCount = _itemsSelected.Count;
 
-        if (val > 0)
+        if (selectedCount > 0)
         {
             _radioSelected.Enabled = _radioSelected.Checked = true;
             _radioSelected.Text = String.Format(
                 CultureInfo.CurrentCulture,
-                Resources.strLayerSelection0Items, val);
+                Resources.strLayerSelection0Items, selectedCount);
         }
         else
         {
@@ -169,12 +169,12 @@ internal sealed class LayerFieldEditorForm : OcForm
 
         if (_fieldSelectPopulate.SelectedField != null)
         {
-            _popEditValue.Enabled = _buttonPopuate.Enabled =
+            _popEditValue.Enabled = _buttonPopulate.Enabled =
                 !_fieldSelectPopulate.SelectedField.ReadOnly && layer.FeatureTable.Editable.Value;
         }
         else
         {
-            _buttonPopuate.Enabled = false;
+            _buttonPopulate.Enabled = false;
         }
     }
     #endregion
@@ -187,31 +187,31 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// </summary>
     internal void AddApplied(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> d = _applied;
-        EventHandler<FeatureTableEventArgs> action;
+        EventHandler<FeatureTableEventArgs> handler = _applied;
+        EventHandler<FeatureTableEventArgs> assumed;
         do
         {
-            action = d;
+            assumed = handler;
 
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(action, value);
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _applied, combined, action);
+            handler = Interlocked.CompareExchange(ref _applied, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     internal void RemoveApplied(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> d = _applied;
-        EventHandler<FeatureTableEventArgs> action;
+        EventHandler<FeatureTableEventArgs> handler = _applied;
+        EventHandler<FeatureTableEventArgs> assumed;
         do
         {
-            action = d;
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(action, value);
+            assumed = handler;
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _applied, combined, action);
+            handler = Interlocked.CompareExchange(ref _applied, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     private void OnApplied(object sender, FeatureTableEventArgs e)
@@ -224,31 +224,31 @@ internal sealed class LayerFieldEditorForm : OcForm
 
     internal void AddApplying(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> d = _applying;
-        EventHandler<FeatureTableEventArgs> action;
+        EventHandler<FeatureTableEventArgs> handler = _applying;
+        EventHandler<FeatureTableEventArgs> assumed;
         do
         {
-            action = d;
+            assumed = handler;
 
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(action, value);
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _applying, combined, action);
+            handler = Interlocked.CompareExchange(ref _applying, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     internal void RemoveApplying(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> d = _applying;
-        EventHandler<FeatureTableEventArgs> action;
+        EventHandler<FeatureTableEventArgs> handler = _applying;
+        EventHandler<FeatureTableEventArgs> assumed;
         do
         {
-            action = d;
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(action, value);
+            assumed = handler;
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _applying, combined, action);
+            handler = Interlocked.CompareExchange(ref _applying, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     private void OnApplying(object sender, FeatureTableEventArgs e)
@@ -262,32 +262,32 @@ internal sealed class LayerFieldEditorForm : OcForm
     internal void AddFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
-        EventHandler<FeaturesLoadedEventArgs> action;
+        EventHandler<FeaturesLoadedEventArgs> handler = _featuresRequested;
+        EventHandler<FeaturesLoadedEventArgs> assumed;
         do
         {
-            action = d;
+            assumed = handler;
 
-            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(action, value);
+            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
+            handler = Interlocked.CompareExchange(ref _featuresRequested, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     internal void RemoveFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
-        EventHandler<FeaturesLoadedEventArgs> action;
+        EventHandler<FeaturesLoadedEventArgs> handler = _featuresRequested;
+        EventHandler<FeaturesLoadedEventArgs> assumed;
         do
         {
-            action = d;
-            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(action, value);
+            assumed = handler;
+            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(assumed, value);
 
-            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
+            handler = Interlocked.CompareExchange(ref _featuresRequested, combined, assumed);
         }
-        while (!ReferenceEquals(d, action));
+        while (!ReferenceEquals(handler, assumed));
     }
 
     /// <summary>
@@ -341,7 +341,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         }
     }
 
-    private void fieldSelectPoPulateEdit(object sender, EventArgs e)
+    private void fieldSelectPopulate_SelectedValueChanged(object sender, EventArgs e)
     {
         _popEditValue.Field = _fieldSelectPopulate.SelectedField;
     }
@@ -349,7 +349,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     void OnFieldChange(object sender, EventArgs e)
     {
         var value = _fieldSelectPopulate.SelectedField != null && !_fieldSelectPopulate.SelectedField.ReadOnly;
-        _buttonPopuate.Enabled = value;
+        _buttonPopulate.Enabled = value;
         _popEditValue.Enabled = value;
     }
 
@@ -358,7 +358,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         UpdateFormState();
     }
 
-    void PopulationFieldChanged(object sender, EventArgs e)
+    void SelectedOptionChanged(object sender, EventArgs e)
     {
         UpdateFormState();
     }
@@ -387,7 +387,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         this._popEditValue = new Zalnonor.SpatialManager.Common.UI.Controls.ValueEditor();
         this._labelValue = new System.Windows.Forms.Label();
         this._labelEditField = new System.Windows.Forms.Label();
-        this._buttonPopuate = new System.Windows.Forms.Button();
+        this._buttonPopulate = new System.Windows.Forms.Button();
         this._buttonCancel = new System.Windows.Forms.Button();
         this._groupOptions.SuspendLayout();
         this._groupData.SuspendLayout();
@@ -430,7 +430,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         this._radioSelected.Name = "_radioSelected";
         this._radioSelected.TabStop = true;
         this._radioSelected.UseVisualStyleBackColor = true;
-        this._radioSelected.CheckedChanged += new System.EventHandler(PopulationFieldChanged);
+        this._radioSelected.CheckedChanged += new System.EventHandler(SelectedOptionChanged);
         // 
         // _radioAll
         // 
@@ -480,10 +480,10 @@ internal sealed class LayerFieldEditorForm : OcForm
         // 
         // _buttonPopuate
         // 
-        resources.ApplyResources(this._buttonPopuate, "_buttonPopuate");
-        this._buttonPopuate.Name = "_buttonPopuate";
-        this._buttonPopuate.UseVisualStyleBackColor = true;
-        this._buttonPopuate.Click += new System.EventHandler(ButtonPopulateClick);
+        resources.ApplyResources(this._buttonPopulate, "_buttonPopuate");
+        this._buttonPopulate.Name = "_buttonPopuate";
+        this._buttonPopulate.UseVisualStyleBackColor = true;
+        this._buttonPopulate.Click += new System.EventHandler(ButtonPopulateClick);
         // 
         // _buttonCancel
         // 
@@ -494,12 +494,12 @@ internal sealed class LayerFieldEditorForm : OcForm
         // 
         // LayerFieldEditorForm
         // 
-        AcceptButton = this._buttonPopuate;
+        AcceptButton = this._buttonPopulate;
         resources.ApplyResources(this, "$this");
         AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         CancelButton = this._buttonCancel;
         Controls.Add(this._buttonCancel);
-        Controls.Add(this._buttonPopuate);
+        Controls.Add(this._buttonPopulate);
         Controls.Add(this._groupData);
         Controls.Add(this._groupOptions);
         MaximizeBox = false;
@@ -507,7 +507,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         Name = "FormBulkEdit";
         ShowIcon = false;
         ShowInTaskbar = false;
-        Load += new EventHandler(LayerAndSelectionChanged);
+        Load += new EventHandler(LayerFieldEditorForm_Load);
         this._groupOptions.ResumeLayout(false);
         this._groupOptions.PerformLayout();
         this._groupData.ResumeLayout(false);
