@@ -26,8 +26,8 @@ sealed class SpatialSelectionForm : OcForm
 	int lastPercent;
 	System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Data.Features.Feature> loadedFeatures;
 	System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Map.Layers.FeatureLayer> featureLayers;
-	System.EventHandler featuresLoaded;
-	System.EventHandler selectionFinished;
+	System.EventHandler selectionEnded;
+	System.EventHandler selectionStarting;
 	System.EventHandler<SelectionCalculatedEventArgs> selectionCalculated;
 	System.EventHandler<FeaturesLoadedEventArgs> featuresRequested;
 	System.ComponentModel.IContainer components;
@@ -97,70 +97,70 @@ sealed class SpatialSelectionForm : OcForm
 		prgSelByAttr.Visible = !oEnabled;
 	}
 
-	internal void AddFeaturesLoaded(System.EventHandler oWork)
+	internal void AddSelectionEnded(System.EventHandler oWork)
 	{
 		// Lock-free subscribe: retry until no other thread has swapped the delegate between the
 		// read and the exchange, so no handler is lost.
-		System.EventHandler oInitialHandler = this.featuresLoaded;
+		System.EventHandler oInitialHandler = this.selectionEnded;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
 			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, oWork);
-			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.featuresLoaded, oNewHandler, oAssumedHandler);
+			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionEnded, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveFeaturesLoaded(System.EventHandler oWork)
+	internal void RemoveSelectionEnded(System.EventHandler oWork)
 	{
-		System.EventHandler oInitialHandler = this.featuresLoaded;
+		System.EventHandler oInitialHandler = this.selectionEnded;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
 			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, oWork);
-			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.featuresLoaded, oNewHandler, oAssumedHandler);
+			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionEnded, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	void OnFeaturesLoaded(object oSender, EventArgs oArgs)
+	void OnSelectionEnded(object oSender, EventArgs oArgs)
 	{
 		// Handlers run on the caller's thread; with no subscribers this does nothing.
-		if (this.featuresLoaded != null)
+		if (this.selectionEnded != null)
 		{
-			this.featuresLoaded(oSender, oArgs);
+			this.selectionEnded(oSender, oArgs);
 		}
 	}
 
-	internal void AddSelectionFinished(System.EventHandler oWork)
+	internal void AddSelectionStarting(System.EventHandler oWork)
 	{
-		System.EventHandler oInitialHandler = this.selectionFinished;
+		System.EventHandler oInitialHandler = this.selectionStarting;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
 			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, oWork);
-			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionFinished, oNewHandler, oAssumedHandler);
+			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionStarting, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveSelectionFinished(System.EventHandler oWork)
+	internal void RemoveSelectionStarting(System.EventHandler oWork)
 	{
-		System.EventHandler oInitialHandler = this.selectionFinished;
+		System.EventHandler oInitialHandler = this.selectionStarting;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
 			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, oWork);
-			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionFinished, oNewHandler, oAssumedHandler);
+			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionStarting, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	void OnSelectionFinished(object oSender, EventArgs oArgs)
+	void OnSelectionStarting(object oSender, EventArgs oArgs)
 	{
-		if (this.selectionFinished != null)
+		if (this.selectionStarting != null)
 		{
-			this.selectionFinished(oSender, oArgs);
+			this.selectionStarting(oSender, oArgs);
 		}
 	}
 
@@ -258,7 +258,7 @@ sealed class SpatialSelectionForm : OcForm
 		{
 			//Calculate the spatial selection
 
-			OnSelectionFinished(this, System.EventArgs.Empty);
+			OnSelectionStarting(this, System.EventArgs.Empty);
 
 			isProcessing = true;
 
@@ -285,7 +285,7 @@ sealed class SpatialSelectionForm : OcForm
 			// leaves the form usable.
 			SetControlsEnabled(true);
 
-			OnFeaturesLoaded(this, System.EventArgs.Empty);
+			OnSelectionEnded(this, System.EventArgs.Empty);
 
 			// A null result is handled by closing the form without raising SelectionCalculated.
 			if (lResult == null)
