@@ -37,13 +37,13 @@ sealed class SpatialSelectionForm : OcForm
 	System.Windows.Forms.CheckBox chkAddToSelection;
 	Zalnonor.DotNetMap.UI.Forms.FieldsGroupsByNameSelector cmbSelectableLayers;
 	System.Windows.Forms.Button btnCancel;
-	System.Windows.Forms.ProgressBar prgSelByAttr;
+	System.Windows.Forms.ProgressBar progressBar;
 	Zalnonor.DotNetMap.UI.Forms.SpatialQuerySelector spatialQuerySelector;
 	Zalnonor.SpatialManager.Common.UI.Controls.AppHeader appHeader;
 	System.Windows.Forms.GroupBox grpBox;
 
-	internal SpatialSelectionForm(Zalnonor.DotNetMap.Map.Layers.Layer oSelLayer,
-				  System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Map.Layers.FeatureLayer> oLyrCol)
+	internal SpatialSelectionForm(Zalnonor.DotNetMap.Map.Layers.Layer selectedLayer,
+				  System.Collections.ObjectModel.ReadOnlyCollection<Zalnonor.DotNetMap.Map.Layers.FeatureLayer> layers)
 	{
 		InitializeComponent();
 
@@ -59,11 +59,11 @@ sealed class SpatialSelectionForm : OcForm
 
 		SetControlsEnabled(true);
 
-		featureLayers = oLyrCol;
+		featureLayers = layers;
 
 		// The layer passed in only names the entry to preselect; the list itself comes from every
-		// layer in oLyrCol.
-		cmbSelectableLayers.LoadObjects(oSelLayer.Name, Zalnonor.DotNetMap.Map.Layers.FeatureLayer.LayerNamesAndFields(oLyrCol));
+		// layer in layers.
+		cmbSelectableLayers.LoadObjects(selectedLayer.Name, Zalnonor.DotNetMap.Map.Layers.FeatureLayer.LayerNamesAndFields(layers));
 	}
 
 	void CancelOrClose()
@@ -88,16 +88,16 @@ sealed class SpatialSelectionForm : OcForm
 		this.Close();
 	}
 
-	void SetControlsEnabled(bool oEnabled)
+	void SetControlsEnabled(bool enabled)
 	{
-		cmbSelectableLayers.Enabled = oEnabled;
-		spatialQuerySelector.Enabled = oEnabled;
-		chkAddToSelection.Enabled = oEnabled;
-		btnOk.Enabled = oEnabled;
-		prgSelByAttr.Visible = !oEnabled;
+		cmbSelectableLayers.Enabled = enabled;
+		spatialQuerySelector.Enabled = enabled;
+		chkAddToSelection.Enabled = enabled;
+		btnOk.Enabled = enabled;
+		progressBar.Visible = !enabled;
 	}
 
-	internal void AddSelectionEnded(System.EventHandler oWork)
+	internal void AddSelectionEnded(System.EventHandler handler)
 	{
 		// Lock-free subscribe: retry until no other thread has swapped the delegate between the
 		// read and the exchange, so no handler is lost.
@@ -106,19 +106,19 @@ sealed class SpatialSelectionForm : OcForm
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, oWork);
+			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionEnded, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveSelectionEnded(System.EventHandler oWork)
+	internal void RemoveSelectionEnded(System.EventHandler handler)
 	{
 		System.EventHandler oInitialHandler = this.selectionEnded;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, oWork);
+			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionEnded, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
@@ -132,26 +132,26 @@ sealed class SpatialSelectionForm : OcForm
 		}
 	}
 
-	internal void AddSelectionStarting(System.EventHandler oWork)
+	internal void AddSelectionStarting(System.EventHandler handler)
 	{
 		System.EventHandler oInitialHandler = this.selectionStarting;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, oWork);
+			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Combine(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionStarting, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveSelectionStarting(System.EventHandler oWork)
+	internal void RemoveSelectionStarting(System.EventHandler handler)
 	{
 		System.EventHandler oInitialHandler = this.selectionStarting;
 		System.EventHandler oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, oWork);
+			System.EventHandler oNewHandler = (System.EventHandler)System.Delegate.Remove(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionStarting, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
@@ -164,26 +164,26 @@ sealed class SpatialSelectionForm : OcForm
 		}
 	}
 
-	internal void AddSelectionCalculated(System.EventHandler<SelectionCalculatedEventArgs> oWork)
+	internal void AddSelectionCalculated(System.EventHandler<SelectionCalculatedEventArgs> handler)
 	{
 		System.EventHandler<SelectionCalculatedEventArgs> oInitialHandler = this.selectionCalculated;
 		System.EventHandler<SelectionCalculatedEventArgs> oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler<SelectionCalculatedEventArgs> oNewHandler = (System.EventHandler<SelectionCalculatedEventArgs>)System.Delegate.Combine(oAssumedHandler, oWork);
+			System.EventHandler<SelectionCalculatedEventArgs> oNewHandler = (System.EventHandler<SelectionCalculatedEventArgs>)System.Delegate.Combine(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionCalculated, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveSelectionCalculated(System.EventHandler<SelectionCalculatedEventArgs> oWork)
+	internal void RemoveSelectionCalculated(System.EventHandler<SelectionCalculatedEventArgs> handler)
 	{
 		System.EventHandler<SelectionCalculatedEventArgs> oInitialHandler = this.selectionCalculated;
 		System.EventHandler<SelectionCalculatedEventArgs> oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler<SelectionCalculatedEventArgs> oNewHandler = (System.EventHandler<SelectionCalculatedEventArgs>)System.Delegate.Remove(oAssumedHandler, oWork);
+			System.EventHandler<SelectionCalculatedEventArgs> oNewHandler = (System.EventHandler<SelectionCalculatedEventArgs>)System.Delegate.Remove(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.selectionCalculated, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
@@ -196,26 +196,26 @@ sealed class SpatialSelectionForm : OcForm
 		}
 	}
 
-	internal void AddFeaturesRequested(System.EventHandler<FeaturesLoadedEventArgs> oWork)
+	internal void AddFeaturesRequested(System.EventHandler<FeaturesLoadedEventArgs> handler)
 	{
 		System.EventHandler<FeaturesLoadedEventArgs> oInitialHandler = this.featuresRequested;
 		System.EventHandler<FeaturesLoadedEventArgs> oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler<FeaturesLoadedEventArgs> oNewHandler = (System.EventHandler<FeaturesLoadedEventArgs>)System.Delegate.Combine(oAssumedHandler, oWork);
+			System.EventHandler<FeaturesLoadedEventArgs> oNewHandler = (System.EventHandler<FeaturesLoadedEventArgs>)System.Delegate.Combine(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.featuresRequested, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
 
-	internal void RemoveFeaturesRequested(System.EventHandler<FeaturesLoadedEventArgs> oWork)
+	internal void RemoveFeaturesRequested(System.EventHandler<FeaturesLoadedEventArgs> handler)
 	{
 		System.EventHandler<FeaturesLoadedEventArgs> oInitialHandler = this.featuresRequested;
 		System.EventHandler<FeaturesLoadedEventArgs> oAssumedHandler;
 		do
 		{
 			oAssumedHandler = oInitialHandler;
-			System.EventHandler<FeaturesLoadedEventArgs> oNewHandler = (System.EventHandler<FeaturesLoadedEventArgs>)System.Delegate.Remove(oAssumedHandler, oWork);
+			System.EventHandler<FeaturesLoadedEventArgs> oNewHandler = (System.EventHandler<FeaturesLoadedEventArgs>)System.Delegate.Remove(oAssumedHandler, handler);
 			oInitialHandler = System.Threading.Interlocked.CompareExchange(ref this.featuresRequested, oNewHandler, oAssumedHandler);
 		} while (oInitialHandler != oAssumedHandler);
 	}
@@ -242,19 +242,19 @@ sealed class SpatialSelectionForm : OcForm
 	void btnOk_Click(object oSender, EventArgs e)
 	{
 		//Get selected layer
-		string sLayName = ((System.Collections.Generic.KeyValuePair<string, Zalnonor.DotNetMap.Data.Features.FieldList>)cmbSelectableLayers.SelectedItem).Key;
-		FeatureLayer oLay = null;
-		foreach (FeatureLayer oLyr in featureLayers)
+		string layerName = ((System.Collections.Generic.KeyValuePair<string, Zalnonor.DotNetMap.Data.Features.FieldList>)cmbSelectableLayers.SelectedItem).Key;
+		FeatureLayer layer = null;
+		foreach (FeatureLayer candidate in featureLayers)
 		{
 			// No break, so if names repeat the last matching layer wins. If nothing matches the
 			// click does nothing.
-			if (oLyr.Name.Equals(sLayName))
+			if (candidate.Name.Equals(layerName))
 			{
-				oLay = oLyr;
+				layer = candidate;
 			}
 		}
 
-		if (oLay != null)
+		if (layer != null)
 		{
 			//Calculate the spatial selection
 
@@ -262,25 +262,25 @@ sealed class SpatialSelectionForm : OcForm
 
 			isProcessing = true;
 
-			GeometryCollection col = new GeometryCollection();
+			GeometryCollection geometries = new GeometryCollection();
 			// The layer's SRID is passed so the host can return geometries in the layer's
 			// reference system; Srid.Value throws if the layer has none.
-			OnFeaturesRequested(this, new FeaturesLoadedEventArgs(oLay.Srid.Value));
+			OnFeaturesRequested(this, new FeaturesLoadedEventArgs(layer.Srid.Value));
 
 			foreach (Feature feature in loadedFeatures)
 			{
-				col.Add(feature.Geometry);
+				geometries.Add(feature.Geometry);
 			}
 
-			Filter oFlt = SpatialOperatorBuilder.GetSpatialFilter(spatialQuerySelector.SelectedSpatialOperation, col);
+			Filter filter = SpatialOperatorBuilder.GetSpatialFilter(spatialQuerySelector.SelectedSpatialOperation, geometries);
 			lastPercent = 0;
 			cancelRequested = false;
 			SetControlsEnabled(false);
 			// The handler is attached only for this one Select call, so progress from other
 			// selections on the same table never reaches this form.
-			oLay.FeatureTable.SelectFeatureProcessed += FeatureTable_SelectFeatureProcessed;
-			FeatureTable lResult = oLay.FeatureTable.Select(oFlt, false, false);
-			oLay.FeatureTable.SelectFeatureProcessed -= FeatureTable_SelectFeatureProcessed;
+			layer.FeatureTable.SelectFeatureProcessed += FeatureTable_SelectFeatureProcessed;
+			FeatureTable result = layer.FeatureTable.Select(filter, false, false);
+			layer.FeatureTable.SelectFeatureProcessed -= FeatureTable_SelectFeatureProcessed;
 			// Controls are turned back on before the result is examined, so every outcome below
 			// leaves the form usable.
 			SetControlsEnabled(true);
@@ -288,26 +288,26 @@ sealed class SpatialSelectionForm : OcForm
 			OnSelectionEnded(this, System.EventArgs.Empty);
 
 			// A null result is handled by closing the form without raising SelectionCalculated.
-			if (lResult == null)
+			if (result == null)
 			{
 				this.Close();
 				return;
 			}
 
-			if (lResult.Count > 0)
+			if (result.Count > 0)
 			{
-				Zalnonor.Common.SelectModes eSelMod;
+				Zalnonor.Common.SelectModes selectMode;
 
 				if (chkAddToSelection.Checked)
 				{
-					eSelMod = Zalnonor.Common.SelectModes.Add;
+					selectMode = Zalnonor.Common.SelectModes.Add;
 				}
 				else
 				{
-					eSelMod = Zalnonor.Common.SelectModes.New;
+					selectMode = Zalnonor.Common.SelectModes.New;
 				}
 
-				OnSelectionCalculated(this, new SelectionCalculatedEventArgs(lResult.AsFeatureCol(), eSelMod, oLay));
+				OnSelectionCalculated(this, new SelectionCalculatedEventArgs(result.AsFeatureCol(), selectMode, layer));
 				this.Close();
 			}
 			else
@@ -334,12 +334,12 @@ sealed class SpatialSelectionForm : OcForm
 		oArgs.Cancel = cancelRequested;
 		// The multiply runs before the divide, so the integer math gives whole percents, e.g. 37
 		// of 200 gives 3700 / 200 = 18. A TotalCount of zero makes this divide by zero.
-		int oPerc = (int)(oArgs.CurrentPosition * 100 / oArgs.TotalCount);
-		if (oPerc != lastPercent)
+		int percent = (int)(oArgs.CurrentPosition * 100 / oArgs.TotalCount);
+		if (percent != lastPercent)
 		{
-			prgSelByAttr.Maximum = 100;
-			prgSelByAttr.Value = oPerc;
-			lastPercent = oPerc;
+			progressBar.Maximum = 100;
+			progressBar.Value = percent;
+			lastPercent = percent;
 			// DoEvents lets Cancel and Escape be handled while Select runs on the UI thread, which
 			// is why btnOk_Click can re-enter CancelOrClose mid-run.
 			Application.DoEvents();
@@ -353,7 +353,7 @@ sealed class SpatialSelectionForm : OcForm
 		{
 			// The progress bar is visible only while controls are disabled, so it works as the
 			// in-progress flag here.
-			if (prgSelByAttr.Visible)
+			if (progressBar.Visible)
 			{
 				CancelOrClose();
 			}
@@ -382,7 +382,7 @@ sealed class SpatialSelectionForm : OcForm
 		this.chkAddToSelection = new System.Windows.Forms.CheckBox();
 		this.cmbSelectableLayers = new Zalnonor.DotNetMap.UI.Forms.FieldsGroupsByNameSelector();
 		this.btnCancel = new System.Windows.Forms.Button();
-		this.prgSelByAttr = new System.Windows.Forms.ProgressBar();
+		this.progressBar = new System.Windows.Forms.ProgressBar();
 		this.spatialQuerySelector = new Zalnonor.DotNetMap.UI.Forms.SpatialQuerySelector();
 		this.appHeader = new Zalnonor.SpatialManager.Common.UI.Controls.AppHeader();
 		this.grpBox = new System.Windows.Forms.GroupBox();
@@ -436,8 +436,8 @@ sealed class SpatialSelectionForm : OcForm
 		//
 		//prgSelByAttr
 		//
-		resources.ApplyResources(this.prgSelByAttr, "prgSelByAttr");
-		this.prgSelByAttr.Name = "prgSelByAttr";
+		resources.ApplyResources(this.progressBar, "prgSelByAttr");
+		this.progressBar.Name = "prgSelByAttr";
 		//
 		//sparialQuerySelector
 		//
@@ -464,7 +464,7 @@ sealed class SpatialSelectionForm : OcForm
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		this.Controls.Add(this.grpBox);
 		this.Controls.Add(this.appHeader);
-		this.Controls.Add(this.prgSelByAttr);
+		this.Controls.Add(this.progressBar);
 		this.Controls.Add(this.btnCancel);
 		this.Controls.Add(this.btnOk);
 		this.Controls.Add(this.chkAddToSelection);
