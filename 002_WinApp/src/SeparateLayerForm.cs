@@ -24,7 +24,7 @@ internal sealed class SeparateLayerForm : OcForm
     /// <summary>
     /// Separated feature table result.
     /// </summary>
-    private SortedDictionary<string, FeatureTable> _returnedFtPairs;
+    private SortedDictionary<string, FeatureTable> _separatedTables;
 
     /// <summary>
     /// Generate new layer selected option in <see cref="_optionsBox"/>.
@@ -102,11 +102,11 @@ internal sealed class SeparateLayerForm : OcForm
     }
 
     /// <summary>
-    /// Gets the value of <see cref="_returnedFtPairs"/>.
+    /// Gets the value of <see cref="_separatedTables"/>.
     /// </summary>
     internal SortedDictionary<string, FeatureTable> GetSeparatedTables()
     {
-        return _returnedFtPairs;
+        return _separatedTables;
     }
 
     /// <summary>
@@ -177,14 +177,14 @@ internal sealed class SeparateLayerForm : OcForm
             {
                 // Index 0 is always the geometry entry inserted at load, so the checked strings
                 // here are localized geometry type names rather than field values.
-                _returnedFtPairs = _umbrellaFeatureTable.SeparateByGeometryType(fieldValuesForNewLayer.AsReadOnly());
+                _separatedTables = _umbrellaFeatureTable.SeparateByGeometryType(fieldValuesForNewLayer.AsReadOnly());
             }
             else
             {
                 // The empty and undefined labels are passed so the table can map those display
                 // entries back to blank or missing values; they must match the strings added to
                 // the list.
-                _returnedFtPairs = _umbrellaFeatureTable.SeparateByFieldValue(
+                _separatedTables = _umbrellaFeatureTable.SeparateByFieldValue(
                                                     _fieldCombobox.SelectedField.Name,
                                                     string.Empty,
                                                     fieldValuesForNewLayer.AsReadOnly(),
@@ -208,7 +208,7 @@ internal sealed class SeparateLayerForm : OcForm
     /// <param name="e">The <see cref="System.EventArgs" /> instance containing the event data.</param>
     private void _checkAllButton_Click(object sender, EventArgs e)
     {
-        SetAllLayerCheck(true);
+        SetAllValuesChecked(true);
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ internal sealed class SeparateLayerForm : OcForm
     /// <param name="e">The <see cref="System.EventArgs" /> instance containing the event data.</param>
     private void _uncheckAllButton_Click(object sender, EventArgs e)
     {
-        SetAllLayerCheck(false);
+        SetAllValuesChecked(false);
     }
 
     /// <summary>
@@ -345,7 +345,7 @@ internal sealed class SeparateLayerForm : OcForm
     /// Checks or unchecks all the items of the values list.
     /// </summary>
     /// <param name="isChecked">true to check all items; otherwise false.</param>
-    private void SetAllLayerCheck(bool isChecked)
+    private void SetAllValuesChecked(bool isChecked)
     {
         // Counts the rendered entries, including the empty and undefined labels, so those are
         // checked as well.
