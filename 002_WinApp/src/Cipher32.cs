@@ -44,15 +44,15 @@ internal sealed class Cipher32 : SymmetricAlgorithm
     /// </summary>
     private static ushort Permute(byte[] key, int round, ushort word)
     {
-        int num = (int)(word >> 8);
-        int num2 = (int)(byte)word;
+        int high = (int)(word >> 8);
+        int low = (int)(byte)word;
         // The table lookup index is a byte XOR a key byte, so it stays in the range 0 to 255. The
         // table must hold at least 256 entries.
-        int num3 = (int)((byte)((int)Cipher32.substitutionTable[num2 ^ (int)key[4 * round % 10]] ^ num));
-        int num4 = (int)((byte)((int)Cipher32.substitutionTable[num3 ^ (int)key[(4 * round + 1) % 10]] ^ num2));
-        int num5 = (int)((byte)((int)Cipher32.substitutionTable[num4 ^ (int)key[(4 * round + 2) % 10]] ^ num3));
-        int num6 = (int)((byte)((int)Cipher32.substitutionTable[num5 ^ (int)key[(4 * round + 3) % 10]] ^ num4));
-        return (ushort)((num5 << 8) + num6);
+        int nextHigh = (int)((byte)((int)Cipher32.substitutionTable[low ^ (int)key[4 * round % 10]] ^ high));
+        int nextLow = (int)((byte)((int)Cipher32.substitutionTable[nextHigh ^ (int)key[(4 * round + 1) % 10]] ^ low));
+        int resultHigh = (int)((byte)((int)Cipher32.substitutionTable[nextLow ^ (int)key[(4 * round + 2) % 10]] ^ nextHigh));
+        int resultLow = (int)((byte)((int)Cipher32.substitutionTable[resultHigh ^ (int)key[(4 * round + 3) % 10]] ^ nextLow));
+        return (ushort)((resultHigh << 8) + resultLow);
     }
     /// <summary>
     /// Runs 24 rounds, two per loop pass. Encryption counts rounds 0 to 23 and decryption counts 23
@@ -60,36 +60,36 @@ internal sealed class Cipher32 : SymmetricAlgorithm
     /// </summary>
     private static void ProcessBlock(byte[] key, byte[] input, int inputOffset, byte[] output, int outputOffset, bool encrypt)
     {
-        int num;
-        int num2;
+        int step;
+        int round;
         if (encrypt)
         {
-            num = 1;
-            num2 = 0;
+            step = 1;
+            round = 0;
         }
         else
         {
-            num = -1;
-            num2 = 23;
+            step = -1;
+            round = 23;
         }
         // Reads the block as two big-endian 16-bit halves.
-        ushort num3 = (ushort)((input[inputOffset] << 8) + input[inputOffset + 1]);
-        ushort num4 = (ushort)((input[inputOffset + 2] << 8) + input[inputOffset + 3]);
+        ushort first = (ushort)((input[inputOffset] << 8) + input[inputOffset + 1]);
+        ushort second = (ushort)((input[inputOffset + 2] << 8) + input[inputOffset + 3]);
         for (int i = 0; i < 12; i++)
         {
             // The low byte of the round number is XORed in as a round constant, so the same key
             // bytes give a different result in each round.
-            num4 ^= (ushort)(Cipher32.Permute(key, num2, num3) ^ (byte)num2);
-            num2 += num;
-            num3 ^= (ushort)(Cipher32.Permute(key, num2, num4) ^ (byte)num2);
-            num2 += num;
+            second ^= (ushort)(Cipher32.Permute(key, round, first) ^ (byte)round);
+            round += step;
+            first ^= (ushort)(Cipher32.Permute(key, round, second) ^ (byte)round);
+            round += step;
         }
         // The halves are written back swapped. Decryption relies on this swap to read them in the
         // order it needs.
-        output[outputOffset] = (byte)(num4 >> 8);
-        output[outputOffset + 1] = (byte)num4;
-        output[outputOffset + 2] = (byte)(num3 >> 8);
-        output[outputOffset + 3] = (byte)num3;
+        output[outputOffset] = (byte)(second >> 8);
+        output[outputOffset + 1] = (byte)second;
+        output[outputOffset + 2] = (byte)(first >> 8);
+        output[outputOffset + 3] = (byte)first;
     }
     private static byte[] substitutionTable;
     private sealed class CipherTransform : ICryptoTransform, IDisposable
