@@ -44,14 +44,14 @@ internal sealed class Cipher32 : SymmetricAlgorithm
     /// </summary>
     private static ushort Permute(byte[] key, int round, ushort word)
     {
-        int high = (int)(word >> 8);
-        int low = (int)(byte)word;
+        int high = word >> 8;
+        int low = (byte)word;
         // The table lookup index is a byte XOR a key byte, so it stays in the range 0 to 255. The
         // table must hold at least 256 entries.
-        int nextHigh = (int)((byte)((int)Cipher32.substitutionTable[low ^ (int)key[4 * round % 10]] ^ high));
-        int nextLow = (int)((byte)((int)Cipher32.substitutionTable[nextHigh ^ (int)key[(4 * round + 1) % 10]] ^ low));
-        int resultHigh = (int)((byte)((int)Cipher32.substitutionTable[nextLow ^ (int)key[(4 * round + 2) % 10]] ^ nextHigh));
-        int resultLow = (int)((byte)((int)Cipher32.substitutionTable[resultHigh ^ (int)key[(4 * round + 3) % 10]] ^ nextLow));
+        int nextHigh = (byte)(Cipher32.substitutionTable[low ^ key[4 * round % 10]] ^ high);
+        int nextLow = (byte)(Cipher32.substitutionTable[nextHigh ^ key[(4 * round + 1) % 10]] ^ low);
+        int resultHigh = (byte)(Cipher32.substitutionTable[nextLow ^ key[(4 * round + 2) % 10]] ^ nextHigh);
+        int resultLow = (byte)(Cipher32.substitutionTable[resultHigh ^ key[(4 * round + 3) % 10]] ^ nextLow);
         return (ushort)((resultHigh << 8) + resultLow);
     }
     /// <summary>
