@@ -85,7 +85,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// Runs when the chosen layer changes, so the selection and the table to edit are rebuilt for
     /// the new layer.
     /// </summary>
-    void PopulateFieldSelector(object sender, EventArgs e)
+    void fieldGroupsByLayer_SelectedValueChanged(object sender, EventArgs e)
     {
         LayerAndSelectionChanged();
     }
@@ -100,7 +100,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         // These handlers are attached only after the form has loaded, so the combo boxes filling
         // during construction do not run the rebuild before a selection exists.
         _fieldGroupsByLayer.SelectedValueChanged +=
-            new EventHandler(PopulateFieldSelector);
+            new EventHandler(fieldGroupsByLayer_SelectedValueChanged);
         _fieldSelectPopulate.SelectedValueChanged +=
             new EventHandler(fieldSelectPopulate_SelectedValueChanged);
 
