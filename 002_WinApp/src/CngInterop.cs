@@ -20,9 +20,9 @@ internal static class CngInterop {
     /// Turns any non-zero CNG status into an exception whose message is the numeric status, so
     /// callers only need to check the happy path.
     /// </summary>
-    public static void ThrowIfFailed(uint e) {
-        if (e != 0u) {
-            throw new InvalidOperationException(e.ToString());
+    public static void ThrowIfFailed(uint status) {
+        if (status != 0u) {
+            throw new InvalidOperationException(status.ToString());
         }
     }
     [SecurityCritical]
