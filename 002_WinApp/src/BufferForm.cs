@@ -15,9 +15,9 @@ public sealed class BufferForm : Form
     private BufferOptions bufferOptions;
     private Button cancelButton;
     private Button okButton;
-    private AppHeader appHeader;
+    private AppHeader appHeader1;
     private FieldSelector2 sourceSelector;
-    private GroupBox optionsGroup;
+    private GroupBox groupBox1;
 
     /// <summary>
     /// workspace is used later to look up layers and the current selection; it must not be null when
@@ -26,8 +26,8 @@ public sealed class BufferForm : Form
     public BufferForm(MapWorkspaceControl workspace)
     {
         this.InitializeComponent();
-        this.appHeader.AppName = ApplicationNames.Spm;
-        this.appHeader.SectionImage = AppHeader.SectionImageType.Buffer;
+        this.appHeader1.AppName = ApplicationNames.Spm;
+        this.appHeader1.SectionImage = AppHeader.SectionImageType.Buffer;
         this.workspace = workspace;
     }
 
@@ -118,10 +118,10 @@ public sealed class BufferForm : Form
         this.bufferOptions = new BufferOptions();
         this.cancelButton = new Button();
         this.okButton = new Button();
-        this.appHeader = new AppHeader();
+        this.appHeader1 = new AppHeader();
         this.sourceSelector = new FieldSelector2();
-        this.optionsGroup = new GroupBox();
-        this.optionsGroup.SuspendLayout();
+        this.groupBox1 = new GroupBox();
+        this.groupBox1.SuspendLayout();
         this.SuspendLayout();
         resources.ApplyResources(this.bufferOptions, StringTable.ctw(-2106692856));
         this.bufferOptions.Name = StringTable.ctw(-2106692856);
@@ -133,20 +133,20 @@ public sealed class BufferForm : Form
         this.okButton.DialogResult = DialogResult.OK;
         this.okButton.Name = StringTable.ctw(-2106692828);
         this.okButton.UseVisualStyleBackColor = true;
-        resources.ApplyResources(this.appHeader, StringTable.ctw(-2106692776));
-        this.appHeader.Name = StringTable.ctw(-2106692776);
+        resources.ApplyResources(this.appHeader1, StringTable.ctw(-2106692776));
+        this.appHeader1.Name = StringTable.ctw(-2106692776);
         resources.ApplyResources(this.sourceSelector, StringTable.ctw(-2106692792));
         this.sourceSelector.Name = StringTable.ctw(-2106692792);
         this.sourceSelector.QueryChanged += new EventHandler<EventArgs>(this.sourceSelector_QueryChanged);
-        resources.ApplyResources(this.optionsGroup, StringTable.ctw(-2106692758));
-        this.optionsGroup.Controls.Add(this.bufferOptions);
-        this.optionsGroup.Name = StringTable.ctw(-2106692758);
-        this.optionsGroup.TabStop = false;
+        resources.ApplyResources(this.groupBox1, StringTable.ctw(-2106692758));
+        this.groupBox1.Controls.Add(this.bufferOptions);
+        this.groupBox1.Name = StringTable.ctw(-2106692758);
+        this.groupBox1.TabStop = false;
         resources.ApplyResources(this, StringTable.ctw(-2106698904));
         this.AutoScaleMode = AutoScaleMode.Font;
-        this.Controls.Add(this.optionsGroup);
+        this.Controls.Add(this.groupBox1);
         this.Controls.Add(this.sourceSelector);
-        this.Controls.Add(this.appHeader);
+        this.Controls.Add(this.appHeader1);
         this.Controls.Add(this.okButton);
         this.Controls.Add(this.cancelButton);
         this.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -155,7 +155,7 @@ public sealed class BufferForm : Form
         this.Name = StringTable.ctw(-2106692710);
         this.ShowIcon = false;
         this.ShowInTaskbar = false;
-        this.optionsGroup.ResumeLayout(false);
+        this.groupBox1.ResumeLayout(false);
         this.ResumeLayout(false);
     }
 }

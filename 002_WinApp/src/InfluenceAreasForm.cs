@@ -12,7 +12,7 @@ public sealed class InfluenceAreasForm : Form
     private IContainer components;
     private Button cancelButton;
     private Button okButton;
-    private AppHeader appHeader;
+    private AppHeader appHeader1;
     private FieldSelector2 sourceSelector;
     private InfluenceAreasOptions influenceAreasOptions;
 
@@ -23,8 +23,8 @@ public sealed class InfluenceAreasForm : Form
     public InfluenceAreasForm()
     {
         InitializeComponent();
-        this.appHeader.AppName = ApplicationNames.Spm;
-        this.appHeader.SectionImage = AppHeader.SectionImageType.InfluenceAreas;
+        this.appHeader1.AppName = ApplicationNames.Spm;
+        this.appHeader1.SectionImage = AppHeader.SectionImageType.InfluenceAreas;
     }
 
     public void SetLayers(ReadOnlyCollection<FeatureLayer> layers)
@@ -65,7 +65,7 @@ public sealed class InfluenceAreasForm : Form
         ComponentResourceManager resources = new ComponentResourceManager(typeof(InfluenceAreasForm));
         this.cancelButton = new Button();
         this.okButton = new Button();
-        this.appHeader = new AppHeader();
+        this.appHeader1 = new AppHeader();
         this.sourceSelector = new FieldSelector2();
         this.influenceAreasOptions = new InfluenceAreasOptions();
         this.SuspendLayout();
@@ -77,8 +77,8 @@ public sealed class InfluenceAreasForm : Form
         this.okButton.DialogResult = DialogResult.OK;
         this.okButton.Name = StringTable.ctw(-2106692828);
         this.okButton.UseVisualStyleBackColor = true;
-        resources.ApplyResources(this.appHeader, StringTable.ctw(-2106692776));
-        this.appHeader.Name = StringTable.ctw(-2106692776);
+        resources.ApplyResources(this.appHeader1, StringTable.ctw(-2106692776));
+        this.appHeader1.Name = StringTable.ctw(-2106692776);
         resources.ApplyResources(this.sourceSelector, StringTable.ctw(-2106692792));
         this.sourceSelector.Name = StringTable.ctw(-2106692792);
         resources.ApplyResources(this.influenceAreasOptions, StringTable.ctw(-2106690195));
@@ -87,7 +87,7 @@ public sealed class InfluenceAreasForm : Form
         this.AutoScaleMode = AutoScaleMode.Font;
         this.Controls.Add(this.influenceAreasOptions);
         this.Controls.Add(this.sourceSelector);
-        this.Controls.Add(this.appHeader);
+        this.Controls.Add(this.appHeader1);
         this.Controls.Add(this.okButton);
         this.Controls.Add(this.cancelButton);
         this.FormBorderStyle = FormBorderStyle.FixedSingle;
