@@ -187,31 +187,31 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// </summary>
     internal void AddApplied(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> handler = _applied;
-        EventHandler<FeatureTableEventArgs> assumed;
+        EventHandler<FeatureTableEventArgs> d = _applied;
+        EventHandler<FeatureTableEventArgs> action;
         do
         {
-            assumed = handler;
+            action = d;
 
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(assumed, value);
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(action, value);
 
-            handler = Interlocked.CompareExchange(ref _applied, combined, assumed);
+            d = Interlocked.CompareExchange(ref _applied, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     internal void RemoveApplied(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> handler = _applied;
-        EventHandler<FeatureTableEventArgs> assumed;
+        EventHandler<FeatureTableEventArgs> d = _applied;
+        EventHandler<FeatureTableEventArgs> action;
         do
         {
-            assumed = handler;
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(assumed, value);
+            action = d;
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(action, value);
 
-            handler = Interlocked.CompareExchange(ref _applied, combined, assumed);
+            d = Interlocked.CompareExchange(ref _applied, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     private void OnApplied(object sender, FeatureTableEventArgs e)
@@ -224,31 +224,31 @@ internal sealed class LayerFieldEditorForm : OcForm
 
     internal void AddApplying(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> handler = _applying;
-        EventHandler<FeatureTableEventArgs> assumed;
+        EventHandler<FeatureTableEventArgs> d = _applying;
+        EventHandler<FeatureTableEventArgs> action;
         do
         {
-            assumed = handler;
+            action = d;
 
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(assumed, value);
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Combine(action, value);
 
-            handler = Interlocked.CompareExchange(ref _applying, combined, assumed);
+            d = Interlocked.CompareExchange(ref _applying, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     internal void RemoveApplying(EventHandler<FeatureTableEventArgs> value)
     {
-        EventHandler<FeatureTableEventArgs> handler = _applying;
-        EventHandler<FeatureTableEventArgs> assumed;
+        EventHandler<FeatureTableEventArgs> d = _applying;
+        EventHandler<FeatureTableEventArgs> action;
         do
         {
-            assumed = handler;
-            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(assumed, value);
+            action = d;
+            EventHandler<FeatureTableEventArgs> combined = (EventHandler<FeatureTableEventArgs>)Delegate.Remove(action, value);
 
-            handler = Interlocked.CompareExchange(ref _applying, combined, assumed);
+            d = Interlocked.CompareExchange(ref _applying, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     private void OnApplying(object sender, FeatureTableEventArgs e)
@@ -262,32 +262,32 @@ internal sealed class LayerFieldEditorForm : OcForm
     internal void AddFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> handler = _featuresRequested;
-        EventHandler<FeaturesLoadedEventArgs> assumed;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
+        EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
-            assumed = handler;
+            action = d;
 
-            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(assumed, value);
+            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(action, value);
 
-            handler = Interlocked.CompareExchange(ref _featuresRequested, combined, assumed);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     internal void RemoveFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> handler = _featuresRequested;
-        EventHandler<FeaturesLoadedEventArgs> assumed;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
+        EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
-            assumed = handler;
-            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(assumed, value);
+            action = d;
+            EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(action, value);
 
-            handler = Interlocked.CompareExchange(ref _featuresRequested, combined, assumed);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
-        while (!ReferenceEquals(handler, assumed));
+        while (!ReferenceEquals(d, action));
     }
 
     /// <summary>
