@@ -86,8 +86,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         using (BufferForm bufferForm = new BufferForm(this.SelectedMapTab))
         {
             bufferForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
-            // Auto refresh is turned on only when something is already selected on the map.
-            bufferForm.SetAutoRefresh(features.Count > 0);
+            // The selection is made available only when something is already selected on the map.
+            bufferForm.SetSelectionAvailable(features.Count > 0);
             int srid = this.SelectedMapTab.GetMapSrid();
             // Source units are set only for a known projected reference system. A zero or negative
             // srid, or a geographic system, leaves the form's default units.
@@ -163,8 +163,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         double triggerRecalcNatural;
         ReadOnlyCollection<Feature> features;
         features = this.SelectedMapTab.GetSelectedFeatures();
-        // The default preview ratio of 3 applies to the operations without their own options. The
-        // cases below override it before it is passed to SetPreviewRatio.
+        // The default resize multiplier of 3 applies to the operations without their own options.
+        // The cases below override it before it is passed to SetResizeMultiplier.
         triggerRecalcNatural = 3;
         using (GisToolsDialog toolsForm = new GisToolsDialog(this.SelectedMapTab, operation))
         {
@@ -204,8 +204,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     break;
             }
             toolsForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
-            toolsForm.SetAutoSelect(features.Count > 0);
-            toolsForm.SetPreviewRatio(triggerRecalcNatural);
+            toolsForm.SetSelectionAvailable(features.Count > 0);
+            toolsForm.SetResizeMultiplier(triggerRecalcNatural);
             if (toolsForm.ShowDialog(this) != DialogResult.OK)
             {
                 return;
@@ -219,7 +219,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     return;
                 }
-                FeatureTable sourceTable = this.ResolveInputTable(toolsForm.GetSelectionMode(), toolsForm.GetSelectedFieldName());
+                FeatureTable sourceTable = this.ResolveInputTable(toolsForm.GetSelectionMode(), toolsForm.GetSelectedLayerName());
                 if (!this.ValidateSelection(sourceTable))
                 {
                     return;

@@ -24,10 +24,10 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// </summary>
    /// <param name="workspace">The <see cref="MapWorkspaceControl"/> instance 
    /// that describes the feature source context.</param>
-   /// <param name="Name">The tool operation.</param>
+   /// <param name="operation">The tool operation.</param>
    public GisToolsDialog(
        MapWorkspaceControl workspace,
-       Zalnonor.DotNetMap.UI.Forms.GisToolOperationEnum Name)
+       Zalnonor.DotNetMap.UI.Forms.GisToolOperationEnum operation)
    {
       InitializeComponent();
 
@@ -42,7 +42,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
 
       // The preview is bound to the requested operation once, at construction. Later calls do not
       // change it.
-      this.m_Preview.SetOperation(Name);
+      this.m_Preview.SetOperation(operation);
 
 
    }
@@ -82,7 +82,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Returns the ResizeMultiplier
    /// </summary>
    /// <returns>Returns the ResizeMultiplier.</returns>
-   public double GetPreviewRatio()
+   public double GetResizeMultiplier()
    {
         // Multiplier 3 is the neutral value. OnFormLoad divides the group height by 3 before
         // applying it.
@@ -92,7 +92,7 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Sets the ResizeMultiplier
    /// </summary>
    /// <param name="multiplier">The ResizeMultiplier.</param>
-   public void SetPreviewRatio(double multiplier)
+   public void SetResizeMultiplier(double multiplier)
    {
       // This takes effect only if it is called before the form loads, because the height is
       // computed once in OnFormLoad.
@@ -121,18 +121,18 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// Returns the Feature Source Name
    /// </summary>
    /// <returns>Returns the Feature Source Name</returns>
-   public string GetSelectedFieldName()
+   public string GetSelectedLayerName()
    {
        return m_sourcePickerControl.SelectedLayerName;
    }
 
    /// <summary>
-   /// Sets the isDatasource controls
+   /// Sets whether the selection is available
    /// </summary>
-   /// <param name="isDatasource">The isDatasource.</param>
-   public void SetAutoSelect(bool isDatasource)
+   /// <param name="available">Whether the selection is available.</param>
+   public void SetSelectionAvailable(bool available)
    {
-       this.m_sourcePickerControl.EnableDistanceSelectionOption(isDatasource);
+       this.m_sourcePickerControl.EnableSelectionOption(available);
    }
 
    #endregion
@@ -151,13 +151,11 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
        // are ignored.
        if (m_featureToolOptionsControl != null)
        {
-           Zalnonor.DotNetMap.Data.Features.FeatureTable ft;
            // For the active layer, the fields come from a table built from the workspace's current
            // selection.
            if (this.m_sourcePickerControl.SourceLayerOption == FieldSelector2.FeatureSource.SelectedFeatures)
            {
-               ft = m_workspace.CreateSelectedTable();
-               this.m_featureToolOptionsControl.SetFields = ft.Fields;
+               this.m_featureToolOptionsControl.SetFields = m_workspace.CreateSelectedTable().Fields;
            }
            else
            {
@@ -165,10 +163,10 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
                // An empty source name leaves the previously set fields unchanged.
                if (!string.IsNullOrEmpty(sourceName))
                {
-                   ConnectedLayer fsl = m_workspace.FindSourceByName(sourceName);
+                   ConnectedLayer source = m_workspace.FindSourceByName(sourceName);
                    // The layer's FeatureTable is cast to the concrete FeatureTable type to reach
                    // its Fields.
-                   this.m_featureToolOptionsControl.SetFields = ((Zalnonor.DotNetMap.Data.Features.FeatureTable)fsl.GetLayer().FeatureTable).Fields;
+                   this.m_featureToolOptionsControl.SetFields = ((Zalnonor.DotNetMap.Data.Features.FeatureTable)source.GetLayer().FeatureTable).Fields;
                }
            }
        }
@@ -203,25 +201,25 @@ public sealed class GisToolsDialog : System.Windows.Forms.Form
    /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
    private void OnFormLoad(object sender, System.EventArgs e)
    {
-       int newHeight = 0;
+       int heightChange = 0;
        if (this.m_featureToolOptionsControl == null)
        {
            // With no options control, the group's full height is removed from the form and the
            // group is hidden.
-           newHeight = -m_featuresGroup.Height;
+           heightChange = -m_featuresGroup.Height;
            this.m_featuresGroup.Visible = false;
        }
        else
        {
 
-           newHeight = m_featuresGroup.Height;
+           heightChange = m_featuresGroup.Height;
            // The group is scaled by multiplier/3 and only the difference is added. For example, a
            // height of 90 with multiplier 3 gives 90-90 = 0, and with multiplier 6 gives 180-90 =
            // +90 pixels.
-           newHeight = (int)(m_featuresGroup.Height / 3d * m_resizeMultiplier) - newHeight;
+           heightChange = (int)(m_featuresGroup.Height / 3d * m_resizeMultiplier) - heightChange;
        }
        // The form grows or shrinks by the computed delta while the group keeps its own height.
-       this.Height = this.Height + newHeight;
+       this.Height = this.Height + heightChange;
    }
 
    #endregion

@@ -25,13 +25,13 @@ internal sealed class LayerFieldEditorForm : OcForm
     private ReadOnlyCollection<FeatureLayer> _layers;
     private EventHandler<FeatureTableEventArgs> _applied;
     private EventHandler<FeatureTableEventArgs> _applying;
-    private EventHandler<FeaturesLoadedEventArgs> _featuresLoaded;
+    private EventHandler<FeaturesLoadedEventArgs> _featuresRequested;
     private System.ComponentModel.IContainer components;
     private GroupBox _groupOptions;
     private RadioButton _radioSelected;
     private RadioButton _radioAll;
     private GroupBox _groupData;
-    private Button _buttonPopuate;
+    private Button _buttonPopulate;
     private Button _buttonCancel;
     private Label _labelValue;
     private Label _labelEditField;
@@ -70,15 +70,12 @@ internal sealed class LayerFieldEditorForm : OcForm
 
     FeatureLayer GetFeatureLayer()
     {
-        Layer layer = null;
         var selected = (KeyValuePair<string, FieldList>)_fieldGroupsByLayer.SelectedItem;
-        foreach (var item in _layers)
+        foreach (var layer in _layers)
         {
-            layer = item;
-
             if (layer.Name.Equals(selected.Key))
             {
-                return layer as FeatureLayer;
+                return layer;
             }
         }
         return null;
@@ -88,7 +85,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// Runs when the chosen layer changes, so the selection and the table to edit are rebuilt for
     /// the new layer.
     /// </summary>
-    void PopulateFieldSelector(object sender, EventArgs e)
+    void fieldGroupsByLayer_SelectedValueChanged(object sender, EventArgs e)
     {
         LayerAndSelectionChanged();
     }
@@ -98,14 +95,14 @@ internal sealed class LayerFieldEditorForm : OcForm
         _fieldSelectPopulate.SetFields(_featureTableToEdit.Fields, null);
     }
 
-    void LayerAndSelectionChanged(object sender, EventArgs e)
+    void LayerFieldEditorForm_Load(object sender, EventArgs e)
     {
         // These handlers are attached only after the form has loaded, so the combo boxes filling
         // during construction do not run the rebuild before a selection exists.
         _fieldGroupsByLayer.SelectedValueChanged +=
-            new EventHandler(PopulateFieldSelector);
+            new EventHandler(fieldGroupsByLayer_SelectedValueChanged);
         _fieldSelectPopulate.SelectedValueChanged +=
-            new EventHandler(fieldSelectPoPulateEdit);
+            new EventHandler(fieldSelectPopulate_SelectedValueChanged);
 
         LayerAndSelectionChanged();
     }
@@ -117,18 +114,18 @@ internal sealed class LayerFieldEditorForm : OcForm
         var layer = GetFeatureLayer();
         // Listeners fill in the current selection through the event data; with no listener the
         // previous selection stays in place.
-        OnFeaturesLoaded(
+        OnFeaturesRequested(
             this, new FeaturesLoadedEventArgs(layer.Id));
         // Any selection switches the dialog to editing only the selected features; an empty one
         // forces all features and disables the choice.
-        long val = _itemsSelected.Count;
+        long selectedCount = _itemsSelected.Count;
 
-        if (val > 0)
+        if (selectedCount > 0)
         {
             _radioSelected.Enabled = _radioSelected.Checked = true;
             _radioSelected.Text = String.Format(
                 CultureInfo.CurrentCulture,
-                Resources.strLayerSelection0Items, val);
+                Resources.strLayerSelection0Items, selectedCount);
         }
         else
         {
@@ -156,7 +153,7 @@ internal sealed class LayerFieldEditorForm : OcForm
             _featureTableToEdit = new FeatureTable();
 
             _featureTableToEdit.AddFieldList(layer.FeatureTable.Fields);
-            OnFeaturesLoaded(this, new FeaturesLoadedEventArgs(layer.Id));
+            OnFeaturesRequested(this, new FeaturesLoadedEventArgs(layer.Id));
             _featureTableToEdit.Load(
                 _itemsSelected, FieldProccessingMode.LoadedByReference);
         }
@@ -172,12 +169,12 @@ internal sealed class LayerFieldEditorForm : OcForm
 
         if (_fieldSelectPopulate.SelectedField != null)
         {
-            _popEditValue.Enabled = _buttonPopuate.Enabled =
+            _popEditValue.Enabled = _buttonPopulate.Enabled =
                 !_fieldSelectPopulate.SelectedField.ReadOnly && layer.FeatureTable.Editable.Value;
         }
         else
         {
-            _buttonPopuate.Enabled = false;
+            _buttonPopulate.Enabled = false;
         }
     }
     #endregion
@@ -262,14 +259,10 @@ internal sealed class LayerFieldEditorForm : OcForm
         }
     }
 
-    /// <summary>
-    /// Same name as the other AddApplied, but this overload registers listeners for the
-    /// features-loaded event.
-    /// </summary>
-    internal void AddApplied(
+    internal void AddFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresLoaded;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
         EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
@@ -277,22 +270,22 @@ internal sealed class LayerFieldEditorForm : OcForm
 
             EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Combine(action, value);
 
-            d = Interlocked.CompareExchange(ref _featuresLoaded, combined, action);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
         while (!ReferenceEquals(d, action));
     }
 
-    internal void RemoveApplied(
+    internal void RemoveFeaturesRequested(
         EventHandler<FeaturesLoadedEventArgs> value)
     {
-        EventHandler<FeaturesLoadedEventArgs> d = _featuresLoaded;
+        EventHandler<FeaturesLoadedEventArgs> d = _featuresRequested;
         EventHandler<FeaturesLoadedEventArgs> action;
         do
         {
             action = d;
             EventHandler<FeaturesLoadedEventArgs> combined = (EventHandler<FeaturesLoadedEventArgs>)Delegate.Remove(action, value);
 
-            d = Interlocked.CompareExchange(ref _featuresLoaded, combined, action);
+            d = Interlocked.CompareExchange(ref _featuresRequested, combined, action);
         }
         while (!ReferenceEquals(d, action));
     }
@@ -301,11 +294,11 @@ internal sealed class LayerFieldEditorForm : OcForm
     /// Only when a listener exists is the selection replaced; a null selection becomes an empty
     /// list, so later Count calls never see null.
     /// </summary>
-    void OnFeaturesLoaded(object sender, FeaturesLoadedEventArgs e)
+    void OnFeaturesRequested(object sender, FeaturesLoadedEventArgs e)
     {
-        if (_featuresLoaded != null)
+        if (_featuresRequested != null)
         {
-            _featuresLoaded(this, e);
+            _featuresRequested(this, e);
             if (e.Selected() == null)
             {
                 _itemsSelected = new List<Feature>().AsReadOnly();
@@ -348,7 +341,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         }
     }
 
-    private void fieldSelectPoPulateEdit(object sender, EventArgs e)
+    private void fieldSelectPopulate_SelectedValueChanged(object sender, EventArgs e)
     {
         _popEditValue.Field = _fieldSelectPopulate.SelectedField;
     }
@@ -356,7 +349,7 @@ internal sealed class LayerFieldEditorForm : OcForm
     void OnFieldChange(object sender, EventArgs e)
     {
         var value = _fieldSelectPopulate.SelectedField != null && !_fieldSelectPopulate.SelectedField.ReadOnly;
-        _buttonPopuate.Enabled = value;
+        _buttonPopulate.Enabled = value;
         _popEditValue.Enabled = value;
     }
 
@@ -365,7 +358,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         UpdateFormState();
     }
 
-    void PopulationFieldChanged(object sender, EventArgs e)
+    void SelectedOptionChanged(object sender, EventArgs e)
     {
         UpdateFormState();
     }
@@ -394,7 +387,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         this._popEditValue = new Zalnonor.SpatialManager.Common.UI.Controls.ValueEditor();
         this._labelValue = new System.Windows.Forms.Label();
         this._labelEditField = new System.Windows.Forms.Label();
-        this._buttonPopuate = new System.Windows.Forms.Button();
+        this._buttonPopulate = new System.Windows.Forms.Button();
         this._buttonCancel = new System.Windows.Forms.Button();
         this._groupOptions.SuspendLayout();
         this._groupData.SuspendLayout();
@@ -437,7 +430,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         this._radioSelected.Name = "_radioSelected";
         this._radioSelected.TabStop = true;
         this._radioSelected.UseVisualStyleBackColor = true;
-        this._radioSelected.CheckedChanged += new System.EventHandler(PopulationFieldChanged);
+        this._radioSelected.CheckedChanged += new System.EventHandler(SelectedOptionChanged);
         // 
         // _radioAll
         // 
@@ -487,10 +480,10 @@ internal sealed class LayerFieldEditorForm : OcForm
         // 
         // _buttonPopuate
         // 
-        resources.ApplyResources(this._buttonPopuate, "_buttonPopuate");
-        this._buttonPopuate.Name = "_buttonPopuate";
-        this._buttonPopuate.UseVisualStyleBackColor = true;
-        this._buttonPopuate.Click += new System.EventHandler(ButtonPopulateClick);
+        resources.ApplyResources(this._buttonPopulate, "_buttonPopuate");
+        this._buttonPopulate.Name = "_buttonPopuate";
+        this._buttonPopulate.UseVisualStyleBackColor = true;
+        this._buttonPopulate.Click += new System.EventHandler(ButtonPopulateClick);
         // 
         // _buttonCancel
         // 
@@ -501,12 +494,12 @@ internal sealed class LayerFieldEditorForm : OcForm
         // 
         // LayerFieldEditorForm
         // 
-        AcceptButton = this._buttonPopuate;
+        AcceptButton = this._buttonPopulate;
         resources.ApplyResources(this, "$this");
         AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         CancelButton = this._buttonCancel;
         Controls.Add(this._buttonCancel);
-        Controls.Add(this._buttonPopuate);
+        Controls.Add(this._buttonPopulate);
         Controls.Add(this._groupData);
         Controls.Add(this._groupOptions);
         MaximizeBox = false;
@@ -514,7 +507,7 @@ internal sealed class LayerFieldEditorForm : OcForm
         Name = "FormBulkEdit";
         ShowIcon = false;
         ShowInTaskbar = false;
-        Load += new EventHandler(LayerAndSelectionChanged);
+        Load += new EventHandler(LayerFieldEditorForm_Load);
         this._groupOptions.ResumeLayout(false);
         this._groupOptions.PerformLayout();
         this._groupData.ResumeLayout(false);

@@ -1168,13 +1168,13 @@ internal sealed partial class MainForm
                 }
                 args.SetFields(names.AsReadOnly());
             });
-            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs args) => args.IsVisible(args.Layer.Visible));
-            form.AddFieldsRequestedHandler((object s, PropertyValueFoundEventArgs args) =>
+            form.AddLayerVisibilityRequestedHandler((object s, LayerVisibilityEventArgs args) => args.IsVisible(args.Layer.Visible));
+            form.AddPropertyValueFoundHandler((object s, PropertyValueFoundEventArgs args) =>
             {
                 found = new KeyValuePair<int, string>(args.Index, args.FieldName);
                 map.SelectFeaturesMode(new List<Zalnonor.DotNetMap.Data.Features.Feature> { args.Layer.FeatureTable[args.Index] }.AsReadOnly(), SelectModes.New);
             });
-            form.AddFieldsRequestedHandler((object s, KeyValueEventArgs args) => args.SetPair(found));
+            form.AddPairRequestedHandler((object s, KeyValueEventArgs args) => args.SetPair(found));
             Dictionary<ConnectedLayer, int> counts = CountChanges(map);
             form.ShowDialog(this);
             MarkChanged(counts, null);
@@ -1188,7 +1188,7 @@ internal sealed partial class MainForm
         MapWorkspaceControl map = this.ActiveMap;
         using (LayerFieldEditorForm form = new LayerFieldEditorForm(this.ActiveFeatureLayer, map.GetFeatureLayersByName()))
         {
-            form.AddApplied((object s, Zalnonor.DotNetMap.Data.Features.FeaturesLoadedEventArgs args) => args.SetSelected(map.GetSelectionForLayer(args.LayerId)));
+            form.AddFeaturesRequested((object s, Zalnonor.DotNetMap.Data.Features.FeaturesLoadedEventArgs args) => args.SetSelected(map.GetSelectionForLayer(args.LayerId)));
             form.AddApplied((object s, FeatureTableEventArgs args) =>
             {
                 MarkChanged(CountChanges(map), args.Table());
