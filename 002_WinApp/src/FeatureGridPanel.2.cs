@@ -462,9 +462,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // A workspace with a connection string opens its layers from that connection. Any other
         // workspace falls back to asking for a map file.
-        if (!string.IsNullOrEmpty(workspace.AddSaveRequestedHandler().GetConnectionString()))
+        if (!string.IsNullOrEmpty(workspace.GetDefinition().GetConnectionString()))
         {
-            ConnectionDefinition definition = workspace.AddSaveRequestedHandler();
+            ConnectionDefinition definition = workspace.GetDefinition();
             Connection connection = appControl.CnnManager.CreateConnection(definition.GetConnectionString(),
                 ConnectionMode.ReadWrite);
             return workspace.AddConnectionLayers(connection, definition.GetLabel(), definition.Name);
@@ -690,11 +690,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // plain name is restored.
         if (workspaceView.IsModified() || workspaceView.IsLayoutModified())
         {
-            ((BaseItem)dockItem).Text = (workspaceView.AddSaveRequestedHandler().Name + @"*");
+            ((BaseItem)dockItem).Text = (workspaceView.GetDefinition().Name + @"*");
             return;
         }
 
-        ((BaseItem)dockItem).Text = workspaceView.AddSaveRequestedHandler().Name;
+        ((BaseItem)dockItem).Text = workspaceView.GetDefinition().Name;
     }
 
     #endregion Helpers

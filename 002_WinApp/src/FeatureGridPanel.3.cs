@@ -28,50 +28,47 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         if (oldWorkspace != null)
         {
             // Each removal builds a new delegate instance. Delegate equality compares target and
-            // method, not instance, so a fresh delegate matches the one added earlier. The
-            // delegate type passed selects which Remove overload runs, so each entry must keep the
-            // same generic argument type as its counterpart in the attach block below.
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler(OnDismissed));
+            // method, not instance, so a fresh delegate matches the one added earlier. Each entry
+            // must keep the same delegate type as its counterpart in the attach block below.
+            oldWorkspace.RemoveSourceAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
+            oldWorkspace.RemoveSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
+            oldWorkspace.RemoveTableRemovedHandler(new EventHandler(OnDismissed));
             oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
             oldWorkspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
             oldWorkspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
-            // This block removes several handlers through the same Remove method with different
-            // EventArgs types. Each one detaches only the handler of its own delegate type.
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            oldWorkspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            oldWorkspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            oldWorkspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            oldWorkspace.RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             oldWorkspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             oldWorkspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
             oldWorkspace.RemoveLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
             oldWorkspace.RemoveLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
             oldWorkspace.RemoveActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            oldWorkspace.RemoveItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            oldWorkspace.RemoveSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             oldWorkspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
             oldWorkspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
-            oldWorkspace.RemoveLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            oldWorkspace.RemoveLayerRenamedHandler(new EventHandler(HandleLayerChanged));
             oldWorkspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
             oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            oldWorkspace.RemoveTaskEndedHandler(new EventHandler(HandleTaskEnded));
+            oldWorkspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            oldWorkspace.RemoveLayersSavedHandler(new EventHandler(HandleTaskEnded));
             oldWorkspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
             oldWorkspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             oldWorkspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
             oldWorkspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
             oldWorkspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
             oldWorkspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
-            oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            oldWorkspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
+            oldWorkspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            oldWorkspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            oldWorkspace.RemoveRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            oldWorkspace.RemoveRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            oldWorkspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            oldWorkspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             oldWorkspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
 
@@ -83,45 +80,45 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // method. Adding an entry here without its removal counterpart keeps the panel
             // subscribed to a workspace after it is left. The panel then also forwards that
             // workspace's events.
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler(OnDismissed));
+            newWorkspace.AddSourceAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
+            newWorkspace.AddSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
+            newWorkspace.AddTableRemovedHandler(new EventHandler(OnDismissed));
             newWorkspace.AddProcedureProgressedHandler(new EventHandler(OnItemChanged));
             newWorkspace.AddUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseContentChanged));
             newWorkspace.AddViewChangedHandler(new EventHandler(OnMapViewChanged));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            newWorkspace.AddFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            newWorkspace.AddStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            newWorkspace.AddFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            newWorkspace.AddSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             newWorkspace.AddExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             newWorkspace.AddModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
             newWorkspace.AddLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
             newWorkspace.AddLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
             newWorkspace.AddActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            newWorkspace.AddItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            newWorkspace.AddSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             newWorkspace.AddLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
             newWorkspace.AddRefreshToggledHandler(new EventHandler(OnGridReset));
-            newWorkspace.AddLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            newWorkspace.AddLayerRenamedHandler(new EventHandler(HandleLayerChanged));
             newWorkspace.AddLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
             newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            newWorkspace.AddTaskEndedHandler(new EventHandler(HandleTaskEnded));
+            newWorkspace.AddNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            newWorkspace.AddLayersSavedHandler(new EventHandler(HandleTaskEnded));
             newWorkspace.AddMapChangedHandler(new EventHandler(HandleMapChanged));
             newWorkspace.AddSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             newWorkspace.AddEditStartedHandler(new EventHandler(OnEditStarted));
             newWorkspace.AddUnloadedHandler(new EventHandler(OnUnloaded));
             newWorkspace.AddLoadedHandler(new EventHandler(OnLoaded));
             newWorkspace.AddValidationStartedHandler(new EventHandler(RefreshLayerState));
-            newWorkspace.AddProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            newWorkspace.AddProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
+            newWorkspace.AddProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            newWorkspace.AddProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            newWorkspace.AddRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            newWorkspace.AddRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            newWorkspace.AddSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            newWorkspace.AddDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             newWorkspace.AddValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
     }

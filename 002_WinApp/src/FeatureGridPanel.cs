@@ -804,7 +804,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         _actView.SetMapName(tabName);
 
         // Every new view receives the same shared layer dictionary held by this panel.
-        _actView.AddSymbols(this.LayersById);
+        _actView.SetSymbols(this.LayersById);
 
         _actView.Dock = DockStyle.Fill;
 

@@ -728,11 +728,11 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		if (e.Source() != null)
 		{
-			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Source().RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
 		}
 		if (e.Target() != null)
 		{
-			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
+			e.Target().AddSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(this.Controller_SelectionChanged));
 			if (e.Target().IsLoaded())
 			{
 				e.Target().SetActiveLayerHolder(this);

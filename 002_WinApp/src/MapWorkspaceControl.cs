@@ -15,6 +15,7 @@ using Zalnonor.DotNetMap.Geometries;
 using Zalnonor.DotNetMap.Map.Layers;
 using Zalnonor.DotNetMap.Map.Selection;
 using Zalnonor.DotNetMap.UI;
+using Zalnonor.DotNetMap.UI.DataSources;
 using Zalnonor.DotNetMap.UI.Forms;
 using Zalnonor.SpatialManager.Common;
 using Zalnonor.SpatialManager.WinApp.Base;
@@ -56,7 +57,7 @@ public sealed class MapWorkspaceControl : UserControl
         this.map.SelectionChanged += (s, e) =>
         {
             this.ShowSelectionInGrid();
-            this.Raise("ConnectionAdded", e);
+            this.Raise("SelectionChanged", e);
         };
         this.map.ExtentChanged += (s, e) => this.Raise("ExtentChanged", e);
         this.map.ModeChanged += (s, e) => this.Raise("ModeChanged", e);
@@ -102,14 +103,40 @@ public sealed class MapWorkspaceControl : UserControl
         }
     }
 
-    internal void AddConnectionAddedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionAdded", value, true);
-    internal void RemoveConnectionAddedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionAdded", value, false);
-    internal void AddConnectionRemovedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionRemoved", value, true);
-    internal void RemoveConnectionRemovedHandler<T>(EventHandler<T> value) => this.Listen("ConnectionRemoved", value, false);
-    internal void AddConnectionRemovedHandler(EventHandler value) => this.Listen("ConnectionRemoved", value, true);
-    internal void RemoveConnectionRemovedHandler(EventHandler value) => this.Listen("ConnectionRemoved", value, false);
-    internal void AddProcedureProgressedHandler<T>(EventHandler<T> value) => this.Listen("ProcedureProgressed", value, true);
-    internal void RemoveProcedureProgressedHandler<T>(EventHandler<T> value) => this.Listen("ProcedureProgressed", value, false);
+    internal void AddSelectionChangedHandler(EventHandler<SelectionChangedEventArgs> value) => this.Listen("SelectionChanged", value, true);
+    internal void RemoveSelectionChangedHandler(EventHandler<SelectionChangedEventArgs> value) => this.Listen("SelectionChanged", value, false);
+    internal void AddFeatureProgressHandler(EventHandler<FeatureProgressEventArgs> value) => this.Listen("FeatureProgress", value, true);
+    internal void RemoveFeatureProgressHandler(EventHandler<FeatureProgressEventArgs> value) => this.Listen("FeatureProgress", value, false);
+    internal void AddFeatureUpdatedHandler(EventHandler<FeatureProcessedEventArgs> value) => this.Listen("FeatureUpdated", value, true);
+    internal void RemoveFeatureUpdatedHandler(EventHandler<FeatureProcessedEventArgs> value) => this.Listen("FeatureUpdated", value, false);
+    internal void AddStepStartedHandler(EventHandler<StepStartedEventArgs> value) => this.Listen("StepStarted", value, true);
+    internal void RemoveStepStartedHandler(EventHandler<StepStartedEventArgs> value) => this.Listen("StepStarted", value, false);
+    internal void AddSourceAddedHandler(EventHandler<OperationEventArgs> value) => this.Listen("SourceAdded", value, true);
+    internal void RemoveSourceAddedHandler(EventHandler<OperationEventArgs> value) => this.Listen("SourceAdded", value, false);
+    internal void AddSourceRemovedHandler(EventHandler<OperationEventArgs> value) => this.Listen("SourceRemoved", value, true);
+    internal void RemoveSourceRemovedHandler(EventHandler<OperationEventArgs> value) => this.Listen("SourceRemoved", value, false);
+    internal void AddTableRemovedHandler(EventHandler value) => this.Listen("TableRemoved", value, true);
+    internal void RemoveTableRemovedHandler(EventHandler value) => this.Listen("TableRemoved", value, false);
+    internal void AddItemSortedHandler(EventHandler<SortEventArgs> value) => this.Listen("ItemSorted", value, true);
+    internal void RemoveItemSortedHandler(EventHandler<SortEventArgs> value) => this.Listen("ItemSorted", value, false);
+    internal void AddSortCompletedHandler(EventHandler<SortEventArgs> value) => this.Listen("SortCompleted", value, true);
+    internal void RemoveSortCompletedHandler(EventHandler<SortEventArgs> value) => this.Listen("SortCompleted", value, false);
+    internal void AddNavigationRequestedHandler(EventHandler<ExtentEventArgs> value) => this.Listen("NavigationRequested", value, true);
+    internal void RemoveNavigationRequestedHandler(EventHandler<ExtentEventArgs> value) => this.Listen("NavigationRequested", value, false);
+    internal void AddProcedureStartedHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureStarted", value, true);
+    internal void RemoveProcedureStartedHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureStarted", value, false);
+    internal void AddProcedureProgressHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureProgress", value, true);
+    internal void RemoveProcedureProgressHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureProgress", value, false);
+    internal void AddProcedureFinishedHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureFinished", value, true);
+    internal void RemoveProcedureFinishedHandler(EventHandler<ProgressiveProcedureEventArgs> value) => this.Listen("ProcedureFinished", value, false);
+    internal void AddRowsChangedHandler(EventHandler<SelectionStatusEventArgs> value) => this.Listen("RowsChanged", value, true);
+    internal void RemoveRowsChangedHandler(EventHandler<SelectionStatusEventArgs> value) => this.Listen("RowsChanged", value, false);
+    internal void AddRowsRemovedHandler(EventHandler<SelectionStatusEventArgs> value) => this.Listen("RowsRemoved", value, true);
+    internal void RemoveRowsRemovedHandler(EventHandler<SelectionStatusEventArgs> value) => this.Listen("RowsRemoved", value, false);
+    internal void AddSymbolAddedHandler(EventHandler<LayerEventArgs2> value) => this.Listen("SymbolAdded", value, true);
+    internal void RemoveSymbolAddedHandler(EventHandler<LayerEventArgs2> value) => this.Listen("SymbolAdded", value, false);
+    internal void AddDataSourceValidatingHandler(EventHandler<DataSourceValidatingEventArgs> value) => this.Listen("DataSourceValidating", value, true);
+    internal void RemoveDataSourceValidatingHandler(EventHandler<DataSourceValidatingEventArgs> value) => this.Listen("DataSourceValidating", value, false);
     internal void AddProcedureProgressedHandler(EventHandler value) => this.Listen("ProcedureProgressed", value, true);
     internal void RemoveProcedureProgressedHandler(EventHandler value) => this.Listen("ProcedureProgressed", value, false);
     internal void AddActiveTableChangedHandler(EventHandler value) => this.Listen("ActiveTableChanged", value, true);
@@ -126,8 +153,8 @@ public sealed class MapWorkspaceControl : UserControl
     internal void RemoveLayerDescriptionChangedHandler(EventHandler value) => this.Listen("LayerDescriptionChanged", value, false);
     internal void AddLayerGeometryChangedHandler(EventHandler value) => this.Listen("LayerGeometryChanged", value, true);
     internal void RemoveLayerGeometryChangedHandler(EventHandler value) => this.Listen("LayerGeometryChanged", value, false);
-    internal void AddLayerMovedHandler(EventHandler value) => this.Listen("LayerMoved", value, true);
-    internal void RemoveLayerMovedHandler(EventHandler value) => this.Listen("LayerMoved", value, false);
+    internal void AddLayerRenamedHandler(EventHandler value) => this.Listen("LayerRenamed", value, true);
+    internal void RemoveLayerRenamedHandler(EventHandler value) => this.Listen("LayerRenamed", value, false);
     internal void AddLayerRemovedHandler(EventHandler value) => this.Listen("LayerRemoved", value, true);
     internal void RemoveLayerRemovedHandler(EventHandler value) => this.Listen("LayerRemoved", value, false);
     internal void AddLoadedHandler(EventHandler value) => this.Listen("Loaded", value, true);
@@ -144,8 +171,8 @@ public sealed class MapWorkspaceControl : UserControl
     internal void RemoveSelectionEndedHandler(EventHandler value) => this.Listen("SelectionEnded", value, false);
     internal void AddSelectionSyncedHandler(EventHandler value) => this.Listen("SelectionSynced", value, true);
     internal void RemoveSelectionSyncedHandler(EventHandler value) => this.Listen("SelectionSynced", value, false);
-    internal void AddTaskEndedHandler(EventHandler value) => this.Listen("TaskEnded", value, true);
-    internal void RemoveTaskEndedHandler(EventHandler value) => this.Listen("TaskEnded", value, false);
+    internal void AddLayersSavedHandler(EventHandler value) => this.Listen("LayersSaved", value, true);
+    internal void RemoveLayersSavedHandler(EventHandler value) => this.Listen("LayersSaved", value, false);
     internal void AddUnloadedHandler(EventHandler value) => this.Listen("Unloaded", value, true);
     internal void RemoveUnloadedHandler(EventHandler value) => this.Listen("Unloaded", value, false);
     internal void AddUpdateEndedHandler(EventHandler value) => this.Listen("UpdateEnded", value, true);
@@ -254,7 +281,7 @@ public sealed class MapWorkspaceControl : UserControl
     /// <summary>
     /// The symbols are the panel's own dictionary, shared by every tab.
     /// </summary>
-    internal void AddSymbols(Dictionary<Guid, SymbolData> value)
+    internal void SetSymbols(Dictionary<Guid, SymbolData> value)
     {
         this.symbols = value;
     }
@@ -280,7 +307,7 @@ public sealed class MapWorkspaceControl : UserControl
     /// <summary>
     /// What the tab is saved as: its name, and the data source of its layers.
     /// </summary>
-    internal ConnectionDefinition AddSaveRequestedHandler()
+    internal ConnectionDefinition GetDefinition()
     {
         return this.definition;
     }
@@ -453,11 +480,11 @@ public sealed class MapWorkspaceControl : UserControl
         source.AddFeatureLoadedHandler((s, e) =>
         {
             FeatureProgressEventArgs progress = new FeatureProgressEventArgs(source.GetLayerName(), e.Position, e.TotalCount);
-            this.Raise("ConnectionAdded", progress);
+            this.Raise("FeatureProgress", progress);
             e.Cancel = progress.IsCancelled();
         });
-        source.AddFeatureUpdatedHandler((s, e) => this.Raise("ConnectionAdded", e));
-        source.AddStepStartedHandler((s, e) => this.Raise("ConnectionAdded", e));
+        source.AddFeatureUpdatedHandler((s, e) => this.Raise("FeatureUpdated", e));
+        source.AddStepStartedHandler((s, e) => this.Raise("StepStarted", e));
         source.AddChangedHandler((s, e) => this.Raise("MapChanged", EventArgs.Empty));
         if (!source.LoadLayer(control, false, null, this.mapSrid, this.mapSrid))
         {
@@ -470,7 +497,7 @@ public sealed class MapWorkspaceControl : UserControl
             this.mapSrid = layer.FeatureTable.SourceSrid.Value;
         }
         layer.Priority = this.map.RenderLayers.Count == 0 ? 0 : this.map.RenderLayers[this.map.RenderLayers.Count - 1].Priority + 1;
-        layer.NameChanged += (s, e) => this.Raise("LayerMoved", e, s);
+        layer.NameChanged += (s, e) => this.Raise("LayerRenamed", e, s);
         layer.DescriptionChanged += (s, e) => this.Raise("LayerDescriptionChanged", e, s);
         this.sources.Add(layer.Id, source);
         this.map.Layers.Add(layer);
@@ -482,7 +509,7 @@ public sealed class MapWorkspaceControl : UserControl
             this.map.ZoomAll();
         }
         this.SetActiveLayer(layer);
-        this.Raise("ConnectionAdded", new OperationEventArgs(true, source.GetConnection().DescribeSource(), layer.Name, string.Empty, string.Empty));
+        this.Raise("SourceAdded", new OperationEventArgs(true, source.GetConnection().DescribeSource(), layer.Name, string.Empty, string.Empty));
         this.Raise("LayerAdded", EventArgs.Empty);
         this.Raise("MapChanged", EventArgs.Empty);
         return true;
@@ -513,8 +540,8 @@ public sealed class MapWorkspaceControl : UserControl
             this.SetActiveLayer(layers.Count > 0 ? layers[layers.Count - 1] : null);
         }
         this.layoutModified = true;
-        this.Raise("ConnectionRemoved", new OperationEventArgs(true, source.GetConnection().DescribeSource(), source.GetLayerName(), string.Empty, string.Empty));
-        this.Raise("ConnectionRemoved", EventArgs.Empty);
+        this.Raise("SourceRemoved", new OperationEventArgs(true, source.GetConnection().DescribeSource(), source.GetLayerName(), string.Empty, string.Empty));
+        this.Raise("TableRemoved", EventArgs.Empty);
         this.Raise("LayerRemoved", EventArgs.Empty);
         this.Raise("MapChanged", EventArgs.Empty);
         source.Dispose();
@@ -529,7 +556,7 @@ public sealed class MapWorkspaceControl : UserControl
         {
             this.SaveSource(source);
         }
-        this.Raise("TaskEnded", EventArgs.Empty);
+        this.Raise("LayersSaved", EventArgs.Empty);
     }
 
     private void SaveSource(ConnectedLayer source)
@@ -546,7 +573,7 @@ public sealed class MapWorkspaceControl : UserControl
         if (source != null)
         {
             this.SaveSource(source);
-            this.Raise("TaskEnded", EventArgs.Empty);
+            this.Raise("LayersSaved", EventArgs.Empty);
         }
     }
 
@@ -571,7 +598,7 @@ public sealed class MapWorkspaceControl : UserControl
             string name = Path.GetFileNameWithoutExtension(dialog.GetFileName());
             connection.CreateFeatureTableAdapter(name, name).Update(layer.FeatureTable);
         }
-        this.Raise("TaskEnded", EventArgs.Empty);
+        this.Raise("LayersSaved", EventArgs.Empty);
     }
 
     /// <summary>
