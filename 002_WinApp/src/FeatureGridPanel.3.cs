@@ -142,7 +142,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature added handler
     /// </summary>
-    public void AddTaskFaulted(EventHandler handler)
+    public void AddLayersSaved(EventHandler handler)
     {
         // A handler added twice is invoked twice. Each removal then takes off only its last
         // occurrence.
@@ -152,7 +152,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature added handler
     /// </summary>
-    public void RemoveTaskFaulted(EventHandler handler)
+    public void RemoveLayersSaved(EventHandler handler)
     {
         // Removing a handler that was never added leaves the list unchanged. Removing the last one
         // sets the field back to null, which is why every raise checks for null first.
@@ -172,7 +172,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature removed handler
     /// </summary>
-    public void AddFeatureRemoved(EventHandler handler)
+    public void AddUpdateEnded(EventHandler handler)
     {
         featureRemovedHandler += handler;
     }
@@ -180,7 +180,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature removed handler
     /// </summary>
-    public void RemoveFeatureRemoved(EventHandler handler)
+    public void RemoveUpdateEnded(EventHandler handler)
     {
         featureRemovedHandler -= handler;
     }
@@ -199,7 +199,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature refresh handler
     /// </summary>
-    public void AddFeatureRefresh(EventHandler handler)
+    public void AddMapViewChanged(EventHandler handler)
     {
         featureRefreshHandler += handler;
     }
@@ -207,7 +207,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature refresh handler
     /// </summary>
-    public void RemoveFeatureRefresh(EventHandler handler)
+    public void RemoveMapViewChanged(EventHandler handler)
     {
         featureRefreshHandler -= handler;
     }
@@ -226,7 +226,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature progress handler
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    public void AddFeatureProgress(EventHandler<FeatureProgressEventArgs> handler)
     {
         // These subscribers receive the workspace's FeatureProgressEventArgs unchanged, through
         // the handler attached with that argument type in ChangeWorkspace.
@@ -236,7 +236,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature progress handler
     /// </summary>
-    public void RemoveCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    public void RemoveFeatureProgress(EventHandler<FeatureProgressEventArgs> handler)
     {
         mapTabEventHandler -= handler;
     }
@@ -255,17 +255,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature exported handler
     /// </summary>
-    public void AddExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    public void AddFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
-        // These subscribers receive FeatureProcessedEventArgs from the workspace, despite the
-        // extent-oriented method name.
+        // These subscribers receive FeatureProcessedEventArgs from the workspace.
         featureExportedHandler += handler;
     }
 
     /// <summary>
     /// Unsubscribes a feature exported handler
     /// </summary>
-    public void RemoveExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    public void RemoveFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
         featureExportedHandler -= handler;
     }
@@ -284,18 +283,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes an extent changed handler
     /// </summary>
-    public void AddExtentChangedHandler(EventHandler handler)
+    public void AddExtentChanged(EventHandler handler)
     {
-        // This method is separate from AddExtentChanged above, which takes
-        // FeatureProcessedEventArgs. This one takes a plain EventHandler for the workspace extent
-        // changed event.
         extentChangedHandler += handler;
     }
 
     /// <summary>
     /// Unsubscribes an extent changed handler
     /// </summary>
-    public void RemoveExtentChangedHandler(EventHandler handler)
+    public void RemoveExtentChanged(EventHandler handler)
     {
         extentChangedHandler -= handler;
     }
@@ -312,7 +308,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a scale changed handler
     /// </summary>
-    public void AddScaleChanged(EventHandler handler)
+    public void AddModeChanged(EventHandler handler)
     {
         // These subscribers are fed by the workspace's mode changed event, through
         // OnWorkspaceModeChanged.
@@ -322,7 +318,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a scale changed handler
     /// </summary>
-    public void RemoveScaleChanged(EventHandler handler)
+    public void RemoveModeChanged(EventHandler handler)
     {
         scaleChangedHandler -= handler;
     }
@@ -340,7 +336,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a layer added handler
     /// </summary>
-    public void AddLayerAdded(EventHandler handler)
+    public void AddLayerGeometryChanged(EventHandler handler)
     {
         // The layerAdded subscribers are fed by the workspace's layer geometry changed event, not
         // by its layer added event.
@@ -350,7 +346,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a layer added handler
     /// </summary>
-    public void RemoveLayerAdded(EventHandler handler)
+    public void RemoveLayerGeometryChanged(EventHandler handler)
     {
         layerAdded -= handler;
     }
@@ -368,7 +364,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a layer removed handler
     /// </summary>
-    public void AddLayerRemoved(EventHandler handler)
+    public void AddLayerAdded(EventHandler handler)
     {
         // The layerRemoved subscribers are fed by the workspace's layer added event, through
         // OnWorkspaceLayerAdded.
@@ -378,7 +374,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a layer removed handler
     /// </summary>
-    public void RemoveLayerRemoved(EventHandler handler)
+    public void RemoveLayerAdded(EventHandler handler)
     {
         layerRemoved -= handler;
     }
@@ -396,7 +392,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a source reset handler
     /// </summary>
-    public void AddSourceReset(EventHandler handler)
+    public void AddActiveTableChanged(EventHandler handler)
     {
         // Subscribers here are notified when the workspace's active table changes.
         sourceReset += handler;
@@ -405,7 +401,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a source reset handler
     /// </summary>
-    public void RemoveSourceReset(EventHandler handler)
+    public void RemoveActiveTableChanged(EventHandler handler)
     {
         sourceReset -= handler;
     }
@@ -451,7 +447,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes an item selected handler
     /// </summary>
-    public void AddItemSelected(EventHandler handler)
+    public void AddSortCompleted(EventHandler handler)
     {
         // The item selected subscribers are fed by the sort completed event, with SortEventArgs as
         // the arguments.
@@ -461,7 +457,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes an item selected handler
     /// </summary>
-    public void RemoveItemSelected(EventHandler handler)
+    public void RemoveSortCompleted(EventHandler handler)
     {
         itemSelected -= handler;
     }

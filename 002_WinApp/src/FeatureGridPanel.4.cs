@@ -53,13 +53,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddClicked(EventHandler e)
+    public void AddMapChanged(EventHandler e)
     {
         lock (this)
         { clicked += e; }
     }
 
-    public void RemoveClicked(EventHandler e)
+    public void RemoveMapChanged(EventHandler e)
     {
         lock (this)
         { clicked -= e; }
@@ -73,17 +73,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// The AddCellUpdateRequested overloads differ only in handler type, and the compiler picks one
-    /// by the delegate's argument type. This one stores the handler in rowSelected, which
-    /// OnRowSelected raises.
+    /// This stores the handler in rowSelected, which OnRowSelected raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<ContextCancelEventArgs> e)
+    public void AddSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
         { rowSelected += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
         { rowSelected -= e; }
@@ -101,16 +99,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// The AddExtentChanged overloads are also chosen by argument type. This one feeds
-    /// rowActivated, which OnRowActivated raises.
+    /// This feeds rowActivated, which OnRowActivated raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<ContextCancelEventArgs> e)
+    public void AddSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
         { rowActivated += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
         { rowActivated -= e; }
@@ -123,13 +120,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddRefreshRequested(EventHandler e)
+    public void AddSaveAllRequested(EventHandler e)
     {
         lock (this)
         { dataChanged2 += e; }
     }
 
-    public void RemoveRefreshRequested(EventHandler e)
+    public void RemoveSaveAllRequested(EventHandler e)
     {
         lock (this)
         { dataChanged2 -= e; }
@@ -145,25 +142,25 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Handlers go into contentChanged, which no raiser in this file invokes.
     /// </summary>
-    public void AddRefreshed(EventHandler e)
+    public void AddProjectChanged(EventHandler e)
     {
         lock (this)
         { contentChanged += e; }
     }
 
-    public void RemoveRefreshed(EventHandler e)
+    public void RemoveProjectChanged(EventHandler e)
     {
         lock (this)
         { contentChanged -= e; }
     }
 
-    public void AddNavigated(EventHandler e)
+    public void AddOpenRequested(EventHandler e)
     {
         lock (this)
         { navigated += e; }
     }
 
-    public void RemoveNavigated(EventHandler e)
+    public void RemoveOpenRequested(EventHandler e)
     {
         lock (this)
         { navigated -= e; }
@@ -180,7 +177,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds cellUpdateRequested, which OnCellUpdateRequested raises with this panel
+    /// This feeds cellUpdateRequested, which OnCellUpdateRequested raises with this panel
     /// as sender.
     /// </summary>
     public void AddCellUpdateRequested(EventHandler<DataGridViewMultipleCellUpdateRequiredEventArgs> e)
@@ -203,15 +200,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds gridRowChangedHandler, which OnNavigationRequested raises.
+    /// This feeds gridRowChangedHandler, which OnNavigationRequested raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<ExtentEventArgs> e)
+    public void AddNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
         { gridRowChangedHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<ExtentEventArgs> e)
+    public void RemoveNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
         { gridRowChangedHandler -= e; }
@@ -224,13 +221,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddFiltered(EventHandler e)
+    public void AddSpatialQueryRequested(EventHandler e)
     {
         lock (this)
         { filtered += e; }
     }
 
-    public void RemoveFiltered(EventHandler e)
+    public void RemoveSpatialQueryRequested(EventHandler e)
     {
         lock (this)
         { filtered -= e; }
@@ -246,13 +243,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Handlers go into gridClosedHandler, which OnSorted raises.
     /// </summary>
-    public void AddSorted(EventHandler e)
+    public void AddQueryRequested(EventHandler e)
     {
         lock (this)
         { gridClosedHandler += e; }
     }
 
-    public void RemoveSorted(EventHandler e)
+    public void RemoveQueryRequested(EventHandler e)
     {
         lock (this)
         { gridClosedHandler -= e; }
@@ -265,12 +262,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddContentChanged(EventHandler e)
+    public void AddSelectionChanged(EventHandler e)
     {
         lock (this)
         { contentChanged2 += e; }
     }
-    public void RemoveContentChanged(EventHandler e)
+    public void RemoveSelectionChanged(EventHandler e)
     {
         lock (this)
         { contentChanged2 -= e; }
@@ -295,15 +292,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds progressChanged, which OnProgressChanged raises.
+    /// This feeds progressChanged, which OnProgressChanged raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void AddProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { progressChanged += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void RemoveProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { progressChanged -= e; }
@@ -317,15 +314,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds procedureStarted, which OnProcedureStarted raises.
+    /// This feeds procedureStarted, which OnProcedureStarted raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void AddProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { procedureStarted += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void RemoveProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { procedureStarted -= e; }
@@ -338,13 +335,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddDismissed(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void AddProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { procedureCompleted += e; }
     }
 
-    public void RemoveDismissed(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void RemoveProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
         { procedureCompleted -= e; }
@@ -358,15 +355,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds selectionStatusHandler, which OnRowsChanged raises.
+    /// This feeds selectionStatusHandler, which OnRowsChanged raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
+    public void AddRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { selectionStatusHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
+    public void RemoveRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { selectionStatusHandler -= e; }
@@ -380,15 +377,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds procedureEndedHandler, which OnRowsRemoved raises.
+    /// This feeds procedureEndedHandler, which OnRowsRemoved raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<SelectionStatusEventArgs> e)
+    public void AddRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { procedureEndedHandler += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<SelectionStatusEventArgs> e)
+    public void RemoveRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { procedureEndedHandler -= e; }

@@ -20,7 +20,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// CompareExchange returns the newer value and the loop retries with it, so no concurrent add
     /// or remove is lost.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    public void AddStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
         EventHandler<StepStartedEventArgs> ov;
@@ -38,7 +38,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// was never added. Removing the only handler sets the field to null, which the raise methods
     /// test for.
     /// </summary>
-    public void RemoveCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    public void RemoveStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
         EventHandler<StepStartedEventArgs> ov;
@@ -59,7 +59,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    public void AddSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
@@ -70,7 +70,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    public void RemoveSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
@@ -89,7 +89,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    public void AddDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
         EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
@@ -100,7 +100,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    public void RemoveDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
         EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
@@ -151,7 +151,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddDismissed(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -162,7 +162,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveDismissed(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -189,7 +189,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddItemChanged(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -200,7 +200,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveItemChanged(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -219,7 +219,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -230,7 +230,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -252,7 +252,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddGridReset(EventHandler e)
+    public void AddRefreshToggled(EventHandler e)
     {
         EventHandler handler = gridReset; // atomic operation
         EventHandler ov;
@@ -263,7 +263,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveGridReset(EventHandler e)
+    public void RemoveRefreshToggled(EventHandler e)
     {
         EventHandler handler = gridReset; // atomic operation
         EventHandler ov;
@@ -283,7 +283,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddGridRefreshed(EventHandler e)
+    public void AddLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = gridRefreshed; // atomic operation
         EventHandler ov;
@@ -294,7 +294,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveGridRefreshed(EventHandler e)
+    public void RemoveLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = gridRefreshed; // atomic operation
         EventHandler ov;

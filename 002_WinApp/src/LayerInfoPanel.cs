@@ -116,12 +116,12 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		{
 			if (this.dc != null)
 			{
-				this.dc.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.dc.RemoveWorkspaceChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
 			}
 			this.dc = value;
 			if (this.dc != null)
 			{
-				this.dc.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
+				this.dc.AddWorkspaceChanged(new EventHandler<ItemPairEventArgs>(this.controller_OnConnectionLayersChanged));
 			}
 		}
 	}

@@ -221,12 +221,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             featureProcessedHandler(sender, e);
     }
 
-    public void AddLayerChanged(EventHandler<FileDropEventArgs> handler)
+    public void AddFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
         layerChangedHandler += handler;
     }
 
-    public void RemoveLayerChanged(EventHandler<FileDropEventArgs> handler)
+    public void RemoveFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
         layerChangedHandler -= handler;
     }
@@ -237,12 +237,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             layerChangedHandler(sender, e);
     }
 
-    public void AddViewChanged(EventHandler<OperationEventArgs> handler)
+    public void AddSourceAdded(EventHandler<OperationEventArgs> handler)
     {
         dataSourceChangedHandler += handler;
     }
 
-    public void RemoveViewChanged(EventHandler<OperationEventArgs> handler)
+    public void RemoveSourceAdded(EventHandler<OperationEventArgs> handler)
     {
         dataSourceChangedHandler -= handler;
     }
@@ -253,12 +253,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             dataSourceChangedHandler(sender, e);
     }
 
-    public void AddExtentChanged(EventHandler<OperationEventArgs> handler)
+    public void AddSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
         dataSourceRemovedHandler += handler;
     }
 
-    public void RemoveExtentChanged(EventHandler<OperationEventArgs> handler)
+    public void RemoveSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
         dataSourceRemovedHandler -= handler;
     }
@@ -269,12 +269,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             dataSourceRemovedHandler(sender, e);
     }
 
-    public void AddDismissed(EventHandler handler)
+    public void AddTableRemoved(EventHandler handler)
     {
         dismissedHandler += handler;
     }
 
-    public void RemoveDismissed(EventHandler handler)
+    public void RemoveTableRemoved(EventHandler handler)
     {
         dismissedHandler -= handler;
     }
@@ -307,12 +307,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             itemChangedHandler(sender, e);
     }
 
-    public void AddDataPairChanged(EventHandler<ItemPairEventArgs> handler)
+    public void AddWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
         dataChanged += handler;
     }
 
-    public void RemoveDataPairChanged(EventHandler<ItemPairEventArgs> handler)
+    public void RemoveWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
         dataChanged -= handler;
     }
