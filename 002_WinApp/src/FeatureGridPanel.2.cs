@@ -65,7 +65,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     if (ValidateSelection(features))
                     {
                         // Notify creating.
-                        OnProcedureCompleted(this,
+                        OnProcedureStarted(this,
                             new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0,
                                 0)));
 
@@ -85,7 +85,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
                             // Called once the analysis returns or fails, so the progress display
                             // is closed.
-                            OnProgressChanged(this, null);
+                            OnProcedureFinished(this, null);
                         }
 
                         // Create a selectable table.
@@ -155,7 +155,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     if (ValidateSelection(features))
                     {
                         // Notificar que se inicia la creación.
-                        OnProcedureCompleted(this,
+                        OnProcedureStarted(this,
                             new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0,
                                 0)));
 
@@ -172,7 +172,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                             features.AnalysisFeatureProcessed -= OnFeatureProcessed;
 
                             // Establecer la visibilidad de la barra de proceso.
-                            OnProgressChanged(this, null);
+                            OnProcedureFinished(this, null);
                         }
 
                         SelectableFeatureTable selectTable = SelectableFeatureTable.GetAsSelectableFeatureTable(centroids);

@@ -55,16 +55,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
             oldWorkspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            oldWorkspace.RemoveLayersSavedHandler(new EventHandler(HandleTaskEnded));
+            oldWorkspace.RemoveLayersSavedHandler(new EventHandler(HandleLayersSaved));
             oldWorkspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
             oldWorkspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             oldWorkspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
             oldWorkspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
             oldWorkspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
             oldWorkspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
-            oldWorkspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            oldWorkspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            oldWorkspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            oldWorkspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+            oldWorkspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+            oldWorkspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
             oldWorkspace.RemoveRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
             oldWorkspace.RemoveRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
             oldWorkspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
@@ -105,16 +105,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
             newWorkspace.AddNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            newWorkspace.AddLayersSavedHandler(new EventHandler(HandleTaskEnded));
+            newWorkspace.AddLayersSavedHandler(new EventHandler(HandleLayersSaved));
             newWorkspace.AddMapChangedHandler(new EventHandler(HandleMapChanged));
             newWorkspace.AddSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             newWorkspace.AddEditStartedHandler(new EventHandler(OnEditStarted));
             newWorkspace.AddUnloadedHandler(new EventHandler(OnUnloaded));
             newWorkspace.AddLoadedHandler(new EventHandler(OnLoaded));
             newWorkspace.AddValidationStartedHandler(new EventHandler(RefreshLayerState));
-            newWorkspace.AddProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            newWorkspace.AddProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            newWorkspace.AddProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+            newWorkspace.AddProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+            newWorkspace.AddProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+            newWorkspace.AddProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
             newWorkspace.AddRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
             newWorkspace.AddRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
             newWorkspace.AddSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
@@ -140,33 +140,33 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     #region Event subscription
 
     /// <summary>
-    /// Subscribes a feature added handler
+    /// Subscribes a layers saved handler
     /// </summary>
     public void AddLayersSaved(EventHandler handler)
     {
         // A handler added twice is invoked twice. Each removal then takes off only its last
         // occurrence.
-        featureAddedHandler += handler;
+        layersSavedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a feature added handler
+    /// Unsubscribes a layers saved handler
     /// </summary>
     public void RemoveLayersSaved(EventHandler handler)
     {
         // Removing a handler that was never added leaves the list unchanged. Removing the last one
         // sets the field back to null, which is why every raise checks for null first.
-        featureAddedHandler -= handler;
+        layersSavedHandler -= handler;
     }
 
     /// <summary>
-    /// Fires the feature added event
+    /// Fires the layers saved event
     /// </summary>
-    private void RaiseFeatureAdded(FeatureGridPanel sender, EventArgs e)
+    private void RaiseLayersSaved(FeatureGridPanel sender, EventArgs e)
     {
         // The sender is passed through as given rather than forced to this panel.
-        if (featureAddedHandler != null)
-            featureAddedHandler(sender, e);
+        if (layersSavedHandler != null)
+            layersSavedHandler(sender, e);
     }
 
     /// <summary>

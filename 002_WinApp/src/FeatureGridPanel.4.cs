@@ -32,24 +32,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers added here are raised by OnUnloaded through saveEndedHandler.
+    /// Handlers added here are raised by OnUnloaded through unloadedHandler.
     /// </summary>
     public void AddUnloaded(EventHandler e)
     {
         lock (this)
-        { saveEndedHandler += e; }
+        { unloadedHandler += e; }
     }
 
     public void RemoveUnloaded(EventHandler e)
     {
         lock (this)
-        { saveEndedHandler -= e; }
+        { unloadedHandler -= e; }
     }
     private void OnUnloaded(object sender, EventArgs e)
     {
-        if (saveEndedHandler != null)
+        if (unloadedHandler != null)
         {
-            saveEndedHandler(sender, e);
+            unloadedHandler(sender, e);
         }
     }
 
@@ -123,19 +123,19 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddSaveAllRequested(EventHandler e)
     {
         lock (this)
-        { dataChanged2 += e; }
+        { saveAllRequestedHandler += e; }
     }
 
     public void RemoveSaveAllRequested(EventHandler e)
     {
         lock (this)
-        { dataChanged2 -= e; }
+        { saveAllRequestedHandler -= e; }
     }
-    private void OnDataChanged2(object sender, EventArgs e)
+    private void OnSaveAllRequested(object sender, EventArgs e)
     {
-        if (dataChanged2 != null)
+        if (saveAllRequestedHandler != null)
         {
-            dataChanged2(sender, e);
+            saveAllRequestedHandler(sender, e);
         }
     }
 
@@ -292,65 +292,65 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This feeds progressChanged, which OnProgressChanged raises.
+    /// This feeds procedureFinishedHandler, which OnProcedureFinished raises.
     /// </summary>
     public void AddProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { progressChanged += e; }
+        { procedureFinishedHandler += e; }
     }
 
     public void RemoveProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { progressChanged -= e; }
+        { procedureFinishedHandler -= e; }
     }
-    private void OnProgressChanged(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
+    private void OnProcedureFinished(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
     {
-        if (progressChanged != null)
+        if (procedureFinishedHandler != null)
         {
-            progressChanged(sender, e);
+            procedureFinishedHandler(sender, e);
         }
     }
 
     /// <summary>
-    /// This feeds procedureStarted, which OnProcedureStarted raises.
+    /// This feeds procedureProgressHandler, which OnProcedureProgress raises.
     /// </summary>
     public void AddProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureStarted += e; }
+        { procedureProgressHandler += e; }
     }
 
     public void RemoveProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureStarted -= e; }
+        { procedureProgressHandler -= e; }
     }
-    private void OnProcedureStarted(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
+    private void OnProcedureProgress(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
     {
-        if (procedureStarted != null)
+        if (procedureProgressHandler != null)
         {
-            procedureStarted(sender, e);
+            procedureProgressHandler(sender, e);
         }
     }
 
     public void AddProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureCompleted += e; }
+        { procedureStartedHandler += e; }
     }
 
     public void RemoveProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureCompleted -= e; }
+        { procedureStartedHandler -= e; }
     }
-    private void OnProcedureCompleted(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
+    private void OnProcedureStarted(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
     {
-        if (procedureCompleted != null)
+        if (procedureStartedHandler != null)
         {
-            procedureCompleted(sender, e);
+            procedureStartedHandler(sender, e);
         }
     }
 

@@ -91,33 +91,33 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     public void AddDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
-        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
-        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
         } while (handler != ov);
     }
     private void OnDataSourceValidating(object e, DataSourceValidatingEventArgs args)
     {
-        if (dataSourceValidating2 != null)
+        if (dataSourceValidatingHandler != null)
         {
             // Unlike the relays above, this raises with the panel as sender instead of passing the
             // original sender on.
-            dataSourceValidating2(this, args);
+            dataSourceValidatingHandler(this, args);
         }
     }
 
@@ -400,13 +400,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
         OnContentChanged(this, args);
     }
-    private void HandleTaskEnded(object e, EventArgs args)
+    private void HandleLayersSaved(object e, EventArgs args)
     {
         // The "as" cast yields null when the sender is not a MapWorkspaceControl, and that null is
         // passed to UpdateDockTitle.
         MapWorkspaceControl workspace = (e as MapWorkspaceControl);
         UpdateDockTitle(workspace);
-        RaiseFeatureAdded(this, EventArgs.Empty);
+        RaiseLayersSaved(this, EventArgs.Empty);
     }
     private void HandleRowAdded(object e, LayerEventArgs2 args)
     {

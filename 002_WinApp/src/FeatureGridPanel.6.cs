@@ -106,7 +106,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
                         // A first event with zero range resets any progress display before the
                         // loop reports.
-                        OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                        OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                         for (var i = 0; i < featureTable.Count; i++)
                         {
                             var feature = featureTable[i];
@@ -136,7 +136,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                                     0,
                                     featureTable.Count,
                                     i));
-                            OnProcedureStarted(this, ppEventArg);
+                            OnProcedureProgress(this, ppEventArg);
                         }
                     }
 
@@ -144,7 +144,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     LayerGrid.Refresh();
                     Workspace.SaveLayers();
 
-                    OnProgressChanged(this, null);
+                    OnProcedureFinished(this, null);
 
                     // The message gives the count of successful evaluations. A line for skipped
                     // features is added only when at least one failed.

@@ -159,7 +159,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void RaiseRefresh(System.Object sender, System.EventArgs e)
     {
-        OnDataChanged2(this, EventArgs.Empty);
+        OnSaveAllRequested(this, EventArgs.Empty);
     }
 
     private void ShowTabDetails(object sender, EventArgs e)
@@ -249,7 +249,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         MapWorkspaceControl workspace = GetWorkspaceFromDock(e.DockContainerItem);
         // Handlers are removed by passing new delegates. For C# events this removes a matching
         // subscription, since delegates with the same target and method are equal.
-        workspace.RemoveLayersSavedHandler(new EventHandler(HandleTaskEnded));
+        workspace.RemoveLayersSavedHandler(new EventHandler(HandleLayersSaved));
         workspace.RemoveTableRemovedHandler(new EventHandler(OnDismissed));
         workspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
         workspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
@@ -279,9 +279,9 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
         workspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
         workspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
-        workspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-        workspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-        workspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
+        workspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+        workspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+        workspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
         workspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
         workspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
         workspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));

@@ -123,7 +123,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 }
                 // An empty, finished procedure state is sent first so the progress display starts
                 // from zero for this run.
-                this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                this.OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 // The progress handler is attached only for this one analysis call. Layer tables
                 // are workspace sources, so it must be removed right after or later analyses on
                 // the same table would report here as well.
@@ -140,7 +140,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     bufferTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
                     // Progress listeners are told that the analysis has returned or failed. No
                     // event arguments are passed.
-                    this.OnProgressChanged(this, null);
+                    this.OnProcedureFinished(this, null);
                 }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable != null)
@@ -224,7 +224,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     return;
                 }
-                this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                this.OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 sourceTable.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
                 FeatureTable targetTable = null;
                 try
@@ -318,7 +318,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 finally
                 {
                     sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                    this.OnProgressChanged(this, null);
+                    this.OnProcedureFinished(this, null);
                 }
                 // An operation without a case above leaves targetTable null, and then no layer is
                 // added and no message is shown.
@@ -357,8 +357,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // The totals are cast to int for the progress info, and the position is reported against
         // the total count. For example, 250 of 1000 shows a quarter done.
         ProgressiveProcedureEventArgs progressInfo = new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, e.Message, true, 0, (int)e.TotalCount, (int)e.CurrentPosition));
-        this.OnProcedureStarted(sender, progressInfo);
-        // Listeners of OnProcedureStarted can mark the shared info as canceled. That flag is
+        this.OnProcedureProgress(sender, progressInfo);
+        // Listeners of OnProcedureProgress can mark the shared info as canceled. That flag is
         // passed back through e.Cancel so the running analysis can stop.
         if (progressInfo.ProcedureProgress.Canceled)
         {
@@ -418,7 +418,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     return;
                 }
                 FeatureTable secondLayer = this.ResolveInputTable(overlayForm.GetSecondLayerKind(), overlayForm.GetSecondLayerName());
-                this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                this.OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 firstLayer.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
                 FeatureTable targetTable;
                 try
@@ -428,7 +428,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 finally
                 {
                     firstLayer.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                    this.OnProgressChanged(this, null);
+                    this.OnProcedureFinished(this, null);
                 }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable.Count > 0)
@@ -540,7 +540,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     return;
                 }
-                this.OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                this.OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                 sourceTable.AnalysisFeatureProcessed += new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
                 FeatureTable targetTable;
                 try
@@ -550,7 +550,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 finally
                 {
                     sourceTable.AnalysisFeatureProcessed -= new EventHandler<FeaturesProcessEventArgs>(this.OnFeatureProcessed);
-                    this.OnProgressChanged(this, null);
+                    this.OnProcedureFinished(this, null);
                 }
                 SelectableFeatureTable targetSelectableTable = SelectableFeatureTable.GetAsSelectableFeatureTable(targetTable);
                 if (targetSelectableTable.Count > 0)
