@@ -30,16 +30,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // Each removal builds a new delegate instance. Delegate equality compares target and
             // method, not instance, so a fresh delegate matches the one added earlier. Each entry
             // must keep the same delegate type as its counterpart in the attach block below.
-            oldWorkspace.RemoveSourceAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            oldWorkspace.RemoveSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            oldWorkspace.RemoveTableRemovedHandler(new EventHandler(OnDismissed));
+            oldWorkspace.RemoveSourceAddedHandler(new EventHandler<OperationEventArgs>(OnSourceAdded));
+            oldWorkspace.RemoveSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnSourceRemoved));
+            oldWorkspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
             oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
             oldWorkspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
             oldWorkspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
             oldWorkspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
             oldWorkspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            oldWorkspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            oldWorkspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
             oldWorkspace.RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             oldWorkspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             oldWorkspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
@@ -67,7 +67,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             oldWorkspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
             oldWorkspace.RemoveRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
             oldWorkspace.RemoveRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            oldWorkspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            oldWorkspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
             oldWorkspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             oldWorkspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
@@ -80,16 +80,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // method. Adding an entry here without its removal counterpart keeps the panel
             // subscribed to a workspace after it is left. The panel then also forwards that
             // workspace's events.
-            newWorkspace.AddSourceAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            newWorkspace.AddSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            newWorkspace.AddTableRemovedHandler(new EventHandler(OnDismissed));
+            newWorkspace.AddSourceAddedHandler(new EventHandler<OperationEventArgs>(OnSourceAdded));
+            newWorkspace.AddSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnSourceRemoved));
+            newWorkspace.AddTableRemovedHandler(new EventHandler(OnTableRemoved));
             newWorkspace.AddProcedureProgressedHandler(new EventHandler(OnItemChanged));
             newWorkspace.AddUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseContentChanged));
             newWorkspace.AddViewChangedHandler(new EventHandler(OnMapViewChanged));
             newWorkspace.AddFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
             newWorkspace.AddStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            newWorkspace.AddFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+            newWorkspace.AddFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
             newWorkspace.AddSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             newWorkspace.AddExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             newWorkspace.AddModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
@@ -117,7 +117,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newWorkspace.AddProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
             newWorkspace.AddRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
             newWorkspace.AddRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            newWorkspace.AddSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+            newWorkspace.AddSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
             newWorkspace.AddDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             newWorkspace.AddValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
@@ -272,7 +272,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Handler for workspace feature processed event
     /// </summary>
-    private void OnFeatureExported(object sender, FeatureProcessedEventArgs e)
+    private void OnFeatureUpdated(object sender, FeatureProcessedEventArgs e)
     {
         // The workspace's feature processed event is forwarded to the featureExportedHandler
         // subscribers.
@@ -334,21 +334,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes a layer added handler
+    /// Subscribes a layer geometry changed handler
     /// </summary>
     public void AddLayerGeometryChanged(EventHandler handler)
     {
-        // The layerAdded subscribers are fed by the workspace's layer geometry changed event, not
-        // by its layer added event.
-        layerAdded += handler;
+        // The layerGeometryChangedHandler subscribers are fed by the workspace's layer geometry
+        // changed event, not by its layer added event.
+        layerGeometryChangedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a layer added handler
+    /// Unsubscribes a layer geometry changed handler
     /// </summary>
     public void RemoveLayerGeometryChanged(EventHandler handler)
     {
-        layerAdded -= handler;
+        layerGeometryChangedHandler -= handler;
     }
 
     /// <summary>
@@ -356,27 +356,28 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnLayerGeometryChanged(object sender, EventArgs e)
     {
-        // The workspace's layer geometry changed event is forwarded to the layerAdded subscribers.
-        if (layerAdded != null)
-            layerAdded(sender, e);
+        // The workspace's layer geometry changed event is forwarded to the
+        // layerGeometryChangedHandler subscribers.
+        if (layerGeometryChangedHandler != null)
+            layerGeometryChangedHandler(sender, e);
     }
 
     /// <summary>
-    /// Subscribes a layer removed handler
+    /// Subscribes a layer added handler
     /// </summary>
     public void AddLayerAdded(EventHandler handler)
     {
-        // The layerRemoved subscribers are fed by the workspace's layer added event, through
+        // The layerAddedHandler subscribers are fed by the workspace's layer added event, through
         // OnWorkspaceLayerAdded.
-        layerRemoved += handler;
+        layerAddedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a layer removed handler
+    /// Unsubscribes a layer added handler
     /// </summary>
     public void RemoveLayerAdded(EventHandler handler)
     {
-        layerRemoved -= handler;
+        layerAddedHandler -= handler;
     }
 
     /// <summary>
@@ -384,9 +385,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnWorkspaceLayerAdded(object sender, EventArgs e)
     {
-        // The workspace's layer added event is forwarded to the layerRemoved subscribers.
-        if (layerRemoved != null)
-            layerRemoved(sender, e);
+        // The workspace's layer added event is forwarded to the layerAddedHandler subscribers.
+        if (layerAddedHandler != null)
+            layerAddedHandler(sender, e);
     }
 
     /// <summary>

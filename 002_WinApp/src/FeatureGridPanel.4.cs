@@ -64,7 +64,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         lock (this)
         { clicked -= e; }
     }
-    private void OnClicked(object sender, EventArgs e)
+    private void OnMapChanged(object sender, EventArgs e)
     {
         if (clicked != null)
         {
@@ -73,50 +73,50 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This stores the handler in rowSelected, which OnRowSelected raises.
+    /// This stores the handler in saveRequestedHandler, which OnSaveRequested raises.
     /// </summary>
     public void AddSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowSelected += e; }
+        { saveRequestedHandler += e; }
     }
 
     public void RemoveSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowSelected -= e; }
+        { saveRequestedHandler -= e; }
     }
     /// <summary>
-    /// The row events always pass this panel as sender. Most other raisers forward the sender they
-    /// are given.
+    /// The save request events always pass this panel as sender. Most other raisers forward the
+    /// sender they are given.
     /// </summary>
-    private void OnRowSelected(ContextCancelEventArgs e)
+    private void OnSaveRequested(ContextCancelEventArgs e)
     {
-        if (rowSelected != null)
+        if (saveRequestedHandler != null)
         {
-            rowSelected(this, e);
+            saveRequestedHandler(this, e);
         }
     }
 
     /// <summary>
-    /// This feeds rowActivated, which OnRowActivated raises.
+    /// This feeds saveAsRequestedHandler, which OnSaveAsRequested raises.
     /// </summary>
     public void AddSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowActivated += e; }
+        { saveAsRequestedHandler += e; }
     }
 
     public void RemoveSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowActivated -= e; }
+        { saveAsRequestedHandler -= e; }
     }
-    private void OnRowActivated(ContextCancelEventArgs e)
+    private void OnSaveAsRequested(ContextCancelEventArgs e)
     {
-        if (rowActivated != null)
+        if (saveAsRequestedHandler != null)
         {
-            rowActivated(this, e);
+            saveAsRequestedHandler(this, e);
         }
     }
 
@@ -168,7 +168,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// The sender comes from the caller; the arguments are always EventArgs.Empty.
     /// </summary>
-    private void OnNavigated(object sender)
+    private void OnOpenRequested(object sender)
     {
         if (navigated != null)
         {
@@ -232,7 +232,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         lock (this)
         { filtered -= e; }
     }
-    private void OnFiltered(object sender, EventArgs e)
+    private void OnSpatialQueryRequested(object sender, EventArgs e)
     {
         if (filtered != null)
         {
@@ -241,7 +241,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers go into gridClosedHandler, which OnSorted raises.
+    /// Handlers go into gridClosedHandler, which OnQueryRequested raises.
     /// </summary>
     public void AddQueryRequested(EventHandler e)
     {
@@ -254,7 +254,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         lock (this)
         { gridClosedHandler -= e; }
     }
-    private void OnSorted(object sender, EventArgs e)
+    private void OnQueryRequested(object sender, EventArgs e)
     {
         if (gridClosedHandler != null)
         {
@@ -277,7 +277,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// changed. The refresh happens only while isClosing is set; RaiseShowMyInfo runs on every
     /// call.
     /// </summary>
-    private void OnContentChanged(object sender, EventArgs e)
+    private void RaiseSelectionChanged(object sender, EventArgs e)
     {
         if (contentChanged2 != null)
         {

@@ -81,7 +81,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
         } while (handler != ov);
     }
-    private void OnRowAdded(object e, LayerEventArgs2 args)
+    private void OnSymbolAdded(object e, LayerEventArgs2 args)
     {
         if (rowAdded != null)
         {
@@ -211,7 +211,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
         } while (handler != ov);
     }
-    private void OnTaskStarted(MapWorkspaceControl e)
+    private void OnTabClosed(MapWorkspaceControl e)
     {
         if (layerDeselectedHandler != null)
         {
@@ -244,7 +244,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// The caller builds the args, so this relays them unchanged with the panel as sender.
     /// </summary>
-    private void OnTaskFaulted(ContextCancelEventArgs e)
+    private void OnTabClosing(ContextCancelEventArgs e)
     {
         if (layerVisibilityHandler != null)
         {
@@ -386,7 +386,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // GetData returns null when the drop holds no FileDrop data, so the array passed on can be
         // null.
         string[] data = (string[])args.Data.GetData(DataFormats.FileDrop);
-        OnLayerChanged(this, new FileDropEventArgs(data));
+        OnFilesDropped(this, new FileDropEventArgs(data));
     }
     #endregion
     #region Functions
@@ -398,7 +398,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             ApplySelectionBehaviour();
         }
-        OnContentChanged(this, args);
+        RaiseSelectionChanged(this, args);
     }
     private void HandleLayersSaved(object e, EventArgs args)
     {
@@ -408,7 +408,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateDockTitle(workspace);
         RaiseLayersSaved(this, EventArgs.Empty);
     }
-    private void HandleRowAdded(object e, LayerEventArgs2 args)
+    private void HandleSymbolAdded(object e, LayerEventArgs2 args)
     {
         // Dictionary.Add throws on a duplicate Id. A symbol reported twice therefore fails here,
         // before it reaches the other tabs or subscribers.
@@ -422,7 +422,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 current.AddSymbolIfMissing(args.GetSymbol());
             }
         }
-        OnRowAdded(e, args);
+        OnSymbolAdded(e, args);
     }
     private void UpdateStatusBar(object e, DataGridWithNavigation.GridStatusBarStateRefreshingEventArgs args)
     {

@@ -201,7 +201,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         var workspace = sender as MapWorkspaceControl;
         UpdateDockTitle(workspace);
-        OnClicked(this, EventArgs.Empty);
+        OnMapChanged(this, EventArgs.Empty);
     }
 
     private void RefreshLayerState(object sender, EventArgs e)
@@ -445,12 +445,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void OnRequestMapRefresh(object sender, EventArgs e)
     {
-        OnSorted(this, EventArgs.Empty);
+        OnQueryRequested(this, EventArgs.Empty);
     }
 
     private void OnRequestLayerRefresh(object sender, EventArgs e)
     {
-        OnFiltered(this, EventArgs.Empty);
+        OnSpatialQueryRequested(this, EventArgs.Empty);
     }
 
     private void SetZoomOutMode(object sender, EventArgs e)
@@ -586,7 +586,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void RequestTablePreview(object sender, EventArgs e)
     {
-        OnRowSelected(new ContextCancelEventArgs(SelectedMapTab));
+        OnSaveRequested(new ContextCancelEventArgs(SelectedMapTab));
     }
     #endregion
 }

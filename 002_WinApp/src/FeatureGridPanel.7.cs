@@ -140,7 +140,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void ShowTagDetails(System.Object sender, System.EventArgs e)
     {
-        OnNavigated(this);
+        OnOpenRequested(this);
     }
 
     private void OpenContainingFolder(System.Object sender, System.EventArgs e)
@@ -154,7 +154,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
     {
         MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
-            OnRowSelected(new ContextCancelEventArgs(clickedWorkspace));
+            OnSaveRequested(new ContextCancelEventArgs(clickedWorkspace));
     }
 
     private void RaiseRefresh(System.Object sender, System.EventArgs e)
@@ -168,7 +168,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
         if (clickedWorkspace != null)
         {
-            OnRowActivated(new ContextCancelEventArgs(clickedWorkspace));
+            OnSaveAsRequested(new ContextCancelEventArgs(clickedWorkspace));
         }
     }
 
@@ -250,14 +250,14 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         // Handlers are removed by passing new delegates. For C# events this removes a matching
         // subscription, since delegates with the same target and method are equal.
         workspace.RemoveLayersSavedHandler(new EventHandler(HandleLayersSaved));
-        workspace.RemoveTableRemovedHandler(new EventHandler(OnDismissed));
+        workspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
         workspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
         workspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
         workspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
         workspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
         workspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
         workspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-        workspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
+        workspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
         workspace.RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
         workspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
         workspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
@@ -282,10 +282,10 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
         workspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
         workspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-        workspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
+        workspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
         workspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
         workspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
-        OnTaskStarted(workspace);
+        OnTabClosed(workspace);
         // Auto-refresh is off while the closing workspace's tables are removed and is turned back
         // on afterwards.
         workspace.SetAutoRefresh(false);
@@ -334,7 +334,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         }
         ContextCancelEventArgs serpit = new ContextCancelEventArgs(GetWorkspaceFromDock(e.DockContainerItem));
         // Listeners can veto the close through serpit.Cancel.
-        OnTaskFaulted(serpit);
+        OnTabClosing(serpit);
         e.Cancel = serpit.Cancel;
         if (!e.Cancel)
         {

@@ -94,8 +94,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler<FeatureProcessedEventArgs> featureExportedHandler;
     private EventHandler extentChangedHandler;
     private EventHandler scaleChangedHandler;
-    private EventHandler layerAdded;
-    private EventHandler layerRemoved;
+    private EventHandler layerGeometryChangedHandler;
+    private EventHandler layerAddedHandler;
     private EventHandler sourceReset;
     private EventHandler itemSorted;
     private EventHandler itemSelected;
@@ -105,8 +105,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler loaded;
     private EventHandler unloadedHandler;
     private EventHandler clicked;
-    private EventHandler<ContextCancelEventArgs> rowSelected;
-    private EventHandler<ContextCancelEventArgs> rowActivated;
+    private EventHandler<ContextCancelEventArgs> saveRequestedHandler;
+    private EventHandler<ContextCancelEventArgs> saveAsRequestedHandler;
     private EventHandler saveAllRequestedHandler;
     private EventHandler contentChanged;
     private EventHandler navigated;

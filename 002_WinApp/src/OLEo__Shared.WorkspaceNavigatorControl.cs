@@ -231,7 +231,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         layerChangedHandler -= handler;
     }
 
-    private void OnLayerChanged(Object sender, FileDropEventArgs e)
+    private void OnFilesDropped(Object sender, FileDropEventArgs e)
     {
         if (layerChangedHandler != null)
             layerChangedHandler(sender, e);
@@ -247,7 +247,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         dataSourceChangedHandler -= handler;
     }
 
-    private void OnViewChanged(Object sender, OperationEventArgs e)
+    private void OnSourceAdded(Object sender, OperationEventArgs e)
     {
         if (dataSourceChangedHandler != null)
             dataSourceChangedHandler(sender, e);
@@ -263,7 +263,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         dataSourceRemovedHandler -= handler;
     }
 
-    private void OnExtentChanged(Object sender, OperationEventArgs e)
+    private void OnSourceRemoved(Object sender, OperationEventArgs e)
     {
         if (dataSourceRemovedHandler != null)
             dataSourceRemovedHandler(sender, e);
@@ -283,7 +283,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Subscribers run first. The caption is then refreshed and the grid footer disabled, so the
     /// panel reflects the dismissed state even if handlers changed it.
     /// </summary>
-    private void OnDismissed(Object sender, EventArgs e)
+    private void OnTableRemoved(Object sender, EventArgs e)
     {
         if (dismissedHandler != null)
             dismissedHandler(sender, e);
