@@ -16,7 +16,7 @@ sealed class LayerVisibilityEventArgs : LayerEventArgs
         return visible;
     }
 
-    internal void IsVisible(bool value)
+    internal void SetVisible(bool value)
     {
         visible = value;
     }

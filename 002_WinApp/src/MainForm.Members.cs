@@ -1168,7 +1168,7 @@ internal sealed partial class MainForm
                 }
                 args.SetFields(names.AsReadOnly());
             });
-            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs args) => args.IsVisible(args.Layer.Visible));
+            form.AddFieldsRequestedHandler((object s, LayerVisibilityEventArgs args) => args.SetVisible(args.Layer.Visible));
             form.AddFieldsRequestedHandler((object s, PropertyValueFoundEventArgs args) =>
             {
                 found = new KeyValuePair<int, string>(args.Index, args.FieldName);

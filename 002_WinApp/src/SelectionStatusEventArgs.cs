@@ -13,11 +13,11 @@ public sealed class SelectionStatusEventArgs : EventArgs
 	int fieldIndex = -1; //index of selected item when selection within a field list
 	int layerIndex = -1; //index of selected item in case of selection within the layers list
 
-	internal SelectionStatusEventArgs(bool oSelectable, int oLyrSelected, int oFieldSelected)
+	internal SelectionStatusEventArgs(bool selectable, int layerIndex, int fieldIndex)
 	{
-		this.selectable = oSelectable;
-		this.layerIndex = oLyrSelected;
-		this.fieldIndex = oFieldSelected;
+		this.selectable = selectable;
+		this.layerIndex = layerIndex;
+		this.fieldIndex = fieldIndex;
 	}
 
 	internal bool IsEnabled()
@@ -39,9 +39,9 @@ public sealed class SelectionStatusEventArgs : EventArgs
 	}
 
 	/// <summary>
-	/// Despite the name, this returns the field index, which is -1 when no field is selected.
+	/// Returns the field index, which is -1 when no field is selected.
 	/// </summary>
-	internal int TotalCount()
+	internal int GetFieldIndex()
 	{
 		return this.fieldIndex;
 	}
@@ -49,7 +49,7 @@ public sealed class SelectionStatusEventArgs : EventArgs
 	/// <summary>
 	/// Returns the layer index, which is -1 when no layer is selected.
 	/// </summary>
-	internal int CurrentIndex()
+	internal int GetLayerIndex()
 	{
 		return this.layerIndex;
 	}
