@@ -106,7 +106,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
                         // A first event with zero range resets any progress display before the
                         // loop reports.
-                        OnProcedureCompleted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
+                        OnProcedureStarted(this, new ProgressiveProcedureEventArgs(new ProgressiveProcedureInfo(string.Empty, string.Empty, false, 0, 0, 0)));
                         for (var i = 0; i < featureTable.Count; i++)
                         {
                             var feature = featureTable[i];
@@ -136,7 +136,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                                     0,
                                     featureTable.Count,
                                     i));
-                            OnProcedureStarted(this, ppEventArg);
+                            OnProcedureProgress(this, ppEventArg);
                         }
                     }
 
@@ -144,7 +144,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     LayerGrid.Refresh();
                     Workspace.SaveLayers();
 
-                    OnProgressChanged(this, null);
+                    OnProcedureFinished(this, null);
 
                     // The message gives the count of successful evaluations. A line for skipped
                     // features is added only when at least one failed.
@@ -201,7 +201,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         var workspace = sender as MapWorkspaceControl;
         UpdateDockTitle(workspace);
-        OnClicked(this, EventArgs.Empty);
+        OnMapChanged(this, EventArgs.Empty);
     }
 
     private void RefreshLayerState(object sender, EventArgs e)
@@ -445,12 +445,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void OnRequestMapRefresh(object sender, EventArgs e)
     {
-        OnSorted(this, EventArgs.Empty);
+        OnQueryRequested(this, EventArgs.Empty);
     }
 
     private void OnRequestLayerRefresh(object sender, EventArgs e)
     {
-        OnFiltered(this, EventArgs.Empty);
+        OnSpatialQueryRequested(this, EventArgs.Empty);
     }
 
     private void SetZoomOutMode(object sender, EventArgs e)
@@ -586,7 +586,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void RequestTablePreview(object sender, EventArgs e)
     {
-        OnRowSelected(new ContextCancelEventArgs(SelectedMapTab));
+        OnSaveRequested(new ContextCancelEventArgs(SelectedMapTab));
     }
     #endregion
 }

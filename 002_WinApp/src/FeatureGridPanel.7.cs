@@ -140,7 +140,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void ShowTagDetails(System.Object sender, System.EventArgs e)
     {
-        OnNavigated(this);
+        OnOpenRequested(this);
     }
 
     private void OpenContainingFolder(System.Object sender, System.EventArgs e)
@@ -154,12 +154,12 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
     {
         MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
-            OnRowSelected(new ContextCancelEventArgs(clickedWorkspace));
+            OnSaveRequested(new ContextCancelEventArgs(clickedWorkspace));
     }
 
     private void RaiseRefresh(System.Object sender, System.EventArgs e)
     {
-        OnDataChanged2(this, EventArgs.Empty);
+        OnSaveAllRequested(this, EventArgs.Empty);
     }
 
     private void ShowTabDetails(object sender, EventArgs e)
@@ -168,7 +168,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
         if (clickedWorkspace != null)
         {
-            OnRowActivated(new ContextCancelEventArgs(clickedWorkspace));
+            OnSaveAsRequested(new ContextCancelEventArgs(clickedWorkspace));
         }
     }
 
@@ -249,43 +249,43 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         MapWorkspaceControl workspace = GetWorkspaceFromDock(e.DockContainerItem);
         // Handlers are removed by passing new delegates. For C# events this removes a matching
         // subscription, since delegates with the same target and method are equal.
-        workspace.RemoveTaskEndedHandler(new EventHandler(HandleTaskEnded));
-        workspace.RemoveConnectionRemovedHandler(new EventHandler(OnDismissed));
+        workspace.RemoveLayersSavedHandler(new EventHandler(HandleLayersSaved));
+        workspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
         workspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
         workspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
         workspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
         workspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+        workspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+        workspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+        workspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
+        workspace.RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
         workspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
         workspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
         workspace.RemoveLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
         workspace.RemoveLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
         workspace.RemoveActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
-        workspace.RemoveConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+        workspace.RemoveItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+        workspace.RemoveSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
         workspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
         workspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
-        workspace.RemoveLayerMovedHandler(new EventHandler(HandleLayerChanged));
+        workspace.RemoveLayerRenamedHandler(new EventHandler(HandleLayerChanged));
         workspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
         workspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
         workspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+        workspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
         workspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
         workspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
         workspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
         workspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
         workspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
         workspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
-        workspace.RemoveProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-        workspace.RemoveConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
-        workspace.RemoveConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+        workspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+        workspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+        workspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+        workspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
+        workspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
         workspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
-        OnTaskStarted(workspace);
+        OnTabClosed(workspace);
         // Auto-refresh is off while the closing workspace's tables are removed and is turned back
         // on afterwards.
         workspace.SetAutoRefresh(false);
@@ -334,7 +334,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         }
         ContextCancelEventArgs serpit = new ContextCancelEventArgs(GetWorkspaceFromDock(e.DockContainerItem));
         // Listeners can veto the close through serpit.Cancel.
-        OnTaskFaulted(serpit);
+        OnTabClosing(serpit);
         e.Cancel = serpit.Cancel;
         if (!e.Cancel)
         {

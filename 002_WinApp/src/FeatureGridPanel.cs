@@ -87,15 +87,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler dismissedHandler;
     private EventHandler itemChangedHandler;
     private EventHandler<ItemPairEventArgs> dataChanged;
-    private EventHandler featureAddedHandler;
+    private EventHandler layersSavedHandler;
     private EventHandler featureRemovedHandler;
     private EventHandler featureRefreshHandler;
     private EventHandler<FeatureProgressEventArgs> mapTabEventHandler;
     private EventHandler<FeatureProcessedEventArgs> featureExportedHandler;
     private EventHandler extentChangedHandler;
     private EventHandler scaleChangedHandler;
-    private EventHandler layerAdded;
-    private EventHandler layerRemoved;
+    private EventHandler layerGeometryChangedHandler;
+    private EventHandler layerAddedHandler;
     private EventHandler sourceReset;
     private EventHandler itemSorted;
     private EventHandler itemSelected;
@@ -103,11 +103,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler editStartedHandler;
     private EventHandler dataSourceValidating;
     private EventHandler loaded;
-    private EventHandler saveEndedHandler;
+    private EventHandler unloadedHandler;
     private EventHandler clicked;
-    private EventHandler<ContextCancelEventArgs> rowSelected;
-    private EventHandler<ContextCancelEventArgs> rowActivated;
-    private EventHandler dataChanged2;
+    private EventHandler<ContextCancelEventArgs> saveRequestedHandler;
+    private EventHandler<ContextCancelEventArgs> saveAsRequestedHandler;
+    private EventHandler saveAllRequestedHandler;
     private EventHandler contentChanged;
     private EventHandler navigated;
     private EventHandler<DataGridViewMultipleCellUpdateRequiredEventArgs> cellUpdateRequested;
@@ -115,14 +115,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler filtered;
     private EventHandler gridClosedHandler;
     private EventHandler contentChanged2;
-    private EventHandler<ProgressiveProcedureEventArgs> progressChanged;
-    private EventHandler<ProgressiveProcedureEventArgs> procedureStarted;
-    private EventHandler<ProgressiveProcedureEventArgs> procedureCompleted;
+    private EventHandler<ProgressiveProcedureEventArgs> procedureFinishedHandler;
+    private EventHandler<ProgressiveProcedureEventArgs> procedureProgressHandler;
+    private EventHandler<ProgressiveProcedureEventArgs> procedureStartedHandler;
     private EventHandler<SelectionStatusEventArgs> selectionStatusHandler;
     private EventHandler<SelectionStatusEventArgs> procedureEndedHandler;
     private EventHandler<StepStartedEventArgs> stepStarted;
     private EventHandler<LayerEventArgs2> rowAdded;
-    private EventHandler<DataSourceValidatingEventArgs> dataSourceValidating2;
+    private EventHandler<DataSourceValidatingEventArgs> dataSourceValidatingHandler;
     private EventHandler validationHandler;
     private EventHandler<ContextCancelEventArgs> layerSelectedHandler;
     private EventHandler<ContextCancelEventArgs> layerDeselectedHandler;
@@ -804,7 +804,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         _actView.SetMapName(tabName);
 
         // Every new view receives the same shared layer dictionary held by this panel.
-        _actView.AddSymbols(this.LayersById);
+        _actView.SetSymbols(this.LayersById);
 
         _actView.Dock = DockStyle.Fill;
 

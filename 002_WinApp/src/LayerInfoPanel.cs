@@ -115,12 +115,12 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 		{
 			if (this.workspace != null)
 			{
-				this.workspace.RemoveDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
+				this.workspace.RemoveWorkspaceChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
 			this.workspace = value;
 			if (this.workspace != null)
 			{
-				this.workspace.AddDataPairChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
+				this.workspace.AddWorkspaceChanged(new EventHandler<ItemPairEventArgs>(this.workspace_MapTabChanged));
 			}
 		}
 	}
@@ -707,11 +707,11 @@ public sealed class LayerInfoPanel : UserControl, IObjectInformation
 	{
 		if (e.Source() != null)
 		{
-			e.Source().RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
+			e.Source().RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 		}
 		if (e.Target() != null)
 		{
-			e.Target().AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
+			e.Target().AddSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(this.mapTab_SelectionChanged));
 			if (e.Target().IsLoaded())
 			{
 				e.Target().SetActiveLayerHolder(this);

@@ -221,60 +221,60 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             featureProcessedHandler(sender, e);
     }
 
-    public void AddLayerChanged(EventHandler<FileDropEventArgs> handler)
+    public void AddFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
         layerChangedHandler += handler;
     }
 
-    public void RemoveLayerChanged(EventHandler<FileDropEventArgs> handler)
+    public void RemoveFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
         layerChangedHandler -= handler;
     }
 
-    private void OnLayerChanged(Object sender, FileDropEventArgs e)
+    private void OnFilesDropped(Object sender, FileDropEventArgs e)
     {
         if (layerChangedHandler != null)
             layerChangedHandler(sender, e);
     }
 
-    public void AddViewChanged(EventHandler<OperationEventArgs> handler)
+    public void AddSourceAdded(EventHandler<OperationEventArgs> handler)
     {
         dataSourceChangedHandler += handler;
     }
 
-    public void RemoveViewChanged(EventHandler<OperationEventArgs> handler)
+    public void RemoveSourceAdded(EventHandler<OperationEventArgs> handler)
     {
         dataSourceChangedHandler -= handler;
     }
 
-    private void OnViewChanged(Object sender, OperationEventArgs e)
+    private void OnSourceAdded(Object sender, OperationEventArgs e)
     {
         if (dataSourceChangedHandler != null)
             dataSourceChangedHandler(sender, e);
     }
 
-    public void AddExtentChanged(EventHandler<OperationEventArgs> handler)
+    public void AddSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
         dataSourceRemovedHandler += handler;
     }
 
-    public void RemoveExtentChanged(EventHandler<OperationEventArgs> handler)
+    public void RemoveSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
         dataSourceRemovedHandler -= handler;
     }
 
-    private void OnExtentChanged(Object sender, OperationEventArgs e)
+    private void OnSourceRemoved(Object sender, OperationEventArgs e)
     {
         if (dataSourceRemovedHandler != null)
             dataSourceRemovedHandler(sender, e);
     }
 
-    public void AddDismissed(EventHandler handler)
+    public void AddTableRemoved(EventHandler handler)
     {
         dismissedHandler += handler;
     }
 
-    public void RemoveDismissed(EventHandler handler)
+    public void RemoveTableRemoved(EventHandler handler)
     {
         dismissedHandler -= handler;
     }
@@ -283,7 +283,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Subscribers run first. The caption is then refreshed and the grid footer disabled, so the
     /// panel reflects the dismissed state even if handlers changed it.
     /// </summary>
-    private void OnDismissed(Object sender, EventArgs e)
+    private void OnTableRemoved(Object sender, EventArgs e)
     {
         if (dismissedHandler != null)
             dismissedHandler(sender, e);
@@ -307,12 +307,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             itemChangedHandler(sender, e);
     }
 
-    public void AddDataPairChanged(EventHandler<ItemPairEventArgs> handler)
+    public void AddWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
         dataChanged += handler;
     }
 
-    public void RemoveDataPairChanged(EventHandler<ItemPairEventArgs> handler)
+    public void RemoveWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
         dataChanged -= handler;
     }

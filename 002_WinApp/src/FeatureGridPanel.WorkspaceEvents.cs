@@ -28,50 +28,47 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         if (oldWorkspace != null)
         {
             // Each removal builds a new delegate instance. Delegate equality compares target and
-            // method, not instance, so a fresh delegate matches the one added earlier. The
-            // delegate type passed selects which Remove overload runs, so each entry must keep the
-            // same generic argument type as its counterpart in the attach block below.
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler(OnDismissed));
+            // method, not instance, so a fresh delegate matches the one added earlier. Each entry
+            // must keep the same delegate type as its counterpart in the attach block below.
+            oldWorkspace.RemoveSourceAddedHandler(new EventHandler<OperationEventArgs>(OnSourceAdded));
+            oldWorkspace.RemoveSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnSourceRemoved));
+            oldWorkspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
             oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
             oldWorkspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
             oldWorkspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
-            // This block removes several handlers through the same Remove method with different
-            // EventArgs types. Each one detaches only the handler of its own delegate type.
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            oldWorkspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            oldWorkspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            oldWorkspace.RemoveFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
+            oldWorkspace.RemoveSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             oldWorkspace.RemoveExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             oldWorkspace.RemoveModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
             oldWorkspace.RemoveLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
             oldWorkspace.RemoveLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
             oldWorkspace.RemoveActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            oldWorkspace.RemoveItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            oldWorkspace.RemoveSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             oldWorkspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
             oldWorkspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
-            oldWorkspace.RemoveLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            oldWorkspace.RemoveLayerRenamedHandler(new EventHandler(HandleLayerChanged));
             oldWorkspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
             oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            oldWorkspace.RemoveTaskEndedHandler(new EventHandler(HandleTaskEnded));
+            oldWorkspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            oldWorkspace.RemoveLayersSavedHandler(new EventHandler(HandleLayersSaved));
             oldWorkspace.RemoveMapChangedHandler(new EventHandler(HandleMapChanged));
             oldWorkspace.RemoveSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             oldWorkspace.RemoveEditStartedHandler(new EventHandler(OnEditStarted));
             oldWorkspace.RemoveUnloadedHandler(new EventHandler(OnUnloaded));
             oldWorkspace.RemoveLoadedHandler(new EventHandler(OnLoaded));
             oldWorkspace.RemoveValidationStartedHandler(new EventHandler(RefreshLayerState));
-            oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
-            oldWorkspace.RemoveConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
-            oldWorkspace.RemoveConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            oldWorkspace.RemoveProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+            oldWorkspace.RemoveProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+            oldWorkspace.RemoveProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            oldWorkspace.RemoveRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            oldWorkspace.RemoveRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            oldWorkspace.RemoveSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
+            oldWorkspace.RemoveDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             oldWorkspace.RemoveValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
 
@@ -83,45 +80,45 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // method. Adding an entry here without its removal counterpart keeps the panel
             // subscribed to a workspace after it is left. The panel then also forwards that
             // workspace's events.
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<OperationEventArgs>(OnViewChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<OperationEventArgs>(OnExtentChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler(OnDismissed));
+            newWorkspace.AddSourceAddedHandler(new EventHandler<OperationEventArgs>(OnSourceAdded));
+            newWorkspace.AddSourceRemovedHandler(new EventHandler<OperationEventArgs>(OnSourceRemoved));
+            newWorkspace.AddTableRemovedHandler(new EventHandler(OnTableRemoved));
             newWorkspace.AddProcedureProgressedHandler(new EventHandler(OnItemChanged));
             newWorkspace.AddUpdateEndedHandler(new EventHandler(OnUpdateEnded));
             newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseContentChanged));
             newWorkspace.AddViewChangedHandler(new EventHandler(OnMapViewChanged));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureExported));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
+            newWorkspace.AddFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
+            newWorkspace.AddStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
+            newWorkspace.AddFeatureUpdatedHandler(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
+            newWorkspace.AddSelectionChangedHandler(new EventHandler<SelectionChangedEventArgs>(OnSelectionChanged));
             newWorkspace.AddExtentChangedHandler(new EventHandler(OnWorkspaceExtentChanged));
             newWorkspace.AddModeChangedHandler(new EventHandler(OnWorkspaceModeChanged));
             newWorkspace.AddLayerGeometryChangedHandler(new EventHandler(OnLayerGeometryChanged));
             newWorkspace.AddLayerAddedHandler(new EventHandler(OnWorkspaceLayerAdded));
             newWorkspace.AddActiveTableChangedHandler(new EventHandler(OnActiveTableChanged));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
+            newWorkspace.AddItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
+            newWorkspace.AddSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             newWorkspace.AddLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
             newWorkspace.AddRefreshToggledHandler(new EventHandler(OnGridReset));
-            newWorkspace.AddLayerMovedHandler(new EventHandler(HandleLayerChanged));
+            newWorkspace.AddLayerRenamedHandler(new EventHandler(HandleLayerChanged));
             newWorkspace.AddLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
             newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
-            newWorkspace.AddTaskEndedHandler(new EventHandler(HandleTaskEnded));
+            newWorkspace.AddNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
+            newWorkspace.AddLayersSavedHandler(new EventHandler(HandleLayersSaved));
             newWorkspace.AddMapChangedHandler(new EventHandler(HandleMapChanged));
             newWorkspace.AddSelectionEndedHandler(new EventHandler(OnSelectionEnded));
             newWorkspace.AddEditStartedHandler(new EventHandler(OnEditStarted));
             newWorkspace.AddUnloadedHandler(new EventHandler(OnUnloaded));
             newWorkspace.AddLoadedHandler(new EventHandler(OnLoaded));
             newWorkspace.AddValidationStartedHandler(new EventHandler(RefreshLayerState));
-            newWorkspace.AddProcedureProgressedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProgressChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureCompleted));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
-            newWorkspace.AddConnectionRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<LayerEventArgs2>(HandleRowAdded));
-            newWorkspace.AddConnectionAddedHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
+            newWorkspace.AddProcedureFinishedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureFinished));
+            newWorkspace.AddProcedureProgressHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureProgress));
+            newWorkspace.AddProcedureStartedHandler(new EventHandler<ProgressiveProcedureEventArgs>(OnProcedureStarted));
+            newWorkspace.AddRowsChangedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsChanged));
+            newWorkspace.AddRowsRemovedHandler(new EventHandler<SelectionStatusEventArgs>(OnRowsRemoved));
+            newWorkspace.AddSymbolAddedHandler(new EventHandler<LayerEventArgs2>(HandleSymbolAdded));
+            newWorkspace.AddDataSourceValidatingHandler(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
             newWorkspace.AddValidationCompletedHandler(new EventHandler(OnViewRefreshed));
         }
     }
@@ -143,39 +140,39 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     #region Event subscription
 
     /// <summary>
-    /// Subscribes a feature added handler
+    /// Subscribes a layers saved handler
     /// </summary>
-    public void AddTaskFaulted(EventHandler handler)
+    public void AddLayersSaved(EventHandler handler)
     {
         // A handler added twice is invoked twice. Each removal then takes off only its last
         // occurrence.
-        featureAddedHandler += handler;
+        layersSavedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a feature added handler
+    /// Unsubscribes a layers saved handler
     /// </summary>
-    public void RemoveTaskFaulted(EventHandler handler)
+    public void RemoveLayersSaved(EventHandler handler)
     {
         // Removing a handler that was never added leaves the list unchanged. Removing the last one
         // sets the field back to null, which is why every raise checks for null first.
-        featureAddedHandler -= handler;
+        layersSavedHandler -= handler;
     }
 
     /// <summary>
-    /// Fires the feature added event
+    /// Fires the layers saved event
     /// </summary>
-    private void RaiseFeatureAdded(FeatureGridPanel sender, EventArgs e)
+    private void RaiseLayersSaved(FeatureGridPanel sender, EventArgs e)
     {
         // The sender is passed through as given rather than forced to this panel.
-        if (featureAddedHandler != null)
-            featureAddedHandler(sender, e);
+        if (layersSavedHandler != null)
+            layersSavedHandler(sender, e);
     }
 
     /// <summary>
     /// Subscribes a feature removed handler
     /// </summary>
-    public void AddFeatureRemoved(EventHandler handler)
+    public void AddUpdateEnded(EventHandler handler)
     {
         featureRemovedHandler += handler;
     }
@@ -183,7 +180,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature removed handler
     /// </summary>
-    public void RemoveFeatureRemoved(EventHandler handler)
+    public void RemoveUpdateEnded(EventHandler handler)
     {
         featureRemovedHandler -= handler;
     }
@@ -202,7 +199,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature refresh handler
     /// </summary>
-    public void AddFeatureRefresh(EventHandler handler)
+    public void AddMapViewChanged(EventHandler handler)
     {
         featureRefreshHandler += handler;
     }
@@ -210,7 +207,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature refresh handler
     /// </summary>
-    public void RemoveFeatureRefresh(EventHandler handler)
+    public void RemoveMapViewChanged(EventHandler handler)
     {
         featureRefreshHandler -= handler;
     }
@@ -229,7 +226,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature progress handler
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    public void AddFeatureProgress(EventHandler<FeatureProgressEventArgs> handler)
     {
         // These subscribers receive the workspace's FeatureProgressEventArgs unchanged, through
         // the handler attached with that argument type in ChangeWorkspace.
@@ -239,7 +236,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a feature progress handler
     /// </summary>
-    public void RemoveCellUpdateRequested(EventHandler<FeatureProgressEventArgs> handler)
+    public void RemoveFeatureProgress(EventHandler<FeatureProgressEventArgs> handler)
     {
         mapTabEventHandler -= handler;
     }
@@ -258,17 +255,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a feature exported handler
     /// </summary>
-    public void AddExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    public void AddFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
-        // These subscribers receive FeatureProcessedEventArgs from the workspace, despite the
-        // extent-oriented method name.
+        // These subscribers receive FeatureProcessedEventArgs from the workspace.
         featureExportedHandler += handler;
     }
 
     /// <summary>
     /// Unsubscribes a feature exported handler
     /// </summary>
-    public void RemoveExtentChanged(EventHandler<FeatureProcessedEventArgs> handler)
+    public void RemoveFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
         featureExportedHandler -= handler;
     }
@@ -276,7 +272,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Handler for workspace feature processed event
     /// </summary>
-    private void OnFeatureExported(object sender, FeatureProcessedEventArgs e)
+    private void OnFeatureUpdated(object sender, FeatureProcessedEventArgs e)
     {
         // The workspace's feature processed event is forwarded to the featureExportedHandler
         // subscribers.
@@ -287,18 +283,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes an extent changed handler
     /// </summary>
-    public void AddExtentChangedHandler(EventHandler handler)
+    public void AddExtentChanged(EventHandler handler)
     {
-        // This method is separate from AddExtentChanged above, which takes
-        // FeatureProcessedEventArgs. This one takes a plain EventHandler for the workspace extent
-        // changed event.
         extentChangedHandler += handler;
     }
 
     /// <summary>
     /// Unsubscribes an extent changed handler
     /// </summary>
-    public void RemoveExtentChangedHandler(EventHandler handler)
+    public void RemoveExtentChanged(EventHandler handler)
     {
         extentChangedHandler -= handler;
     }
@@ -315,7 +308,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes a scale changed handler
     /// </summary>
-    public void AddScaleChanged(EventHandler handler)
+    public void AddModeChanged(EventHandler handler)
     {
         // These subscribers are fed by the workspace's mode changed event, through
         // OnWorkspaceModeChanged.
@@ -325,7 +318,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a scale changed handler
     /// </summary>
-    public void RemoveScaleChanged(EventHandler handler)
+    public void RemoveModeChanged(EventHandler handler)
     {
         scaleChangedHandler -= handler;
     }
@@ -341,21 +334,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes a layer added handler
+    /// Subscribes a layer geometry changed handler
     /// </summary>
-    public void AddLayerAdded(EventHandler handler)
+    public void AddLayerGeometryChanged(EventHandler handler)
     {
-        // The layerAdded subscribers are fed by the workspace's layer geometry changed event, not
-        // by its layer added event.
-        layerAdded += handler;
+        // The layerGeometryChangedHandler subscribers are fed by the workspace's layer geometry
+        // changed event, not by its layer added event.
+        layerGeometryChangedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a layer added handler
+    /// Unsubscribes a layer geometry changed handler
     /// </summary>
-    public void RemoveLayerAdded(EventHandler handler)
+    public void RemoveLayerGeometryChanged(EventHandler handler)
     {
-        layerAdded -= handler;
+        layerGeometryChangedHandler -= handler;
     }
 
     /// <summary>
@@ -363,27 +356,28 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnLayerGeometryChanged(object sender, EventArgs e)
     {
-        // The workspace's layer geometry changed event is forwarded to the layerAdded subscribers.
-        if (layerAdded != null)
-            layerAdded(sender, e);
+        // The workspace's layer geometry changed event is forwarded to the
+        // layerGeometryChangedHandler subscribers.
+        if (layerGeometryChangedHandler != null)
+            layerGeometryChangedHandler(sender, e);
     }
 
     /// <summary>
-    /// Subscribes a layer removed handler
+    /// Subscribes a layer added handler
     /// </summary>
-    public void AddLayerRemoved(EventHandler handler)
+    public void AddLayerAdded(EventHandler handler)
     {
-        // The layerRemoved subscribers are fed by the workspace's layer added event, through
+        // The layerAddedHandler subscribers are fed by the workspace's layer added event, through
         // OnWorkspaceLayerAdded.
-        layerRemoved += handler;
+        layerAddedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a layer removed handler
+    /// Unsubscribes a layer added handler
     /// </summary>
-    public void RemoveLayerRemoved(EventHandler handler)
+    public void RemoveLayerAdded(EventHandler handler)
     {
-        layerRemoved -= handler;
+        layerAddedHandler -= handler;
     }
 
     /// <summary>
@@ -391,15 +385,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnWorkspaceLayerAdded(object sender, EventArgs e)
     {
-        // The workspace's layer added event is forwarded to the layerRemoved subscribers.
-        if (layerRemoved != null)
-            layerRemoved(sender, e);
+        // The workspace's layer added event is forwarded to the layerAddedHandler subscribers.
+        if (layerAddedHandler != null)
+            layerAddedHandler(sender, e);
     }
 
     /// <summary>
     /// Subscribes a source reset handler
     /// </summary>
-    public void AddSourceReset(EventHandler handler)
+    public void AddActiveTableChanged(EventHandler handler)
     {
         // Subscribers here are notified when the workspace's active table changes.
         sourceReset += handler;
@@ -408,7 +402,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes a source reset handler
     /// </summary>
-    public void RemoveSourceReset(EventHandler handler)
+    public void RemoveActiveTableChanged(EventHandler handler)
     {
         sourceReset -= handler;
     }
@@ -454,7 +448,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Subscribes an item selected handler
     /// </summary>
-    public void AddItemSelected(EventHandler handler)
+    public void AddSortCompleted(EventHandler handler)
     {
         // The item selected subscribers are fed by the sort completed event, with SortEventArgs as
         // the arguments.
@@ -464,7 +458,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Unsubscribes an item selected handler
     /// </summary>
-    public void RemoveItemSelected(EventHandler handler)
+    public void RemoveSortCompleted(EventHandler handler)
     {
         itemSelected -= handler;
     }

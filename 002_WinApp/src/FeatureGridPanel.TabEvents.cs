@@ -20,7 +20,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// CompareExchange returns the newer value and the loop retries with it, so no concurrent add
     /// or remove is lost.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    public void AddStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
         EventHandler<StepStartedEventArgs> ov;
@@ -38,7 +38,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// was never added. Removing the only handler sets the field to null, which the raise methods
     /// test for.
     /// </summary>
-    public void RemoveCellUpdateRequested(EventHandler<StepStartedEventArgs> e)
+    public void RemoveStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
         EventHandler<StepStartedEventArgs> ov;
@@ -59,7 +59,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    public void AddSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
@@ -70,7 +70,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveCellUpdateRequested(EventHandler<LayerEventArgs2> e)
+    public void RemoveSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
@@ -81,7 +81,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
         } while (handler != ov);
     }
-    private void OnRowAdded(object e, LayerEventArgs2 args)
+    private void OnSymbolAdded(object e, LayerEventArgs2 args)
     {
         if (rowAdded != null)
         {
@@ -89,35 +89,35 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    public void AddDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
-        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveCellUpdateRequested(EventHandler<DataSourceValidatingEventArgs> e)
+    public void RemoveDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
-        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidating2; // atomic operation
+        EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
         EventHandler<DataSourceValidatingEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidating2, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
         } while (handler != ov);
     }
     private void OnDataSourceValidating(object e, DataSourceValidatingEventArgs args)
     {
-        if (dataSourceValidating2 != null)
+        if (dataSourceValidatingHandler != null)
         {
             // Unlike the relays above, this raises with the panel as sender instead of passing the
             // original sender on.
-            dataSourceValidating2(this, args);
+            dataSourceValidatingHandler(this, args);
         }
     }
 
@@ -151,7 +151,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddDismissed(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -162,7 +162,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveDismissed(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -189,7 +189,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddItemChanged(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -200,7 +200,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveItemChanged(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -211,7 +211,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
         } while (handler != ov);
     }
-    private void OnTaskStarted(MapWorkspaceControl e)
+    private void OnTabClosed(MapWorkspaceControl e)
     {
         if (layerDeselectedHandler != null)
         {
@@ -219,7 +219,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    public void AddTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -230,7 +230,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveTaskFaulted(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
@@ -244,7 +244,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// The caller builds the args, so this relays them unchanged with the panel as sender.
     /// </summary>
-    private void OnTaskFaulted(ContextCancelEventArgs e)
+    private void OnTabClosing(ContextCancelEventArgs e)
     {
         if (layerVisibilityHandler != null)
         {
@@ -252,7 +252,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddGridReset(EventHandler e)
+    public void AddRefreshToggled(EventHandler e)
     {
         EventHandler handler = gridReset; // atomic operation
         EventHandler ov;
@@ -263,7 +263,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveGridReset(EventHandler e)
+    public void RemoveRefreshToggled(EventHandler e)
     {
         EventHandler handler = gridReset; // atomic operation
         EventHandler ov;
@@ -283,7 +283,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddGridRefreshed(EventHandler e)
+    public void AddLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = gridRefreshed; // atomic operation
         EventHandler ov;
@@ -294,7 +294,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
         } while (handler != ov);
     }
-    public void RemoveGridRefreshed(EventHandler e)
+    public void RemoveLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = gridRefreshed; // atomic operation
         EventHandler ov;
@@ -386,7 +386,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // GetData returns null when the drop holds no FileDrop data, so the array passed on can be
         // null.
         string[] data = (string[])args.Data.GetData(DataFormats.FileDrop);
-        OnLayerChanged(this, new FileDropEventArgs(data));
+        OnFilesDropped(this, new FileDropEventArgs(data));
     }
     #endregion
     #region Functions
@@ -398,17 +398,17 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             ApplySelectionBehaviour();
         }
-        OnContentChanged(this, args);
+        RaiseSelectionChanged(this, args);
     }
-    private void HandleTaskEnded(object e, EventArgs args)
+    private void HandleLayersSaved(object e, EventArgs args)
     {
         // The "as" cast yields null when the sender is not a MapWorkspaceControl, and that null is
         // passed to UpdateDockTitle.
         MapWorkspaceControl workspace = (e as MapWorkspaceControl);
         UpdateDockTitle(workspace);
-        RaiseFeatureAdded(this, EventArgs.Empty);
+        RaiseLayersSaved(this, EventArgs.Empty);
     }
-    private void HandleRowAdded(object e, LayerEventArgs2 args)
+    private void HandleSymbolAdded(object e, LayerEventArgs2 args)
     {
         // Dictionary.Add throws on a duplicate Id. A symbol reported twice therefore fails here,
         // before it reaches the other tabs or subscribers.
@@ -422,7 +422,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 current.AddSymbolIfMissing(args.GetSymbol());
             }
         }
-        OnRowAdded(e, args);
+        OnSymbolAdded(e, args);
     }
     private void UpdateStatusBar(object e, DataGridWithNavigation.GridStatusBarStateRefreshingEventArgs args)
     {

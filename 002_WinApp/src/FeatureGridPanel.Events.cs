@@ -32,39 +32,39 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers added here are raised by OnUnloaded through saveEndedHandler.
+    /// Handlers added here are raised by OnUnloaded through unloadedHandler.
     /// </summary>
     public void AddUnloaded(EventHandler e)
     {
         lock (this)
-        { saveEndedHandler += e; }
+        { unloadedHandler += e; }
     }
 
     public void RemoveUnloaded(EventHandler e)
     {
         lock (this)
-        { saveEndedHandler -= e; }
+        { unloadedHandler -= e; }
     }
     private void OnUnloaded(object sender, EventArgs e)
     {
-        if (saveEndedHandler != null)
+        if (unloadedHandler != null)
         {
-            saveEndedHandler(sender, e);
+            unloadedHandler(sender, e);
         }
     }
 
-    public void AddClicked(EventHandler e)
+    public void AddMapChanged(EventHandler e)
     {
         lock (this)
         { clicked += e; }
     }
 
-    public void RemoveClicked(EventHandler e)
+    public void RemoveMapChanged(EventHandler e)
     {
         lock (this)
         { clicked -= e; }
     }
-    private void OnClicked(object sender, EventArgs e)
+    private void OnMapChanged(object sender, EventArgs e)
     {
         if (clicked != null)
         {
@@ -73,97 +73,94 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// The AddCellUpdateRequested overloads differ only in handler type, and the compiler picks one
-    /// by the delegate's argument type. This one stores the handler in rowSelected, which
-    /// OnRowSelected raises.
+    /// This stores the handler in saveRequestedHandler, which OnSaveRequested raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<ContextCancelEventArgs> e)
+    public void AddSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowSelected += e; }
+        { saveRequestedHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveSaveRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowSelected -= e; }
+        { saveRequestedHandler -= e; }
     }
     /// <summary>
-    /// The row events always pass this panel as sender. Most other raisers forward the sender they
-    /// are given.
+    /// The save request events always pass this panel as sender. Most other raisers forward the
+    /// sender they are given.
     /// </summary>
-    private void OnRowSelected(ContextCancelEventArgs e)
+    private void OnSaveRequested(ContextCancelEventArgs e)
     {
-        if (rowSelected != null)
+        if (saveRequestedHandler != null)
         {
-            rowSelected(this, e);
+            saveRequestedHandler(this, e);
         }
     }
 
     /// <summary>
-    /// The AddExtentChanged overloads are also chosen by argument type. This one feeds
-    /// rowActivated, which OnRowActivated raises.
+    /// This feeds saveAsRequestedHandler, which OnSaveAsRequested raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<ContextCancelEventArgs> e)
+    public void AddSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowActivated += e; }
+        { saveAsRequestedHandler += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<ContextCancelEventArgs> e)
+    public void RemoveSaveAsRequested(EventHandler<ContextCancelEventArgs> e)
     {
         lock (this)
-        { rowActivated -= e; }
+        { saveAsRequestedHandler -= e; }
     }
-    private void OnRowActivated(ContextCancelEventArgs e)
+    private void OnSaveAsRequested(ContextCancelEventArgs e)
     {
-        if (rowActivated != null)
+        if (saveAsRequestedHandler != null)
         {
-            rowActivated(this, e);
+            saveAsRequestedHandler(this, e);
         }
     }
 
-    public void AddRefreshRequested(EventHandler e)
+    public void AddSaveAllRequested(EventHandler e)
     {
         lock (this)
-        { dataChanged2 += e; }
+        { saveAllRequestedHandler += e; }
     }
 
-    public void RemoveRefreshRequested(EventHandler e)
+    public void RemoveSaveAllRequested(EventHandler e)
     {
         lock (this)
-        { dataChanged2 -= e; }
+        { saveAllRequestedHandler -= e; }
     }
-    private void OnDataChanged2(object sender, EventArgs e)
+    private void OnSaveAllRequested(object sender, EventArgs e)
     {
-        if (dataChanged2 != null)
+        if (saveAllRequestedHandler != null)
         {
-            dataChanged2(sender, e);
+            saveAllRequestedHandler(sender, e);
         }
     }
 
     /// <summary>
     /// Handlers go into contentChanged, which no raiser in this file invokes.
     /// </summary>
-    public void AddRefreshed(EventHandler e)
+    public void AddProjectChanged(EventHandler e)
     {
         lock (this)
         { contentChanged += e; }
     }
 
-    public void RemoveRefreshed(EventHandler e)
+    public void RemoveProjectChanged(EventHandler e)
     {
         lock (this)
         { contentChanged -= e; }
     }
 
-    public void AddNavigated(EventHandler e)
+    public void AddOpenRequested(EventHandler e)
     {
         lock (this)
         { navigated += e; }
     }
 
-    public void RemoveNavigated(EventHandler e)
+    public void RemoveOpenRequested(EventHandler e)
     {
         lock (this)
         { navigated -= e; }
@@ -171,7 +168,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// The sender comes from the caller; the arguments are always EventArgs.Empty.
     /// </summary>
-    private void OnNavigated(object sender)
+    private void OnOpenRequested(object sender)
     {
         if (navigated != null)
         {
@@ -180,7 +177,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds cellUpdateRequested, which OnCellUpdateRequested raises with this panel
+    /// This feeds cellUpdateRequested, which OnCellUpdateRequested raises with this panel
     /// as sender.
     /// </summary>
     public void AddCellUpdateRequested(EventHandler<DataGridViewMultipleCellUpdateRequiredEventArgs> e)
@@ -203,15 +200,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds gridRowChangedHandler, which OnNavigationRequested raises.
+    /// This feeds gridRowChangedHandler, which OnNavigationRequested raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<ExtentEventArgs> e)
+    public void AddNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
         { gridRowChangedHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<ExtentEventArgs> e)
+    public void RemoveNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
         { gridRowChangedHandler -= e; }
@@ -224,18 +221,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddFiltered(EventHandler e)
+    public void AddSpatialQueryRequested(EventHandler e)
     {
         lock (this)
         { filtered += e; }
     }
 
-    public void RemoveFiltered(EventHandler e)
+    public void RemoveSpatialQueryRequested(EventHandler e)
     {
         lock (this)
         { filtered -= e; }
     }
-    private void OnFiltered(object sender, EventArgs e)
+    private void OnSpatialQueryRequested(object sender, EventArgs e)
     {
         if (filtered != null)
         {
@@ -244,20 +241,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers go into gridClosedHandler, which OnSorted raises.
+    /// Handlers go into gridClosedHandler, which OnQueryRequested raises.
     /// </summary>
-    public void AddSorted(EventHandler e)
+    public void AddQueryRequested(EventHandler e)
     {
         lock (this)
         { gridClosedHandler += e; }
     }
 
-    public void RemoveSorted(EventHandler e)
+    public void RemoveQueryRequested(EventHandler e)
     {
         lock (this)
         { gridClosedHandler -= e; }
     }
-    private void OnSorted(object sender, EventArgs e)
+    private void OnQueryRequested(object sender, EventArgs e)
     {
         if (gridClosedHandler != null)
         {
@@ -265,12 +262,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    public void AddContentChanged(EventHandler e)
+    public void AddSelectionChanged(EventHandler e)
     {
         lock (this)
         { contentChanged2 += e; }
     }
-    public void RemoveContentChanged(EventHandler e)
+    public void RemoveSelectionChanged(EventHandler e)
     {
         lock (this)
         { contentChanged2 -= e; }
@@ -280,7 +277,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// changed. The refresh happens only while isClosing is set; RaiseShowMyInfo runs on every
     /// call.
     /// </summary>
-    private void OnContentChanged(object sender, EventArgs e)
+    private void RaiseSelectionChanged(object sender, EventArgs e)
     {
         if (contentChanged2 != null)
         {
@@ -295,78 +292,78 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds progressChanged, which OnProgressChanged raises.
+    /// This feeds procedureFinishedHandler, which OnProcedureFinished raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void AddProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { progressChanged += e; }
+        { procedureFinishedHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void RemoveProcedureFinished(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { progressChanged -= e; }
+        { procedureFinishedHandler -= e; }
     }
-    private void OnProgressChanged(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
+    private void OnProcedureFinished(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
     {
-        if (progressChanged != null)
+        if (procedureFinishedHandler != null)
         {
-            progressChanged(sender, e);
+            procedureFinishedHandler(sender, e);
         }
     }
 
     /// <summary>
-    /// This overload feeds procedureStarted, which OnProcedureStarted raises.
+    /// This feeds procedureProgressHandler, which OnProcedureProgress raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void AddProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureStarted += e; }
+        { procedureProgressHandler += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    public void RemoveProcedureProgress(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
     {
         lock (this)
-        { procedureStarted -= e; }
+        { procedureProgressHandler -= e; }
+    }
+    private void OnProcedureProgress(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
+    {
+        if (procedureProgressHandler != null)
+        {
+            procedureProgressHandler(sender, e);
+        }
+    }
+
+    public void AddProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    {
+        lock (this)
+        { procedureStartedHandler += e; }
+    }
+
+    public void RemoveProcedureStarted(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
+    {
+        lock (this)
+        { procedureStartedHandler -= e; }
     }
     private void OnProcedureStarted(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
     {
-        if (procedureStarted != null)
+        if (procedureStartedHandler != null)
         {
-            procedureStarted(sender, e);
-        }
-    }
-
-    public void AddDismissed(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
-    {
-        lock (this)
-        { procedureCompleted += e; }
-    }
-
-    public void RemoveDismissed(EventHandler<Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs> e)
-    {
-        lock (this)
-        { procedureCompleted -= e; }
-    }
-    private void OnProcedureCompleted(object sender, Zalnonor.Common.Procedures.ProgressiveProcedureEventArgs e)
-    {
-        if (procedureCompleted != null)
-        {
-            procedureCompleted(sender, e);
+            procedureStartedHandler(sender, e);
         }
     }
 
     /// <summary>
-    /// This overload feeds selectionStatusHandler, which OnRowsChanged raises.
+    /// This feeds selectionStatusHandler, which OnRowsChanged raises.
     /// </summary>
-    public void AddCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
+    public void AddRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { selectionStatusHandler += e; }
     }
 
-    public void RemoveCellUpdateRequested(EventHandler<SelectionStatusEventArgs> e)
+    public void RemoveRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { selectionStatusHandler -= e; }
@@ -380,15 +377,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This overload feeds procedureEndedHandler, which OnRowsRemoved raises.
+    /// This feeds procedureEndedHandler, which OnRowsRemoved raises.
     /// </summary>
-    public void AddExtentChanged(EventHandler<SelectionStatusEventArgs> e)
+    public void AddRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { procedureEndedHandler += e; }
     }
 
-    public void RemoveExtentChanged(EventHandler<SelectionStatusEventArgs> e)
+    public void RemoveRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
         { procedureEndedHandler -= e; }
