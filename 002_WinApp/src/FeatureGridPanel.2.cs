@@ -308,7 +308,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación guarda los cambios realizados en la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationA()
+    internal void SaveActiveLayer()
     {
         if (SelectedMapTab != null)
             Workspace.DoSaveActiveObject();
@@ -317,7 +317,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación guarda en un archivo externo el contenido de la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationB()
+    internal void SaveActiveLayerAs()
     {
         if (SelectedMapTab != null)
             Workspace.DoSaveActiveObjectAs();
@@ -326,7 +326,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación elimina las geometrias de la capa seleccionada.
     /// </summary>
-    internal void RunWorkspaceOperationC()
+    internal void RemoveNextSelectedFeature()
     {
         if (SelectedMapTab != null)
             Workspace.DoRemoveNextSelectedFeature();
@@ -335,7 +335,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación rota las geometrias de la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationD()
+    internal void RotateNextSelectedFeature()
     {
         if (SelectedMapTab != null)
             Workspace.DoRotateNextSelectedFeature();

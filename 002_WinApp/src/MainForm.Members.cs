@@ -839,13 +839,13 @@ internal sealed partial class MainForm
 
     private void OnSaveClick(object sender, EventArgs e)
     {
-        this.MapView.RunWorkspaceOperationA();
+        this.MapView.SaveActiveLayer();
         this.RefreshAll();
     }
 
     private void OnSaveAsClick(object sender, EventArgs e)
     {
-        this.MapView.RunWorkspaceOperationB();
+        this.MapView.SaveActiveLayerAs();
         this.RefreshAll();
     }
 
@@ -1015,13 +1015,13 @@ internal sealed partial class MainForm
 
     private void OnRemoveNextFeatureClick(object sender, EventArgs e)
     {
-        this.MapView.RunWorkspaceOperationC();
+        this.MapView.RemoveNextSelectedFeature();
         this.RefreshAll();
     }
 
     private void OnRotateNextFeatureClick(object sender, EventArgs e)
     {
-        this.MapView.RunWorkspaceOperationD();
+        this.MapView.RotateNextSelectedFeature();
         this.RefreshAll();
     }
 

@@ -108,9 +108,9 @@ public class WorkspaceTests : UserFolderTest
         MapWorkspaceControl tab = this.OpenSquares();
         SelectableFeatureTable table = tab.GetFeatureLayersByPriority()[0].FeatureTable;
         tab.SelectFeaturesMode(new List<Feature>(table).AsReadOnly(), SelectModes.New);
-        this.panel.RunWorkspaceOperationD();
+        this.panel.RotateNextSelectedFeature();
         Assert.Equal(new[] { table[1], table[0] }, tab.GetSelectedFeatures());
-        this.panel.RunWorkspaceOperationC();
+        this.panel.RemoveNextSelectedFeature();
         Assert.Equal(new[] { table[0] }, tab.GetSelectedFeatures());
         Assert.Equal(2, table.Count);
     }
