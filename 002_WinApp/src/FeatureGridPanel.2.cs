@@ -30,20 +30,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     internal void CreateVoronoiLayer()
     {
-        InfluenceAreasForm newTable = null;
+        InfluenceAreasForm influenceAreasDialog = null;
         SetString setName = null;
         ReadOnlyCollection<Feature> selected = SelectedMapTab.GetSelectedFeatures();
 
         try
         {
             // Show new table dialog.
-            newTable = new InfluenceAreasForm();
-            newTable.SetLayers(SelectedMapTab.GetFeatureLayersByName());
+            influenceAreasDialog = new InfluenceAreasForm();
+            influenceAreasDialog.SetLayers(SelectedMapTab.GetFeatureLayersByName());
             // The dialog offers the option to work on the selection only when at least one feature
             // is selected.
-            newTable.SetAutoRefresh(selected.Count > 0);
+            influenceAreasDialog.SetAutoRefresh(selected.Count > 0);
 
-            if (newTable.ShowDialog(this) == DialogResult.OK)
+            if (influenceAreasDialog.ShowDialog(this) == DialogResult.OK)
             {
                 // Try to get new name.
                 setName = new SetString(
@@ -60,7 +60,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     // The input table is resolved only after both dialogs return OK. Cancelling
                     // either one builds nothing.
-                    FeatureTable features = ResolveInputTable(newTable.GetLayerKind(), newTable.GetLayerName());
+                    FeatureTable features = ResolveInputTable(influenceAreasDialog.GetLayerKind(), influenceAreasDialog.GetLayerName());
 
                     if (ValidateSelection(features))
                     {
@@ -115,8 +115,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // Both dialogs are disposed even when the analysis throws. The null checks cover
             // dialogs that were never created.
             if (setName != null) { setName.Dispose(); }
-            if (newTable != null)
-                newTable.Dispose();
+            if (influenceAreasDialog != null)
+                influenceAreasDialog.Dispose();
         }
     }
 
@@ -400,7 +400,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // The dock item must sit inside a Bar. If it does not, the dock is not shown and no layer
         // is loaded.
-        Bar bar = ((BaseItem)dataGridDock).ContainerControl as Bar;
+        Bar bar = dataGridDock.ContainerControl as Bar;
 
         if (bar == null)
             return;
@@ -483,7 +483,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         if (workspace != null)
         {
-            string directory = string.Empty;
+            string directory;
             // The dialog starts in the current file's folder. When there is no current file it
             // starts in the folder kept in MapTitle.
             if (workspace.GetCurrentFile() != null)
@@ -650,9 +650,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             ReadOnlyCollection<Feature> selection = SelectedMapTab.GetSelectionForLayer(LayerGrid.TableId);
             // This counts selected features outside the table shown in the grid. For example, 10
             // selected in total with 4 in the grid table gives 6.
-            int count = SelectedMapTab.GetSelectedFeatures().Count - selection.Count;
-            int selectedCount = SelectedMapTab.GetSelectedLayers().Count;
-            dataGrid.SetDataGridStatusBarState(selection, count, selectedCount);
+            int otherSelectedCount = SelectedMapTab.GetSelectedFeatures().Count - selection.Count;
+            int selectedLayerCount = SelectedMapTab.GetSelectedLayers().Count;
+            dataGrid.SetDataGridStatusBarState(selection, otherSelectedCount, selectedLayerCount);
             return;
         }
 
@@ -671,7 +671,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                               Workspace.CheckDataGridByLayer();
 
         dataGrid.SetDataGridBarCaption(visibilityTable);
-        ((BaseItem)dataGridDock).Text = dataGrid.BarText;
+        dataGridDock.Text = dataGrid.BarText;
     }
 
     /// <summary>
@@ -690,11 +690,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // plain name is restored.
         if (workspaceView.IsModified() || workspaceView.IsLayoutModified())
         {
-            ((BaseItem)dockItem).Text = (workspaceView.AddSaveRequestedHandler().Name + @"*");
+            dockItem.Text = (workspaceView.AddSaveRequestedHandler().Name + @"*");
             return;
         }
 
-        ((BaseItem)dockItem).Text = workspaceView.AddSaveRequestedHandler().Name;
+        dockItem.Text = workspaceView.AddSaveRequestedHandler().Name;
     }
 
     #endregion Helpers

@@ -69,7 +69,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     var progress = 0;
                     var skipped = 0;
                     var source = Workspace.FindSourceByName(fieldCalculator.SourceTable);
-                    FeatureTable featureTable = null;
+                    FeatureTable featureTable;
                     // In selection mode a new table is filled with only this source's selected
                     // features. Their values are then set on those feature objects, the same ones
                     // as in the layer table, so the layer itself changes.
@@ -125,18 +125,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                                 skipped++;
                             }
 
-                            var progressCaption = Resources.strEvaluatingExpression;
                             // Progress is reported after each feature as index i out of the total
                             // count. With 200 features the last report shows 199 of 200, not 200.
-                            var ppEventArg = new ProgressiveProcedureEventArgs(
+                            OnProcedureStarted(this, new ProgressiveProcedureEventArgs(
                                 new ProgressiveProcedureInfo(
                                     string.Empty,
-                                    progressCaption,
+                                    Resources.strEvaluatingExpression,
                                     true,
                                     0,
                                     featureTable.Count,
-                                    i));
-                            OnProcedureStarted(this, ppEventArg);
+                                    i)));
                         }
                     }
 
@@ -199,15 +197,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             RaiseUpdateMyInfo();
         }
 
-        var workspace = sender as MapWorkspaceControl;
-        UpdateDockTitle(workspace);
+        UpdateDockTitle(sender as MapWorkspaceControl);
         OnClicked(this, EventArgs.Empty);
     }
 
     private void RefreshLayerState(object sender, EventArgs e)
     {
-        var workspace = sender as MapWorkspaceControl;
-        UpdateDockTitle(workspace);
+        UpdateDockTitle(sender as MapWorkspaceControl);
     }
 
     private void ResetTableView(object sender, EventArgs e)
@@ -255,21 +251,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             foreach (FeatureLayer layer in Workspace.GetFeatureLayersByName())
             {
-                var fl = layer as RenderLayer;
-                var tsmiEditableLayer = new ToolStripMenuItem(layer.Name);
-                tsmiEditableLayer.Tag = layer.Id;
-                tsmiEditableLayer.Click += ShowLayerOnly;
-                LayerListMenu.DropDownItems.Add(tsmiEditableLayer);
+                var renderLayer = layer as RenderLayer;
+                var layerItem = new ToolStripMenuItem(layer.Name);
+                layerItem.Tag = layer.Id;
+                layerItem.Click += ShowLayerOnly;
+                LayerListMenu.DropDownItems.Add(layerItem);
                 // A layer is listed but disabled when it is not a render layer or has no bounding
                 // box, since there is no extent to zoom to.
-                tsmiEditableLayer.Enabled = fl != null && fl.BBox != null;
+                layerItem.Enabled = renderLayer != null && renderLayer.BBox != null;
             }
 
             ToolStripMenuItem item;
             string name;
             FeatureLayer featureLayer;
             ReadOnlyCollection<Feature> values;
-            int ind;
+            int extraActiveLayers;
             ReadOnlyCollection<Feature> selectables;
             string layerName, formattedLayerName;
             var selected = Workspace.GetSelectedFeatures().Count > 0;
@@ -287,9 +283,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             {
                 anyVisible = true;
                 SelectionLayersMenu.Visible = true;
-                foreach (ToolStripMenuItem tsmitem in SelectionLayersMenu.DropDownItems)
+                foreach (ToolStripMenuItem layerItem in SelectionLayersMenu.DropDownItems)
                 {
-                    tsmitem.Click -= SelectFeaturesInLayer;
+                    layerItem.Click -= SelectFeaturesInLayer;
                 }
 
                 SelectionLayersMenu.DropDownItems.Clear();
@@ -313,8 +309,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             {
                 // Hit-tests at the screen cursor position when the menu opens. The last hit
                 // feature decides which layer the items act on.
-                var p = Cursor.Position;
-                selectables = Workspace.GetFeaturesAt(new System.Drawing.Point(p.X, p.Y), HitDepth.All, true);
+                var cursor = Cursor.Position;
+                selectables = Workspace.GetFeaturesAt(new System.Drawing.Point(cursor.X, cursor.Y), HitDepth.All, true);
                 if (selectables.Count > 0)
                 {
                     featureLayer = Workspace.FindLayerForFeature(selectables[selectables.Count - 1]);
@@ -351,21 +347,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                         SetCurrentLayerMenu.ToolTipText = TurnOffLayerMenu.ToolTipText = IsolateLayerMenu.ToolTipText = string.Empty;
                     }
 
-                    // For the active layer, ind ends as the count of active layers minus one.
+                    // For the active layer, extraActiveLayers ends as the count of active layers minus one.
                     // Turning it off is allowed only when at least two layers are active, so one
                     // layer stays visible.
                     if (featureLayer.Id == Workspace.GetActiveLayer().Id)
                     {
-                        ind = -1;
-                        foreach (FeatureLayer fl in Workspace.GetFeatureLayersByPriority())
+                        extraActiveLayers = -1;
+                        foreach (FeatureLayer priorityLayer in Workspace.GetFeatureLayersByPriority())
                         {
-                            if (fl.Active)
+                            if (priorityLayer.Active)
                             {
-                                ind++;
+                                extraActiveLayers++;
                             }
                         }
 
-                        TurnOffLayerMenu.Enabled = ind > 0;
+                        TurnOffLayerMenu.Enabled = extraActiveLayers > 0;
                     }
                     else
                     {
@@ -467,8 +463,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         if (null != toolStripDropDownItem && null != Workspace)
         {
             var id = (Guid)toolStripDropDownItem.Tag;
-            var fe = Workspace.GetSelectionForLayer(id);
-            Workspace.SelectFeaturesMode(fe, SelectModes.New);
+            Workspace.SelectFeaturesMode(Workspace.GetSelectionForLayer(id), SelectModes.New);
         }
     }
 

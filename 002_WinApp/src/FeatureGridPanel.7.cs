@@ -19,26 +19,23 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 {
     private void ContextMenuOpening(System.Object sender, System.ComponentModel.CancelEventArgs e)
     {
-        System.Drawing.Rectangle location;
-        TabStrip ts = null;
-        DevComponents.DotNetBar.Bar bar = dockBar;
-        location = gridContextMenu.DisplayRectangle;
-        ts = bar.GetChildAtPoint(new System.Drawing.Point(location.X, location.Y)) as TabStrip;
-        if (ts == null)
+        System.Drawing.Rectangle location = gridContextMenu.DisplayRectangle;
+        TabStrip tabStrip = dockBar.GetChildAtPoint(new System.Drawing.Point(location.X, location.Y)) as TabStrip;
+        if (tabStrip == null)
             return;
-        System.Drawing.Point loc = ts.PointToClient(gridContextMenu.Location);
+        System.Drawing.Point menuLocation = tabStrip.PointToClient(gridContextMenu.Location);
 
         TabItem clickedTabItem = null;
-        foreach (TabItem ti in ts.Tabs)
+        foreach (TabItem tab in tabStrip.Tabs)
         {
             // The bounds are strict, so a point exactly on a tab's edge matches no tab. If tabs
             // overlapped, the last match would win.
-            if (ti.DisplayRectangle.X < loc.X
-                && ti.DisplayRectangle.X + ti.DisplayRectangle.Width > loc.X)
-                if (ti.DisplayRectangle.Y < loc.Y
-                    && ti.DisplayRectangle.Y + ti.DisplayRectangle.Height > loc.Y)
+            if (tab.DisplayRectangle.X < menuLocation.X
+                && tab.DisplayRectangle.X + tab.DisplayRectangle.Width > menuLocation.X)
+                if (tab.DisplayRectangle.Y < menuLocation.Y
+                    && tab.DisplayRectangle.Y + tab.DisplayRectangle.Height > menuLocation.Y)
                 {
-                    clickedTabItem = ti;
+                    clickedTabItem = tab;
                 }
         }
 
@@ -48,7 +45,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         else
         {
             // Assumes MapTabs holds the workspaces in the same order as the strip's tabs.
-            MapWorkspaceControl clickedWorkspace = MapTabs[ts.Tabs.IndexOf(clickedTabItem)];
+            MapWorkspaceControl clickedWorkspace = MapTabs[tabStrip.Tabs.IndexOf(clickedTabItem)];
             gridContextMenu.Tag = clickedWorkspace;
             // Menu actions that need a file are disabled for workspaces that have no current file.
             copyPathMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
@@ -194,11 +191,9 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     internal void HandleFieldValuesRequested(System.Object sender, Zalnonor.DotNetMap.UI.Forms.FieldValuesRequestedArgs e)
     {
-        FeatureLayer layer = null;
         List<object> values = new List<object>();
-        foreach (FeatureLayer epl in SelectedMapTab.GetFeatureLayersByName())
+        foreach (FeatureLayer layer in SelectedMapTab.GetFeatureLayersByName())
         {
-            layer = epl;
             if (layer == null)
                 continue;
             // An empty or null table name gathers values from every layer.
@@ -292,14 +287,14 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         // The source keys are copied into a list first, so removing tables does not change the
         // collection being iterated.
         List<Guid> layerIds = new List<Guid>();
-        foreach (KeyValuePair<Guid, ConnectedLayer> lilt in workspace.CopySources())
+        foreach (KeyValuePair<Guid, ConnectedLayer> source in workspace.CopySources())
         {
-            layerIds.Add(lilt.Key);
+            layerIds.Add(source.Key);
         }
-        foreach (Guid glit in layerIds)
+        foreach (Guid layerId in layerIds)
         {
-            workspace.RemoveTable(glit);
-            LayerGrid.RemoveTable(glit);
+            workspace.RemoveTable(layerId);
+            LayerGrid.RemoveTable(layerId);
         }
         workspace.SetAutoRefresh(true);
         // -1 means no dock tab is left selected, so the active workspace and the grid bar are
@@ -332,10 +327,10 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
             e.Cancel = true;
             return;
         }
-        ContextCancelEventArgs serpit = new ContextCancelEventArgs(GetWorkspaceFromDock(e.DockContainerItem));
-        // Listeners can veto the close through serpit.Cancel.
-        OnTaskFaulted(serpit);
-        e.Cancel = serpit.Cancel;
+        ContextCancelEventArgs closingArgs = new ContextCancelEventArgs(GetWorkspaceFromDock(e.DockContainerItem));
+        // Listeners can veto the close through closingArgs.Cancel.
+        OnTaskFaulted(closingArgs);
+        e.Cancel = closingArgs.Cancel;
         if (!e.Cancel)
         {
             // Selects the replacement tab chosen by CloseAllTabs or CloseOtherTabs before this tab
@@ -361,12 +356,12 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void HandleExportRequest(object sender, Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation.ExportDataFileRequestedEventArgs e)
     {
-        FileExportDialog sfd = FileExportDialog.Create(this.ParentForm, true, true, e.Filter, e.InitialDirectory, e.SuggestedName, null);
-        sfd.Tag = this.ParentForm;
-        sfd.Initialize();
+        FileExportDialog fileDialog = FileExportDialog.Create(this.ParentForm, true, true, e.Filter, e.InitialDirectory, e.SuggestedName, null);
+        fileDialog.Tag = this.ParentForm;
+        fileDialog.Initialize();
         // If the dialog is cancelled, the request is marked handled and no filename is set.
-        if (sfd.ShowDialog() == DialogResult.OK)
-            e.Filename = sfd.GetFileName();
+        if (fileDialog.ShowDialog() == DialogResult.OK)
+            e.Filename = fileDialog.GetFileName();
         else
             e.Handled = true;
     }

@@ -160,12 +160,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     internal void RunGisTool(GisToolOperationEnum operation)
     {
         GisToolsPointsToLineOptions Options;
-        double triggerRecalcNatural;
+        double previewRatio;
         ReadOnlyCollection<Feature> features;
         features = this.SelectedMapTab.GetSelectedFeatures();
         // The default preview ratio of 3 applies to the operations without their own options. The
         // cases below override it before it is passed to SetPreviewRatio.
-        triggerRecalcNatural = 3;
+        previewRatio = 3;
         using (GisToolsDialog toolsForm = new GisToolsDialog(this.SelectedMapTab, operation))
         {
             toolsForm.Text = operation.ToString();
@@ -173,7 +173,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             {
                 case GisToolOperationEnum.SimplifyFeatures:
                     toolsForm.SetCustomOptions(new GisToolsSimplifyOptions());
-                    triggerRecalcNatural = 2;
+                    previewRatio = 2;
                     break;
                 case GisToolOperationEnum.PointsToLine:
                     // PointsToLine and PointsToEdgePolygon share one option type and differ only
@@ -183,11 +183,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     Options.ClosePolylines = false;
                     Options.ShowClosePolylines = false;
                     toolsForm.SetCustomOptions(Options);
-                    triggerRecalcNatural = 4.4;
+                    previewRatio = 4.4;
                     break;
                 case GisToolOperationEnum.AggregateLines:
                     toolsForm.SetCustomOptions(new GisToolsAggregateLineOptions());
-                    triggerRecalcNatural = 2.5;
+                    previewRatio = 2.5;
                     break;
                 case GisToolOperationEnum.PointsToEdgePolygon:
                     Options = new GisToolsPointsToLineOptions();
@@ -195,7 +195,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     Options.ClosePolylines = true;
                     Options.ShowClosePolylines = false;
                     toolsForm.SetCustomOptions(Options);
-                    triggerRecalcNatural = 4.4;
+                    previewRatio = 4.4;
                     break;
                 case GisToolOperationEnum.ConvexHull:
                 case GisToolOperationEnum.VertexExtraction:
@@ -205,7 +205,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             }
             toolsForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
             toolsForm.SetAutoSelect(features.Count > 0);
-            toolsForm.SetPreviewRatio(triggerRecalcNatural);
+            toolsForm.SetPreviewRatio(previewRatio);
             if (toolsForm.ShowDialog(this) != DialogResult.OK)
             {
                 return;

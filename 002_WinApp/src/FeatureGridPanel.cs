@@ -693,16 +693,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             }
         }
 
-        string _getTag = Resources.strMapTabText;
+        string _tabName = Resources.strMapTabText;
 
         // The first tab gets the plain resource text and later tabs get the counter appended, so
         // with a counter of 2 the name is the resource text followed by "2".
         if (this.tabCounter > 0)
         {
-            _getTag += this.tabCounter.ToString(CultureInfo.CurrentCulture);
+            _tabName += this.tabCounter.ToString(CultureInfo.CurrentCulture);
         }
 
-        MapWorkspaceControl _activeView = this.CreateMapView(_getTag);
+        MapWorkspaceControl _activeView = this.CreateMapView(_tabName);
         DockContainerItem _dockTab = this.AddDockTab(_activeView);
         this.dockBar.SelectedDockContainerItem = _dockTab;
         this.dockBar.SelectedDockContainerItem.Focus();
@@ -737,14 +737,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     internal bool AddMapTab()
     {
-        string _getText = Resources.strMapTabText;
+        string _tabName = Resources.strMapTabText;
 
         if (this.tabCounter > 0)
         {
-            _getText += this.tabCounter.ToString(CultureInfo.CurrentCulture);
+            _tabName += this.tabCounter.ToString(CultureInfo.CurrentCulture);
         }
 
-        MapWorkspaceControl _activeView = this.CreateMapView(_getText);
+        MapWorkspaceControl _activeView = this.CreateMapView(_tabName);
         this.tabCounter++;
 
         // A new empty map tab is set to SRID 3857 before it is shown; the method returns false on
@@ -774,7 +774,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         DockContainerItem _dockTab = new DockContainerItem();
 
-        PanelDockContainer _getPanel = new PanelDockContainer();
+        PanelDockContainer _panel = new PanelDockContainer();
 
         MapWorkspaceControl _actView = new MapWorkspaceControl();
 
@@ -808,10 +808,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         _actView.Dock = DockStyle.Fill;
 
-        _getPanel.Controls.Add(_actView);
+        _panel.Controls.Add(_actView);
         // The panel must be attached to the dock item before AddDockTab, which reaches the dock
         // item through the view's parent panel.
-        _dockTab.Control = _getPanel;
+        _dockTab.Control = _panel;
         _actView.EndLoading();
 
         return _actView;
@@ -890,15 +890,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // if an add throws, it stays off.
         this.SelectedMapTab.SetAutoRefresh(false);
         // The layer id must be a key in the copied sources, otherwise the lookup throws.
-        FeatureLayer _getActiveLayer = this.SelectedMapTab.CopySources()[layerId].GetLayer();
+        FeatureLayer _targetLayer = this.SelectedMapTab.CopySources()[layerId].GetLayer();
 
-        SpatialReferenceId _getCurrentSrid = _getActiveLayer.Srid;
+        SpatialReferenceId _targetSrid = _targetLayer.Srid;
 
         // Features are requested in the target layer's SRID so pasted geometry matches the layer;
         // each is cloned so the layer never shares the copied feature.
-        foreach (Feature _getFeature in this.SelectedMapTab.CreateSridTable(_getCurrentSrid.Value))
+        foreach (Feature _feature in this.SelectedMapTab.CreateSridTable(_targetSrid.Value))
         {
-            _getActiveLayer.FeatureTable.Add(_getFeature.Clone(), FieldProccessingMode.RawOrDefaultIfInvalid);
+            _targetLayer.FeatureTable.Add(_feature.Clone(), FieldProccessingMode.RawOrDefaultIfInvalid);
         }
 
         this.SelectedMapTab.SetAutoRefresh(true);
