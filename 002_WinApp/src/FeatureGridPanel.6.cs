@@ -206,7 +206,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateDockTitle(sender as MapWorkspaceControl);
     }
 
-    private void ResetTableView(object sender, EventArgs e)
+    private void InvertSelection(object sender, EventArgs e)
     {
         if (null != Workspace)
         {
@@ -214,7 +214,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void HandleLayerMenuOpened(object sender, EventArgs e)
+    private void IsolateLayer(object sender, EventArgs e)
     {
         var toolStripDropDownItem = sender as ToolStripDropDownItem;
         if (null != toolStripDropDownItem && null != Workspace)
@@ -243,7 +243,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // reference to this panel.
         foreach (ToolStripMenuItem item in LayerListMenu.DropDownItems)
         {
-            item.Click -= ShowLayerOnly;
+            item.Click -= ZoomToLayer;
         }
 
         LayerListMenu.DropDownItems.Clear();
@@ -254,7 +254,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 var renderLayer = layer as RenderLayer;
                 var layerItem = new ToolStripMenuItem(layer.Name);
                 layerItem.Tag = layer.Id;
-                layerItem.Click += ShowLayerOnly;
+                layerItem.Click += ZoomToLayer;
                 LayerListMenu.DropDownItems.Add(layerItem);
                 // A layer is listed but disabled when it is not a render layer or has no bounding
                 // box, since there is no extent to zoom to.
@@ -410,7 +410,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateSelectionInfo();
     }
 
-    private void RefreshLayers(object sender, EventArgs e)
+    private void ClearSelection(object sender, EventArgs e)
     {
         if (null != Workspace)
         {
@@ -426,7 +426,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void UpdateIsolateState(object sender, EventArgs e)
+    private void OnCreateLayerFromSelectionClick(object sender, EventArgs e)
     {
         CreateLayerFromSelection();
     }
@@ -439,12 +439,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void OnRequestMapRefresh(object sender, EventArgs e)
+    private void RequestDataGrid(object sender, EventArgs e)
     {
         OnSorted(this, EventArgs.Empty);
     }
 
-    private void OnRequestLayerRefresh(object sender, EventArgs e)
+    private void RequestSpatialQuery(object sender, EventArgs e)
     {
         OnFiltered(this, EventArgs.Empty);
     }
@@ -513,7 +513,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void ShowLayerOnly(object sender, EventArgs e)
+    private void ZoomToLayer(object sender, EventArgs e)
     {
         var toolStripDropDownItem = sender as ToolStripDropDownItem;
         if (null != toolStripDropDownItem && null != Workspace)
@@ -579,7 +579,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         Workspace.SetAutoRefresh(true);
     }
 
-    private void RequestTablePreview(object sender, EventArgs e)
+    private void RequestSaveMap(object sender, EventArgs e)
     {
         OnRowSelected(new ContextCancelEventArgs(SelectedMapTab));
     }

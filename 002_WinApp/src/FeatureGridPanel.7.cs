@@ -135,7 +135,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
             Clipboard.SetText(clickedWorkspace.GetCurrentFile().FullName);
     }
 
-    private void ShowTagDetails(System.Object sender, System.EventArgs e)
+    private void RequestOpenMap(System.Object sender, System.EventArgs e)
     {
         OnNavigated(this);
     }
@@ -147,19 +147,19 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
             Files.OpenInExplorerAndSelect(clickedWorkspace.GetCurrentFile().FullName);
     }
 
-    private void RequestTabClose(System.Object sender, System.EventArgs e)
+    private void RequestSaveTab(System.Object sender, System.EventArgs e)
     {
         MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
             OnRowSelected(new ContextCancelEventArgs(clickedWorkspace));
     }
 
-    private void RaiseRefresh(System.Object sender, System.EventArgs e)
+    private void RequestSaveAll(System.Object sender, System.EventArgs e)
     {
         OnDataChanged2(this, EventArgs.Empty);
     }
 
-    private void ShowTabDetails(object sender, EventArgs e)
+    private void RequestSaveTabAs(object sender, EventArgs e)
     {
         MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
 
@@ -174,12 +174,12 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         this.OnCellUpdateRequested(e);
     }
 
-    private void RefreshLayers2(object sender, System.EventArgs e)
+    private void ShowMyInfoOnGridBarClick(object sender, System.EventArgs e)
     {
         RaiseShowMyInfo();
     }
 
-    private void ResetClosingFlag(object sender, DockTabClosingEventArgs e)
+    private void MarkDataGridClosed(object sender, DockTabClosingEventArgs e)
     {
         isClosing = false;
     }
@@ -238,7 +238,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         ChangeWorkspace(lastTab, SelectedMapTab);
     }
 
-    private void HandleTabClosing(object sender, DockTabClosingEventArgs e)
+    private void HandleTabClosed(object sender, DockTabClosingEventArgs e)
     {
         SaveDockLayout();
         MapWorkspaceControl workspace = GetWorkspaceFromDock(e.DockContainerItem);

@@ -143,8 +143,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dataGridBar.Stretch = true;
 	dataGridBar.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
 	dataGridBar.TabStop = false;
-	dataGridBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.ResetClosingFlag);
-	dataGridBar.Click += new System.EventHandler(this.RefreshLayers2);
+	dataGridBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.MarkDataGridClosed);
+	dataGridBar.Click += new System.EventHandler(this.ShowMyInfoOnGridBarClick);
 	dataGridBar.MouseDown += new System.Windows.Forms.MouseEventHandler(this.FocusGrid);
 	// 
 	// leftDockPanel
@@ -208,7 +208,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockBar.TabStop = false;
 	dockBar.DockTabChange += new DevComponents.DotNetBar.DotNetBarManager.DockTabChangeEventHandler(this.HandleDockTabChanged);
 	dockBar.DockTabClosing += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.CancelTabCloseIfVisible);
-	dockBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.HandleTabClosing);
+	dockBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.HandleTabClosed);
 	dockBar.Enter += new System.EventHandler(this.HandleActivated);
 	// 
 	// gridContextMenu
@@ -223,28 +223,28 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	gridImportMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
 	gridImportMenuItem.Name = StringTable.ctw(-2106663168);
 	resources.ApplyResources(gridImportMenuItem, StringTable.ctw(-2106663168));
-	gridImportMenuItem.Click += new System.EventHandler(this.ShowTagDetails);
+	gridImportMenuItem.Click += new System.EventHandler(this.RequestOpenMap);
 	// 
 	// gridCopyMenuItem
 	// 
 	gridCopyMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
 	gridCopyMenuItem.Name = StringTable.ctw(-2106663128);
 	resources.ApplyResources(gridCopyMenuItem, StringTable.ctw(-2106663128));
-	gridCopyMenuItem.Click += new System.EventHandler(this.RequestTabClose);
+	gridCopyMenuItem.Click += new System.EventHandler(this.RequestSaveTab);
 	// 
 	// gridPasteMenuItem
 	// 
 	gridPasteMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
 	gridPasteMenuItem.Name = StringTable.ctw(-2106663088);
 	resources.ApplyResources(gridPasteMenuItem, StringTable.ctw(-2106663088));
-	gridPasteMenuItem.Click += new System.EventHandler(this.ShowTabDetails);
+	gridPasteMenuItem.Click += new System.EventHandler(this.RequestSaveTabAs);
 	// 
 	// gridPrintMenuItem
 	// 
 	gridPrintMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
 	gridPrintMenuItem.Name = StringTable.ctw(-2106663046);
 	resources.ApplyResources(gridPrintMenuItem, StringTable.ctw(-2106663046));
-	gridPrintMenuItem.Click += new System.EventHandler(this.RaiseRefresh);
+	gridPrintMenuItem.Click += new System.EventHandler(this.RequestSaveAll);
 	// 
 	// gridContextSeparator1
 	// 
@@ -397,7 +397,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	clearSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
 	clearSelectionMenuItem.Name = StringTable.ctw(-2106664613);
 	resources.ApplyResources(clearSelectionMenuItem, StringTable.ctw(-2106664613));
-	clearSelectionMenuItem.Click += new System.EventHandler(this.RequestTablePreview);
+	clearSelectionMenuItem.Click += new System.EventHandler(this.RequestSaveMap);
 	// 
 	// tabContextSeparator4
 	// 
@@ -416,14 +416,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	zoomToSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.InvertSmall;
 	zoomToSelectionMenuItem.Name = StringTable.ctw(-2106664517);
 	resources.ApplyResources(zoomToSelectionMenuItem, StringTable.ctw(-2106664517));
-	zoomToSelectionMenuItem.Click += new System.EventHandler(this.ResetTableView);
+	zoomToSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
 	// 
 	// CopySelectionMenu
 	// 
 	CopySelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.MakeLayerSmall;
 	CopySelectionMenu.Name = StringTable.ctw(-2106664488);
 	resources.ApplyResources(CopySelectionMenu, StringTable.ctw(-2106664488));
-	CopySelectionMenu.Click += new System.EventHandler(this.UpdateIsolateState);
+	CopySelectionMenu.Click += new System.EventHandler(this.OnCreateLayerFromSelectionClick);
 	// 
 	// TableListMenu
 	// 
@@ -443,7 +443,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	SelectionToolsMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SpatialQuerySmall;
 	SelectionToolsMenu.Name = StringTable.ctw(-2106664908);
 	resources.ApplyResources(SelectionToolsMenu, StringTable.ctw(-2106664908));
-	SelectionToolsMenu.Click += new System.EventHandler(this.OnRequestLayerRefresh);
+	SelectionToolsMenu.Click += new System.EventHandler(this.RequestSpatialQuery);
 	// 
 	// tabContextSeparator1
 	// 
@@ -455,7 +455,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	SelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Deselect16;
 	SelectionMenu.Name = StringTable.ctw(-2106664851);
 	resources.ApplyResources(SelectionMenu, StringTable.ctw(-2106664851));
-	SelectionMenu.Click += new System.EventHandler(this.RefreshLayers);
+	SelectionMenu.Click += new System.EventHandler(this.ClearSelection);
 	// 
 	// SetCurrentLayerMenu
 	// 
@@ -469,7 +469,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	IsolateLayerMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Isolate;
 	IsolateLayerMenu.Name = StringTable.ctw(-2106664794);
 	resources.ApplyResources(IsolateLayerMenu, StringTable.ctw(-2106664794));
-	IsolateLayerMenu.Click += new System.EventHandler(this.HandleLayerMenuOpened);
+	IsolateLayerMenu.Click += new System.EventHandler(this.IsolateLayer);
 	// 
 	// TurnOffLayerMenu
 	// 
@@ -521,7 +521,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	resetViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Query;
 	resetViewMenuItem.Name = StringTable.ctw(-2106663985);
 	resources.ApplyResources(resetViewMenuItem, StringTable.ctw(-2106663985));
-	resetViewMenuItem.Click += new System.EventHandler(this.OnRequestMapRefresh);
+	resetViewMenuItem.Click += new System.EventHandler(this.RequestDataGrid);
 	// 
 	// tabContextSeparator3
 	// 
