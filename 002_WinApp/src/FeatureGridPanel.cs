@@ -66,10 +66,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Gets or sets the background color of the map controls.
     /// </summary>
-    private Color fillColor = Color.White;
-    private Color outlineColor = Color.White;
-    private Color textColor = Color.White;
-    private bool tabsDetached;
+    private Color mapBackColor = Color.White;
+    private Color featureFillColor = Color.White;
+    private Color featureLineColor = Color.White;
+    private bool featureFillEnabled;
     private Dictionary<Guid, SymbolData> layerEntriesById;
     /// <summary>
     /// Gets or sets the selection methods that this map can handle (rectangle, distance, polygon select etc.).
@@ -567,75 +567,75 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Gets or sets the background color of the map controls.
     /// </summary>
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color FillColor
+    internal Color MapBackColor
     {
         get
         {
-            return this.fillColor;
+            return this.mapBackColor;
         }
 
         // Only stored here; open tabs keep their colour and only tabs created afterwards use it
         // via SetBackColor.
         set
         {
-            this.fillColor = value;
+            this.mapBackColor = value;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color OutlineColor
+    internal Color FeatureFillColor
     {
         get
         {
-            return this.outlineColor;
+            return this.featureFillColor;
         }
 
         set
         {
-            this.outlineColor = value;
+            this.featureFillColor = value;
 
             // This colour is applied through SetFillColor, the same call CreateMapView uses for
             // it.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetFillColor(this.outlineColor);
+                workspace.SetFillColor(this.featureFillColor);
             }
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool TabsDetached
+    internal bool FeatureFillEnabled
     {
         get
         {
-            return this.tabsDetached;
+            return this.featureFillEnabled;
         }
 
         set
         {
-            this.tabsDetached = value;
+            this.featureFillEnabled = value;
 
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetFillEnabled(this.tabsDetached);
+                workspace.SetFillEnabled(this.featureFillEnabled);
             }
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color TextColor
+    internal Color FeatureLineColor
     {
         get
         {
-            return this.textColor;
+            return this.featureLineColor;
         }
 
         set
         {
-            this.textColor = value;
+            this.featureLineColor = value;
 
             // This colour is applied through SetLineColor, the same call CreateMapView uses for
             // it.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetLineColor(this.textColor);
+                workspace.SetLineColor(this.featureLineColor);
             }
         }
     }
@@ -788,18 +788,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // A new tab copies the panel-wide smoothing, colours, selection methods and key, so it
         // matches tabs already open.
         _actView.SetSmoothingMode(this.renderSmoothing);
-        _actView.SetBackColor(this.fillColor);
+        _actView.SetBackColor(this.mapBackColor);
         _actView.SetSelectionMethod(this.selectionMethods);
-        _actView.SetFillEnabled(this.tabsDetached);
+        _actView.SetFillEnabled(this.featureFillEnabled);
 
-        // The fill colour is only pushed when tabsDetached is true, matching the OutlineColor
+        // The fill colour is only pushed when featureFillEnabled is true, matching the FeatureFillColor
         // setter which also calls SetFillColor.
-        if (this.tabsDetached)
+        if (this.featureFillEnabled)
         {
-            _actView.SetFillColor(this.outlineColor);
+            _actView.SetFillColor(this.featureFillColor);
         }
 
-        _actView.SetLineColor(this.textColor);
+        _actView.SetLineColor(this.featureLineColor);
         _actView.SetSymbolId(this.mapGuid);
         _actView.SetMapName(tabName);
 

@@ -110,9 +110,9 @@ internal sealed partial class MainForm
         this.MapView.SelectionMethods = settings.GetMapAreaSelectionMethod();
         this.MapView.RenderSmoothing = settings.GetMapSmoothingMode();
         this.MapView.AutoScrollLayers = settings.GetAutoScrollLayerDataGrid();
-        this.MapView.FillColor = Color.FromArgb(settings.GetMapBackgroundColor());
-        this.MapView.OutlineColor = Color.FromArgb(settings.GetMapFeatureBackgroundColor());
-        this.MapView.TextColor = Color.FromArgb(settings.GetMapFeatureLineColor());
+        this.MapView.MapBackColor = Color.FromArgb(settings.GetMapBackgroundColor());
+        this.MapView.FeatureFillColor = Color.FromArgb(settings.GetMapFeatureBackgroundColor());
+        this.MapView.FeatureLineColor = Color.FromArgb(settings.GetMapFeatureLineColor());
         this.RefreshViewState();
     }
 
@@ -153,9 +153,9 @@ internal sealed partial class MainForm
         settings.SetMapAreaSelectionMethod(this.MapView.SelectionMethods);
         settings.SetMapSmoothingMode(this.MapView.RenderSmoothing);
         settings.SetAutoScrollLayerDataGrid(this.MapView.AutoScrollLayers);
-        settings.SetMapBackgroundColor(this.MapView.FillColor.ToArgb());
-        settings.SetMapFeatureBackgroundColor(this.MapView.OutlineColor.ToArgb());
-        settings.SetMapFeatureLineColor(this.MapView.TextColor.ToArgb());
+        settings.SetMapBackgroundColor(this.MapView.MapBackColor.ToArgb());
+        settings.SetMapFeatureBackgroundColor(this.MapView.FeatureFillColor.ToArgb());
+        settings.SetMapFeatureLineColor(this.MapView.FeatureLineColor.ToArgb());
         settings.Save();
         if (this.appControl.AppLayoutFile != null)
         {
@@ -355,15 +355,15 @@ internal sealed partial class MainForm
         this.buttonItem23.Checked = IsInFront(this.bar2, this.dockContainerItem4);
         this.buttonItem25.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Drag;
         this.buttonItem26.Checked = this.MapView.SelectionMethods == MapControlSelectionMethods.Click;
-        this.buttonItem59.Checked = this.MapView.TabsDetached;
+        this.buttonItem59.Checked = this.MapView.FeatureFillEnabled;
         this.buttonItem60.Checked = this.MapView.RenderSmoothing == SmoothingMode.AntiAlias;
         this.buttonItem61.Checked = this.MapView.AutoScrollLayers;
         this.buttonItem66.Checked = this.isFullScreen;
         this.SelectComboItem(this.comboBoxItem1, this.MapView.GridToMapBehaviour);
         this.SelectComboItem(this.comboBoxItem2, this.MapView.SelectionScope);
-        this.colorPickerDropDown1.SelectedColor = this.MapView.OutlineColor;
-        this.colorPickerDropDown2.SelectedColor = this.MapView.TextColor;
-        this.colorPickerDropDown4.SelectedColor = this.MapView.FillColor;
+        this.colorPickerDropDown1.SelectedColor = this.MapView.FeatureFillColor;
+        this.colorPickerDropDown2.SelectedColor = this.MapView.FeatureLineColor;
+        this.colorPickerDropDown4.SelectedColor = this.MapView.MapBackColor;
     }
 
     private void SelectComboItem(ComboBoxItem combo, object value)
@@ -1087,7 +1087,7 @@ internal sealed partial class MainForm
 
     private void OnFillEnabledClick(object sender, EventArgs e)
     {
-        this.MapView.TabsDetached = !this.MapView.TabsDetached;
+        this.MapView.FeatureFillEnabled = !this.MapView.FeatureFillEnabled;
         this.RefreshViewState();
     }
 
@@ -1103,11 +1103,11 @@ internal sealed partial class MainForm
         this.RefreshViewState();
     }
 
-    private void OnOutlineColorChanged(object sender, EventArgs e) => this.MapView.OutlineColor = this.colorPickerDropDown1.SelectedColor;
+    private void OnOutlineColorChanged(object sender, EventArgs e) => this.MapView.FeatureFillColor = this.colorPickerDropDown1.SelectedColor;
 
-    private void OnTextColorChanged(object sender, EventArgs e) => this.MapView.TextColor = this.colorPickerDropDown2.SelectedColor;
+    private void OnTextColorChanged(object sender, EventArgs e) => this.MapView.FeatureLineColor = this.colorPickerDropDown2.SelectedColor;
 
-    private void OnFillColorChanged(object sender, EventArgs e) => this.MapView.FillColor = this.colorPickerDropDown4.SelectedColor;
+    private void OnFillColorChanged(object sender, EventArgs e) => this.MapView.MapBackColor = this.colorPickerDropDown4.SelectedColor;
 
     private void OnMapBackColorChanged(object sender, EventArgs e)
     {

@@ -32,7 +32,7 @@ public class WorkspaceTests : UserFolderTest
     {
         this.appControl = CreateAppControl();
         // Set as the main window sets them from the settings: black lines, orange fill.
-        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, TextColor = Color.Black, TabsDetached = true, OutlineColor = Color.Orange };
+        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, FeatureLineColor = Color.Black, FeatureFillEnabled = true, FeatureFillColor = Color.Orange };
         this.layers = new LayerInfoPanel { Dock = DockStyle.Left };
         this.form.Controls.Add(this.panel);
         this.form.Controls.Add(this.layers);
