@@ -370,8 +370,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     internal void SaveDockLayout()
     {
         // The layout is saved only when an export file is set. Otherwise nothing is written.
-        if (ExportFile != null)
-            barManager.SaveLayout(ExportFile.FullName);
+        if (LayoutFile != null)
+            barManager.SaveLayout(LayoutFile.FullName);
     }
 
     #endregion
@@ -413,7 +413,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateCaption();
         // The flag is set before the active layer is loaded, because LoadFeatureLayer returns at
         // once while it is false.
-        isClosing = true;
+        isDataGridShown = true;
 
         if (Workspace.GetActiveLayer() != null)
         {
@@ -429,9 +429,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <param name="activeLayer">The active layer.</param>
     internal void LoadFeatureLayer(FeatureLayer activeLayer)
     {
-        // The grid is only filled while isClosing is true. ShowDataGridDock and RestoreLayout set
+        // The grid is only filled while isDataGridShown is true. ShowDataGridDock and RestoreLayout set
         // that flag, so calls made while the grid is hidden do nothing.
-        if (!isClosing)
+        if (!isDataGridShown)
             return;
 
         // When the workspace reports no grid table, the active layer's table is loaded into the
@@ -485,11 +485,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             string directory;
             // The dialog starts in the current file's folder. When there is no current file it
-            // starts in the folder kept in MapTitle.
+            // starts in the folder kept in LastMapFolder.
             if (workspace.GetCurrentFile() != null)
                 directory = workspace.GetCurrentFile().Directory;
             else
-                directory = MapTitle;
+                directory = LastMapFolder;
 
             FileExportDialog fileDialog = FileExportDialog.Create(ParentForm, true, true, Resources.strMapFilesFilter,
                 directory, fileName, null);
@@ -498,10 +498,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
             if (fileDialog.ShowDialog() == DialogResult.OK)
             {
-                // MapTitle is updated only for workspaces with no file yet, so it keeps the folder
+                // LastMapFolder is updated only for workspaces with no file yet, so it keeps the folder
                 // of the last new map opened.
                 if (workspace.GetCurrentFile() == null)
-                    MapTitle = Path.GetDirectoryName(fileDialog.GetFileName());
+                    LastMapFolder = Path.GetDirectoryName(fileDialog.GetFileName());
 
                 FileAdapter dataSource = new FileAdapter(fileDialog.GetFileName());
                 // The connection is disposed as soon as the layers have been added.
@@ -626,18 +626,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private void RestoreLayout()
     {
         // The saved dock layout is loaded only on the first call, and only if the export file
-        // exists. Once isLoading is set below, later calls never reload it; they can only re-show
+        // exists. Once layoutRestored is set below, later calls never reload it; they can only re-show
         // the data grid dock.
-        if (!isLoading && ExportFile != null && ExportFile.Exists)
-            barManager.LoadLayout(exportFile.FullName);
-        else if (isClosing)
+        if (!layoutRestored && LayoutFile != null && LayoutFile.Exists)
+            barManager.LoadLayout(layoutFile.FullName);
+        else if (isDataGridShown)
             ShowDataGridDock();
 
-        isLoading = true;
-        // The isClosing flag is copied from the data grid bar's visibility after the restore.
+        layoutRestored = true;
+        // The isDataGridShown flag is copied from the data grid bar's visibility after the restore.
         // LoadFeatureLayer fills the grid only while this flag is true, so a hidden grid is never
         // loaded.
-        isClosing = dataGridBar.Visible;
+        isDataGridShown = dataGridBar.Visible;
     }
 
     /// <summary>

@@ -277,7 +277,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
     /// <summary>
     /// Subscribers run first, so the grid refresh and status bar update below see any state they
-    /// changed. The refresh happens only while isClosing is set; RaiseShowMyInfo runs on every
+    /// changed. The refresh happens only while isDataGridShown is set; RaiseShowMyInfo runs on every
     /// call.
     /// </summary>
     private void OnContentChanged(object sender, EventArgs e)
@@ -286,7 +286,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             contentChanged2(sender, e);
         }
-        if (isClosing)
+        if (isDataGridShown)
         {
             dataGrid.DataGrid.Refresh();
             UpdateStatusBar();

@@ -181,7 +181,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void MarkDataGridClosed(object sender, DockTabClosingEventArgs e)
     {
-        isClosing = false;
+        isDataGridShown = false;
     }
 
     private void FocusGrid(object sender, System.Windows.Forms.MouseEventArgs e)

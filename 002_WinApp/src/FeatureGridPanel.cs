@@ -38,22 +38,22 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private MapWorkspaceControl Workspace;
     /// <summary>
-    /// Starts true and is returned as-is by IsReady, so a new panel reports ready before any tab
-    /// exists.
+    /// Starts true and is returned as-is by IsDataGridShown, so a new panel reports the grid shown
+    /// before any tab exists.
     /// </summary>
-    private bool isClosing = true;
-    private string mapTitle;
+    private bool isDataGridShown = true;
+    private string lastMapFolder;
     private int selectedTabIndex;
     /// <summary>
     /// Gets and sets the state of grid to map selection behaviour.
     /// </summary>
     private static GridToMapSelectionBehaviourEnum gridToMapBehaviour;
-    private FileInfo exportFile;
+    private FileInfo layoutFile;
     /// <summary>
     /// Current key value of the workspace.
     /// </summary>
-    private Guid mapGuid = new Guid("{FAFA84FE-D28B-11CF-BC9C-00AA00A104E9}");
-    private bool isLoading;
+    private Guid featureSymbolId = new Guid("{FAFA84FE-D28B-11CF-BC9C-00AA00A104E9}");
+    private bool layoutRestored;
     /// <summary>
     /// Current value of the map counter.
     /// </summary>
@@ -270,11 +270,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Static and write-only through DesignerFlag, so setting it on one instance affects all.
+    /// Static and write-only through SelectionToolsVisible, so setting it on one instance affects all.
     /// </summary>
     private static bool ShowSelectionTools = true;
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal static bool DesignerFlag
+    internal static bool SelectionToolsVisible
     {
         set
         {
@@ -282,7 +282,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool HasActiveTab
+    internal bool HasTabWithSources
     {
         get
         {
@@ -315,7 +315,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool HasVisibleTab
+    internal bool HasTabWithLayerData
     {
         get
         {
@@ -374,27 +374,27 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool IsReady
+    internal bool IsDataGridShown
     {
         get
         {
-            return this.isClosing;
+            return this.isDataGridShown;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal string MapTitle
+    internal string LastMapFolder
     {
         get
         {
-            return this.mapTitle;
+            return this.lastMapFolder;
         }
 
         set
         {
             // The change event is only raised when the title really differs.
-            if (value != this.mapTitle)
+            if (value != this.lastMapFolder)
             {
-                this.mapTitle = value;
+                this.lastMapFolder = value;
                 this.OnDataChanged(this, EventArgs.Empty);
             }
         }
@@ -435,21 +435,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Gets or sets the key value of the workspace.
     /// </summary>
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Guid ContextGuid
+    internal Guid FeatureSymbolId
     {
         get
         {
-            return this.mapGuid;
+            return this.featureSymbolId;
         }
 
         set
         {
-            this.mapGuid = value;
+            this.featureSymbolId = value;
 
             // Every open tab is given the new key; CreateMapView gives it to tabs opened later.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetSymbolId(this.mapGuid);
+                workspace.SetSymbolId(this.featureSymbolId);
             }
         }
     }
@@ -498,20 +498,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal FileInfo ExportFile
+    internal FileInfo LayoutFile
     {
         get
         {
-            return this.exportFile;
+            return this.layoutFile;
         }
 
         set
         {
-            this.exportFile = value;
+            this.layoutFile = value;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal ReadOnlyCollection<Guid> TrackedGuids
+    internal ReadOnlyCollection<Guid> SymbolIds
     {
         get
         {
@@ -535,7 +535,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Dictionary<Guid, SymbolData> LayersById
+    internal Dictionary<Guid, SymbolData> SymbolsById
     {
         get
         {
@@ -800,11 +800,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
 
         _actView.SetLineColor(this.featureLineColor);
-        _actView.SetSymbolId(this.mapGuid);
+        _actView.SetSymbolId(this.featureSymbolId);
         _actView.SetMapName(tabName);
 
         // Every new view receives the same shared layer dictionary held by this panel.
-        _actView.AddSymbols(this.LayersById);
+        _actView.AddSymbols(this.SymbolsById);
 
         _actView.Dock = DockStyle.Fill;
 

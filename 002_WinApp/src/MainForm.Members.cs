@@ -104,7 +104,7 @@ internal sealed partial class MainForm
     {
         AppUserSettings settings = this.appControl.UserSettings;
         this.dataSourcesBrowser.DefaultOpenMode = settings.GetDatasourcesDefaultOpenMode();
-        this.MapView.ContextGuid = settings.GetMapFeatureSymbolId();
+        this.MapView.FeatureSymbolId = settings.GetMapFeatureSymbolId();
         this.MapView.GridToMapBehaviour = settings.GetGridToMapSelectionBehaviour();
         this.MapView.SelectionScope = settings.GetMapSelectionLayerScope();
         this.MapView.SelectionMethods = settings.GetMapAreaSelectionMethod();
@@ -1238,7 +1238,7 @@ internal sealed partial class MainForm
     {
         using (SpatialSettingsForm form = new SpatialSettingsForm())
         {
-            form.ReadSettings(this.appControl.UserSettings, this.MapView.TrackedGuids, this.MapView.LayersById);
+            form.ReadSettings(this.appControl.UserSettings, this.MapView.SymbolIds, this.MapView.SymbolsById);
             // The language is changed when OK writes another than the one the dialog showed at first.
             string language = null;
             form.Load += (s, a) => language = form.GetShownLanguageCode();

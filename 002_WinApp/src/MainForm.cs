@@ -579,9 +579,9 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		FeatureGridPanel panel = MapView;
 		string userFolder = appControl.UserSettings.UserFolder;
 		// The export path must be set before the argument loop. A "$" argument deletes this file
-		// and nulls ExportFile; if the loop ran first, this line would set the path again. For a
+		// and nulls LayoutFile; if the loop ran first, this line would set the path again. For a
 		// user folder "D:\work" the path becomes "D:\work\SpatialManager.dc3layout.sml".
-		panel.ExportFile = new FileInfo(userFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
+		panel.LayoutFile = new FileInfo(userFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
 		MapView.HostAppControl = this.appControl;
 		string[] arguments = args;
 		foreach (string text in arguments)
@@ -594,12 +594,12 @@ internal sealed partial class MainForm : Office2007RibbonForm
 				{
 					appControl.AppLayoutFile.Delete();
 				}
-				if (MapView.ExportFile != null && MapView.ExportFile.Exists)
+				if (MapView.LayoutFile != null && MapView.LayoutFile.Exists)
 				{
-					MapView.ExportFile.Delete();
+					MapView.LayoutFile.Delete();
 				}
 				appControl.ClearAppLayoutFile();
-				MapView.ExportFile = null;
+				MapView.LayoutFile = null;
 			}
 			else if (!string.IsNullOrEmpty(Path.GetFileName(text)) && !string.IsNullOrEmpty(Path.GetExtension(text)))
 			{

@@ -153,7 +153,7 @@ public class WorkspaceTests : UserFolderTest
     public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNoneWhichTheNextStartDoesNotKeepFromShowingItsMap()
     {
         string layout = Path.Combine(this.root, "layout.sml");
-        this.panel.ExportFile = new FileInfo(layout);
+        this.panel.LayoutFile = new FileInfo(layout);
         MapWorkspaceControl first = this.OpenSquares();
         MapWorkspaceControl second = this.OpenSquares();
         Assert.Equal(2, this.panel.MapTabs.Count);
@@ -174,7 +174,7 @@ public class WorkspaceTests : UserFolderTest
 
         // The layout saved now is restored by the next start's panel when it opens a file.
         this.panel.SaveDockLayout();
-        FeatureGridPanel next = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, ExportFile = new FileInfo(layout) };
+        FeatureGridPanel next = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, LayoutFile = new FileInfo(layout) };
         this.form.Controls.Add(next);
         Assert.True(next.OpenMapFile(this.appControl, new FileAdapter(this.WriteSquares())));
         Assert.True(next.SelectedMapTab.GetMapControl().Visible);
