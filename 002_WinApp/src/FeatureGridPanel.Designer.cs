@@ -47,11 +47,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	refreshMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	lockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	tabContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
-	clearSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	tabContextSeparator4 = new System.Windows.Forms.ToolStripSeparator();
 	LayerToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
-	zoomToSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	CopySelectionMenu = new System.Windows.Forms.ToolStripMenuItem();
+	invertSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	createLayerMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	TableListMenu = new System.Windows.Forms.ToolStripMenuItem();
 	mapSettingsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	SelectionToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
@@ -63,17 +63,17 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	SelectionLayersMenu = new System.Windows.Forms.ToolStripMenuItem();
 	selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	MenuSeparator = new System.Windows.Forms.ToolStripSeparator();
-	detachTabMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	saveViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	loadViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	resetViewMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	pointerModeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	zoomOutModeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	panModeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	showDataGridMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	tabContextSeparator3 = new System.Windows.Forms.ToolStripSeparator();
-	duplicateTabMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	moveLeftMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	moveRightMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	identifyModeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	zoomInModeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	tableInformationMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	LayerListMenu = new System.Windows.Forms.ToolStripMenuItem();
 	hideLabelsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	PasteSelectionMenu = new System.Windows.Forms.ToolStripMenuItem();
+	zoomToFullExtentMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	exportMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	dataGrid = new Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation();
 	dockSiteNorth.SuspendLayout();
@@ -387,17 +387,17 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	// 
 	// tabContextMenu
 	// 
-	tabContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { clearSelectionMenuItem, tabContextSeparator4, LayerToolsMenu, zoomToSelectionMenuItem, CopySelectionMenu, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, detachTabMenuItem, saveViewMenuItem, loadViewMenuItem, resetViewMenuItem, tabContextSeparator3, duplicateTabMenuItem, moveLeftMenuItem, moveRightMenuItem, LayerListMenu, PasteSelectionMenu });
+	tabContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { saveMapMenuItem, tabContextSeparator4, LayerToolsMenu, invertSelectionMenuItem, createLayerMenuItem, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, pointerModeMenuItem, zoomOutModeMenuItem, panModeMenuItem, showDataGridMenuItem, tabContextSeparator3, identifyModeMenuItem, zoomInModeMenuItem, tableInformationMenuItem, LayerListMenu, zoomToFullExtentMenuItem });
 	tabContextMenu.Name = StringTable.ctw(-2106664704);
 	resources.ApplyResources(tabContextMenu, StringTable.ctw(-2106664656));
 	tabContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
 	// 
-	// clearSelectionMenuItem
+	// saveMapMenuItem
 	// 
-	clearSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
-	clearSelectionMenuItem.Name = StringTable.ctw(-2106664613);
-	resources.ApplyResources(clearSelectionMenuItem, StringTable.ctw(-2106664613));
-	clearSelectionMenuItem.Click += new System.EventHandler(this.RequestSaveMap);
+	saveMapMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
+	saveMapMenuItem.Name = StringTable.ctw(-2106664613);
+	resources.ApplyResources(saveMapMenuItem, StringTable.ctw(-2106664613));
+	saveMapMenuItem.Click += new System.EventHandler(this.RequestSaveMap);
 	// 
 	// tabContextSeparator4
 	// 
@@ -411,19 +411,19 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	resources.ApplyResources(LayerToolsMenu, StringTable.ctw(-2106664547));
 	LayerToolsMenu.Click += new System.EventHandler(this.RefreshMenuStatus);
 	// 
-	// zoomToSelectionMenuItem
+	// invertSelectionMenuItem
 	// 
-	zoomToSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.InvertSmall;
-	zoomToSelectionMenuItem.Name = StringTable.ctw(-2106664517);
-	resources.ApplyResources(zoomToSelectionMenuItem, StringTable.ctw(-2106664517));
-	zoomToSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
+	invertSelectionMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.InvertSmall;
+	invertSelectionMenuItem.Name = StringTable.ctw(-2106664517);
+	resources.ApplyResources(invertSelectionMenuItem, StringTable.ctw(-2106664517));
+	invertSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
 	// 
-	// CopySelectionMenu
+	// createLayerMenuItem
 	// 
-	CopySelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.MakeLayerSmall;
-	CopySelectionMenu.Name = StringTable.ctw(-2106664488);
-	resources.ApplyResources(CopySelectionMenu, StringTable.ctw(-2106664488));
-	CopySelectionMenu.Click += new System.EventHandler(this.OnCreateLayerFromSelectionClick);
+	createLayerMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.MakeLayerSmall;
+	createLayerMenuItem.Name = StringTable.ctw(-2106664488);
+	resources.ApplyResources(createLayerMenuItem, StringTable.ctw(-2106664488));
+	createLayerMenuItem.Click += new System.EventHandler(this.OnCreateLayerFromSelectionClick);
 	// 
 	// TableListMenu
 	// 
@@ -495,59 +495,59 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	MenuSeparator.Name = StringTable.ctw(-2106664114);
 	resources.ApplyResources(MenuSeparator, StringTable.ctw(-2106664114));
 	// 
-	// detachTabMenuItem
+	// pointerModeMenuItem
 	// 
-	detachTabMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectSmall;
-	detachTabMenuItem.Name = StringTable.ctw(-2106664086);
-	resources.ApplyResources(detachTabMenuItem, StringTable.ctw(-2106664086));
-	detachTabMenuItem.Click += new System.EventHandler(this.SetPointerMode);
+	pointerModeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectSmall;
+	pointerModeMenuItem.Name = StringTable.ctw(-2106664086);
+	resources.ApplyResources(pointerModeMenuItem, StringTable.ctw(-2106664086));
+	pointerModeMenuItem.Click += new System.EventHandler(this.SetPointerMode);
 	// 
-	// saveViewMenuItem
+	// zoomOutModeMenuItem
 	// 
-	saveViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectRadius;
-	saveViewMenuItem.Name = StringTable.ctw(-2106664053);
-	resources.ApplyResources(saveViewMenuItem, StringTable.ctw(-2106664053));
-	saveViewMenuItem.Click += new System.EventHandler(this.SetZoomOutMode);
+	zoomOutModeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectRadius;
+	zoomOutModeMenuItem.Name = StringTable.ctw(-2106664053);
+	resources.ApplyResources(zoomOutModeMenuItem, StringTable.ctw(-2106664053));
+	zoomOutModeMenuItem.Click += new System.EventHandler(this.SetZoomOutMode);
 	// 
-	// loadViewMenuItem
+	// panModeMenuItem
 	// 
-	loadViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectArea;
-	loadViewMenuItem.Name = StringTable.ctw(-2106664024);
-	resources.ApplyResources(loadViewMenuItem, StringTable.ctw(-2106664024));
-	loadViewMenuItem.Click += new System.EventHandler(this.SetNavigateMode);
+	panModeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SelectArea;
+	panModeMenuItem.Name = StringTable.ctw(-2106664024);
+	resources.ApplyResources(panModeMenuItem, StringTable.ctw(-2106664024));
+	panModeMenuItem.Click += new System.EventHandler(this.SetNavigateMode);
 	// 
-	// resetViewMenuItem
+	// showDataGridMenuItem
 	// 
-	resetViewMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Query;
-	resetViewMenuItem.Name = StringTable.ctw(-2106663985);
-	resources.ApplyResources(resetViewMenuItem, StringTable.ctw(-2106663985));
-	resetViewMenuItem.Click += new System.EventHandler(this.RequestDataGrid);
+	showDataGridMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Query;
+	showDataGridMenuItem.Name = StringTable.ctw(-2106663985);
+	resources.ApplyResources(showDataGridMenuItem, StringTable.ctw(-2106663985));
+	showDataGridMenuItem.Click += new System.EventHandler(this.RequestDataGrid);
 	// 
 	// tabContextSeparator3
 	// 
 	tabContextSeparator3.Name = StringTable.ctw(-2106663955);
 	resources.ApplyResources(tabContextSeparator3, StringTable.ctw(-2106663955));
 	// 
-	// duplicateTabMenuItem
+	// identifyModeMenuItem
 	// 
-	duplicateTabMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomWindowSmall;
-	duplicateTabMenuItem.Name = StringTable.ctw(-2106664428);
-	resources.ApplyResources(duplicateTabMenuItem, StringTable.ctw(-2106664428));
-	duplicateTabMenuItem.Click += new System.EventHandler(this.SetIdentifyMode);
+	identifyModeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomWindowSmall;
+	identifyModeMenuItem.Name = StringTable.ctw(-2106664428);
+	resources.ApplyResources(identifyModeMenuItem, StringTable.ctw(-2106664428));
+	identifyModeMenuItem.Click += new System.EventHandler(this.SetIdentifyMode);
 	// 
-	// moveLeftMenuItem
+	// zoomInModeMenuItem
 	// 
-	moveLeftMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomPanSmall;
-	moveLeftMenuItem.Name = StringTable.ctw(-2106664395);
-	resources.ApplyResources(moveLeftMenuItem, StringTable.ctw(-2106664395));
-	moveLeftMenuItem.Click += new System.EventHandler(this.SetZoomInMode);
+	zoomInModeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomPanSmall;
+	zoomInModeMenuItem.Name = StringTable.ctw(-2106664395);
+	resources.ApplyResources(zoomInModeMenuItem, StringTable.ctw(-2106664395));
+	zoomInModeMenuItem.Click += new System.EventHandler(this.SetZoomInMode);
 	// 
-	// moveRightMenuItem
+	// tableInformationMenuItem
 	// 
-	moveRightMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomExtensionSmall;
-	moveRightMenuItem.Name = StringTable.ctw(-2106664359);
-	resources.ApplyResources(moveRightMenuItem, StringTable.ctw(-2106664359));
-	moveRightMenuItem.Click += new System.EventHandler(this.ShowTableInfo);
+	tableInformationMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomExtensionSmall;
+	tableInformationMenuItem.Name = StringTable.ctw(-2106664359);
+	resources.ApplyResources(tableInformationMenuItem, StringTable.ctw(-2106664359));
+	tableInformationMenuItem.Click += new System.EventHandler(this.ShowTableInfo);
 	// 
 	// LayerListMenu
 	// 
@@ -561,12 +561,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	hideLabelsMenuItem.Name = StringTable.ctw(-2106664299);
 	resources.ApplyResources(hideLabelsMenuItem, StringTable.ctw(-2106664299));
 	// 
-	// PasteSelectionMenu
+	// zoomToFullExtentMenuItem
 	// 
-	PasteSelectionMenu.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomSelectionSmall;
-	PasteSelectionMenu.Name = StringTable.ctw(-2106664270);
-	resources.ApplyResources(PasteSelectionMenu, StringTable.ctw(-2106664270));
-	PasteSelectionMenu.Click += new System.EventHandler(this.ResetMapExtent);
+	zoomToFullExtentMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.ZoomSelectionSmall;
+	zoomToFullExtentMenuItem.Name = StringTable.ctw(-2106664270);
+	resources.ApplyResources(zoomToFullExtentMenuItem, StringTable.ctw(-2106664270));
+	zoomToFullExtentMenuItem.Click += new System.EventHandler(this.ResetMapExtent);
 	// 
 	// exportMapMenuItem
 	// 

@@ -232,7 +232,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         var anyVisible = false;
         SelectionToolsMenu.Visible = LayerToolsMenu.Visible = ShowSelectionTools;
-        SelectionToolsMenu.Enabled = LayerToolsMenu.Enabled = CopySelectionMenu.Enabled = PasteSelectionMenu.Enabled = SelectedMapTab.GetSelectedFeatures().Count > 0;
+        SelectionToolsMenu.Enabled = LayerToolsMenu.Enabled = createLayerMenuItem.Enabled = zoomToFullExtentMenuItem.Enabled = SelectedMapTab.GetSelectedFeatures().Count > 0;
         MenuSeparator.Visible = false;
         SelectionMenu.Visible = false;
         SelectionLayersMenu.Visible = false;
