@@ -30,8 +30,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	gridSortMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	closeOthersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	gridContextSeparator2 = new System.Windows.Forms.ToolStripSeparator();
-	gridSettingsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	copyPathMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	openFolderMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	rightDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
 	rightDockItem = new DevComponents.DotNetBar.DockContainerItem();
 	dockSiteSouth = new DevComponents.DotNetBar.DockSite();
@@ -213,7 +213,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	// 
 	// gridContextMenu
 	// 
-	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { gridImportMenuItem, gridCopyMenuItem, gridPasteMenuItem, gridPrintMenuItem, gridContextSeparator1, gridFilterMenuItem, gridSortMenuItem, closeOthersMenuItem, gridContextSeparator2, gridSettingsMenuItem, copyPathMenuItem });
+	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { gridImportMenuItem, gridCopyMenuItem, gridPasteMenuItem, gridPrintMenuItem, gridContextSeparator1, gridFilterMenuItem, gridSortMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
 	gridContextMenu.Name = StringTable.ctw(-2106663148);
 	resources.ApplyResources(gridContextMenu, StringTable.ctw(-2106663148));
 	gridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
@@ -277,19 +277,19 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	gridContextSeparator2.Name = StringTable.ctw(-2106662935);
 	resources.ApplyResources(gridContextSeparator2, StringTable.ctw(-2106662935));
 	// 
-	// gridSettingsMenuItem
-	// 
-	gridSettingsMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CopyPath;
-	gridSettingsMenuItem.Name = StringTable.ctw(-2106663405);
-	resources.ApplyResources(gridSettingsMenuItem, StringTable.ctw(-2106663405));
-	gridSettingsMenuItem.Click += new System.EventHandler(this.CopyPathToClipboard);
-	// 
 	// copyPathMenuItem
 	// 
-	copyPathMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.folder;
-	copyPathMenuItem.Name = StringTable.ctw(-2106663377);
-	resources.ApplyResources(copyPathMenuItem, StringTable.ctw(-2106663377));
-	copyPathMenuItem.Click += new System.EventHandler(this.OpenContainingFolder);
+	copyPathMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CopyPath;
+	copyPathMenuItem.Name = StringTable.ctw(-2106663405);
+	resources.ApplyResources(copyPathMenuItem, StringTable.ctw(-2106663405));
+	copyPathMenuItem.Click += new System.EventHandler(this.CopyPathToClipboard);
+	// 
+	// openFolderMenuItem
+	// 
+	openFolderMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.folder;
+	openFolderMenuItem.Name = StringTable.ctw(-2106663377);
+	resources.ApplyResources(openFolderMenuItem, StringTable.ctw(-2106663377));
+	openFolderMenuItem.Click += new System.EventHandler(this.OpenContainingFolder);
 	// 
 	// rightDockPanel
 	// 

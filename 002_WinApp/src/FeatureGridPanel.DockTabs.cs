@@ -48,8 +48,8 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
             MapWorkspaceControl clickedWorkspace = MapTabs[tabStrip.Tabs.IndexOf(clickedTabItem)];
             gridContextMenu.Tag = clickedWorkspace;
             // Menu actions that need a file are disabled for workspaces that have no current file.
+            openFolderMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
             copyPathMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
-            gridSettingsMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
             closeOthersMenuItem.Enabled = MapTabs.Count > 1;
         }
 

@@ -193,10 +193,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private ToolStripMenuItem gridSortMenuItem;
     private ToolStripMenuItem closeOthersMenuItem;
     private ToolStripSeparator gridContextSeparator2;
-    private ToolStripMenuItem copyPathMenuItem;
+    private ToolStripMenuItem openFolderMenuItem;
     private ToolStripMenuItem gridImportMenuItem;
     private ToolStripMenuItem gridPrintMenuItem;
-    private ToolStripMenuItem gridSettingsMenuItem;
+    private ToolStripMenuItem copyPathMenuItem;
     /// <summary>
     /// Layer dataGrid
     /// </summary>
