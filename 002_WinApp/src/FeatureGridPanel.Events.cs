@@ -274,7 +274,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
     /// <summary>
     /// Subscribers run first, so the grid refresh and status bar update below see any state they
-    /// changed. The refresh happens only while isClosing is set; RaiseShowMyInfo runs on every
+    /// changed. The refresh happens only while isDataGridShown is set; RaiseShowMyInfo runs on every
     /// call.
     /// </summary>
     private void RaiseSelectionChanged(object sender, EventArgs e)
@@ -283,7 +283,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             contentChanged2(sender, e);
         }
-        if (isClosing)
+        if (isDataGridShown)
         {
             dataGrid.DataGrid.Refresh();
             UpdateStatusBar();

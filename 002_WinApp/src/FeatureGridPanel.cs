@@ -38,22 +38,22 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private MapWorkspaceControl Workspace;
     /// <summary>
-    /// Starts true and is returned as-is by IsReady, so a new panel reports ready before any tab
-    /// exists.
+    /// Starts true and is returned as-is by IsDataGridShown, so a new panel reports the grid shown
+    /// before any tab exists.
     /// </summary>
-    private bool isClosing = true;
-    private string mapTitle;
+    private bool isDataGridShown = true;
+    private string lastMapFolder;
     private int selectedTabIndex;
     /// <summary>
     /// Gets and sets the state of grid to map selection behaviour.
     /// </summary>
     private static GridToMapSelectionBehaviourEnum gridToMapBehaviour;
-    private FileInfo exportFile;
+    private FileInfo layoutFile;
     /// <summary>
     /// Current key value of the workspace.
     /// </summary>
-    private Guid mapGuid = new Guid("{FAFA84FE-D28B-11CF-BC9C-00AA00A104E9}");
-    private bool isLoading;
+    private Guid featureSymbolId = new Guid("{FAFA84FE-D28B-11CF-BC9C-00AA00A104E9}");
+    private bool layoutRestored;
     /// <summary>
     /// Current value of the map counter.
     /// </summary>
@@ -66,10 +66,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Gets or sets the background color of the map controls.
     /// </summary>
-    private Color fillColor = Color.White;
-    private Color outlineColor = Color.White;
-    private Color textColor = Color.White;
-    private bool tabsDetached;
+    private Color mapBackColor = Color.White;
+    private Color featureFillColor = Color.White;
+    private Color featureLineColor = Color.White;
+    private bool featureFillEnabled;
     private Dictionary<Guid, SymbolData> layerEntriesById;
     /// <summary>
     /// Gets or sets the selection methods that this map can handle (rectangle, distance, polygon select etc.).
@@ -157,24 +157,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     internal Bar dataGridBar;
     private ToolStripSeparator tabContextSeparator1;
-    private ToolStripMenuItem duplicateTabMenuItem;
-    private ToolStripMenuItem moveLeftMenuItem;
-    private ToolStripMenuItem moveRightMenuItem;
-    private ToolStripMenuItem detachTabMenuItem;
+    private ToolStripMenuItem identifyModeMenuItem;
+    private ToolStripMenuItem zoomInModeMenuItem;
+    private ToolStripMenuItem tableInformationMenuItem;
+    private ToolStripMenuItem pointerModeMenuItem;
     private ToolStripSeparator MenuSeparator;
-    private ToolStripMenuItem saveViewMenuItem;
-    private ToolStripMenuItem loadViewMenuItem;
-    private ToolStripMenuItem resetViewMenuItem;
+    private ToolStripMenuItem zoomOutModeMenuItem;
+    private ToolStripMenuItem panModeMenuItem;
+    private ToolStripMenuItem showDataGridMenuItem;
     private ToolStripSeparator tabContextSeparator3;
     private ToolStripMenuItem SelectionMenu;
     private ToolStripMenuItem SelectionLayersMenu;
     private ToolStripMenuItem SetCurrentLayerMenu;
     private ToolStripMenuItem selectAllMenuItem;
-    private ToolStripMenuItem clearSelectionMenuItem;
+    private ToolStripMenuItem saveMapMenuItem;
     private ToolStripSeparator tabContextSeparator4;
-    private ToolStripMenuItem zoomToSelectionMenuItem;
-    private ToolStripMenuItem CopySelectionMenu;
-    private ToolStripMenuItem PasteSelectionMenu;
+    private ToolStripMenuItem invertSelectionMenuItem;
+    private ToolStripMenuItem createLayerMenuItem;
+    private ToolStripMenuItem zoomToFullExtentMenuItem;
     private ToolStripMenuItem LayerListMenu;
     private ToolStripMenuItem hideLabelsMenuItem;
     private ToolStripMenuItem TurnOffLayerMenu;
@@ -193,10 +193,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private ToolStripMenuItem gridSortMenuItem;
     private ToolStripMenuItem closeOthersMenuItem;
     private ToolStripSeparator gridContextSeparator2;
-    private ToolStripMenuItem copyPathMenuItem;
+    private ToolStripMenuItem openFolderMenuItem;
     private ToolStripMenuItem gridImportMenuItem;
     private ToolStripMenuItem gridPrintMenuItem;
-    private ToolStripMenuItem gridSettingsMenuItem;
+    private ToolStripMenuItem copyPathMenuItem;
     /// <summary>
     /// Layer dataGrid
     /// </summary>
@@ -270,11 +270,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Static and write-only through DesignerFlag, so setting it on one instance affects all.
+    /// Static and write-only through SelectionToolsVisible, so setting it on one instance affects all.
     /// </summary>
     private static bool ShowSelectionTools = true;
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal static bool DesignerFlag
+    internal static bool SelectionToolsVisible
     {
         set
         {
@@ -282,7 +282,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool HasActiveTab
+    internal bool HasTabWithSources
     {
         get
         {
@@ -315,7 +315,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool HasVisibleTab
+    internal bool HasTabWithLayerData
     {
         get
         {
@@ -374,27 +374,27 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool IsReady
+    internal bool IsDataGridShown
     {
         get
         {
-            return this.isClosing;
+            return this.isDataGridShown;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal string MapTitle
+    internal string LastMapFolder
     {
         get
         {
-            return this.mapTitle;
+            return this.lastMapFolder;
         }
 
         set
         {
             // The change event is only raised when the title really differs.
-            if (value != this.mapTitle)
+            if (value != this.lastMapFolder)
             {
-                this.mapTitle = value;
+                this.lastMapFolder = value;
                 this.OnDataChanged(this, EventArgs.Empty);
             }
         }
@@ -435,21 +435,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Gets or sets the key value of the workspace.
     /// </summary>
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Guid ContextGuid
+    internal Guid FeatureSymbolId
     {
         get
         {
-            return this.mapGuid;
+            return this.featureSymbolId;
         }
 
         set
         {
-            this.mapGuid = value;
+            this.featureSymbolId = value;
 
             // Every open tab is given the new key; CreateMapView gives it to tabs opened later.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetSymbolId(this.mapGuid);
+                workspace.SetSymbolId(this.featureSymbolId);
             }
         }
     }
@@ -498,20 +498,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal FileInfo ExportFile
+    internal FileInfo LayoutFile
     {
         get
         {
-            return this.exportFile;
+            return this.layoutFile;
         }
 
         set
         {
-            this.exportFile = value;
+            this.layoutFile = value;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal ReadOnlyCollection<Guid> TrackedGuids
+    internal ReadOnlyCollection<Guid> SymbolIds
     {
         get
         {
@@ -535,7 +535,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Dictionary<Guid, SymbolData> LayersById
+    internal Dictionary<Guid, SymbolData> SymbolsById
     {
         get
         {
@@ -567,75 +567,75 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// Gets or sets the background color of the map controls.
     /// </summary>
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color FillColor
+    internal Color MapBackColor
     {
         get
         {
-            return this.fillColor;
+            return this.mapBackColor;
         }
 
         // Only stored here; open tabs keep their colour and only tabs created afterwards use it
         // via SetBackColor.
         set
         {
-            this.fillColor = value;
+            this.mapBackColor = value;
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color OutlineColor
+    internal Color FeatureFillColor
     {
         get
         {
-            return this.outlineColor;
+            return this.featureFillColor;
         }
 
         set
         {
-            this.outlineColor = value;
+            this.featureFillColor = value;
 
             // This colour is applied through SetFillColor, the same call CreateMapView uses for
             // it.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetFillColor(this.outlineColor);
+                workspace.SetFillColor(this.featureFillColor);
             }
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal bool TabsDetached
+    internal bool FeatureFillEnabled
     {
         get
         {
-            return this.tabsDetached;
+            return this.featureFillEnabled;
         }
 
         set
         {
-            this.tabsDetached = value;
+            this.featureFillEnabled = value;
 
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetFillEnabled(this.tabsDetached);
+                workspace.SetFillEnabled(this.featureFillEnabled);
             }
         }
     }
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal Color TextColor
+    internal Color FeatureLineColor
     {
         get
         {
-            return this.textColor;
+            return this.featureLineColor;
         }
 
         set
         {
-            this.textColor = value;
+            this.featureLineColor = value;
 
             // This colour is applied through SetLineColor, the same call CreateMapView uses for
             // it.
             foreach (MapWorkspaceControl workspace in this.MapTabs)
             {
-                workspace.SetLineColor(this.textColor);
+                workspace.SetLineColor(this.featureLineColor);
             }
         }
     }
@@ -693,16 +693,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             }
         }
 
-        string _getTag = Resources.strMapTabText;
+        string _tabName = Resources.strMapTabText;
 
         // The first tab gets the plain resource text and later tabs get the counter appended, so
         // with a counter of 2 the name is the resource text followed by "2".
         if (this.tabCounter > 0)
         {
-            _getTag += this.tabCounter.ToString(CultureInfo.CurrentCulture);
+            _tabName += this.tabCounter.ToString(CultureInfo.CurrentCulture);
         }
 
-        MapWorkspaceControl _activeView = this.CreateMapView(_getTag);
+        MapWorkspaceControl _activeView = this.CreateMapView(_tabName);
         DockContainerItem _dockTab = this.AddDockTab(_activeView);
         this.dockBar.SelectedDockContainerItem = _dockTab;
         this.dockBar.SelectedDockContainerItem.Focus();
@@ -737,14 +737,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     internal bool AddMapTab()
     {
-        string _getText = Resources.strMapTabText;
+        string _tabName = Resources.strMapTabText;
 
         if (this.tabCounter > 0)
         {
-            _getText += this.tabCounter.ToString(CultureInfo.CurrentCulture);
+            _tabName += this.tabCounter.ToString(CultureInfo.CurrentCulture);
         }
 
-        MapWorkspaceControl _activeView = this.CreateMapView(_getText);
+        MapWorkspaceControl _activeView = this.CreateMapView(_tabName);
         this.tabCounter++;
 
         // A new empty map tab is set to SRID 3857 before it is shown; the method returns false on
@@ -774,7 +774,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         DockContainerItem _dockTab = new DockContainerItem();
 
-        PanelDockContainer _getPanel = new PanelDockContainer();
+        PanelDockContainer _panel = new PanelDockContainer();
 
         MapWorkspaceControl _actView = new MapWorkspaceControl();
 
@@ -788,30 +788,30 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // A new tab copies the panel-wide smoothing, colours, selection methods and key, so it
         // matches tabs already open.
         _actView.SetSmoothingMode(this.renderSmoothing);
-        _actView.SetBackColor(this.fillColor);
+        _actView.SetBackColor(this.mapBackColor);
         _actView.SetSelectionMethod(this.selectionMethods);
-        _actView.SetFillEnabled(this.tabsDetached);
+        _actView.SetFillEnabled(this.featureFillEnabled);
 
-        // The fill colour is only pushed when tabsDetached is true, matching the OutlineColor
+        // The fill colour is only pushed when featureFillEnabled is true, matching the FeatureFillColor
         // setter which also calls SetFillColor.
-        if (this.tabsDetached)
+        if (this.featureFillEnabled)
         {
-            _actView.SetFillColor(this.outlineColor);
+            _actView.SetFillColor(this.featureFillColor);
         }
 
-        _actView.SetLineColor(this.textColor);
-        _actView.SetSymbolId(this.mapGuid);
+        _actView.SetLineColor(this.featureLineColor);
+        _actView.SetSymbolId(this.featureSymbolId);
         _actView.SetMapName(tabName);
 
         // Every new view receives the same shared layer dictionary held by this panel.
-        _actView.SetSymbols(this.LayersById);
+        _actView.SetSymbols(this.SymbolsById);
 
         _actView.Dock = DockStyle.Fill;
 
-        _getPanel.Controls.Add(_actView);
+        _panel.Controls.Add(_actView);
         // The panel must be attached to the dock item before AddDockTab, which reaches the dock
         // item through the view's parent panel.
-        _dockTab.Control = _getPanel;
+        _dockTab.Control = _panel;
         _actView.EndLoading();
 
         return _actView;
@@ -890,15 +890,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // if an add throws, it stays off.
         this.SelectedMapTab.SetAutoRefresh(false);
         // The layer id must be a key in the copied sources, otherwise the lookup throws.
-        FeatureLayer _getActiveLayer = this.SelectedMapTab.CopySources()[layerId].GetLayer();
+        FeatureLayer _targetLayer = this.SelectedMapTab.CopySources()[layerId].GetLayer();
 
-        SpatialReferenceId _getCurrentSrid = _getActiveLayer.Srid;
+        SpatialReferenceId _targetSrid = _targetLayer.Srid;
 
         // Features are requested in the target layer's SRID so pasted geometry matches the layer;
         // each is cloned so the layer never shares the copied feature.
-        foreach (Feature _getFeature in this.SelectedMapTab.CreateSridTable(_getCurrentSrid.Value))
+        foreach (Feature _feature in this.SelectedMapTab.CreateSridTable(_targetSrid.Value))
         {
-            _getActiveLayer.FeatureTable.Add(_getFeature.Clone(), FieldProccessingMode.RawOrDefaultIfInvalid);
+            _targetLayer.FeatureTable.Add(_feature.Clone(), FieldProccessingMode.RawOrDefaultIfInvalid);
         }
 
         this.SelectedMapTab.SetAutoRefresh(true);

@@ -32,7 +32,7 @@ public class WorkspaceTests : UserFolderTest
     {
         this.appControl = CreateAppControl();
         // Set as the main window sets them from the settings: black lines, orange fill.
-        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, TextColor = Color.Black, TabsDetached = true, OutlineColor = Color.Orange };
+        this.panel = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, FeatureLineColor = Color.Black, FeatureFillEnabled = true, FeatureFillColor = Color.Orange };
         this.layers = new LayerInfoPanel { Dock = DockStyle.Left };
         this.form.Controls.Add(this.panel);
         this.form.Controls.Add(this.layers);
@@ -108,9 +108,9 @@ public class WorkspaceTests : UserFolderTest
         MapWorkspaceControl tab = this.OpenSquares();
         SelectableFeatureTable table = tab.GetFeatureLayersByPriority()[0].FeatureTable;
         tab.SelectFeaturesMode(new List<Feature>(table).AsReadOnly(), SelectModes.New);
-        this.panel.RunWorkspaceOperationD();
+        this.panel.RotateNextSelectedFeature();
         Assert.Equal(new[] { table[1], table[0] }, tab.GetSelectedFeatures());
-        this.panel.RunWorkspaceOperationC();
+        this.panel.RemoveNextSelectedFeature();
         Assert.Equal(new[] { table[0] }, tab.GetSelectedFeatures());
         Assert.Equal(2, table.Count);
     }
@@ -153,7 +153,7 @@ public class WorkspaceTests : UserFolderTest
     public void ClosingTheActiveTabShowsTheOtherTabAndClosingTheLastLeavesNoneWhichTheNextStartDoesNotKeepFromShowingItsMap()
     {
         string layout = Path.Combine(this.root, "layout.sml");
-        this.panel.ExportFile = new FileInfo(layout);
+        this.panel.LayoutFile = new FileInfo(layout);
         MapWorkspaceControl first = this.OpenSquares();
         MapWorkspaceControl second = this.OpenSquares();
         Assert.Equal(2, this.panel.MapTabs.Count);
@@ -174,7 +174,7 @@ public class WorkspaceTests : UserFolderTest
 
         // The layout saved now is restored by the next start's panel when it opens a file.
         this.panel.SaveDockLayout();
-        FeatureGridPanel next = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, ExportFile = new FileInfo(layout) };
+        FeatureGridPanel next = new FeatureGridPanel { Dock = DockStyle.Fill, HostAppControl = this.appControl, LayoutFile = new FileInfo(layout) };
         this.form.Controls.Add(next);
         Assert.True(next.OpenMapFile(this.appControl, new FileAdapter(this.WriteSquares())));
         Assert.True(next.SelectedMapTab.GetMapControl().Visible);

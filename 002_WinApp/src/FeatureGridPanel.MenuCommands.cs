@@ -69,7 +69,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                     var progress = 0;
                     var skipped = 0;
                     var source = Workspace.FindSourceByName(fieldCalculator.SourceTable);
-                    FeatureTable featureTable = null;
+                    FeatureTable featureTable;
                     // In selection mode a new table is filled with only this source's selected
                     // features. Their values are then set on those feature objects, the same ones
                     // as in the layer table, so the layer itself changes.
@@ -125,18 +125,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                                 skipped++;
                             }
 
-                            var progressCaption = Resources.strEvaluatingExpression;
                             // Progress is reported after each feature as index i out of the total
                             // count. With 200 features the last report shows 199 of 200, not 200.
-                            var ppEventArg = new ProgressiveProcedureEventArgs(
+                            OnProcedureProgress(this, new ProgressiveProcedureEventArgs(
                                 new ProgressiveProcedureInfo(
                                     string.Empty,
-                                    progressCaption,
+                                    Resources.strEvaluatingExpression,
                                     true,
                                     0,
                                     featureTable.Count,
-                                    i));
-                            OnProcedureProgress(this, ppEventArg);
+                                    i)));
                         }
                     }
 
@@ -199,18 +197,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             RaiseUpdateMyInfo();
         }
 
-        var workspace = sender as MapWorkspaceControl;
-        UpdateDockTitle(workspace);
+        UpdateDockTitle(sender as MapWorkspaceControl);
         OnMapChanged(this, EventArgs.Empty);
     }
 
     private void RefreshLayerState(object sender, EventArgs e)
     {
-        var workspace = sender as MapWorkspaceControl;
-        UpdateDockTitle(workspace);
+        UpdateDockTitle(sender as MapWorkspaceControl);
     }
 
-    private void ResetTableView(object sender, EventArgs e)
+    private void InvertSelection(object sender, EventArgs e)
     {
         if (null != Workspace)
         {
@@ -218,7 +214,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void HandleLayerMenuOpened(object sender, EventArgs e)
+    private void IsolateLayer(object sender, EventArgs e)
     {
         var toolStripDropDownItem = sender as ToolStripDropDownItem;
         if (null != toolStripDropDownItem && null != Workspace)
@@ -236,7 +232,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         var anyVisible = false;
         SelectionToolsMenu.Visible = LayerToolsMenu.Visible = ShowSelectionTools;
-        SelectionToolsMenu.Enabled = LayerToolsMenu.Enabled = CopySelectionMenu.Enabled = PasteSelectionMenu.Enabled = SelectedMapTab.GetSelectedFeatures().Count > 0;
+        SelectionToolsMenu.Enabled = LayerToolsMenu.Enabled = createLayerMenuItem.Enabled = zoomToFullExtentMenuItem.Enabled = SelectedMapTab.GetSelectedFeatures().Count > 0;
         MenuSeparator.Visible = false;
         SelectionMenu.Visible = false;
         SelectionLayersMenu.Visible = false;
@@ -247,7 +243,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // reference to this panel.
         foreach (ToolStripMenuItem item in LayerListMenu.DropDownItems)
         {
-            item.Click -= ShowLayerOnly;
+            item.Click -= ZoomToLayer;
         }
 
         LayerListMenu.DropDownItems.Clear();
@@ -255,21 +251,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         {
             foreach (FeatureLayer layer in Workspace.GetFeatureLayersByName())
             {
-                var fl = layer as RenderLayer;
-                var tsmiEditableLayer = new ToolStripMenuItem(layer.Name);
-                tsmiEditableLayer.Tag = layer.Id;
-                tsmiEditableLayer.Click += ShowLayerOnly;
-                LayerListMenu.DropDownItems.Add(tsmiEditableLayer);
+                var renderLayer = layer as RenderLayer;
+                var layerItem = new ToolStripMenuItem(layer.Name);
+                layerItem.Tag = layer.Id;
+                layerItem.Click += ZoomToLayer;
+                LayerListMenu.DropDownItems.Add(layerItem);
                 // A layer is listed but disabled when it is not a render layer or has no bounding
                 // box, since there is no extent to zoom to.
-                tsmiEditableLayer.Enabled = fl != null && fl.BBox != null;
+                layerItem.Enabled = renderLayer != null && renderLayer.BBox != null;
             }
 
             ToolStripMenuItem item;
             string name;
             FeatureLayer featureLayer;
             ReadOnlyCollection<Feature> values;
-            int ind;
+            int extraActiveLayers;
             ReadOnlyCollection<Feature> selectables;
             string layerName, formattedLayerName;
             var selected = Workspace.GetSelectedFeatures().Count > 0;
@@ -287,9 +283,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             {
                 anyVisible = true;
                 SelectionLayersMenu.Visible = true;
-                foreach (ToolStripMenuItem tsmitem in SelectionLayersMenu.DropDownItems)
+                foreach (ToolStripMenuItem layerItem in SelectionLayersMenu.DropDownItems)
                 {
-                    tsmitem.Click -= SelectFeaturesInLayer;
+                    layerItem.Click -= SelectFeaturesInLayer;
                 }
 
                 SelectionLayersMenu.DropDownItems.Clear();
@@ -313,8 +309,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             {
                 // Hit-tests at the screen cursor position when the menu opens. The last hit
                 // feature decides which layer the items act on.
-                var p = Cursor.Position;
-                selectables = Workspace.GetFeaturesAt(new System.Drawing.Point(p.X, p.Y), HitDepth.All, true);
+                var cursor = Cursor.Position;
+                selectables = Workspace.GetFeaturesAt(new System.Drawing.Point(cursor.X, cursor.Y), HitDepth.All, true);
                 if (selectables.Count > 0)
                 {
                     featureLayer = Workspace.FindLayerForFeature(selectables[selectables.Count - 1]);
@@ -351,21 +347,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                         SetCurrentLayerMenu.ToolTipText = TurnOffLayerMenu.ToolTipText = IsolateLayerMenu.ToolTipText = string.Empty;
                     }
 
-                    // For the active layer, ind ends as the count of active layers minus one.
+                    // For the active layer, extraActiveLayers ends as the count of active layers minus one.
                     // Turning it off is allowed only when at least two layers are active, so one
                     // layer stays visible.
                     if (featureLayer.Id == Workspace.GetActiveLayer().Id)
                     {
-                        ind = -1;
-                        foreach (FeatureLayer fl in Workspace.GetFeatureLayersByPriority())
+                        extraActiveLayers = -1;
+                        foreach (FeatureLayer priorityLayer in Workspace.GetFeatureLayersByPriority())
                         {
-                            if (fl.Active)
+                            if (priorityLayer.Active)
                             {
-                                ind++;
+                                extraActiveLayers++;
                             }
                         }
 
-                        TurnOffLayerMenu.Enabled = ind > 0;
+                        TurnOffLayerMenu.Enabled = extraActiveLayers > 0;
                     }
                     else
                     {
@@ -414,7 +410,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateSelectionInfo();
     }
 
-    private void RefreshLayers(object sender, EventArgs e)
+    private void ClearSelection(object sender, EventArgs e)
     {
         if (null != Workspace)
         {
@@ -430,7 +426,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void UpdateIsolateState(object sender, EventArgs e)
+    private void OnCreateLayerFromSelectionClick(object sender, EventArgs e)
     {
         CreateLayerFromSelection();
     }
@@ -443,12 +439,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void OnRequestMapRefresh(object sender, EventArgs e)
+    private void RequestDataGrid(object sender, EventArgs e)
     {
         OnQueryRequested(this, EventArgs.Empty);
     }
 
-    private void OnRequestLayerRefresh(object sender, EventArgs e)
+    private void RequestSpatialQuery(object sender, EventArgs e)
     {
         OnSpatialQueryRequested(this, EventArgs.Empty);
     }
@@ -467,8 +463,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         if (null != toolStripDropDownItem && null != Workspace)
         {
             var id = (Guid)toolStripDropDownItem.Tag;
-            var fe = Workspace.GetSelectionForLayer(id);
-            Workspace.SelectFeaturesMode(fe, SelectModes.New);
+            Workspace.SelectFeaturesMode(Workspace.GetSelectionForLayer(id), SelectModes.New);
         }
     }
 
@@ -518,7 +513,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         }
     }
 
-    private void ShowLayerOnly(object sender, EventArgs e)
+    private void ZoomToLayer(object sender, EventArgs e)
     {
         var toolStripDropDownItem = sender as ToolStripDropDownItem;
         if (null != toolStripDropDownItem && null != Workspace)
@@ -584,7 +579,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         Workspace.SetAutoRefresh(true);
     }
 
-    private void RequestTablePreview(object sender, EventArgs e)
+    private void RequestSaveMap(object sender, EventArgs e)
     {
         OnSaveRequested(new ContextCancelEventArgs(SelectedMapTab));
     }

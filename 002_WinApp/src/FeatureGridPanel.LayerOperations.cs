@@ -30,20 +30,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     internal void CreateVoronoiLayer()
     {
-        InfluenceAreasForm newTable = null;
+        InfluenceAreasForm influenceAreasDialog = null;
         SetString setName = null;
         ReadOnlyCollection<Feature> selected = SelectedMapTab.GetSelectedFeatures();
 
         try
         {
             // Show new table dialog.
-            newTable = new InfluenceAreasForm();
-            newTable.SetLayers(SelectedMapTab.GetFeatureLayersByName());
+            influenceAreasDialog = new InfluenceAreasForm();
+            influenceAreasDialog.SetLayers(SelectedMapTab.GetFeatureLayersByName());
             // The dialog offers the option to work on the selection only when at least one feature
             // is selected.
-            newTable.SetSelectionAvailable(selected.Count > 0);
+            influenceAreasDialog.SetSelectionAvailable(selected.Count > 0);
 
-            if (newTable.ShowDialog(this) == DialogResult.OK)
+            if (influenceAreasDialog.ShowDialog(this) == DialogResult.OK)
             {
                 // Try to get new name.
                 setName = new SetString(
@@ -60,7 +60,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                 {
                     // The input table is resolved only after both dialogs return OK. Cancelling
                     // either one builds nothing.
-                    FeatureTable features = ResolveInputTable(newTable.GetLayerKind(), newTable.GetLayerName());
+                    FeatureTable features = ResolveInputTable(influenceAreasDialog.GetLayerKind(), influenceAreasDialog.GetLayerName());
 
                     if (ValidateSelection(features))
                     {
@@ -115,8 +115,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             // Both dialogs are disposed even when the analysis throws. The null checks cover
             // dialogs that were never created.
             if (setName != null) { setName.Dispose(); }
-            if (newTable != null)
-                newTable.Dispose();
+            if (influenceAreasDialog != null)
+                influenceAreasDialog.Dispose();
         }
     }
 
@@ -308,7 +308,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación guarda los cambios realizados en la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationA()
+    internal void SaveActiveLayer()
     {
         if (SelectedMapTab != null)
             Workspace.DoSaveActiveObject();
@@ -317,7 +317,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación guarda en un archivo externo el contenido de la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationB()
+    internal void SaveActiveLayerAs()
     {
         if (SelectedMapTab != null)
             Workspace.DoSaveActiveObjectAs();
@@ -326,7 +326,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación elimina las geometrias de la capa seleccionada.
     /// </summary>
-    internal void RunWorkspaceOperationC()
+    internal void RemoveNextSelectedFeature()
     {
         if (SelectedMapTab != null)
             Workspace.DoRemoveNextSelectedFeature();
@@ -335,7 +335,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <summary>
     /// Esta operación rota las geometrias de la capa activa.
     /// </summary>
-    internal void RunWorkspaceOperationD()
+    internal void RotateNextSelectedFeature()
     {
         if (SelectedMapTab != null)
             Workspace.DoRotateNextSelectedFeature();
@@ -370,8 +370,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     internal void SaveDockLayout()
     {
         // The layout is saved only when an export file is set. Otherwise nothing is written.
-        if (ExportFile != null)
-            barManager.SaveLayout(ExportFile.FullName);
+        if (LayoutFile != null)
+            barManager.SaveLayout(LayoutFile.FullName);
     }
 
     #endregion
@@ -400,7 +400,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // The dock item must sit inside a Bar. If it does not, the dock is not shown and no layer
         // is loaded.
-        Bar bar = ((BaseItem)dataGridDock).ContainerControl as Bar;
+        Bar bar = dataGridDock.ContainerControl as Bar;
 
         if (bar == null)
             return;
@@ -413,7 +413,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         UpdateCaption();
         // The flag is set before the active layer is loaded, because LoadFeatureLayer returns at
         // once while it is false.
-        isClosing = true;
+        isDataGridShown = true;
 
         if (Workspace.GetActiveLayer() != null)
         {
@@ -429,9 +429,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// <param name="activeLayer">The active layer.</param>
     internal void LoadFeatureLayer(FeatureLayer activeLayer)
     {
-        // The grid is only filled while isClosing is true. ShowDataGridDock and RestoreLayout set
+        // The grid is only filled while isDataGridShown is true. ShowDataGridDock and RestoreLayout set
         // that flag, so calls made while the grid is hidden do nothing.
-        if (!isClosing)
+        if (!isDataGridShown)
             return;
 
         // When the workspace reports no grid table, the active layer's table is loaded into the
@@ -483,13 +483,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         if (workspace != null)
         {
-            string directory = string.Empty;
+            string directory;
             // The dialog starts in the current file's folder. When there is no current file it
-            // starts in the folder kept in MapTitle.
+            // starts in the folder kept in LastMapFolder.
             if (workspace.GetCurrentFile() != null)
                 directory = workspace.GetCurrentFile().Directory;
             else
-                directory = MapTitle;
+                directory = LastMapFolder;
 
             FileExportDialog fileDialog = FileExportDialog.Create(ParentForm, true, true, Resources.strMapFilesFilter,
                 directory, fileName, null);
@@ -498,10 +498,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
             if (fileDialog.ShowDialog() == DialogResult.OK)
             {
-                // MapTitle is updated only for workspaces with no file yet, so it keeps the folder
+                // LastMapFolder is updated only for workspaces with no file yet, so it keeps the folder
                 // of the last new map opened.
                 if (workspace.GetCurrentFile() == null)
-                    MapTitle = Path.GetDirectoryName(fileDialog.GetFileName());
+                    LastMapFolder = Path.GetDirectoryName(fileDialog.GetFileName());
 
                 FileAdapter dataSource = new FileAdapter(fileDialog.GetFileName());
                 // The connection is disposed as soon as the layers have been added.
@@ -626,18 +626,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private void RestoreLayout()
     {
         // The saved dock layout is loaded only on the first call, and only if the export file
-        // exists. Once isLoading is set below, later calls never reload it; they can only re-show
+        // exists. Once layoutRestored is set below, later calls never reload it; they can only re-show
         // the data grid dock.
-        if (!isLoading && ExportFile != null && ExportFile.Exists)
-            barManager.LoadLayout(exportFile.FullName);
-        else if (isClosing)
+        if (!layoutRestored && LayoutFile != null && LayoutFile.Exists)
+            barManager.LoadLayout(layoutFile.FullName);
+        else if (isDataGridShown)
             ShowDataGridDock();
 
-        isLoading = true;
-        // The isClosing flag is copied from the data grid bar's visibility after the restore.
+        layoutRestored = true;
+        // The isDataGridShown flag is copied from the data grid bar's visibility after the restore.
         // LoadFeatureLayer fills the grid only while this flag is true, so a hidden grid is never
         // loaded.
-        isClosing = dataGridBar.Visible;
+        isDataGridShown = dataGridBar.Visible;
     }
 
     /// <summary>
@@ -650,9 +650,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             ReadOnlyCollection<Feature> selection = SelectedMapTab.GetSelectionForLayer(LayerGrid.TableId);
             // This counts selected features outside the table shown in the grid. For example, 10
             // selected in total with 4 in the grid table gives 6.
-            int count = SelectedMapTab.GetSelectedFeatures().Count - selection.Count;
-            int selectedCount = SelectedMapTab.GetSelectedLayers().Count;
-            dataGrid.SetDataGridStatusBarState(selection, count, selectedCount);
+            int otherSelectedCount = SelectedMapTab.GetSelectedFeatures().Count - selection.Count;
+            int selectedLayerCount = SelectedMapTab.GetSelectedLayers().Count;
+            dataGrid.SetDataGridStatusBarState(selection, otherSelectedCount, selectedLayerCount);
             return;
         }
 
@@ -671,7 +671,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
                               Workspace.CheckDataGridByLayer();
 
         dataGrid.SetDataGridBarCaption(visibilityTable);
-        ((BaseItem)dataGridDock).Text = dataGrid.BarText;
+        dataGridDock.Text = dataGrid.BarText;
     }
 
     /// <summary>
@@ -690,11 +690,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // plain name is restored.
         if (workspaceView.IsModified() || workspaceView.IsLayoutModified())
         {
-            ((BaseItem)dockItem).Text = (workspaceView.GetDefinition().Name + @"*");
+            dockItem.Text = (workspaceView.GetDefinition().Name + @"*");
             return;
         }
 
-        ((BaseItem)dockItem).Text = workspaceView.GetDefinition().Name;
+        dockItem.Text = workspaceView.GetDefinition().Name;
     }
 
     #endregion Helpers
