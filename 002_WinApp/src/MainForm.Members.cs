@@ -51,7 +51,7 @@ internal sealed partial class MainForm
     /// Called by Program after an error was shown: the operation that failed is over, so the
     /// window leaves its busy state and reads its state again.
     /// </summary>
-    internal void cmy(bool reset)
+    internal void RecoverFromError(bool reset)
     {
         if (reset && !this.IsDisposed)
         {

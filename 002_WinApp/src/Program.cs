@@ -115,7 +115,7 @@ internal static class Program
     }
     /// <summary>
     /// A licence exception always ends the process after its dialog. Other exceptions show a
-    /// message and then tell the main form, if one exists, through cmy(true).
+    /// message and then tell the main form, if one exists, through RecoverFromError(true).
     /// </summary>
     internal static void ShowLicenseError(Exception e)
     {
@@ -220,7 +220,7 @@ internal static class Program
         }
         if (Program.mainForm != null)
         {
-            Program.mainForm.cmy(true);
+            Program.mainForm.RecoverFromError(true);
         }
     }
     private static void OnViewLicenseInfoClicked(object sender, TrialVersionDialog.ViewLicenseInfoEventArgs e)
