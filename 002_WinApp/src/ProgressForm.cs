@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// A small window with a running progress bar and a cancel button, shown while a background job
-/// (the update check) runs; the cancel handler is given with drk.
+/// (the update check) runs; the cancel handler is given with AddCancelHandler.
 /// </summary>
 internal sealed class ProgressForm : Form
 {
@@ -22,7 +22,7 @@ internal sealed class ProgressForm : Form
     }
 
     /// <summary>Runs the handler when the user cancels.</summary>
-    internal void drk(EventHandler cancelled)
+    internal void AddCancelHandler(EventHandler cancelled)
     {
         this.cancelButton.Click += cancelled;
     }

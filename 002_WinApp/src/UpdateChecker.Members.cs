@@ -12,7 +12,7 @@ internal static partial class UpdateChecker
     private sealed partial class CachedInvokers
     {
         /// <summary>The answer is in: the progress window of an interactive check closes.</summary>
-        internal void bcx()
+        internal void CloseProgressForm()
         {
             if (UpdateChecker.progressForm != null && !UpdateChecker.progressForm.IsDisposed)
             {
@@ -28,7 +28,7 @@ internal static partial class UpdateChecker
         /// Offers the newer version; it is remembered as checked, and its page is opened when the
         /// user agrees.
         /// </summary>
-        internal void bct()
+        internal void OfferUpdate()
         {
             this.Settings.LastCheckedUpdateVersion = this.Update.NewVersion;
             this.Settings.Save();
@@ -40,7 +40,7 @@ internal static partial class UpdateChecker
         }
 
         /// <summary>Tells that the running version is the newest.</summary>
-        internal void bcu()
+        internal void ShowNoUpdate()
         {
             OcMessageBox.Show(this.Form, Resources.strThereAreNoUpdates, OcMessageBoxType.Information, OcMessageBoxButtons.OK);
         }

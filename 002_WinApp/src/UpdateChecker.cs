@@ -56,7 +56,7 @@ internal static partial class UpdateChecker
         if (showProgress)
         {
             UpdateChecker.progressForm = new ProgressForm();
-            UpdateChecker.progressForm.drk(UpdateChecker.OnProgressCancelled);
+            UpdateChecker.progressForm.AddCancelHandler(UpdateChecker.OnProgressCancelled);
             UpdateChecker.progressForm.Show(owner);
         }
         UpdateChecker.worker.DoWork += UpdateChecker.OnDoWork;
@@ -89,7 +89,7 @@ internal static partial class UpdateChecker
         {
             if (UpdateChecker.interactive)
             {
-                pending.Form.Invoke(UpdateChecker.CachedInvokers.cachedInvoker ?? (UpdateChecker.CachedInvokers.cachedInvoker = new System.Windows.Forms.MethodInvoker(UpdateChecker.CachedInvokers.Instance.bcx)));
+                pending.Form.Invoke(UpdateChecker.CachedInvokers.cachedInvoker ?? (UpdateChecker.CachedInvokers.cachedInvoker = new System.Windows.Forms.MethodInvoker(UpdateChecker.CachedInvokers.Instance.CloseProgressForm)));
             }
             // Trial licences are never offered an update.
             if (LicenseGuard.Remaining != LicenseGuard.LicenseLevel.Trial)
@@ -103,7 +103,7 @@ internal static partial class UpdateChecker
                     {
                         // A newer version turns checking back on for later runs.
                         pending.Settings.CheckForUpdates = true;
-                        pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.bct));
+                        pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.OfferUpdate));
                         return;
                     }
                 }
@@ -111,7 +111,7 @@ internal static partial class UpdateChecker
             // Only an interactive check reports that no update was offered.
             if (UpdateChecker.interactive)
             {
-                pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.bcu));
+                pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.ShowNoUpdate));
             }
         }
     }
@@ -144,7 +144,7 @@ internal static partial class UpdateChecker
     {
         if (e.Error != null)
         {
-            UpdateChecker.CachedInvokers.Instance.bcx();
+            UpdateChecker.CachedInvokers.Instance.CloseProgressForm();
             if (UpdateChecker.interactive && !UpdateChecker.cancelled)
             {
                 OcMessageBox.Show(null, Resources.strCheckInternetAndProxy, OcMessageBoxType.Warning, OcMessageBoxButtons.OK);
