@@ -392,7 +392,7 @@ internal sealed partial class MainForm
     #region Map view events
 
     /// <summary>An operation ended: its message goes to the status bar, a failure to a message box.</summary>
-    private void OnMapViewChanged(object sender, OperationEventArgs e)
+    private void OnSourceAdded(object sender, OperationEventArgs e)
     {
         this.StatusLabel.Text = e.Message();
         if (!e.Succeeded() && !e.Cancelled())
@@ -409,9 +409,9 @@ internal sealed partial class MainForm
         this.UpdateLayerTools(this.ActiveFeatureLayer);
     }
 
-    private void OnMapDismissed(object sender, EventArgs e) => this.RefreshAll();
+    private void OnLayerRemoved(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnItemChanged(object sender, ContextCancelEventArgs e) => this.RefreshAll();
+    private void OnMapTabClosed(object sender, ContextCancelEventArgs e) => this.RefreshAll();
 
     private void OnExtentChanged(object sender, EventArgs e) => this.RefreshInfo();
 
@@ -439,7 +439,7 @@ internal sealed partial class MainForm
         Application.DoEvents();
     }
 
-    private void OnFeatureProcessingCompleted(object sender, Zalnonor.DotNetMap.Data.Providers.FeatureProcessedEventArgs e)
+    private void OnFeatureUpdated(object sender, Zalnonor.DotNetMap.Data.Providers.FeatureProcessedEventArgs e)
     {
         this.progressBarItem1.Visible = false;
         this.StatusLabel.Text = Resources.strReady;
@@ -454,7 +454,7 @@ internal sealed partial class MainForm
     }
 
     /// <summary>Raised when the map's selection changed: the edition and selection commands follow it.</summary>
-    private void OnGridUnloaded(object sender, EventArgs e)
+    private void OnSelectionChanged(object sender, EventArgs e)
     {
         this.RefreshEditButtons();
         this.RefreshSelectionButtons();
@@ -462,7 +462,7 @@ internal sealed partial class MainForm
 
     private void OnSymbolsChanged(object sender, EventArgs e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
 
-    private void OnStatusChanged(object sender, EventArgs e) => this.RefreshSelectionButtons();
+    private void OnExportEnded(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     /// <summary>The properties dock shows the information of the object that asks.</summary>
     private void OnInfoRequested(object sender, EventArgs e)
@@ -481,21 +481,21 @@ internal sealed partial class MainForm
     /// <summary>Files dropped on the map are opened as layers.</summary>
     private void OnFileDropped(object sender, FileDropEventArgs e) => this.OpenFiles(e.GetFiles());
 
-    private void OnMapChanged(object sender, EventArgs e) => this.RefreshAll();
+    private void OnMapViewChanged(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnTableViewReset(object sender, EventArgs e) => this.RefreshEditButtons();
+    private void OnActiveLayerChanged(object sender, EventArgs e) => this.RefreshEditButtons();
 
     private void OnMapLoaded(object sender, EventArgs e) => this.RefreshAll();
 
     private void OnMapUnloaded(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnMapClicked(object sender, EventArgs e) => this.RefreshSelectionButtons();
+    private void OnMapChanged(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     private void OnContextOpening(object sender, ContextCancelEventArgs e) => e.Cancel = this.isProcessing;
 
     private void OnContextClosing(object sender, ContextCancelEventArgs e) => this.RefreshAll();
 
-    private void OnDataChanged(object sender, EventArgs e) => this.RefreshInfo();
+    private void OnMapTitleChanged(object sender, EventArgs e) => this.RefreshInfo();
 
     private void OnMapRefreshed(object sender, EventArgs e) => this.RefreshInfo();
 
@@ -555,14 +555,14 @@ internal sealed partial class MainForm
 
     private void OnViewRefreshed(object sender, EventArgs e) => this.RefreshViewButtons();
 
-    /// <summary>A map tab whose task failed: its state is read again.</summary>
-    private void OnTaskFaulted(object sender, ContextCancelEventArgs e)
+    /// <summary>A map tab is about to close: its state is read again.</summary>
+    private void OnMapTabClosing(object sender, ContextCancelEventArgs e)
     {
         this.SetBusyState(false);
         this.RefreshAll();
     }
 
-    private void OnGridRefreshed(object sender, EventArgs e) => this.RefreshSelectionButtons();
+    private void OnLayerDescriptionChanged(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
     private void OnSelectionSynced(object sender, EventArgs e)
     {
@@ -570,7 +570,7 @@ internal sealed partial class MainForm
         this.RefreshEditButtons();
     }
 
-    private void OnGridReset(object sender, EventArgs e) => this.RefreshEditButtons();
+    private void OnAutoRefreshToggled(object sender, EventArgs e) => this.RefreshEditButtons();
 
     #endregion
 

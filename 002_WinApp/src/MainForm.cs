@@ -612,32 +612,32 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		}
 		// Each handler is attached once per form instance, and nothing in this file detaches them.
 		// They are all in place before the initial refresh calls below.
-		MapView.AddViewChanged(new EventHandler<OperationEventArgs>(OnMapViewChanged));
+		MapView.AddViewChanged(new EventHandler<OperationEventArgs>(OnSourceAdded));
 		MapView.AddLayerAdded(new EventHandler(OnLayerStateChanged));
-		MapView.AddDismissed(new EventHandler(OnMapDismissed));
-		MapView.AddItemChanged(OnItemChanged);
+		MapView.AddDismissed(new EventHandler(OnLayerRemoved));
+		MapView.AddItemChanged(OnMapTabClosed);
 		MapView.AddExtentChangedHandler(new EventHandler(OnExtentChanged));
 		MapView.AddLayerRemoved(OnLayerCreated);
 		MapView.AddExtentChanged(new EventHandler<OperationEventArgs>(OnLayersChanged));
 		MapView.AddFeatureProcessed(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessed));
 		MapView.AddCellUpdateRequested(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
 		MapView.AddCellUpdateRequested(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-		MapView.AddExtentChanged(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessingCompleted));
-		MapView.AddContentChanged(OnGridUnloaded);
+		MapView.AddExtentChanged(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
+		MapView.AddContentChanged(OnSelectionChanged);
 		MapView.AddCellUpdateRequested(new EventHandler<LayerEventArgs2>(OnSymbolsChanged));
-		MapView.AddStatusChanged(OnStatusChanged);
+		MapView.AddStatusChanged(OnExportEnded);
 		MapView.ShowMyInfo += OnInfoRequested;
 		MapView.AddSorted(OnGridRequested);
 		MapView.AddDragCompleted(OnDragCompleted);
 		MapView.AddLayerChanged(new EventHandler<FileDropEventArgs>(OnFileDropped));
-		MapView.AddFeatureRefresh(OnMapChanged);
-		MapView.AddSourceReset(OnTableViewReset);
+		MapView.AddFeatureRefresh(OnMapViewChanged);
+		MapView.AddSourceReset(OnActiveLayerChanged);
 		MapView.AddLoaded(OnMapLoaded);
 		MapView.AddUnloaded(OnMapUnloaded);
-		MapView.AddClicked(OnMapClicked);
+		MapView.AddClicked(OnMapChanged);
 		MapView.AddCellUpdateRequested(new EventHandler<ContextCancelEventArgs>(OnContextOpening));
 		MapView.AddExtentChanged(new EventHandler<ContextCancelEventArgs>(OnContextClosing));
-		MapView.AddDataChanged(OnDataChanged);
+		MapView.AddDataChanged(OnMapTitleChanged);
 		MapView.AddRefreshed(OnMapRefreshed);
 		MapView.AddCellUpdateRequested(new EventHandler<ExtentEventArgs>(OnExtentRequested));
 		MapView.AddNavigated(OnNavigated);
@@ -647,10 +647,10 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		MapView.AddCellUpdateRequested(new EventHandler<LayerEventArgs2>(OnLayerNotified));
 		MapView.AddCellUpdateRequested(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
 		MapView.AddViewRefreshed(OnViewRefreshed);
-		MapView.AddTaskFaulted(new EventHandler<ContextCancelEventArgs>(OnTaskFaulted));
-		MapView.AddGridRefreshed(OnGridRefreshed);
+		MapView.AddTaskFaulted(new EventHandler<ContextCancelEventArgs>(OnMapTabClosing));
+		MapView.AddGridRefreshed(OnLayerDescriptionChanged);
 		MapView.AddSelectionSynced(OnSelectionSynced);
-		MapView.AddGridReset(OnGridReset);
+		MapView.AddGridReset(OnAutoRefreshToggled);
 		DockableForm dockableForm = new DockableForm();
 		// Setting Owner makes the dockable form minimize and close together with this window, and
 		// keep above it.
