@@ -146,8 +146,7 @@ internal sealed partial class ExceptionDialog : Zalnonor.Common.UI.Forms.OcForm
         // the caller.
         using (ExceptionDialog dlg = new ExceptionDialog())
         {
-            System.Windows.Forms.DialogResult result = dlg.ShowErrorDialog(owner, exception);
-            return result;                
+            return dlg.ShowErrorDialog(owner, exception);
         } 
   }
 

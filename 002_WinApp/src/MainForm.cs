@@ -576,15 +576,12 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		// The browser uses the connection manager owned by appControl, so providers are shared
 		// with the rest of the application.
 		dataSourcesBrowser.ProviderManager = this.appControl.CnnManager;
-		FeatureGridPanel panel = MapView;
-		string userFolder = appControl.UserSettings.UserFolder;
 		// The export path must be set before the argument loop. A "$" argument deletes this file
 		// and nulls ExportFile; if the loop ran first, this line would set the path again. For a
 		// user folder "D:\work" the path becomes "D:\work\SpatialManager.dc3layout.sml".
-		panel.ExportFile = new FileInfo(userFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
+		MapView.ExportFile = new FileInfo(appControl.UserSettings.UserFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
 		MapView.HostAppControl = this.appControl;
-		string[] arguments = args;
-		foreach (string text in arguments)
+		foreach (string text in args)
 		{
 			// A "$" argument resets the saved layout. It deletes both layout files if they exist
 			// and clears the stored layout file. Several "$" arguments behave like one.

@@ -23,16 +23,12 @@ internal static partial class UpdateChecker
     /// </summary>
     internal static void WriteArgumentsFile(string[] args)
     {
-        string value = new AppUserSettings().UserFolder;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
-        Guid guid = Guid.NewGuid();
         // Named "temp." + GUID so that the first instance's watcher ("temp.*") sees it.
-        string path = value + directorySeparatorChar.ToString() + "temp." + guid.ToString() + StringTable.ctw(-2106714236);
+        string path = new AppUserSettings().UserFolder + Path.DirectorySeparatorChar.ToString() + "temp." + Guid.NewGuid().ToString() + StringTable.ctw(-2106714236);
         string text = string.Empty;
-        string[] array = args;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < args.Length; i++)
         {
-            string argument = array[i];
+            string argument = args[i];
             if (!string.IsNullOrEmpty(text))
             {
                 text += StringTable.ctw(-2106690526);
@@ -73,10 +69,8 @@ internal static partial class UpdateChecker
         pending.Form = form;
         pending.Settings = userSettings;
         pending.Update = Zalnonor.Common.AppUpdater.GetVersion(new Uri(pending.Settings.UpdateUrl), pending.Settings.Language);
-        string value = pending.Settings.UserFolder;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
         // Any installer left in the user folder from an earlier run is deleted before the check.
-        pending.InstallerPath = value + directorySeparatorChar + pending.Settings.InstallerMsiName;
+        pending.InstallerPath = pending.Settings.UserFolder + Path.DirectorySeparatorChar + pending.Settings.InstallerMsiName;
         if (File.Exists(pending.InstallerPath))
         {
             File.Delete(pending.InstallerPath);
@@ -130,9 +124,7 @@ internal static partial class UpdateChecker
     private static void OnDoWork(object sender, DoWorkEventArgs e)
     {
         // The argument is whatever owner was passed in; if it is not a MainForm, form is null.
-        MainForm form = e.Argument as MainForm;
-        AppUserSettings userSettings = UpdateChecker.settings;
-        UpdateChecker.CheckForUpdate(form, userSettings);
+        UpdateChecker.CheckForUpdate(e.Argument as MainForm, UpdateChecker.settings);
     }
 
     /// <summary>
