@@ -1077,7 +1077,7 @@ internal sealed partial class MainForm
     /// <summary>The active layer leaves the map and the grid.</summary>
     private void OnRemoveLayerClick(object sender, EventArgs e)
     {
-        this.MapView.RemoveTableById(((Layer)this.ActiveMap.GetActiveLayer()).Id);
+        this.MapView.RemoveTableById(this.ActiveMap.GetActiveLayer().Id);
         this.RefreshAll();
     }
 

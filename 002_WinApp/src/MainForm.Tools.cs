@@ -97,7 +97,7 @@ internal sealed partial class MainForm
     /// </summary>
     private void ReverseGeocode(GeolocationProviderManager provider, FeatureLayer layer, List<string> types)
     {
-        FeatureTable table = (FeatureTable)layer.FeatureTable;
+        FeatureTable table = layer.FeatureTable;
         int srid = table.SourceSrid.Value;
         CoordinateTransformation transformation = srid > 0 && srid != 4326 ? new CoordinateTransformation(CoordinateReferenceSystemCollection.GetCrs(srid), CoordinateReferenceSystemCollection.GetCrs(4326)) : null;
         foreach (Feature feature in table)
@@ -127,7 +127,7 @@ internal sealed partial class MainForm
         Dictionary<ConnectedLayer, int> counts = new Dictionary<ConnectedLayer, int>();
         foreach (ConnectedLayer source in map.CopySources().Values)
         {
-            counts[source] = ((FeatureTable)source.GetLayer().FeatureTable).ChangesCount;
+            counts[source] = source.GetLayer().FeatureTable.ChangesCount;
         }
         return counts;
     }
@@ -140,7 +140,7 @@ internal sealed partial class MainForm
     {
         foreach (KeyValuePair<ConnectedLayer, int> count in counts)
         {
-            FeatureTable current = (FeatureTable)count.Key.GetLayer().FeatureTable;
+            FeatureTable current = count.Key.GetLayer().FeatureTable;
             if (current.ChangesCount != count.Value || (table != null && table.Count > 0 && current.IndexOf(table[0]) >= 0))
             {
                 count.Key.SetModified(true);

@@ -667,7 +667,7 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		layerInfoPanel.AddSelectedLayerChangedHandler(OnSelectedLayerChanged);
 		layerInfoPanel.Workspace = MapView;
 		dataSourcesBrowser.AllowDrop = true;
-		((Browser)dataSourcesBrowser).NodeDefaultActionRequested += OnNodeDefaultAction;
+		dataSourcesBrowser.NodeDefaultActionRequested += OnNodeDefaultAction;
 		dataSourcesBrowser.NodeExportRequested += OnNodeExportRequested;
 		dataSourcesBrowser.NodeImportRequested += OnNodeImportRequested;
 		dataSourcesBrowser.NodeDeleted += OnNodeDeleted;
