@@ -13,7 +13,7 @@ sealed class DockableForm : OcForm
     private IContainer components;
     private Panel pnlContent;
     private LayerInfoPanel balloonWin;
-    private bool dock = true;
+    private bool docked = true;
 
     internal DockableForm()
     {
@@ -24,7 +24,7 @@ sealed class DockableForm : OcForm
 
     internal bool IsDocked()
     {
-        return dock;
+        return docked;
     }
 
     protected override CreateParams CreateParams
@@ -63,7 +63,7 @@ sealed class DockableForm : OcForm
     /// </summary>
     internal void ReturnToPanel()
     {
-        if (!dock)
+        if (!docked)
         {
             Hide();
             TopLevel = false;
@@ -73,7 +73,7 @@ sealed class DockableForm : OcForm
             Show();
             balloonWin.EnsureSelectedNodeVisible();
             Refresh();
-            dock = true;
+            docked = true;
             OnInfoRefreshed(this, EventArgs.Empty);
         }
     }
@@ -94,7 +94,7 @@ sealed class DockableForm : OcForm
 
     internal void Undock()
     {
-        if (dock)
+        if (docked)
         {
             // Screen position is captured while still parented, so the floating form reappears
             // where the docked one sat.
@@ -109,7 +109,7 @@ sealed class DockableForm : OcForm
             // Floating height fits the nodes plus 4 pixels, capped at the workspace height plus
             // the current height.
             Height = Math.Min(balloonWin.NodesHeight + 4, balloonWin.Workspace.Height + Height);
-            dock = false;
+            docked = false;
             Location = location;
             Show(Owner);
             Activate();
@@ -147,28 +147,28 @@ sealed class DockableForm : OcForm
     /// </summary>
     internal void AddStateChangedHandler(EventHandler value)
     {
-        EventHandler handler2;
-        EventHandler stateChangedHandler = this.stateChangedHandler;
+        EventHandler previous;
+        EventHandler current = this.stateChangedHandler;
         do
         {
-            handler2 = stateChangedHandler;
-            EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-            stateChangedHandler = Interlocked.CompareExchange(ref this.stateChangedHandler, handler3, handler2);
+            previous = current;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, value);
+            current = Interlocked.CompareExchange(ref this.stateChangedHandler, combined, previous);
         }
-        while (stateChangedHandler != handler2);
+        while (current != previous);
     }
 
     internal void RemoveStateChangedHandler(EventHandler value)
     {
-        EventHandler handler2;
-        EventHandler stateChangedHandler = this.stateChangedHandler;
+        EventHandler previous;
+        EventHandler current = this.stateChangedHandler;
         do
         {
-            handler2 = stateChangedHandler;
-            EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-            stateChangedHandler = Interlocked.CompareExchange(ref this.stateChangedHandler, handler3, handler2);
+            previous = current;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, value);
+            current = Interlocked.CompareExchange(ref this.stateChangedHandler, removed, previous);
         }
-        while (stateChangedHandler != handler2);
+        while (current != previous);
     }
 
     private void OnStateChanged()
