@@ -576,15 +576,12 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		// The browser uses the connection manager owned by appControl, so providers are shared
 		// with the rest of the application.
 		dataSourcesBrowser.ProviderManager = this.appControl.CnnManager;
-		FeatureGridPanel panel = MapView;
-		string userFolder = appControl.UserSettings.UserFolder;
 		// The export path must be set before the argument loop. A "$" argument deletes this file
 		// and nulls LayoutFile; if the loop ran first, this line would set the path again. For a
 		// user folder "D:\work" the path becomes "D:\work\SpatialManager.dc3layout.sml".
-		panel.LayoutFile = new FileInfo(userFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
+		MapView.LayoutFile = new FileInfo(appControl.UserSettings.UserFolder + Path.DirectorySeparatorChar.ToString() + "SpatialManager.dc3layout.sml");
 		MapView.HostAppControl = this.appControl;
-		string[] arguments = args;
-		foreach (string text in arguments)
+		foreach (string text in args)
 		{
 			// A "$" argument resets the saved layout. It deletes both layout files if they exist
 			// and clears the stored layout file. Several "$" arguments behave like one.
@@ -612,32 +609,32 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		}
 		// Each handler is attached once per form instance, and nothing in this file detaches them.
 		// They are all in place before the initial refresh calls below.
-		MapView.AddSourceAdded(new EventHandler<OperationEventArgs>(OnMapViewChanged));
+		MapView.AddSourceAdded(new EventHandler<OperationEventArgs>(OnSourceAdded));
 		MapView.AddLayerGeometryChanged(new EventHandler(OnLayerStateChanged));
-		MapView.AddTableRemoved(new EventHandler(OnMapDismissed));
-		MapView.AddTabClosed(OnItemChanged);
+		MapView.AddTableRemoved(new EventHandler(OnLayerRemoved));
+		MapView.AddTabClosed(OnMapTabClosed);
 		MapView.AddExtentChanged(new EventHandler(OnExtentChanged));
 		MapView.AddLayerAdded(OnLayerCreated);
 		MapView.AddSourceRemoved(new EventHandler<OperationEventArgs>(OnLayersChanged));
 		MapView.AddFeatureProcessed(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessed));
 		MapView.AddFeatureProgress(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
 		MapView.AddStepStarted(new EventHandler<StepStartedEventArgs>(OnStepStarted));
-		MapView.AddFeatureUpdated(new EventHandler<FeatureProcessedEventArgs>(OnFeatureProcessingCompleted));
-		MapView.AddSelectionChanged(OnGridUnloaded);
+		MapView.AddFeatureUpdated(new EventHandler<FeatureProcessedEventArgs>(OnFeatureUpdated));
+		MapView.AddSelectionChanged(OnSelectionChanged);
 		MapView.AddSymbolAdded(new EventHandler<LayerEventArgs2>(OnSymbolsChanged));
-		MapView.AddStatusChanged(OnStatusChanged);
+		MapView.AddStatusChanged(OnExportEnded);
 		MapView.ShowMyInfo += OnInfoRequested;
 		MapView.AddQueryRequested(OnGridRequested);
 		MapView.AddDragCompleted(OnDragCompleted);
 		MapView.AddFilesDropped(new EventHandler<FileDropEventArgs>(OnFileDropped));
-		MapView.AddMapViewChanged(OnMapChanged);
-		MapView.AddActiveTableChanged(OnTableViewReset);
+		MapView.AddMapViewChanged(OnMapViewChanged);
+		MapView.AddActiveTableChanged(OnActiveLayerChanged);
 		MapView.AddLoaded(OnMapLoaded);
 		MapView.AddUnloaded(OnMapUnloaded);
-		MapView.AddMapChanged(OnMapClicked);
+		MapView.AddMapChanged(OnMapChanged);
 		MapView.AddSaveRequested(new EventHandler<ContextCancelEventArgs>(OnContextOpening));
 		MapView.AddSaveAsRequested(new EventHandler<ContextCancelEventArgs>(OnContextClosing));
-		MapView.AddDataChanged(OnDataChanged);
+		MapView.AddDataChanged(OnMapTitleChanged);
 		MapView.AddProjectChanged(OnMapRefreshed);
 		MapView.AddNavigationRequested(new EventHandler<ExtentEventArgs>(OnExtentRequested));
 		MapView.AddOpenRequested(OnNavigated);
@@ -647,10 +644,10 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		MapView.AddSymbolAdded(new EventHandler<LayerEventArgs2>(OnLayerNotified));
 		MapView.AddDataSourceValidating(new EventHandler<DataSourceValidatingEventArgs>(OnDataSourceValidating));
 		MapView.AddViewRefreshed(OnViewRefreshed);
-		MapView.AddTabClosing(new EventHandler<ContextCancelEventArgs>(OnTaskFaulted));
-		MapView.AddLayerDescriptionChanged(OnGridRefreshed);
+		MapView.AddTabClosing(new EventHandler<ContextCancelEventArgs>(OnMapTabClosing));
+		MapView.AddLayerDescriptionChanged(OnLayerDescriptionChanged);
 		MapView.AddSelectionSynced(OnSelectionSynced);
-		MapView.AddRefreshToggled(OnGridReset);
+		MapView.AddRefreshToggled(OnAutoRefreshToggled);
 		DockableForm dockableForm = new DockableForm();
 		// Setting Owner makes the dockable form minimize and close together with this window, and
 		// keep above it.
@@ -670,7 +667,7 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		layerInfoPanel.AddSelectedLayerChangedHandler(OnSelectedLayerChanged);
 		layerInfoPanel.Workspace = MapView;
 		dataSourcesBrowser.AllowDrop = true;
-		((Browser)dataSourcesBrowser).NodeDefaultActionRequested += OnNodeDefaultAction;
+		dataSourcesBrowser.NodeDefaultActionRequested += OnNodeDefaultAction;
 		dataSourcesBrowser.NodeExportRequested += OnNodeExportRequested;
 		dataSourcesBrowser.NodeImportRequested += OnNodeImportRequested;
 		dataSourcesBrowser.NodeDeleted += OnNodeDeleted;

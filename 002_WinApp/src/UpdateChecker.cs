@@ -23,16 +23,12 @@ internal static partial class UpdateChecker
     /// </summary>
     internal static void WriteArgumentsFile(string[] args)
     {
-        string value = new AppUserSettings().UserFolder;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
-        Guid guid = Guid.NewGuid();
         // Named "temp." + GUID so that the first instance's watcher ("temp.*") sees it.
-        string path = value + directorySeparatorChar.ToString() + "temp." + guid.ToString() + StringTable.ctw(-2106714236);
+        string path = new AppUserSettings().UserFolder + Path.DirectorySeparatorChar.ToString() + "temp." + Guid.NewGuid().ToString() + StringTable.ctw(-2106714236);
         string text = string.Empty;
-        string[] array = args;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < args.Length; i++)
         {
-            string argument = array[i];
+            string argument = args[i];
             if (!string.IsNullOrEmpty(text))
             {
                 text += StringTable.ctw(-2106690526);
@@ -56,7 +52,7 @@ internal static partial class UpdateChecker
         if (showProgress)
         {
             UpdateChecker.progressForm = new ProgressForm();
-            UpdateChecker.progressForm.drk(UpdateChecker.OnProgressCancelled);
+            UpdateChecker.progressForm.AddCancelHandler(UpdateChecker.OnProgressCancelled);
             UpdateChecker.progressForm.Show(owner);
         }
         UpdateChecker.worker.DoWork += UpdateChecker.OnDoWork;
@@ -73,10 +69,8 @@ internal static partial class UpdateChecker
         pending.Form = form;
         pending.Settings = userSettings;
         pending.Update = Zalnonor.Common.AppUpdater.GetVersion(new Uri(pending.Settings.UpdateUrl), pending.Settings.Language);
-        string value = pending.Settings.UserFolder;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
         // Any installer left in the user folder from an earlier run is deleted before the check.
-        pending.InstallerPath = value + directorySeparatorChar + pending.Settings.InstallerMsiName;
+        pending.InstallerPath = pending.Settings.UserFolder + Path.DirectorySeparatorChar + pending.Settings.InstallerMsiName;
         if (File.Exists(pending.InstallerPath))
         {
             File.Delete(pending.InstallerPath);
@@ -89,7 +83,7 @@ internal static partial class UpdateChecker
         {
             if (UpdateChecker.interactive)
             {
-                pending.Form.Invoke(UpdateChecker.CachedInvokers.cachedInvoker ?? (UpdateChecker.CachedInvokers.cachedInvoker = new System.Windows.Forms.MethodInvoker(UpdateChecker.CachedInvokers.Instance.bcx)));
+                pending.Form.Invoke(UpdateChecker.CachedInvokers.cachedInvoker ?? (UpdateChecker.CachedInvokers.cachedInvoker = new System.Windows.Forms.MethodInvoker(UpdateChecker.CachedInvokers.Instance.CloseProgressForm)));
             }
             // Trial licences are never offered an update.
             if (LicenseGuard.Remaining != LicenseGuard.LicenseLevel.Trial)
@@ -103,7 +97,7 @@ internal static partial class UpdateChecker
                     {
                         // A newer version turns checking back on for later runs.
                         pending.Settings.CheckForUpdates = true;
-                        pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.bct));
+                        pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.OfferUpdate));
                         return;
                     }
                 }
@@ -111,7 +105,7 @@ internal static partial class UpdateChecker
             // Only an interactive check reports that no update was offered.
             if (UpdateChecker.interactive)
             {
-                pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.bcu));
+                pending.Form.Invoke(new System.Windows.Forms.MethodInvoker(pending.ShowNoUpdate));
             }
         }
     }
@@ -130,9 +124,7 @@ internal static partial class UpdateChecker
     private static void OnDoWork(object sender, DoWorkEventArgs e)
     {
         // The argument is whatever owner was passed in; if it is not a MainForm, form is null.
-        MainForm form = e.Argument as MainForm;
-        AppUserSettings userSettings = UpdateChecker.settings;
-        UpdateChecker.CheckForUpdate(form, userSettings);
+        UpdateChecker.CheckForUpdate(e.Argument as MainForm, UpdateChecker.settings);
     }
 
     /// <summary>
@@ -144,7 +136,7 @@ internal static partial class UpdateChecker
     {
         if (e.Error != null)
         {
-            UpdateChecker.CachedInvokers.Instance.bcx();
+            UpdateChecker.CachedInvokers.Instance.CloseProgressForm();
             if (UpdateChecker.interactive && !UpdateChecker.cancelled)
             {
                 OcMessageBox.Show(null, Resources.strCheckInternetAndProxy, OcMessageBoxType.Warning, OcMessageBoxButtons.OK);
