@@ -241,24 +241,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers go into gridClosedHandler, which OnQueryRequested raises.
+    /// Handlers go into dataGridRequestedHandler, which OnDataGridRequested raises.
     /// </summary>
-    public void AddQueryRequested(EventHandler e)
+    public void AddDataGridRequested(EventHandler e)
     {
         lock (this)
-        { gridClosedHandler += e; }
+        { dataGridRequestedHandler += e; }
     }
 
-    public void RemoveQueryRequested(EventHandler e)
+    public void RemoveDataGridRequested(EventHandler e)
     {
         lock (this)
-        { gridClosedHandler -= e; }
+        { dataGridRequestedHandler -= e; }
     }
-    private void OnQueryRequested(object sender, EventArgs e)
+    private void OnDataGridRequested(object sender, EventArgs e)
     {
-        if (gridClosedHandler != null)
+        if (dataGridRequestedHandler != null)
         {
-            gridClosedHandler(sender, e);
+            dataGridRequestedHandler(sender, e);
         }
     }
 

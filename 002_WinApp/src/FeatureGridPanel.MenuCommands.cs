@@ -441,7 +441,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void RequestDataGrid(object sender, EventArgs e)
     {
-        OnQueryRequested(this, EventArgs.Empty);
+        OnDataGridRequested(this, EventArgs.Empty);
     }
 
     private void RequestSpatialQuery(object sender, EventArgs e)

@@ -113,7 +113,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler<DataGridViewMultipleCellUpdateRequiredEventArgs> cellUpdateRequested;
     private EventHandler<ExtentEventArgs> gridRowChangedHandler;
     private EventHandler filtered;
-    private EventHandler gridClosedHandler;
+    private EventHandler dataGridRequestedHandler;
     private EventHandler contentChanged2;
     private EventHandler<ProgressiveProcedureEventArgs> procedureFinishedHandler;
     private EventHandler<ProgressiveProcedureEventArgs> procedureProgressHandler;

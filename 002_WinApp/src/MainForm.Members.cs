@@ -474,7 +474,7 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnGridRequested(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
+    private void OnDataGridRequested(object sender, EventArgs e) => this.MapView.ShowDataGridDock();
 
     private void OnDragCompleted(object sender, EventArgs e) => this.RefreshSelectionButtons();
 

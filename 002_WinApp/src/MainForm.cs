@@ -624,7 +624,7 @@ internal sealed partial class MainForm : Office2007RibbonForm
 		MapView.AddSymbolAdded(new EventHandler<LayerEventArgs2>(OnSymbolsChanged));
 		MapView.AddStatusChanged(OnExportEnded);
 		MapView.ShowMyInfo += OnInfoRequested;
-		MapView.AddQueryRequested(OnGridRequested);
+		MapView.AddDataGridRequested(OnDataGridRequested);
 		MapView.AddDragCompleted(OnDragCompleted);
 		MapView.AddFilesDropped(new EventHandler<FileDropEventArgs>(OnFileDropped));
 		MapView.AddMapViewChanged(OnMapViewChanged);
