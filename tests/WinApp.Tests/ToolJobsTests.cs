@@ -120,6 +120,12 @@ public class ToolJobsTests : UserFolderTest
         {
             timer.Tick += (s, e) =>
             {
+                // A dialog is answered once its Load has ended: a Load handler may pump messages
+                // (DoEvents), and an answer run from there would act on a half-loaded dialog.
+                if (new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod().Name == "OnLoad" && typeof(Form).IsAssignableFrom(f.GetMethod().DeclaringType)))
+                {
+                    return;
+                }
                 foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                 {
                     if (!seen.ContainsKey(modal))
