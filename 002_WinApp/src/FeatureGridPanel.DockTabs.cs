@@ -223,10 +223,10 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         }
     }
 
-    private void RaiseContentChanged(object sender, System.EventArgs e)
+    private void RaiseProjectChanged(object sender, System.EventArgs e)
     {
-        if (contentChanged != null)
-            contentChanged.Invoke(sender, e);
+        if (projectChanged != null)
+            projectChanged.Invoke(sender, e);
     }
 
     private void HandleDockTabChanged(object sender, DockTabChangeEventArgs e)
@@ -248,7 +248,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
         workspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
         workspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
-        workspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
+        workspace.RemoveProjectChangedHandler(new EventHandler(RaiseProjectChanged));
         workspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
         workspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
         workspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));

@@ -56,19 +56,19 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddMapChanged(EventHandler e)
     {
         lock (this)
-        { clicked += e; }
+        { mapChanged += e; }
     }
 
     public void RemoveMapChanged(EventHandler e)
     {
         lock (this)
-        { clicked -= e; }
+        { mapChanged -= e; }
     }
     private void OnMapChanged(object sender, EventArgs e)
     {
-        if (clicked != null)
+        if (mapChanged != null)
         {
-            clicked(sender, e);
+            mapChanged(sender, e);
         }
     }
 
@@ -140,39 +140,39 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Handlers go into contentChanged, which no raiser in this file invokes.
+    /// Handlers go into projectChanged, which no raiser in this file invokes.
     /// </summary>
     public void AddProjectChanged(EventHandler e)
     {
         lock (this)
-        { contentChanged += e; }
+        { projectChanged += e; }
     }
 
     public void RemoveProjectChanged(EventHandler e)
     {
         lock (this)
-        { contentChanged -= e; }
+        { projectChanged -= e; }
     }
 
     public void AddOpenRequested(EventHandler e)
     {
         lock (this)
-        { navigated += e; }
+        { openRequested += e; }
     }
 
     public void RemoveOpenRequested(EventHandler e)
     {
         lock (this)
-        { navigated -= e; }
+        { openRequested -= e; }
     }
     /// <summary>
     /// The sender comes from the caller; the arguments are always EventArgs.Empty.
     /// </summary>
     private void OnOpenRequested(object sender)
     {
-        if (navigated != null)
+        if (openRequested != null)
         {
-            navigated(sender, EventArgs.Empty);
+            openRequested(sender, EventArgs.Empty);
         }
     }
 
@@ -200,43 +200,43 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This feeds gridRowChangedHandler, which OnNavigationRequested raises.
+    /// This feeds navigationRequestedHandler, which OnNavigationRequested raises.
     /// </summary>
     public void AddNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
-        { gridRowChangedHandler += e; }
+        { navigationRequestedHandler += e; }
     }
 
     public void RemoveNavigationRequested(EventHandler<ExtentEventArgs> e)
     {
         lock (this)
-        { gridRowChangedHandler -= e; }
+        { navigationRequestedHandler -= e; }
     }
     private void OnNavigationRequested(object sender, ExtentEventArgs e)
     {
-        if (gridRowChangedHandler != null)
+        if (navigationRequestedHandler != null)
         {
-            gridRowChangedHandler(sender, e);
+            navigationRequestedHandler(sender, e);
         }
     }
 
     public void AddSpatialQueryRequested(EventHandler e)
     {
         lock (this)
-        { filtered += e; }
+        { spatialQueryRequested += e; }
     }
 
     public void RemoveSpatialQueryRequested(EventHandler e)
     {
         lock (this)
-        { filtered -= e; }
+        { spatialQueryRequested -= e; }
     }
     private void OnSpatialQueryRequested(object sender, EventArgs e)
     {
-        if (filtered != null)
+        if (spatialQueryRequested != null)
         {
-            filtered(sender, e);
+            spatialQueryRequested(sender, e);
         }
     }
 
@@ -265,12 +265,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddSelectionChanged(EventHandler e)
     {
         lock (this)
-        { contentChanged2 += e; }
+        { selectionChanged += e; }
     }
     public void RemoveSelectionChanged(EventHandler e)
     {
         lock (this)
-        { contentChanged2 -= e; }
+        { selectionChanged -= e; }
     }
     /// <summary>
     /// Subscribers run first, so the grid refresh and status bar update below see any state they
@@ -279,9 +279,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void RaiseSelectionChanged(object sender, EventArgs e)
     {
-        if (contentChanged2 != null)
+        if (selectionChanged != null)
         {
-            contentChanged2(sender, e);
+            selectionChanged(sender, e);
         }
         if (isDataGridShown)
         {
@@ -355,46 +355,46 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// This feeds selectionStatusHandler, which OnRowsChanged raises.
+    /// This feeds rowsChangedHandler, which OnRowsChanged raises.
     /// </summary>
     public void AddRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { selectionStatusHandler += e; }
+        { rowsChangedHandler += e; }
     }
 
     public void RemoveRowsChanged(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { selectionStatusHandler -= e; }
+        { rowsChangedHandler -= e; }
     }
     private void OnRowsChanged(object sender, SelectionStatusEventArgs e)
     {
-        if (selectionStatusHandler != null)
+        if (rowsChangedHandler != null)
         {
-            selectionStatusHandler(sender, e);
+            rowsChangedHandler(sender, e);
         }
     }
 
     /// <summary>
-    /// This feeds procedureEndedHandler, which OnRowsRemoved raises.
+    /// This feeds rowsRemovedHandler, which OnRowsRemoved raises.
     /// </summary>
     public void AddRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { procedureEndedHandler += e; }
+        { rowsRemovedHandler += e; }
     }
 
     public void RemoveRowsRemoved(EventHandler<SelectionStatusEventArgs> e)
     {
         lock (this)
-        { procedureEndedHandler -= e; }
+        { rowsRemovedHandler -= e; }
     }
     private void OnRowsRemoved(object sender, SelectionStatusEventArgs e)
     {
-        if (procedureEndedHandler != null)
+        if (rowsRemovedHandler != null)
         {
-            procedureEndedHandler(sender, e);
+            rowsRemovedHandler(sender, e);
         }
     }
     #endregion

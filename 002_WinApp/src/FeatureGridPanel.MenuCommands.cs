@@ -189,9 +189,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     private void HandleMapChanged(object sender, EventArgs e)
     {
-        // Own info is raised only for changes from this panel's workspace. The title and click
-        // notification run for any sender, and sender may not be a MapWorkspaceControl, in which
-        // case null is passed.
+        // Own info is raised only for changes from this panel's workspace. The title and map
+        // changed notification run for any sender, and sender may not be a MapWorkspaceControl, in
+        // which case null is passed.
         if (Workspace == sender)
         {
             RaiseUpdateMyInfo();

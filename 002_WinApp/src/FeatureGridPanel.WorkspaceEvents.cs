@@ -35,7 +35,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             oldWorkspace.RemoveTableRemovedHandler(new EventHandler(OnTableRemoved));
             oldWorkspace.RemoveProcedureProgressedHandler(new EventHandler(OnItemChanged));
             oldWorkspace.RemoveUpdateEndedHandler(new EventHandler(OnUpdateEnded));
-            oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseContentChanged));
+            oldWorkspace.RemoveProjectChangedHandler(new EventHandler(RaiseProjectChanged));
             oldWorkspace.RemoveViewChangedHandler(new EventHandler(OnMapViewChanged));
             oldWorkspace.RemoveFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
             oldWorkspace.RemoveStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
@@ -85,7 +85,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newWorkspace.AddTableRemovedHandler(new EventHandler(OnTableRemoved));
             newWorkspace.AddProcedureProgressedHandler(new EventHandler(OnItemChanged));
             newWorkspace.AddUpdateEndedHandler(new EventHandler(OnUpdateEnded));
-            newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseContentChanged));
+            newWorkspace.AddProjectChangedHandler(new EventHandler(RaiseProjectChanged));
             newWorkspace.AddViewChangedHandler(new EventHandler(OnMapViewChanged));
             newWorkspace.AddFeatureProgressHandler(new EventHandler<FeatureProgressEventArgs>(OnFeatureProgress));
             newWorkspace.AddStepStartedHandler(new EventHandler<StepStartedEventArgs>(OnStepStarted));
