@@ -157,14 +157,14 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     public event EventHandler UpdateMyInfo
     {
-        add { tabClosedHandler += value; }
-        remove { tabClosedHandler -= value; }
+        add { updateMyInfoHandler += value; }
+        remove { updateMyInfoHandler -= value; }
     }
 
     private void RaiseUpdateMyInfo()
     {
-        if (tabClosedHandler != null)
-            tabClosedHandler(this, EventArgs.Empty);
+        if (updateMyInfoHandler != null)
+            updateMyInfoHandler(this, EventArgs.Empty);
     }
 
     #endregion
@@ -223,60 +223,60 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     public void AddFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
-        layerChangedHandler += handler;
+        filesDroppedHandler += handler;
     }
 
     public void RemoveFilesDropped(EventHandler<FileDropEventArgs> handler)
     {
-        layerChangedHandler -= handler;
+        filesDroppedHandler -= handler;
     }
 
     private void OnFilesDropped(Object sender, FileDropEventArgs e)
     {
-        if (layerChangedHandler != null)
-            layerChangedHandler(sender, e);
+        if (filesDroppedHandler != null)
+            filesDroppedHandler(sender, e);
     }
 
     public void AddSourceAdded(EventHandler<OperationEventArgs> handler)
     {
-        dataSourceChangedHandler += handler;
+        sourceAddedHandler += handler;
     }
 
     public void RemoveSourceAdded(EventHandler<OperationEventArgs> handler)
     {
-        dataSourceChangedHandler -= handler;
+        sourceAddedHandler -= handler;
     }
 
     private void OnSourceAdded(Object sender, OperationEventArgs e)
     {
-        if (dataSourceChangedHandler != null)
-            dataSourceChangedHandler(sender, e);
+        if (sourceAddedHandler != null)
+            sourceAddedHandler(sender, e);
     }
 
     public void AddSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
-        dataSourceRemovedHandler += handler;
+        sourceRemovedHandler += handler;
     }
 
     public void RemoveSourceRemoved(EventHandler<OperationEventArgs> handler)
     {
-        dataSourceRemovedHandler -= handler;
+        sourceRemovedHandler -= handler;
     }
 
     private void OnSourceRemoved(Object sender, OperationEventArgs e)
     {
-        if (dataSourceRemovedHandler != null)
-            dataSourceRemovedHandler(sender, e);
+        if (sourceRemovedHandler != null)
+            sourceRemovedHandler(sender, e);
     }
 
     public void AddTableRemoved(EventHandler handler)
     {
-        dismissedHandler += handler;
+        tableRemovedHandler += handler;
     }
 
     public void RemoveTableRemoved(EventHandler handler)
     {
-        dismissedHandler -= handler;
+        tableRemovedHandler -= handler;
     }
 
     /// <summary>
@@ -285,8 +285,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnTableRemoved(Object sender, EventArgs e)
     {
-        if (dismissedHandler != null)
-            dismissedHandler(sender, e);
+        if (tableRemovedHandler != null)
+            tableRemovedHandler(sender, e);
         UpdateCaption();
         dataGrid.DisableFooter();
     }
@@ -309,11 +309,11 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     public void AddWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
-        dataChanged += handler;
+        workspaceChanged += handler;
     }
 
     public void RemoveWorkspaceChanged(EventHandler<ItemPairEventArgs> handler)
     {
-        dataChanged -= handler;
+        workspaceChanged -= handler;
     }
 }

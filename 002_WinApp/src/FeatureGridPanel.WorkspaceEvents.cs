@@ -20,8 +20,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // Fires before any handler is moved, so subscribers still see the old workspace wired to
         // this panel when they get the old/new pair. Either item in the pair may be null.
-        if (dataChanged != null)
-            dataChanged(this, new ItemPairEventArgs(oldWorkspace, newWorkspace));
+        if (workspaceChanged != null)
+            workspaceChanged(this, new ItemPairEventArgs(oldWorkspace, newWorkspace));
 
         // A null old workspace means there is nothing to detach, for example on the first
         // activation.
