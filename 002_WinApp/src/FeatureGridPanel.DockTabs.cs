@@ -262,9 +262,9 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         workspace.RemoveItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
         workspace.RemoveSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
         workspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
-        workspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
+        workspace.RemoveRefreshToggledHandler(new EventHandler(OnRefreshToggled));
         workspace.RemoveLayerRenamedHandler(new EventHandler(HandleLayerChanged));
-        workspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
+        workspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnLayerDescriptionChanged));
         workspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
         workspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
         workspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));

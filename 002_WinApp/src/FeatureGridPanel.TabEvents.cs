@@ -61,31 +61,31 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     public void AddSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
-        EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
+        EventHandler<LayerEventArgs2> handler = symbolAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
         do
         {
             ov = handler;
             EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, nv, ov);
         } while (handler != ov);
     }
     public void RemoveSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
-        EventHandler<LayerEventArgs2> handler = rowAdded; // atomic operation
+        EventHandler<LayerEventArgs2> handler = symbolAdded; // atomic operation
         EventHandler<LayerEventArgs2> ov;
         do
         {
             ov = handler;
             EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref rowAdded, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, nv, ov);
         } while (handler != ov);
     }
     private void OnSymbolAdded(object e, LayerEventArgs2 args)
     {
-        if (rowAdded != null)
+        if (symbolAdded != null)
         {
-            rowAdded(e, args);
+            symbolAdded(e, args);
         }
     }
 
@@ -123,54 +123,54 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
     public void AddViewRefreshed(EventHandler e)
     {
-        EventHandler handler = validationHandler; // atomic operation
+        EventHandler handler = viewRefreshedHandler; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref validationHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveViewRefreshed(EventHandler e)
     {
-        EventHandler handler = validationHandler; // atomic operation
+        EventHandler handler = viewRefreshedHandler; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref validationHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, nv, ov);
         } while (handler != ov);
     }
     private void OnViewRefreshed(object e, EventArgs args)
     {
-        if (validationHandler != null)
+        if (viewRefreshedHandler != null)
         {
-            validationHandler(this, args);
+            viewRefreshedHandler(this, args);
         }
     }
 
     public void AddTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabOpenedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerSelectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabOpenedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerSelectedHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, nv, ov);
         } while (handler != ov);
     }
     /// <summary>
@@ -178,67 +178,67 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// is updated and subscribers are told. A handler therefore sees a workspace that is already
     /// refreshing.
     /// </summary>
-    private void CompleteTask(MapWorkspaceControl e)
+    private void OnTabOpened(MapWorkspaceControl e)
     {
         e.EndLoading();
         e.SetAutoRefresh(true);
         UpdateDockTitle(e);
-        if (layerSelectedHandler != null)
+        if (tabOpenedHandler != null)
         {
-            layerSelectedHandler(this, new ContextCancelEventArgs(e));
+            tabOpenedHandler(this, new ContextCancelEventArgs(e));
         }
     }
 
     public void AddTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabClosedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerDeselectedHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabClosedHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerDeselectedHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, nv, ov);
         } while (handler != ov);
     }
     private void OnTabClosed(MapWorkspaceControl e)
     {
-        if (layerDeselectedHandler != null)
+        if (tabClosedHandler != null)
         {
-            layerDeselectedHandler(this, new ContextCancelEventArgs(e));
+            tabClosedHandler(this, new ContextCancelEventArgs(e));
         }
     }
 
     public void AddTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabClosingHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
-        EventHandler<ContextCancelEventArgs> handler = layerVisibilityHandler; // atomic operation
+        EventHandler<ContextCancelEventArgs> handler = tabClosingHandler; // atomic operation
         EventHandler<ContextCancelEventArgs> ov;
         do
         {
             ov = handler;
             EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref layerVisibilityHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, nv, ov);
         } while (handler != ov);
     }
     /// <summary>
@@ -246,100 +246,100 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnTabClosing(ContextCancelEventArgs e)
     {
-        if (layerVisibilityHandler != null)
+        if (tabClosingHandler != null)
         {
-            layerVisibilityHandler(this, e);
+            tabClosingHandler(this, e);
         }
     }
 
     public void AddRefreshToggled(EventHandler e)
     {
-        EventHandler handler = gridReset; // atomic operation
+        EventHandler handler = refreshToggled; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, nv, ov);
         } while (handler != ov);
     }
     public void RemoveRefreshToggled(EventHandler e)
     {
-        EventHandler handler = gridReset; // atomic operation
+        EventHandler handler = refreshToggled; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref gridReset, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, nv, ov);
         } while (handler != ov);
     }
-    private void OnGridReset(object e, EventArgs args)
+    private void OnRefreshToggled(object e, EventArgs args)
     {
-        if (gridReset != null)
+        if (refreshToggled != null)
         {
             // The incoming args are dropped and subscribers always receive EventArgs.Empty.
-            gridReset(this, EventArgs.Empty);
+            refreshToggled(this, EventArgs.Empty);
         }
     }
 
     public void AddLayerDescriptionChanged(EventHandler e)
     {
-        EventHandler handler = gridRefreshed; // atomic operation
+        EventHandler handler = layerDescriptionChanged; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, nv, ov);
         } while (handler != ov);
     }
     public void RemoveLayerDescriptionChanged(EventHandler e)
     {
-        EventHandler handler = gridRefreshed; // atomic operation
+        EventHandler handler = layerDescriptionChanged; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref gridRefreshed, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, nv, ov);
         } while (handler != ov);
     }
-    private void OnGridRefreshed(object e, EventArgs args)
+    private void OnLayerDescriptionChanged(object e, EventArgs args)
     {
-        if (gridRefreshed != null)
+        if (layerDescriptionChanged != null)
         {
-            gridRefreshed(this, EventArgs.Empty);
+            layerDescriptionChanged(this, EventArgs.Empty);
         }
     }
 
     public void AddSelectionSynced(EventHandler e)
     {
-        EventHandler handler = layerLabelHandler; // atomic operation
+        EventHandler handler = selectionSyncedHandler; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref layerLabelHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, nv, ov);
         } while (handler != ov);
     }
     public void RemoveSelectionSynced(EventHandler e)
     {
-        EventHandler handler = layerLabelHandler; // atomic operation
+        EventHandler handler = selectionSyncedHandler; // atomic operation
         EventHandler ov;
         do
         {
             ov = handler;
             EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref layerLabelHandler, nv, ov);
+            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, nv, ov);
         } while (handler != ov);
     }
     private void OnSelectionSynced(object e, EventArgs args)
     {
-        if (layerLabelHandler != null)
+        if (selectionSyncedHandler != null)
         {
-            layerLabelHandler(e, args);
+            selectionSyncedHandler(e, args);
         }
     }
 

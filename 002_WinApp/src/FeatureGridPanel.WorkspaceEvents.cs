@@ -49,9 +49,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             oldWorkspace.RemoveItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
             oldWorkspace.RemoveSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             oldWorkspace.RemoveLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
-            oldWorkspace.RemoveRefreshToggledHandler(new EventHandler(OnGridReset));
+            oldWorkspace.RemoveRefreshToggledHandler(new EventHandler(OnRefreshToggled));
             oldWorkspace.RemoveLayerRenamedHandler(new EventHandler(HandleLayerChanged));
-            oldWorkspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
+            oldWorkspace.RemoveLayerDescriptionChangedHandler(new EventHandler(OnLayerDescriptionChanged));
             oldWorkspace.RemoveSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             oldWorkspace.RemoveDragCompletedHandler(new EventHandler(OnDragCompleted));
             oldWorkspace.RemoveNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));
@@ -99,9 +99,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
             newWorkspace.AddItemSortedHandler(new EventHandler<SortEventArgs>(OnItemSorted));
             newWorkspace.AddSortCompletedHandler(new EventHandler<SortEventArgs>(OnSortCompleted));
             newWorkspace.AddLayerRemovedHandler(new EventHandler(OnWorkspaceLayerRemoved));
-            newWorkspace.AddRefreshToggledHandler(new EventHandler(OnGridReset));
+            newWorkspace.AddRefreshToggledHandler(new EventHandler(OnRefreshToggled));
             newWorkspace.AddLayerRenamedHandler(new EventHandler(HandleLayerChanged));
-            newWorkspace.AddLayerDescriptionChangedHandler(new EventHandler(OnGridRefreshed));
+            newWorkspace.AddLayerDescriptionChangedHandler(new EventHandler(OnLayerDescriptionChanged));
             newWorkspace.AddSelectionSyncedHandler(new EventHandler(OnSelectionSynced));
             newWorkspace.AddDragCompletedHandler(new EventHandler(OnDragCompleted));
             newWorkspace.AddNavigationRequestedHandler(new EventHandler<ExtentEventArgs>(OnNavigationRequested));

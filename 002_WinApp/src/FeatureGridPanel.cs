@@ -121,15 +121,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler<SelectionStatusEventArgs> rowsChangedHandler;
     private EventHandler<SelectionStatusEventArgs> rowsRemovedHandler;
     private EventHandler<StepStartedEventArgs> stepStarted;
-    private EventHandler<LayerEventArgs2> rowAdded;
+    private EventHandler<LayerEventArgs2> symbolAdded;
     private EventHandler<DataSourceValidatingEventArgs> dataSourceValidatingHandler;
-    private EventHandler validationHandler;
-    private EventHandler<ContextCancelEventArgs> layerSelectedHandler;
-    private EventHandler<ContextCancelEventArgs> layerDeselectedHandler;
-    private EventHandler<ContextCancelEventArgs> layerVisibilityHandler;
-    private EventHandler gridReset;
-    private EventHandler gridRefreshed;
-    private EventHandler layerLabelHandler;
+    private EventHandler viewRefreshedHandler;
+    private EventHandler<ContextCancelEventArgs> tabOpenedHandler;
+    private EventHandler<ContextCancelEventArgs> tabClosedHandler;
+    private EventHandler<ContextCancelEventArgs> tabClosingHandler;
+    private EventHandler refreshToggled;
+    private EventHandler layerDescriptionChanged;
+    private EventHandler selectionSyncedHandler;
     private EventHandler dragCompleted;
     private IContainer components;
     private DotNetBarManager barManager;
@@ -847,7 +847,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         this.RestoreLayout();
 
-        this.CompleteTask(workspace);
+        this.OnTabOpened(workspace);
 
         return _dockTab;
     }
