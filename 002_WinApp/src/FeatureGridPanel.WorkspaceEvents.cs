@@ -170,19 +170,19 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes a feature removed handler
+    /// Subscribes an update ended handler
     /// </summary>
     public void AddUpdateEnded(EventHandler handler)
     {
-        featureRemovedHandler += handler;
+        updateEndedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a feature removed handler
+    /// Unsubscribes an update ended handler
     /// </summary>
     public void RemoveUpdateEnded(EventHandler handler)
     {
-        featureRemovedHandler -= handler;
+        updateEndedHandler -= handler;
     }
 
     /// <summary>
@@ -190,26 +190,26 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnUpdateEnded(object sender, EventArgs e)
     {
-        // The workspace's update-ended event is forwarded to the feature removed subscribers. The
+        // The workspace's update-ended event is forwarded to the update ended subscribers. The
         // workspace's sender is passed on, not this panel.
-        if (featureRemovedHandler != null)
-            featureRemovedHandler(sender, e);
+        if (updateEndedHandler != null)
+            updateEndedHandler(sender, e);
     }
 
     /// <summary>
-    /// Subscribes a feature refresh handler
+    /// Subscribes a map view changed handler
     /// </summary>
     public void AddMapViewChanged(EventHandler handler)
     {
-        featureRefreshHandler += handler;
+        mapViewChangedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a feature refresh handler
+    /// Unsubscribes a map view changed handler
     /// </summary>
     public void RemoveMapViewChanged(EventHandler handler)
     {
-        featureRefreshHandler -= handler;
+        mapViewChangedHandler -= handler;
     }
 
     /// <summary>
@@ -217,10 +217,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnMapViewChanged(object sender, EventArgs e)
     {
-        // The workspace's view changed event reaches the feature refresh subscribers. Renaming
+        // The workspace's view changed event reaches the map view changed subscribers. Renaming
         // either side means updating this pairing.
-        if (featureRefreshHandler != null)
-            featureRefreshHandler(sender, e);
+        if (mapViewChangedHandler != null)
+            mapViewChangedHandler(sender, e);
     }
 
     /// <summary>
@@ -230,7 +230,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // These subscribers receive the workspace's FeatureProgressEventArgs unchanged, through
         // the handler attached with that argument type in ChangeWorkspace.
-        mapTabEventHandler += handler;
+        featureProgressHandler += handler;
     }
 
     /// <summary>
@@ -238,7 +238,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     public void RemoveFeatureProgress(EventHandler<FeatureProgressEventArgs> handler)
     {
-        mapTabEventHandler -= handler;
+        featureProgressHandler -= handler;
     }
 
     /// <summary>
@@ -248,25 +248,25 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // The sender stays the workspace rather than this panel, so subscribers can tell which
         // workspace reported progress.
-        if (mapTabEventHandler != null)
-            mapTabEventHandler(sender, e);
+        if (featureProgressHandler != null)
+            featureProgressHandler(sender, e);
     }
 
     /// <summary>
-    /// Subscribes a feature exported handler
+    /// Subscribes a feature updated handler
     /// </summary>
     public void AddFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
         // These subscribers receive FeatureProcessedEventArgs from the workspace.
-        featureExportedHandler += handler;
+        featureUpdatedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a feature exported handler
+    /// Unsubscribes a feature updated handler
     /// </summary>
     public void RemoveFeatureUpdated(EventHandler<FeatureProcessedEventArgs> handler)
     {
-        featureExportedHandler -= handler;
+        featureUpdatedHandler -= handler;
     }
 
     /// <summary>
@@ -274,10 +274,10 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnFeatureUpdated(object sender, FeatureProcessedEventArgs e)
     {
-        // The workspace's feature processed event is forwarded to the featureExportedHandler
+        // The workspace's feature processed event is forwarded to the featureUpdatedHandler
         // subscribers.
-        if (featureExportedHandler != null)
-            featureExportedHandler(sender, e);
+        if (featureUpdatedHandler != null)
+            featureUpdatedHandler(sender, e);
     }
 
     /// <summary>
@@ -306,21 +306,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes a scale changed handler
+    /// Subscribes a mode changed handler
     /// </summary>
     public void AddModeChanged(EventHandler handler)
     {
         // These subscribers are fed by the workspace's mode changed event, through
         // OnWorkspaceModeChanged.
-        scaleChangedHandler += handler;
+        modeChangedHandler += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a scale changed handler
+    /// Unsubscribes a mode changed handler
     /// </summary>
     public void RemoveModeChanged(EventHandler handler)
     {
-        scaleChangedHandler -= handler;
+        modeChangedHandler -= handler;
     }
 
     /// <summary>
@@ -328,9 +328,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnWorkspaceModeChanged(object sender, EventArgs e)
     {
-        // The workspace's mode changed event is forwarded to the scale changed subscribers.
-        if (scaleChangedHandler != null)
-            scaleChangedHandler(sender, e);
+        // The workspace's mode changed event is forwarded to the mode changed subscribers.
+        if (modeChangedHandler != null)
+            modeChangedHandler(sender, e);
     }
 
     /// <summary>
@@ -391,20 +391,20 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes a source reset handler
+    /// Subscribes an active table changed handler
     /// </summary>
     public void AddActiveTableChanged(EventHandler handler)
     {
         // Subscribers here are notified when the workspace's active table changes.
-        sourceReset += handler;
+        activeTableChanged += handler;
     }
 
     /// <summary>
-    /// Unsubscribes a source reset handler
+    /// Unsubscribes an active table changed handler
     /// </summary>
     public void RemoveActiveTableChanged(EventHandler handler)
     {
-        sourceReset -= handler;
+        activeTableChanged -= handler;
     }
 
     /// <summary>
@@ -412,8 +412,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnActiveTableChanged(object sender, EventArgs e)
     {
-        if (sourceReset != null)
-            sourceReset(sender, e);
+        if (activeTableChanged != null)
+            activeTableChanged(sender, e);
     }
 
     /// <summary>
@@ -446,21 +446,21 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     }
 
     /// <summary>
-    /// Subscribes an item selected handler
+    /// Subscribes a sort completed handler
     /// </summary>
     public void AddSortCompleted(EventHandler handler)
     {
-        // The item selected subscribers are fed by the sort completed event, with SortEventArgs as
+        // The sort completed subscribers are fed by the sort completed event, with SortEventArgs as
         // the arguments.
-        itemSelected += handler;
+        sortCompleted += handler;
     }
 
     /// <summary>
-    /// Unsubscribes an item selected handler
+    /// Unsubscribes a sort completed handler
     /// </summary>
     public void RemoveSortCompleted(EventHandler handler)
     {
-        itemSelected -= handler;
+        sortCompleted -= handler;
     }
 
     /// <summary>
@@ -468,9 +468,9 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     /// </summary>
     private void OnSortCompleted(object sender, SortEventArgs e)
     {
-        // The workspace's sort completed event is forwarded to the item selected subscribers.
-        if (itemSelected != null)
-            itemSelected(sender, e);
+        // The workspace's sort completed event is forwarded to the sort completed subscribers.
+        if (sortCompleted != null)
+            sortCompleted(sender, e);
     }
 
     /// <summary>
