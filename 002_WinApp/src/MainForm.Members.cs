@@ -417,7 +417,7 @@ internal sealed partial class MainForm
 
     private void OnLayerCreated(object sender, EventArgs e) => this.RefreshAll();
 
-    private void OnLayersChanged(object sender, EventArgs e)
+    private void OnSourceRemoved(object sender, EventArgs e)
     {
         this.RefreshLayerList();
         this.RefreshItemButtons();
@@ -491,13 +491,13 @@ internal sealed partial class MainForm
 
     private void OnMapChanged(object sender, EventArgs e) => this.RefreshSelectionButtons();
 
-    private void OnContextOpening(object sender, ContextCancelEventArgs e) => e.Cancel = this.isProcessing;
+    private void OnSaveRequested(object sender, ContextCancelEventArgs e) => e.Cancel = this.isProcessing;
 
-    private void OnContextClosing(object sender, ContextCancelEventArgs e) => this.RefreshAll();
+    private void OnSaveAsRequested(object sender, ContextCancelEventArgs e) => this.RefreshAll();
 
     private void OnMapTitleChanged(object sender, EventArgs e) => this.RefreshInfo();
 
-    private void OnMapRefreshed(object sender, EventArgs e) => this.RefreshInfo();
+    private void OnProjectChanged(object sender, EventArgs e) => this.RefreshInfo();
 
     /// <summary>The extent the map asks for is shown in the scale label once complete.</summary>
     private void OnExtentRequested(object sender, ExtentEventArgs e)
@@ -508,7 +508,7 @@ internal sealed partial class MainForm
         }
     }
 
-    private void OnNavigated(object sender, EventArgs e)
+    private void OnOpenRequested(object sender, EventArgs e)
     {
         this.RefreshInfo();
         this.RefreshSelectionButtons();
@@ -545,7 +545,7 @@ internal sealed partial class MainForm
         this.RefreshAll();
     }
 
-    private void OnLayerNotified(object sender, LayerEventArgs2 e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
+    private void OnSymbolAdded(object sender, LayerEventArgs2 e) => this.UpdateLayerTools(this.ActiveFeatureLayer);
 
     private void OnDataSourceValidating(object sender, DataSourceValidatingEventArgs e)
     {
