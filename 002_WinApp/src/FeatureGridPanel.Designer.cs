@@ -21,13 +21,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockSiteCenter = new DevComponents.DotNetBar.DockSite();
 	dockBar = new DevComponents.DotNetBar.Bar();
 	gridContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
-	gridImportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridCopyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridPasteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridPrintMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	openMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	gridContextSeparator1 = new System.Windows.Forms.ToolStripSeparator();
-	gridFilterMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridSortMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	closeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	closeAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	closeOthersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	gridContextSeparator2 = new System.Windows.Forms.ToolStripSeparator();
 	copyPathMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -213,57 +213,57 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	// 
 	// gridContextMenu
 	// 
-	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { gridImportMenuItem, gridCopyMenuItem, gridPasteMenuItem, gridPrintMenuItem, gridContextSeparator1, gridFilterMenuItem, gridSortMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
+	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { openMenuItem, saveMenuItem, saveAsMenuItem, saveAllMenuItem, gridContextSeparator1, closeMenuItem, closeAllMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
 	gridContextMenu.Name = StringTable.ctw(-2106663148);
 	resources.ApplyResources(gridContextMenu, StringTable.ctw(-2106663148));
 	gridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
 	// 
-	// gridImportMenuItem
+	// openMenuItem
 	// 
-	gridImportMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
-	gridImportMenuItem.Name = StringTable.ctw(-2106663168);
-	resources.ApplyResources(gridImportMenuItem, StringTable.ctw(-2106663168));
-	gridImportMenuItem.Click += new System.EventHandler(this.RequestOpenMap);
+	openMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
+	openMenuItem.Name = StringTable.ctw(-2106663168);
+	resources.ApplyResources(openMenuItem, StringTable.ctw(-2106663168));
+	openMenuItem.Click += new System.EventHandler(this.RequestOpenMap);
 	// 
-	// gridCopyMenuItem
+	// saveMenuItem
 	// 
-	gridCopyMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
-	gridCopyMenuItem.Name = StringTable.ctw(-2106663128);
-	resources.ApplyResources(gridCopyMenuItem, StringTable.ctw(-2106663128));
-	gridCopyMenuItem.Click += new System.EventHandler(this.RequestSaveTab);
+	saveMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
+	saveMenuItem.Name = StringTable.ctw(-2106663128);
+	resources.ApplyResources(saveMenuItem, StringTable.ctw(-2106663128));
+	saveMenuItem.Click += new System.EventHandler(this.RequestSaveTab);
 	// 
-	// gridPasteMenuItem
+	// saveAsMenuItem
 	// 
-	gridPasteMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
-	gridPasteMenuItem.Name = StringTable.ctw(-2106663088);
-	resources.ApplyResources(gridPasteMenuItem, StringTable.ctw(-2106663088));
-	gridPasteMenuItem.Click += new System.EventHandler(this.RequestSaveTabAs);
+	saveAsMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
+	saveAsMenuItem.Name = StringTable.ctw(-2106663088);
+	resources.ApplyResources(saveAsMenuItem, StringTable.ctw(-2106663088));
+	saveAsMenuItem.Click += new System.EventHandler(this.RequestSaveTabAs);
 	// 
-	// gridPrintMenuItem
+	// saveAllMenuItem
 	// 
-	gridPrintMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
-	gridPrintMenuItem.Name = StringTable.ctw(-2106663046);
-	resources.ApplyResources(gridPrintMenuItem, StringTable.ctw(-2106663046));
-	gridPrintMenuItem.Click += new System.EventHandler(this.RequestSaveAll);
+	saveAllMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
+	saveAllMenuItem.Name = StringTable.ctw(-2106663046);
+	resources.ApplyResources(saveAllMenuItem, StringTable.ctw(-2106663046));
+	saveAllMenuItem.Click += new System.EventHandler(this.RequestSaveAll);
 	// 
 	// gridContextSeparator1
 	// 
 	gridContextSeparator1.Name = StringTable.ctw(-2106663009);
 	resources.ApplyResources(gridContextSeparator1, StringTable.ctw(-2106663009));
 	// 
-	// gridFilterMenuItem
+	// closeMenuItem
 	// 
-	gridFilterMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Close;
-	gridFilterMenuItem.Name = StringTable.ctw(-2106663039);
-	resources.ApplyResources(gridFilterMenuItem, StringTable.ctw(-2106663039));
-	gridFilterMenuItem.Click += new System.EventHandler(this.CloseTabOnClick);
+	closeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Close;
+	closeMenuItem.Name = StringTable.ctw(-2106663039);
+	resources.ApplyResources(closeMenuItem, StringTable.ctw(-2106663039));
+	closeMenuItem.Click += new System.EventHandler(this.CloseTabOnClick);
 	// 
-	// gridSortMenuItem
+	// closeAllMenuItem
 	// 
-	gridSortMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAll;
-	gridSortMenuItem.Name = StringTable.ctw(-2106663000);
-	resources.ApplyResources(gridSortMenuItem, StringTable.ctw(-2106663000));
-	gridSortMenuItem.Click += new System.EventHandler(this.CloseAllTabs);
+	closeAllMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAll;
+	closeAllMenuItem.Name = StringTable.ctw(-2106663000);
+	resources.ApplyResources(closeAllMenuItem, StringTable.ctw(-2106663000));
+	closeAllMenuItem.Click += new System.EventHandler(this.CloseAllTabs);
 	// 
 	// closeOthersMenuItem
 	// 

@@ -186,16 +186,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private ToolStripMenuItem exportMapMenuItem;
     private ToolStripMenuItem mapSettingsMenuItem;
     private ContextMenuStrip gridContextMenu;
-    private ToolStripMenuItem gridCopyMenuItem;
-    private ToolStripMenuItem gridPasteMenuItem;
+    private ToolStripMenuItem saveMenuItem;
+    private ToolStripMenuItem saveAsMenuItem;
     private ToolStripSeparator gridContextSeparator1;
-    private ToolStripMenuItem gridFilterMenuItem;
-    private ToolStripMenuItem gridSortMenuItem;
+    private ToolStripMenuItem closeMenuItem;
+    private ToolStripMenuItem closeAllMenuItem;
     private ToolStripMenuItem closeOthersMenuItem;
     private ToolStripSeparator gridContextSeparator2;
     private ToolStripMenuItem openFolderMenuItem;
-    private ToolStripMenuItem gridImportMenuItem;
-    private ToolStripMenuItem gridPrintMenuItem;
+    private ToolStripMenuItem openMenuItem;
+    private ToolStripMenuItem saveAllMenuItem;
     private ToolStripMenuItem copyPathMenuItem;
     /// <summary>
     /// Layer dataGrid
