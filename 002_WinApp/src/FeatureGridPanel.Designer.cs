@@ -20,7 +20,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dataGridDock = new DevComponents.DotNetBar.DockContainerItem();
 	dockSiteCenter = new DevComponents.DotNetBar.DockSite();
 	dockBar = new DevComponents.DotNetBar.Bar();
-	gridContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	tabStripMenu = new System.Windows.Forms.ContextMenuStrip(components);
 	openMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	saveMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	saveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -46,7 +46,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	unlockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	refreshMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	lockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	tabContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	mapContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
 	saveMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	tabContextSeparator4 = new System.Windows.Forms.ToolStripSeparator();
 	LayerToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
@@ -83,8 +83,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockSiteCenter.SuspendLayout();
 	((System.ComponentModel.ISupportInitialize)dockBar).BeginInit();
 	dockBar.SuspendLayout();
-	gridContextMenu.SuspendLayout();
-	tabContextMenu.SuspendLayout();
+	tabStripMenu.SuspendLayout();
+	mapContextMenu.SuspendLayout();
 	this.SuspendLayout();
 	// 
 	// barManager
@@ -189,7 +189,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockBar.CanHide = true;
 	dockBar.CanUndock = false;
 	dockBar.CloseSingleTab = true;
-	dockBar.ContextMenuStrip = gridContextMenu;
+	dockBar.ContextMenuStrip = tabStripMenu;
 	dockBar.Controls.Add(rightDockPanel);
 	dockBar.DockTabAlignment = DevComponents.DotNetBar.eTabStripAlignment.Top;
 	dockBar.DockTabCloseButtonVisible = true;
@@ -211,12 +211,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.HandleTabClosed);
 	dockBar.Enter += new System.EventHandler(this.HandleActivated);
 	// 
-	// gridContextMenu
+	// tabStripMenu
 	// 
-	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { openMenuItem, saveMenuItem, saveAsMenuItem, saveAllMenuItem, gridContextSeparator1, closeMenuItem, closeAllMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
-	gridContextMenu.Name = StringTable.ctw(-2106663148);
-	resources.ApplyResources(gridContextMenu, StringTable.ctw(-2106663148));
-	gridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
+	tabStripMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { openMenuItem, saveMenuItem, saveAsMenuItem, saveAllMenuItem, gridContextSeparator1, closeMenuItem, closeAllMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
+	tabStripMenu.Name = StringTable.ctw(-2106663148);
+	resources.ApplyResources(tabStripMenu, StringTable.ctw(-2106663148));
+	tabStripMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
 	// 
 	// openMenuItem
 	// 
@@ -385,12 +385,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	lockLayersMenuItem.Name = StringTable.ctw(-2106663194);
 	resources.ApplyResources(lockLayersMenuItem, StringTable.ctw(-2106663194));
 	// 
-	// tabContextMenu
+	// mapContextMenu
 	// 
-	tabContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { saveMapMenuItem, tabContextSeparator4, LayerToolsMenu, invertSelectionMenuItem, createLayerMenuItem, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, pointerModeMenuItem, zoomOutModeMenuItem, panModeMenuItem, showDataGridMenuItem, tabContextSeparator3, identifyModeMenuItem, zoomInModeMenuItem, tableInformationMenuItem, LayerListMenu, zoomToFullExtentMenuItem });
-	tabContextMenu.Name = StringTable.ctw(-2106664704);
-	resources.ApplyResources(tabContextMenu, StringTable.ctw(-2106664656));
-	tabContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
+	mapContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { saveMapMenuItem, tabContextSeparator4, LayerToolsMenu, invertSelectionMenuItem, createLayerMenuItem, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, pointerModeMenuItem, zoomOutModeMenuItem, panModeMenuItem, showDataGridMenuItem, tabContextSeparator3, identifyModeMenuItem, zoomInModeMenuItem, tableInformationMenuItem, LayerListMenu, zoomToFullExtentMenuItem });
+	mapContextMenu.Name = StringTable.ctw(-2106664704);
+	resources.ApplyResources(mapContextMenu, StringTable.ctw(-2106664656));
+	mapContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
 	// 
 	// saveMapMenuItem
 	// 
@@ -602,8 +602,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockSiteCenter.ResumeLayout(false);
 	((System.ComponentModel.ISupportInitialize)dockBar).EndInit();
 	dockBar.ResumeLayout(false);
-	gridContextMenu.ResumeLayout(false);
-	tabContextMenu.ResumeLayout(false);
+	tabStripMenu.ResumeLayout(false);
+	mapContextMenu.ResumeLayout(false);
 	this.ResumeLayout(false);
   }
 }

@@ -19,11 +19,11 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 {
     private void ContextMenuOpening(System.Object sender, System.ComponentModel.CancelEventArgs e)
     {
-        System.Drawing.Rectangle location = gridContextMenu.DisplayRectangle;
+        System.Drawing.Rectangle location = tabStripMenu.DisplayRectangle;
         TabStrip tabStrip = dockBar.GetChildAtPoint(new System.Drawing.Point(location.X, location.Y)) as TabStrip;
         if (tabStrip == null)
             return;
-        System.Drawing.Point menuLocation = tabStrip.PointToClient(gridContextMenu.Location);
+        System.Drawing.Point menuLocation = tabStrip.PointToClient(tabStripMenu.Location);
 
         TabItem clickedTabItem = null;
         foreach (TabItem tab in tabStrip.Tabs)
@@ -46,7 +46,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
         {
             // Assumes MapTabs holds the workspaces in the same order as the strip's tabs.
             MapWorkspaceControl clickedWorkspace = MapTabs[tabStrip.Tabs.IndexOf(clickedTabItem)];
-            gridContextMenu.Tag = clickedWorkspace;
+            tabStripMenu.Tag = clickedWorkspace;
             // Menu actions that need a file are disabled for workspaces that have no current file.
             openFolderMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
             copyPathMenuItem.Enabled = clickedWorkspace.GetCurrentFile() != null;
@@ -57,7 +57,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void CloseTabOnClick(System.Object sender, System.EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
             dockBar.CloseDockTab(((DevComponents.DotNetBar.PanelDockContainer)clickedWorkspace.Parent).DockContainerItem);
     }
@@ -84,7 +84,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void CloseOtherTabs(System.Object sender, System.EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
         {
             // SelectedDockTab is 1-based here, hence the + 1. The clicked tab becomes active
@@ -130,7 +130,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void CopyPathToClipboard(System.Object sender, System.EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null && clickedWorkspace.GetCurrentFile() != null)
             Clipboard.SetText(clickedWorkspace.GetCurrentFile().FullName);
     }
@@ -142,14 +142,14 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void OpenContainingFolder(System.Object sender, System.EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null && clickedWorkspace.GetCurrentFile() != null)
             Files.OpenInExplorerAndSelect(clickedWorkspace.GetCurrentFile().FullName);
     }
 
     private void RequestSaveTab(System.Object sender, System.EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
         if (clickedWorkspace != null)
             OnSaveRequested(new ContextCancelEventArgs(clickedWorkspace));
     }
@@ -161,7 +161,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
 
     private void RequestSaveTabAs(object sender, EventArgs e)
     {
-        MapWorkspaceControl clickedWorkspace = gridContextMenu.Tag as MapWorkspaceControl;
+        MapWorkspaceControl clickedWorkspace = tabStripMenu.Tag as MapWorkspaceControl;
 
         if (clickedWorkspace != null)
         {
@@ -322,7 +322,7 @@ public sealed partial class FeatureGridPanel: System.Windows.Forms.UserControl, 
     private void CancelTabCloseIfVisible(object sender, DockTabClosingEventArgs e)
     {
         // A close started while the tab menu is open is refused.
-        if (gridContextMenu.Visible)
+        if (tabStripMenu.Visible)
         {
             e.Cancel = true;
             return;

@@ -149,7 +149,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private DockContainerItem rightDockItem;
     private ToolStripMenuItem exportMenuItem;
     private ToolStripMenuItem zoomMenuItem;
-    private ContextMenuStrip tabContextMenu;
+    private ContextMenuStrip mapContextMenu;
     private ToolStripMenuItem LayerToolsMenu;
     private ToolStripMenuItem SelectionToolsMenu;
     /// <summary>
@@ -185,7 +185,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private ToolStripMenuItem TableListMenu;
     private ToolStripMenuItem exportMapMenuItem;
     private ToolStripMenuItem mapSettingsMenuItem;
-    private ContextMenuStrip gridContextMenu;
+    private ContextMenuStrip tabStripMenu;
     private ToolStripMenuItem saveMenuItem;
     private ToolStripMenuItem saveAsMenuItem;
     private ToolStripSeparator gridContextSeparator1;
@@ -784,7 +784,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         _dockTab.Text = tabName;
 
-        _actView.ContextMenuStrip = this.tabContextMenu;
+        _actView.ContextMenuStrip = this.mapContextMenu;
         // A new tab copies the panel-wide smoothing, colours, selection methods and key, so it
         // matches tabs already open.
         _actView.SetSmoothingMode(this.renderSmoothing);

@@ -183,7 +183,7 @@ public class WorkspaceTests : UserFolderTest
     [Fact]
     public void CloseOthersShowsTheClickedTabFirstAndLeavesItSelected()
     {
-        ContextMenuStrip menu = (ContextMenuStrip)typeof(FeatureGridPanel).GetField("gridContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
+        ContextMenuStrip menu = (ContextMenuStrip)typeof(FeatureGridPanel).GetField("tabStripMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
         ToolStripItem closeOthers = (ToolStripItem)typeof(FeatureGridPanel).GetField("closeOthersMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
         DevComponents.DotNetBar.Bar bar = (DevComponents.DotNetBar.Bar)typeof(FeatureGridPanel).GetField("dockBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.panel);
         List<MapWorkspaceControl> shown = new List<MapWorkspaceControl>();
