@@ -14,7 +14,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	components = new System.ComponentModel.Container();
 	System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FeatureGridPanel));
 	barManager = new DevComponents.DotNetBar.DotNetBarManager(components);
-	dockSiteNorth = new DevComponents.DotNetBar.DockSite();
+	bottomDockSite = new DevComponents.DotNetBar.DockSite();
 	dataGridBar = new DevComponents.DotNetBar.Bar();
 	leftDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
 	dataGridDock = new DevComponents.DotNetBar.DockContainerItem();
@@ -34,13 +34,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	openFolderMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	rightDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
 	rightDockItem = new DevComponents.DotNetBar.DockContainerItem();
-	dockSiteSouth = new DevComponents.DotNetBar.DockSite();
-	dockSiteWest = new DevComponents.DotNetBar.DockSite();
-	dockSiteRight = new DevComponents.DotNetBar.DockSite();
-	dockSiteTop = new DevComponents.DotNetBar.DockSite();
-	dockSiteBottom = new DevComponents.DotNetBar.DockSite();
-	dockSiteLeft = new DevComponents.DotNetBar.DockSite();
-	dockSiteEast = new DevComponents.DotNetBar.DockSite();
+	leftDockSite = new DevComponents.DotNetBar.DockSite();
+	rightDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarBottomDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarLeftDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarRightDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarTopDockSite = new DevComponents.DotNetBar.DockSite();
+	topDockSite = new DevComponents.DotNetBar.DockSite();
 	exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	zoomMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	unlockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -76,7 +76,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	zoomToFullExtentMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	exportMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	dataGrid = new Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation();
-	dockSiteNorth.SuspendLayout();
+	bottomDockSite.SuspendLayout();
 	((System.ComponentModel.ISupportInitialize)dataGridBar).BeginInit();
 	dataGridBar.SuspendLayout();
 	leftDockPanel.SuspendLayout();
@@ -98,29 +98,29 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlY);
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Del);
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Ins);
-	barManager.BottomDockSite = dockSiteNorth;
+	barManager.BottomDockSite = bottomDockSite;
 	barManager.EnableFullSizeDock = false;
 	barManager.FillDockSite = dockSiteCenter;
-	barManager.LeftDockSite = dockSiteSouth;
+	barManager.LeftDockSite = leftDockSite;
 	barManager.LicenseKey = StringTable.ctw(-2106695936);
 	barManager.ParentForm = null;
 	barManager.ParentUserControl = this;
-	barManager.RightDockSite = dockSiteWest;
+	barManager.RightDockSite = rightDockSite;
 	barManager.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
-	barManager.ToolbarBottomDockSite = dockSiteRight;
-	barManager.ToolbarLeftDockSite = dockSiteTop;
-	barManager.ToolbarRightDockSite = dockSiteBottom;
-	barManager.ToolbarTopDockSite = dockSiteLeft;
-	barManager.TopDockSite = dockSiteEast;
+	barManager.ToolbarBottomDockSite = toolbarBottomDockSite;
+	barManager.ToolbarLeftDockSite = toolbarLeftDockSite;
+	barManager.ToolbarRightDockSite = toolbarRightDockSite;
+	barManager.ToolbarTopDockSite = toolbarTopDockSite;
+	barManager.TopDockSite = topDockSite;
 	// 
-	// dockSiteNorth
+	// bottomDockSite
 	// 
-	dockSiteNorth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	dockSiteNorth.Controls.Add(dataGridBar);
-	resources.ApplyResources(dockSiteNorth, StringTable.ctw(-2106717824));
-	dockSiteNorth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dataGridBar, 798, 186) }, DevComponents.DotNetBar.eOrientation.Vertical);
-	dockSiteNorth.Name = StringTable.ctw(-2106717824);
-	dockSiteNorth.TabStop = false;
+	bottomDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	bottomDockSite.Controls.Add(dataGridBar);
+	resources.ApplyResources(bottomDockSite, StringTable.ctw(-2106717824));
+	bottomDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dataGridBar, 798, 186) }, DevComponents.DotNetBar.eOrientation.Vertical);
+	bottomDockSite.Name = StringTable.ctw(-2106717824);
+	bottomDockSite.TabStop = false;
 	// 
 	// dataGridBar
 	// 
@@ -308,57 +308,57 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	rightDockItem.Name = StringTable.ctw(-2106663349);
 	rightDockItem.Visible = false;
 	// 
-	// dockSiteSouth
+	// leftDockSite
 	// 
-	dockSiteSouth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteSouth, StringTable.ctw(-2106718189));
-	dockSiteSouth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteSouth.Name = StringTable.ctw(-2106718189);
-	dockSiteSouth.TabStop = false;
+	leftDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(leftDockSite, StringTable.ctw(-2106718189));
+	leftDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	leftDockSite.Name = StringTable.ctw(-2106718189);
+	leftDockSite.TabStop = false;
 	// 
-	// dockSiteWest
+	// rightDockSite
 	// 
-	dockSiteWest.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteWest, StringTable.ctw(-2106717415));
-	dockSiteWest.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteWest.Name = StringTable.ctw(-2106717415);
-	dockSiteWest.TabStop = false;
+	rightDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(rightDockSite, StringTable.ctw(-2106717415));
+	rightDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	rightDockSite.Name = StringTable.ctw(-2106717415);
+	rightDockSite.TabStop = false;
 	// 
-	// dockSiteRight
+	// toolbarBottomDockSite
 	// 
-	dockSiteRight.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteRight, StringTable.ctw(-2106717431));
-	dockSiteRight.Name = StringTable.ctw(-2106717431);
-	dockSiteRight.TabStop = false;
+	toolbarBottomDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarBottomDockSite, StringTable.ctw(-2106717431));
+	toolbarBottomDockSite.Name = StringTable.ctw(-2106717431);
+	toolbarBottomDockSite.TabStop = false;
 	// 
-	// dockSiteTop
+	// toolbarLeftDockSite
 	// 
-	dockSiteTop.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteTop, StringTable.ctw(-2106717383));
-	dockSiteTop.Name = StringTable.ctw(-2106717383);
-	dockSiteTop.TabStop = false;
+	toolbarLeftDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarLeftDockSite, StringTable.ctw(-2106717383));
+	toolbarLeftDockSite.Name = StringTable.ctw(-2106717383);
+	toolbarLeftDockSite.TabStop = false;
 	// 
-	// dockSiteBottom
+	// toolbarRightDockSite
 	// 
-	dockSiteBottom.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteBottom, StringTable.ctw(-2106717399));
-	dockSiteBottom.Name = StringTable.ctw(-2106717399);
-	dockSiteBottom.TabStop = false;
+	toolbarRightDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarRightDockSite, StringTable.ctw(-2106717399));
+	toolbarRightDockSite.Name = StringTable.ctw(-2106717399);
+	toolbarRightDockSite.TabStop = false;
 	// 
-	// dockSiteLeft
+	// toolbarTopDockSite
 	// 
-	dockSiteLeft.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteLeft, StringTable.ctw(-2106717351));
-	dockSiteLeft.Name = StringTable.ctw(-2106717351);
-	dockSiteLeft.TabStop = false;
+	toolbarTopDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarTopDockSite, StringTable.ctw(-2106717351));
+	toolbarTopDockSite.Name = StringTable.ctw(-2106717351);
+	toolbarTopDockSite.TabStop = false;
 	// 
-	// dockSiteEast
+	// topDockSite
 	// 
-	dockSiteEast.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteEast, StringTable.ctw(-2106717367));
-	dockSiteEast.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteEast.Name = StringTable.ctw(-2106717367);
-	dockSiteEast.TabStop = false;
+	topDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(topDockSite, StringTable.ctw(-2106717367));
+	topDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	topDockSite.Name = StringTable.ctw(-2106717367);
+	topDockSite.TabStop = false;
 	// 
 	// exportMenuItem
 	// 
@@ -584,18 +584,18 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	resources.ApplyResources(this, StringTable.ctw(-2106698904));
 	this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 	this.Controls.Add(dockSiteCenter);
-	this.Controls.Add(dockSiteWest);
-	this.Controls.Add(dockSiteSouth);
-	this.Controls.Add(dockSiteEast);
-	this.Controls.Add(dockSiteNorth);
-	this.Controls.Add(dockSiteTop);
-	this.Controls.Add(dockSiteBottom);
-	this.Controls.Add(dockSiteLeft);
-	this.Controls.Add(dockSiteRight);
+	this.Controls.Add(rightDockSite);
+	this.Controls.Add(leftDockSite);
+	this.Controls.Add(topDockSite);
+	this.Controls.Add(bottomDockSite);
+	this.Controls.Add(toolbarLeftDockSite);
+	this.Controls.Add(toolbarRightDockSite);
+	this.Controls.Add(toolbarTopDockSite);
+	this.Controls.Add(toolbarBottomDockSite);
 	this.Name = StringTable.ctw(-2106661611);
 	this.DragDrop += new System.Windows.Forms.DragEventHandler(this.HandleFilesDropped);
 	this.DragEnter += new System.Windows.Forms.DragEventHandler(this.AllowCopyDrag);
-	dockSiteNorth.ResumeLayout(false);
+	bottomDockSite.ResumeLayout(false);
 	((System.ComponentModel.ISupportInitialize)dataGridBar).EndInit();
 	dataGridBar.ResumeLayout(false);
 	leftDockPanel.ResumeLayout(false);

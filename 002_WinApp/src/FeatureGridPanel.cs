@@ -133,16 +133,16 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private EventHandler dragCompleted;
     private IContainer components;
     private DotNetBarManager barManager;
-    private DockSite dockSiteNorth;
+    private DockSite bottomDockSite;
     private PanelDockContainer leftDockPanel;
     private DockContainerItem dataGridDock;
-    private DockSite dockSiteSouth;
-    private DockSite dockSiteWest;
-    private DockSite dockSiteEast;
-    private DockSite dockSiteTop;
-    private DockSite dockSiteBottom;
-    private DockSite dockSiteLeft;
-    private DockSite dockSiteRight;
+    private DockSite leftDockSite;
+    private DockSite rightDockSite;
+    private DockSite topDockSite;
+    private DockSite toolbarLeftDockSite;
+    private DockSite toolbarRightDockSite;
+    private DockSite toolbarTopDockSite;
+    private DockSite toolbarBottomDockSite;
     private DockSite dockSiteCenter;
     private Bar dockBar;
     private PanelDockContainer rightDockPanel;
@@ -222,8 +222,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // The grid is sized from the north dock site, leaving 4 pixels of width and 52 of height
         // free.
         this.LayerGrid.Location = new System.Drawing.Point(0, 0);
-        this.LayerGrid.Width = this.dockSiteNorth.Width - 4;
-        this.LayerGrid.Height = this.dockSiteNorth.Height - 52;
+        this.LayerGrid.Width = this.bottomDockSite.Width - 4;
+        this.LayerGrid.Height = this.bottomDockSite.Height - 52;
 
         // This sets a static text, so it applies to every feature data grid in the process.
         Zalnonor.DotNetMap.UI.Forms.FeatureDataGrid.CustomTextForConfirmDeleteSelected = Resources.strConfirmDeleteSelectedInTable;
