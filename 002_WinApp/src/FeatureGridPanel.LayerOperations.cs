@@ -574,50 +574,50 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // Each symbol Guid is added both to the id list and to the dictionary. Repeating an id
         // would make Dictionary.Add throw an ArgumentException.
-        layerEntriesById = new Dictionary<Guid, SymbolData>();
+        symbolsById = new Dictionary<Guid, SymbolData>();
 
         var id = new Guid(@"1E4D436F-91B4-475E-8334-7161CDE2DF47");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.Point));
+        symbolsById.Add(id, new SymbolData(id, Resources.Point));
         id = new Guid(@"9AC103F3-B15E-4F94-8326-65E70C612319");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.Cruz));
+        symbolsById.Add(id, new SymbolData(id, Resources.Cruz));
         id = new Guid(@"03D0EA98-8F58-42B0-8AA3-BFF1452CD389");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.Cruceta));
+        symbolsById.Add(id, new SymbolData(id, Resources.Cruceta));
         id = new Guid(@"641F999F-555D-487D-8875-DFA09ABE9299");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.Target));
+        symbolsById.Add(id, new SymbolData(id, Resources.Target));
         id = new Guid(@"D2F6D37E-2FDB-4EDD-BE2A-C2BC0C34062E");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.MiniRectangleWhite));
+        symbolsById.Add(id, new SymbolData(id, Resources.MiniRectangleWhite));
         id = new Guid(@"257BAC98-9AEC-476F-9FC8-D477C29DAAE3");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.MiniRectangleBlack));
+        symbolsById.Add(id, new SymbolData(id, Resources.MiniRectangleBlack));
         id = new Guid(@"4FA740F3-3D50-4C30-8618-7173CF201D7C");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.MiniRectangleRed));
+        symbolsById.Add(id, new SymbolData(id, Resources.MiniRectangleRed));
         id = new Guid(@"DDA359E5-1D9A-4D70-BB2D-126BD85E4E4C");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.MiniRectangleGreen));
+        symbolsById.Add(id, new SymbolData(id, Resources.MiniRectangleGreen));
         id = new Guid(@"DEA0F2E1-B771-4480-8CC9-50C4F1C34397");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.MiniRectangleBlue));
+        symbolsById.Add(id, new SymbolData(id, Resources.MiniRectangleBlue));
         id = new Guid(@"95C200F6-1C2F-48F7-8E2F-C7EA81ACCC40");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.RectangleWhite));
+        symbolsById.Add(id, new SymbolData(id, Resources.RectangleWhite));
         id = new Guid(@"D5DE47BB-5E3C-488E-AA5C-27DB847A9E50");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.RectangleBlack));
+        symbolsById.Add(id, new SymbolData(id, Resources.RectangleBlack));
         id = new Guid(@"984CD078-7F02-4B04-B0A0-44C38A04BBC0");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.RectangleRed));
+        symbolsById.Add(id, new SymbolData(id, Resources.RectangleRed));
         id = new Guid(@"EC1380FA-3BE1-48E0-968E-40B0AAC44042");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.RectangleGreen));
+        symbolsById.Add(id, new SymbolData(id, Resources.RectangleGreen));
         id = new Guid(@"3252F22F-26A3-40A7-9EDA-4F7799D9B5C1");
         symbolIds.Add(id);
-        layerEntriesById.Add(id, new SymbolData(id, Resources.RectangleBlue));
+        symbolsById.Add(id, new SymbolData(id, Resources.RectangleBlue));
     }
 
     /// <summary>

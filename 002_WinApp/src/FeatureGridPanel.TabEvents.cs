@@ -412,7 +412,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         // Dictionary.Add throws on a duplicate Id. A symbol reported twice therefore fails here,
         // before it reaches the other tabs or subscribers.
-        layerEntriesById.Add(args.GetSymbol().Id, args.GetSymbol());
+        symbolsById.Add(args.GetSymbol().Id, args.GetSymbol());
         foreach (MapWorkspaceControl current in MapTabs)
         {
             // The tab that raised the event already holds the symbol, so only the other tabs are

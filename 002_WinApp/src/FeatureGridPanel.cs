@@ -70,7 +70,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private Color featureFillColor = Color.White;
     private Color featureLineColor = Color.White;
     private bool featureFillEnabled;
-    private Dictionary<Guid, SymbolData> layerEntriesById;
+    private Dictionary<Guid, SymbolData> symbolsById;
     /// <summary>
     /// Gets or sets the selection methods that this map can handle (rectangle, distance, polygon select etc.).
     /// </summary>
@@ -539,7 +539,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         get
         {
-            return this.layerEntriesById;
+            return this.symbolsById;
         }
     }
     /// <summary>
