@@ -74,7 +74,7 @@ sealed class DockableForm : OcForm
             balloonWin.EnsureSelectedNodeVisible();
             Refresh();
             docked = true;
-            OnInfoRefreshed(this, EventArgs.Empty);
+            OnTreeStructureChanged(this, EventArgs.Empty);
         }
     }
 
@@ -125,7 +125,7 @@ sealed class DockableForm : OcForm
     /// Overflow means node content is taller than the panel; the state event fires only when this
     /// flips.
     /// </summary>
-    private void OnInfoRefreshed(object sender, EventArgs e)
+    private void OnTreeStructureChanged(object sender, EventArgs e)
     {
         if (balloonWin.NodesHeight > balloonWin.Height)
             SetHasOverflow(true);
@@ -204,7 +204,7 @@ sealed class DockableForm : OcForm
         balloonWin.Name = "balloonWindow";
         balloonWin.Size = new Size(235, 254);
         balloonWin.TabIndex = 1;
-        balloonWin.AddTreeStructureChangedHandler(OnInfoRefreshed);
+        balloonWin.AddTreeStructureChangedHandler(OnTreeStructureChanged);
         balloonWin.Click += OnClick;
         AutoScaleDimensions = new SizeF(6F, 13F);
         AutoScaleMode = AutoScaleMode.Font;

@@ -399,7 +399,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         using (OverlayOptionsDialog overlayForm = new OverlayOptionsDialog())
         {
             overlayForm.SetLayers(this.SelectedMapTab.GetFeatureLayersByName());
-            overlayForm.SetAutoSelect(features.Count > 0);
+            overlayForm.SetSelectionAvailable(features.Count > 0);
             if (overlayForm.ShowDialog(this) != DialogResult.OK)
             {
                 return;

@@ -88,7 +88,7 @@ internal sealed class OverlayOptionsDialog : OptionsDialogBase
         this.second.SetSourceLayers(layers);
     }
 
-    internal void SetAutoSelect(bool selectionAvailable)
+    internal void SetSelectionAvailable(bool selectionAvailable)
     {
         this.first.EnableSelectionOption(selectionAvailable);
     }
