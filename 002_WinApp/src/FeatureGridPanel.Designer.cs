@@ -14,39 +14,39 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	components = new System.ComponentModel.Container();
 	System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FeatureGridPanel));
 	barManager = new DevComponents.DotNetBar.DotNetBarManager(components);
-	dockSiteNorth = new DevComponents.DotNetBar.DockSite();
+	bottomDockSite = new DevComponents.DotNetBar.DockSite();
 	dataGridBar = new DevComponents.DotNetBar.Bar();
 	leftDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
 	dataGridDock = new DevComponents.DotNetBar.DockContainerItem();
 	dockSiteCenter = new DevComponents.DotNetBar.DockSite();
 	dockBar = new DevComponents.DotNetBar.Bar();
-	gridContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
-	gridImportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridCopyMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridPasteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridPrintMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	tabStripMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	openMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	saveAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	gridContextSeparator1 = new System.Windows.Forms.ToolStripSeparator();
-	gridFilterMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	gridSortMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	closeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+	closeAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	closeOthersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	gridContextSeparator2 = new System.Windows.Forms.ToolStripSeparator();
 	copyPathMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	openFolderMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	rightDockPanel = new DevComponents.DotNetBar.PanelDockContainer();
 	rightDockItem = new DevComponents.DotNetBar.DockContainerItem();
-	dockSiteSouth = new DevComponents.DotNetBar.DockSite();
-	dockSiteWest = new DevComponents.DotNetBar.DockSite();
-	dockSiteRight = new DevComponents.DotNetBar.DockSite();
-	dockSiteTop = new DevComponents.DotNetBar.DockSite();
-	dockSiteBottom = new DevComponents.DotNetBar.DockSite();
-	dockSiteLeft = new DevComponents.DotNetBar.DockSite();
-	dockSiteEast = new DevComponents.DotNetBar.DockSite();
+	leftDockSite = new DevComponents.DotNetBar.DockSite();
+	rightDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarBottomDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarLeftDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarRightDockSite = new DevComponents.DotNetBar.DockSite();
+	toolbarTopDockSite = new DevComponents.DotNetBar.DockSite();
+	topDockSite = new DevComponents.DotNetBar.DockSite();
 	exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	zoomMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	unlockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	refreshMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	lockLayersMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-	tabContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
+	mapContextMenu = new System.Windows.Forms.ContextMenuStrip(components);
 	saveMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	tabContextSeparator4 = new System.Windows.Forms.ToolStripSeparator();
 	LayerToolsMenu = new System.Windows.Forms.ToolStripMenuItem();
@@ -76,15 +76,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	zoomToFullExtentMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	exportMapMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 	dataGrid = new Zalnonor.SpatialManager.Common.UI.Controls.DataGridWithNavigation();
-	dockSiteNorth.SuspendLayout();
+	bottomDockSite.SuspendLayout();
 	((System.ComponentModel.ISupportInitialize)dataGridBar).BeginInit();
 	dataGridBar.SuspendLayout();
 	leftDockPanel.SuspendLayout();
 	dockSiteCenter.SuspendLayout();
 	((System.ComponentModel.ISupportInitialize)dockBar).BeginInit();
 	dockBar.SuspendLayout();
-	gridContextMenu.SuspendLayout();
-	tabContextMenu.SuspendLayout();
+	tabStripMenu.SuspendLayout();
+	mapContextMenu.SuspendLayout();
 	this.SuspendLayout();
 	// 
 	// barManager
@@ -98,29 +98,29 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.CtrlY);
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Del);
 	barManager.AutoDispatchShortcuts.Add(DevComponents.DotNetBar.eShortcut.Ins);
-	barManager.BottomDockSite = dockSiteNorth;
+	barManager.BottomDockSite = bottomDockSite;
 	barManager.EnableFullSizeDock = false;
 	barManager.FillDockSite = dockSiteCenter;
-	barManager.LeftDockSite = dockSiteSouth;
+	barManager.LeftDockSite = leftDockSite;
 	barManager.LicenseKey = StringTable.ctw(-2106695936);
 	barManager.ParentForm = null;
 	barManager.ParentUserControl = this;
-	barManager.RightDockSite = dockSiteWest;
+	barManager.RightDockSite = rightDockSite;
 	barManager.Style = DevComponents.DotNetBar.eDotNetBarStyle.StyleManagerControlled;
-	barManager.ToolbarBottomDockSite = dockSiteRight;
-	barManager.ToolbarLeftDockSite = dockSiteTop;
-	barManager.ToolbarRightDockSite = dockSiteBottom;
-	barManager.ToolbarTopDockSite = dockSiteLeft;
-	barManager.TopDockSite = dockSiteEast;
+	barManager.ToolbarBottomDockSite = toolbarBottomDockSite;
+	barManager.ToolbarLeftDockSite = toolbarLeftDockSite;
+	barManager.ToolbarRightDockSite = toolbarRightDockSite;
+	barManager.ToolbarTopDockSite = toolbarTopDockSite;
+	barManager.TopDockSite = topDockSite;
 	// 
-	// dockSiteNorth
+	// bottomDockSite
 	// 
-	dockSiteNorth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	dockSiteNorth.Controls.Add(dataGridBar);
-	resources.ApplyResources(dockSiteNorth, StringTable.ctw(-2106717824));
-	dockSiteNorth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dataGridBar, 798, 186) }, DevComponents.DotNetBar.eOrientation.Vertical);
-	dockSiteNorth.Name = StringTable.ctw(-2106717824);
-	dockSiteNorth.TabStop = false;
+	bottomDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	bottomDockSite.Controls.Add(dataGridBar);
+	resources.ApplyResources(bottomDockSite, StringTable.ctw(-2106717824));
+	bottomDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer(new DevComponents.DotNetBar.DocumentBaseContainer[] { new DevComponents.DotNetBar.DocumentBarContainer(dataGridBar, 798, 186) }, DevComponents.DotNetBar.eOrientation.Vertical);
+	bottomDockSite.Name = StringTable.ctw(-2106717824);
+	bottomDockSite.TabStop = false;
 	// 
 	// dataGridBar
 	// 
@@ -189,7 +189,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockBar.CanHide = true;
 	dockBar.CanUndock = false;
 	dockBar.CloseSingleTab = true;
-	dockBar.ContextMenuStrip = gridContextMenu;
+	dockBar.ContextMenuStrip = tabStripMenu;
 	dockBar.Controls.Add(rightDockPanel);
 	dockBar.DockTabAlignment = DevComponents.DotNetBar.eTabStripAlignment.Top;
 	dockBar.DockTabCloseButtonVisible = true;
@@ -211,59 +211,59 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	dockBar.DockTabClosed += new DevComponents.DotNetBar.DockTabClosingEventHandler(this.HandleTabClosed);
 	dockBar.Enter += new System.EventHandler(this.HandleActivated);
 	// 
-	// gridContextMenu
+	// tabStripMenu
 	// 
-	gridContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { gridImportMenuItem, gridCopyMenuItem, gridPasteMenuItem, gridPrintMenuItem, gridContextSeparator1, gridFilterMenuItem, gridSortMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
-	gridContextMenu.Name = StringTable.ctw(-2106663148);
-	resources.ApplyResources(gridContextMenu, StringTable.ctw(-2106663148));
-	gridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
+	tabStripMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { openMenuItem, saveMenuItem, saveAsMenuItem, saveAllMenuItem, gridContextSeparator1, closeMenuItem, closeAllMenuItem, closeOthersMenuItem, gridContextSeparator2, copyPathMenuItem, openFolderMenuItem });
+	tabStripMenu.Name = StringTable.ctw(-2106663148);
+	resources.ApplyResources(tabStripMenu, StringTable.ctw(-2106663148));
+	tabStripMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
 	// 
-	// gridImportMenuItem
+	// openMenuItem
 	// 
-	gridImportMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
-	gridImportMenuItem.Name = StringTable.ctw(-2106663168);
-	resources.ApplyResources(gridImportMenuItem, StringTable.ctw(-2106663168));
-	gridImportMenuItem.Click += new System.EventHandler(this.RequestOpenMap);
+	openMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.OpenSmall;
+	openMenuItem.Name = StringTable.ctw(-2106663168);
+	resources.ApplyResources(openMenuItem, StringTable.ctw(-2106663168));
+	openMenuItem.Click += new System.EventHandler(this.RequestOpenMap);
 	// 
-	// gridCopyMenuItem
+	// saveMenuItem
 	// 
-	gridCopyMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
-	gridCopyMenuItem.Name = StringTable.ctw(-2106663128);
-	resources.ApplyResources(gridCopyMenuItem, StringTable.ctw(-2106663128));
-	gridCopyMenuItem.Click += new System.EventHandler(this.RequestSaveTab);
+	saveMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveSmall;
+	saveMenuItem.Name = StringTable.ctw(-2106663128);
+	resources.ApplyResources(saveMenuItem, StringTable.ctw(-2106663128));
+	saveMenuItem.Click += new System.EventHandler(this.RequestSaveTab);
 	// 
-	// gridPasteMenuItem
+	// saveAsMenuItem
 	// 
-	gridPasteMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
-	gridPasteMenuItem.Name = StringTable.ctw(-2106663088);
-	resources.ApplyResources(gridPasteMenuItem, StringTable.ctw(-2106663088));
-	gridPasteMenuItem.Click += new System.EventHandler(this.RequestSaveTabAs);
+	saveAsMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAsSmall;
+	saveAsMenuItem.Name = StringTable.ctw(-2106663088);
+	resources.ApplyResources(saveAsMenuItem, StringTable.ctw(-2106663088));
+	saveAsMenuItem.Click += new System.EventHandler(this.RequestSaveTabAs);
 	// 
-	// gridPrintMenuItem
+	// saveAllMenuItem
 	// 
-	gridPrintMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
-	gridPrintMenuItem.Name = StringTable.ctw(-2106663046);
-	resources.ApplyResources(gridPrintMenuItem, StringTable.ctw(-2106663046));
-	gridPrintMenuItem.Click += new System.EventHandler(this.RequestSaveAll);
+	saveAllMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.SaveAllSmall;
+	saveAllMenuItem.Name = StringTable.ctw(-2106663046);
+	resources.ApplyResources(saveAllMenuItem, StringTable.ctw(-2106663046));
+	saveAllMenuItem.Click += new System.EventHandler(this.RequestSaveAll);
 	// 
 	// gridContextSeparator1
 	// 
 	gridContextSeparator1.Name = StringTable.ctw(-2106663009);
 	resources.ApplyResources(gridContextSeparator1, StringTable.ctw(-2106663009));
 	// 
-	// gridFilterMenuItem
+	// closeMenuItem
 	// 
-	gridFilterMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Close;
-	gridFilterMenuItem.Name = StringTable.ctw(-2106663039);
-	resources.ApplyResources(gridFilterMenuItem, StringTable.ctw(-2106663039));
-	gridFilterMenuItem.Click += new System.EventHandler(this.CloseTabOnClick);
+	closeMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.Close;
+	closeMenuItem.Name = StringTable.ctw(-2106663039);
+	resources.ApplyResources(closeMenuItem, StringTable.ctw(-2106663039));
+	closeMenuItem.Click += new System.EventHandler(this.CloseTabOnClick);
 	// 
-	// gridSortMenuItem
+	// closeAllMenuItem
 	// 
-	gridSortMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAll;
-	gridSortMenuItem.Name = StringTable.ctw(-2106663000);
-	resources.ApplyResources(gridSortMenuItem, StringTable.ctw(-2106663000));
-	gridSortMenuItem.Click += new System.EventHandler(this.CloseAllTabs);
+	closeAllMenuItem.Image = Zalnonor.SpatialManager.WinApp.Properties.Resources.CloseAll;
+	closeAllMenuItem.Name = StringTable.ctw(-2106663000);
+	resources.ApplyResources(closeAllMenuItem, StringTable.ctw(-2106663000));
+	closeAllMenuItem.Click += new System.EventHandler(this.CloseAllTabs);
 	// 
 	// closeOthersMenuItem
 	// 
@@ -308,57 +308,57 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	rightDockItem.Name = StringTable.ctw(-2106663349);
 	rightDockItem.Visible = false;
 	// 
-	// dockSiteSouth
+	// leftDockSite
 	// 
-	dockSiteSouth.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteSouth, StringTable.ctw(-2106718189));
-	dockSiteSouth.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteSouth.Name = StringTable.ctw(-2106718189);
-	dockSiteSouth.TabStop = false;
+	leftDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(leftDockSite, StringTable.ctw(-2106718189));
+	leftDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	leftDockSite.Name = StringTable.ctw(-2106718189);
+	leftDockSite.TabStop = false;
 	// 
-	// dockSiteWest
+	// rightDockSite
 	// 
-	dockSiteWest.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteWest, StringTable.ctw(-2106717415));
-	dockSiteWest.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteWest.Name = StringTable.ctw(-2106717415);
-	dockSiteWest.TabStop = false;
+	rightDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(rightDockSite, StringTable.ctw(-2106717415));
+	rightDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	rightDockSite.Name = StringTable.ctw(-2106717415);
+	rightDockSite.TabStop = false;
 	// 
-	// dockSiteRight
+	// toolbarBottomDockSite
 	// 
-	dockSiteRight.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteRight, StringTable.ctw(-2106717431));
-	dockSiteRight.Name = StringTable.ctw(-2106717431);
-	dockSiteRight.TabStop = false;
+	toolbarBottomDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarBottomDockSite, StringTable.ctw(-2106717431));
+	toolbarBottomDockSite.Name = StringTable.ctw(-2106717431);
+	toolbarBottomDockSite.TabStop = false;
 	// 
-	// dockSiteTop
+	// toolbarLeftDockSite
 	// 
-	dockSiteTop.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteTop, StringTable.ctw(-2106717383));
-	dockSiteTop.Name = StringTable.ctw(-2106717383);
-	dockSiteTop.TabStop = false;
+	toolbarLeftDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarLeftDockSite, StringTable.ctw(-2106717383));
+	toolbarLeftDockSite.Name = StringTable.ctw(-2106717383);
+	toolbarLeftDockSite.TabStop = false;
 	// 
-	// dockSiteBottom
+	// toolbarRightDockSite
 	// 
-	dockSiteBottom.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteBottom, StringTable.ctw(-2106717399));
-	dockSiteBottom.Name = StringTable.ctw(-2106717399);
-	dockSiteBottom.TabStop = false;
+	toolbarRightDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarRightDockSite, StringTable.ctw(-2106717399));
+	toolbarRightDockSite.Name = StringTable.ctw(-2106717399);
+	toolbarRightDockSite.TabStop = false;
 	// 
-	// dockSiteLeft
+	// toolbarTopDockSite
 	// 
-	dockSiteLeft.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteLeft, StringTable.ctw(-2106717351));
-	dockSiteLeft.Name = StringTable.ctw(-2106717351);
-	dockSiteLeft.TabStop = false;
+	toolbarTopDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(toolbarTopDockSite, StringTable.ctw(-2106717351));
+	toolbarTopDockSite.Name = StringTable.ctw(-2106717351);
+	toolbarTopDockSite.TabStop = false;
 	// 
-	// dockSiteEast
+	// topDockSite
 	// 
-	dockSiteEast.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
-	resources.ApplyResources(dockSiteEast, StringTable.ctw(-2106717367));
-	dockSiteEast.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
-	dockSiteEast.Name = StringTable.ctw(-2106717367);
-	dockSiteEast.TabStop = false;
+	topDockSite.AccessibleRole = System.Windows.Forms.AccessibleRole.Window;
+	resources.ApplyResources(topDockSite, StringTable.ctw(-2106717367));
+	topDockSite.DocumentDockContainer = new DevComponents.DotNetBar.DocumentDockContainer();
+	topDockSite.Name = StringTable.ctw(-2106717367);
+	topDockSite.TabStop = false;
 	// 
 	// exportMenuItem
 	// 
@@ -385,12 +385,12 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	lockLayersMenuItem.Name = StringTable.ctw(-2106663194);
 	resources.ApplyResources(lockLayersMenuItem, StringTable.ctw(-2106663194));
 	// 
-	// tabContextMenu
+	// mapContextMenu
 	// 
-	tabContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { saveMapMenuItem, tabContextSeparator4, LayerToolsMenu, invertSelectionMenuItem, createLayerMenuItem, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, pointerModeMenuItem, zoomOutModeMenuItem, panModeMenuItem, showDataGridMenuItem, tabContextSeparator3, identifyModeMenuItem, zoomInModeMenuItem, tableInformationMenuItem, LayerListMenu, zoomToFullExtentMenuItem });
-	tabContextMenu.Name = StringTable.ctw(-2106664704);
-	resources.ApplyResources(tabContextMenu, StringTable.ctw(-2106664656));
-	tabContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
+	mapContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { saveMapMenuItem, tabContextSeparator4, LayerToolsMenu, invertSelectionMenuItem, createLayerMenuItem, TableListMenu, SelectionToolsMenu, tabContextSeparator1, SelectionMenu, SetCurrentLayerMenu, IsolateLayerMenu, TurnOffLayerMenu, SelectionLayersMenu, MenuSeparator, pointerModeMenuItem, zoomOutModeMenuItem, panModeMenuItem, showDataGridMenuItem, tabContextSeparator3, identifyModeMenuItem, zoomInModeMenuItem, tableInformationMenuItem, LayerListMenu, zoomToFullExtentMenuItem });
+	mapContextMenu.Name = StringTable.ctw(-2106664704);
+	resources.ApplyResources(mapContextMenu, StringTable.ctw(-2106664656));
+	mapContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshMenuState);
 	// 
 	// saveMapMenuItem
 	// 
@@ -584,26 +584,26 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 	resources.ApplyResources(this, StringTable.ctw(-2106698904));
 	this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 	this.Controls.Add(dockSiteCenter);
-	this.Controls.Add(dockSiteWest);
-	this.Controls.Add(dockSiteSouth);
-	this.Controls.Add(dockSiteEast);
-	this.Controls.Add(dockSiteNorth);
-	this.Controls.Add(dockSiteTop);
-	this.Controls.Add(dockSiteBottom);
-	this.Controls.Add(dockSiteLeft);
-	this.Controls.Add(dockSiteRight);
+	this.Controls.Add(rightDockSite);
+	this.Controls.Add(leftDockSite);
+	this.Controls.Add(topDockSite);
+	this.Controls.Add(bottomDockSite);
+	this.Controls.Add(toolbarLeftDockSite);
+	this.Controls.Add(toolbarRightDockSite);
+	this.Controls.Add(toolbarTopDockSite);
+	this.Controls.Add(toolbarBottomDockSite);
 	this.Name = StringTable.ctw(-2106661611);
 	this.DragDrop += new System.Windows.Forms.DragEventHandler(this.HandleFilesDropped);
 	this.DragEnter += new System.Windows.Forms.DragEventHandler(this.AllowCopyDrag);
-	dockSiteNorth.ResumeLayout(false);
+	bottomDockSite.ResumeLayout(false);
 	((System.ComponentModel.ISupportInitialize)dataGridBar).EndInit();
 	dataGridBar.ResumeLayout(false);
 	leftDockPanel.ResumeLayout(false);
 	dockSiteCenter.ResumeLayout(false);
 	((System.ComponentModel.ISupportInitialize)dockBar).EndInit();
 	dockBar.ResumeLayout(false);
-	gridContextMenu.ResumeLayout(false);
-	tabContextMenu.ResumeLayout(false);
+	tabStripMenu.ResumeLayout(false);
+	mapContextMenu.ResumeLayout(false);
 	this.ResumeLayout(false);
   }
 }

@@ -70,86 +70,86 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private Color featureFillColor = Color.White;
     private Color featureLineColor = Color.White;
     private bool featureFillEnabled;
-    private Dictionary<Guid, SymbolData> layerEntriesById;
+    private Dictionary<Guid, SymbolData> symbolsById;
     /// <summary>
     /// Gets or sets the selection methods that this map can handle (rectangle, distance, polygon select etc.).
     /// </summary>
     private MapControlSelectionMethods selectionMethods;
     private SmoothingMode renderSmoothing = SmoothingMode.AntiAlias;
     private EventHandler showMyInfoHandler;
-    private EventHandler tabClosedHandler;
+    private EventHandler updateMyInfoHandler;
     private EventHandler dataChangedHandler;
     private EventHandler statusChangedHandler;
     private EventHandler<FeatureProcessedEventArgs> featureProcessedHandler;
-    private EventHandler<FileDropEventArgs> layerChangedHandler;
-    private EventHandler<OperationEventArgs> dataSourceChangedHandler;
-    private EventHandler<OperationEventArgs> dataSourceRemovedHandler;
-    private EventHandler dismissedHandler;
+    private EventHandler<FileDropEventArgs> filesDroppedHandler;
+    private EventHandler<OperationEventArgs> sourceAddedHandler;
+    private EventHandler<OperationEventArgs> sourceRemovedHandler;
+    private EventHandler tableRemovedHandler;
     private EventHandler itemChangedHandler;
-    private EventHandler<ItemPairEventArgs> dataChanged;
+    private EventHandler<ItemPairEventArgs> workspaceChanged;
     private EventHandler layersSavedHandler;
-    private EventHandler featureRemovedHandler;
-    private EventHandler featureRefreshHandler;
-    private EventHandler<FeatureProgressEventArgs> mapTabEventHandler;
-    private EventHandler<FeatureProcessedEventArgs> featureExportedHandler;
+    private EventHandler updateEndedHandler;
+    private EventHandler mapViewChangedHandler;
+    private EventHandler<FeatureProgressEventArgs> featureProgressHandler;
+    private EventHandler<FeatureProcessedEventArgs> featureUpdatedHandler;
     private EventHandler extentChangedHandler;
-    private EventHandler scaleChangedHandler;
+    private EventHandler modeChangedHandler;
     private EventHandler layerGeometryChangedHandler;
     private EventHandler layerAddedHandler;
-    private EventHandler sourceReset;
+    private EventHandler activeTableChanged;
     private EventHandler itemSorted;
-    private EventHandler itemSelected;
+    private EventHandler sortCompleted;
     private EventHandler selectionEndedHandler;
     private EventHandler editStartedHandler;
     private EventHandler dataSourceValidating;
     private EventHandler loaded;
     private EventHandler unloadedHandler;
-    private EventHandler clicked;
+    private EventHandler mapChanged;
     private EventHandler<ContextCancelEventArgs> saveRequestedHandler;
     private EventHandler<ContextCancelEventArgs> saveAsRequestedHandler;
     private EventHandler saveAllRequestedHandler;
-    private EventHandler contentChanged;
-    private EventHandler navigated;
+    private EventHandler projectChanged;
+    private EventHandler openRequested;
     private EventHandler<DataGridViewMultipleCellUpdateRequiredEventArgs> cellUpdateRequested;
-    private EventHandler<ExtentEventArgs> gridRowChangedHandler;
-    private EventHandler filtered;
+    private EventHandler<ExtentEventArgs> navigationRequestedHandler;
+    private EventHandler spatialQueryRequested;
     private EventHandler dataGridRequestedHandler;
-    private EventHandler contentChanged2;
+    private EventHandler selectionChanged;
     private EventHandler<ProgressiveProcedureEventArgs> procedureFinishedHandler;
     private EventHandler<ProgressiveProcedureEventArgs> procedureProgressHandler;
     private EventHandler<ProgressiveProcedureEventArgs> procedureStartedHandler;
-    private EventHandler<SelectionStatusEventArgs> selectionStatusHandler;
-    private EventHandler<SelectionStatusEventArgs> procedureEndedHandler;
+    private EventHandler<SelectionStatusEventArgs> rowsChangedHandler;
+    private EventHandler<SelectionStatusEventArgs> rowsRemovedHandler;
     private EventHandler<StepStartedEventArgs> stepStarted;
-    private EventHandler<LayerEventArgs2> rowAdded;
+    private EventHandler<LayerEventArgs2> symbolAdded;
     private EventHandler<DataSourceValidatingEventArgs> dataSourceValidatingHandler;
-    private EventHandler validationHandler;
-    private EventHandler<ContextCancelEventArgs> layerSelectedHandler;
-    private EventHandler<ContextCancelEventArgs> layerDeselectedHandler;
-    private EventHandler<ContextCancelEventArgs> layerVisibilityHandler;
-    private EventHandler gridReset;
-    private EventHandler gridRefreshed;
-    private EventHandler layerLabelHandler;
+    private EventHandler viewRefreshedHandler;
+    private EventHandler<ContextCancelEventArgs> tabOpenedHandler;
+    private EventHandler<ContextCancelEventArgs> tabClosedHandler;
+    private EventHandler<ContextCancelEventArgs> tabClosingHandler;
+    private EventHandler refreshToggled;
+    private EventHandler layerDescriptionChanged;
+    private EventHandler selectionSyncedHandler;
     private EventHandler dragCompleted;
     private IContainer components;
     private DotNetBarManager barManager;
-    private DockSite dockSiteNorth;
+    private DockSite bottomDockSite;
     private PanelDockContainer leftDockPanel;
     private DockContainerItem dataGridDock;
-    private DockSite dockSiteSouth;
-    private DockSite dockSiteWest;
-    private DockSite dockSiteEast;
-    private DockSite dockSiteTop;
-    private DockSite dockSiteBottom;
-    private DockSite dockSiteLeft;
-    private DockSite dockSiteRight;
+    private DockSite leftDockSite;
+    private DockSite rightDockSite;
+    private DockSite topDockSite;
+    private DockSite toolbarLeftDockSite;
+    private DockSite toolbarRightDockSite;
+    private DockSite toolbarTopDockSite;
+    private DockSite toolbarBottomDockSite;
     private DockSite dockSiteCenter;
     private Bar dockBar;
     private PanelDockContainer rightDockPanel;
     private DockContainerItem rightDockItem;
     private ToolStripMenuItem exportMenuItem;
     private ToolStripMenuItem zoomMenuItem;
-    private ContextMenuStrip tabContextMenu;
+    private ContextMenuStrip mapContextMenu;
     private ToolStripMenuItem LayerToolsMenu;
     private ToolStripMenuItem SelectionToolsMenu;
     /// <summary>
@@ -185,17 +185,17 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     private ToolStripMenuItem TableListMenu;
     private ToolStripMenuItem exportMapMenuItem;
     private ToolStripMenuItem mapSettingsMenuItem;
-    private ContextMenuStrip gridContextMenu;
-    private ToolStripMenuItem gridCopyMenuItem;
-    private ToolStripMenuItem gridPasteMenuItem;
+    private ContextMenuStrip tabStripMenu;
+    private ToolStripMenuItem saveMenuItem;
+    private ToolStripMenuItem saveAsMenuItem;
     private ToolStripSeparator gridContextSeparator1;
-    private ToolStripMenuItem gridFilterMenuItem;
-    private ToolStripMenuItem gridSortMenuItem;
+    private ToolStripMenuItem closeMenuItem;
+    private ToolStripMenuItem closeAllMenuItem;
     private ToolStripMenuItem closeOthersMenuItem;
     private ToolStripSeparator gridContextSeparator2;
     private ToolStripMenuItem openFolderMenuItem;
-    private ToolStripMenuItem gridImportMenuItem;
-    private ToolStripMenuItem gridPrintMenuItem;
+    private ToolStripMenuItem openMenuItem;
+    private ToolStripMenuItem saveAllMenuItem;
     private ToolStripMenuItem copyPathMenuItem;
     /// <summary>
     /// Layer dataGrid
@@ -222,8 +222,8 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
         // The grid is sized from the north dock site, leaving 4 pixels of width and 52 of height
         // free.
         this.LayerGrid.Location = new System.Drawing.Point(0, 0);
-        this.LayerGrid.Width = this.dockSiteNorth.Width - 4;
-        this.LayerGrid.Height = this.dockSiteNorth.Height - 52;
+        this.LayerGrid.Width = this.bottomDockSite.Width - 4;
+        this.LayerGrid.Height = this.bottomDockSite.Height - 52;
 
         // This sets a static text, so it applies to every feature data grid in the process.
         Zalnonor.DotNetMap.UI.Forms.FeatureDataGrid.CustomTextForConfirmDeleteSelected = Resources.strConfirmDeleteSelectedInTable;
@@ -539,7 +539,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     {
         get
         {
-            return this.layerEntriesById;
+            return this.symbolsById;
         }
     }
     /// <summary>
@@ -784,7 +784,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         _dockTab.Text = tabName;
 
-        _actView.ContextMenuStrip = this.tabContextMenu;
+        _actView.ContextMenuStrip = this.mapContextMenu;
         // A new tab copies the panel-wide smoothing, colours, selection methods and key, so it
         // matches tabs already open.
         _actView.SetSmoothingMode(this.renderSmoothing);
@@ -847,7 +847,7 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
 
         this.RestoreLayout();
 
-        this.CompleteTask(workspace);
+        this.OnTabOpened(workspace);
 
         return _dockTab;
     }
