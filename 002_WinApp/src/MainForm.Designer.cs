@@ -283,13 +283,13 @@ internal sealed partial class MainForm
         this.SetCommand(this.buttonItem79, "buttonItem79", Resources.OsmWatercolor, this.OnBackgroundMapClick);
         this.buttonItem79.Tag = OsmTiles.WatercolorSchemaName;
         this.colorPickerDropDown1.Image = Resources.Stroke;
-        this.colorPickerDropDown1.SelectedColorChanged += this.OnOutlineColorChanged;
+        this.colorPickerDropDown1.SelectedColorChanged += this.OnFeatureFillColorChanged;
         this.colorPickerDropDown2.Image = Resources.ColorManagement;
-        this.colorPickerDropDown2.SelectedColorChanged += this.OnTextColorChanged;
+        this.colorPickerDropDown2.SelectedColorChanged += this.OnFeatureLineColorChanged;
         this.colorPickerDropDown3.Image = Resources.background;
         this.colorPickerDropDown3.SelectedColorChanged += this.OnMapBackColorChanged;
         this.colorPickerDropDown4.Image = Resources.FillStyleSolid;
-        this.colorPickerDropDown4.SelectedColorChanged += this.OnFillColorChanged;
+        this.colorPickerDropDown4.SelectedColorChanged += this.OnMapViewBackColorChanged;
         this.comboItem1.Tag = GridToMapSelectionBehaviourEnum.None;
         this.comboItem2.Tag = GridToMapSelectionBehaviourEnum.Center;
         this.comboItem3.Tag = GridToMapSelectionBehaviourEnum.Zoom;

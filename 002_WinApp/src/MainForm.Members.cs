@@ -1103,11 +1103,11 @@ internal sealed partial class MainForm
         this.RefreshViewState();
     }
 
-    private void OnOutlineColorChanged(object sender, EventArgs e) => this.MapView.FeatureFillColor = this.colorPickerDropDown1.SelectedColor;
+    private void OnFeatureFillColorChanged(object sender, EventArgs e) => this.MapView.FeatureFillColor = this.colorPickerDropDown1.SelectedColor;
 
-    private void OnTextColorChanged(object sender, EventArgs e) => this.MapView.FeatureLineColor = this.colorPickerDropDown2.SelectedColor;
+    private void OnFeatureLineColorChanged(object sender, EventArgs e) => this.MapView.FeatureLineColor = this.colorPickerDropDown2.SelectedColor;
 
-    private void OnFillColorChanged(object sender, EventArgs e) => this.MapView.MapBackColor = this.colorPickerDropDown4.SelectedColor;
+    private void OnMapViewBackColorChanged(object sender, EventArgs e) => this.MapView.MapBackColor = this.colorPickerDropDown4.SelectedColor;
 
     private void OnMapBackColorChanged(object sender, EventArgs e)
     {
