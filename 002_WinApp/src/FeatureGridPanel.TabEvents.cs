@@ -23,15 +23,15 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
-        EventHandler<StepStartedEventArgs> ov;
+        EventHandler<StepStartedEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<StepStartedEventArgs> nv = (EventHandler<StepStartedEventArgs>)Delegate.Combine(ov, e);
-            // CompareExchange returns the value the field held before the call. It equals ov only
+            previous = handler;
+            EventHandler<StepStartedEventArgs> combined = (EventHandler<StepStartedEventArgs>)Delegate.Combine(previous, e);
+            // CompareExchange returns the value the field held before the call. It equals previous only
             // when the swap succeeded, which ends the loop.
-            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, nv, ov);
-        } while (handler != ov);
+            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, combined, previous);
+        } while (handler != previous);
     }
     /// <summary>
     /// Delegate.Remove drops the last occurrence of the handler and leaves the list unchanged if it
@@ -41,13 +41,13 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void RemoveStepStarted(EventHandler<StepStartedEventArgs> e)
     {
         EventHandler<StepStartedEventArgs> handler = stepStarted; // atomic operation
-        EventHandler<StepStartedEventArgs> ov;
+        EventHandler<StepStartedEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<StepStartedEventArgs> nv = (EventHandler<StepStartedEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<StepStartedEventArgs> removed = (EventHandler<StepStartedEventArgs>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<StepStartedEventArgs>>(ref stepStarted, removed, previous);
+        } while (handler != previous);
     }
     private void OnStepStarted(object e, StepStartedEventArgs args)
     {
@@ -62,24 +62,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = symbolAdded; // atomic operation
-        EventHandler<LayerEventArgs2> ov;
+        EventHandler<LayerEventArgs2> previous;
         do
         {
-            ov = handler;
-            EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<LayerEventArgs2> combined = (EventHandler<LayerEventArgs2>)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveSymbolAdded(EventHandler<LayerEventArgs2> e)
     {
         EventHandler<LayerEventArgs2> handler = symbolAdded; // atomic operation
-        EventHandler<LayerEventArgs2> ov;
+        EventHandler<LayerEventArgs2> previous;
         do
         {
-            ov = handler;
-            EventHandler<LayerEventArgs2> nv = (EventHandler<LayerEventArgs2>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<LayerEventArgs2> removed = (EventHandler<LayerEventArgs2>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<LayerEventArgs2>>(ref symbolAdded, removed, previous);
+        } while (handler != previous);
     }
     private void OnSymbolAdded(object e, LayerEventArgs2 args)
     {
@@ -92,24 +92,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
         EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
-        EventHandler<DataSourceValidatingEventArgs> ov;
+        EventHandler<DataSourceValidatingEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<DataSourceValidatingEventArgs> combined = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveDataSourceValidating(EventHandler<DataSourceValidatingEventArgs> e)
     {
         EventHandler<DataSourceValidatingEventArgs> handler = dataSourceValidatingHandler; // atomic operation
-        EventHandler<DataSourceValidatingEventArgs> ov;
+        EventHandler<DataSourceValidatingEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<DataSourceValidatingEventArgs> nv = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<DataSourceValidatingEventArgs> removed = (EventHandler<DataSourceValidatingEventArgs>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<DataSourceValidatingEventArgs>>(ref dataSourceValidatingHandler, removed, previous);
+        } while (handler != previous);
     }
     private void OnDataSourceValidating(object e, DataSourceValidatingEventArgs args)
     {
@@ -124,24 +124,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddViewRefreshed(EventHandler e)
     {
         EventHandler handler = viewRefreshedHandler; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveViewRefreshed(EventHandler e)
     {
         EventHandler handler = viewRefreshedHandler; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref viewRefreshedHandler, removed, previous);
+        } while (handler != previous);
     }
     private void OnViewRefreshed(object e, EventArgs args)
     {
@@ -154,24 +154,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabOpenedHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> combined = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveTabOpened(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabOpenedHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> removed = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabOpenedHandler, removed, previous);
+        } while (handler != previous);
     }
     /// <summary>
     /// The order matters here. Loading ends and auto refresh is switched back on before the title
@@ -192,24 +192,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabClosedHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> combined = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveTabClosed(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabClosedHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> removed = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosedHandler, removed, previous);
+        } while (handler != previous);
     }
     private void OnTabClosed(MapWorkspaceControl e)
     {
@@ -222,24 +222,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabClosingHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> combined = (EventHandler<ContextCancelEventArgs>)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveTabClosing(EventHandler<ContextCancelEventArgs> e)
     {
         EventHandler<ContextCancelEventArgs> handler = tabClosingHandler; // atomic operation
-        EventHandler<ContextCancelEventArgs> ov;
+        EventHandler<ContextCancelEventArgs> previous;
         do
         {
-            ov = handler;
-            EventHandler<ContextCancelEventArgs> nv = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler<ContextCancelEventArgs> removed = (EventHandler<ContextCancelEventArgs>)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler<ContextCancelEventArgs>>(ref tabClosingHandler, removed, previous);
+        } while (handler != previous);
     }
     /// <summary>
     /// The caller builds the args, so this relays them unchanged with the panel as sender.
@@ -255,24 +255,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddRefreshToggled(EventHandler e)
     {
         EventHandler handler = refreshToggled; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveRefreshToggled(EventHandler e)
     {
         EventHandler handler = refreshToggled; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref refreshToggled, removed, previous);
+        } while (handler != previous);
     }
     private void OnRefreshToggled(object e, EventArgs args)
     {
@@ -286,24 +286,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = layerDescriptionChanged; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveLayerDescriptionChanged(EventHandler e)
     {
         EventHandler handler = layerDescriptionChanged; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref layerDescriptionChanged, removed, previous);
+        } while (handler != previous);
     }
     private void OnLayerDescriptionChanged(object e, EventArgs args)
     {
@@ -316,24 +316,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddSelectionSynced(EventHandler e)
     {
         EventHandler handler = selectionSyncedHandler; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveSelectionSynced(EventHandler e)
     {
         EventHandler handler = selectionSyncedHandler; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref selectionSyncedHandler, removed, previous);
+        } while (handler != previous);
     }
     private void OnSelectionSynced(object e, EventArgs args)
     {
@@ -346,24 +346,24 @@ public sealed partial class FeatureGridPanel : UserControl, IObjectInformation
     public void AddDragCompleted(EventHandler e)
     {
         EventHandler handler = dragCompleted; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Combine(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler combined = (EventHandler)Delegate.Combine(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, combined, previous);
+        } while (handler != previous);
     }
     public void RemoveDragCompleted(EventHandler e)
     {
         EventHandler handler = dragCompleted; // atomic operation
-        EventHandler ov;
+        EventHandler previous;
         do
         {
-            ov = handler;
-            EventHandler nv = (EventHandler)Delegate.Remove(ov, e);
-            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, nv, ov);
-        } while (handler != ov);
+            previous = handler;
+            EventHandler removed = (EventHandler)Delegate.Remove(previous, e);
+            handler = Interlocked.CompareExchange<EventHandler>(ref dragCompleted, removed, previous);
+        } while (handler != previous);
     }
     private void OnDragCompleted(object e, EventArgs args)
     {
